@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component; it holds no behaviour.
+/// </summary>
+public class BossDestroyedEffect : MonoBehaviour {
+}

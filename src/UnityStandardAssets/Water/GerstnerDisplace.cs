@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace UnityStandardAssets.Water
+{
+    [RequireComponent(typeof (WaterBase))]
+    [ExecuteInEditMode]
+    public class GerstnerDisplace : Displace
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace VelvaLia
+{
+/// <summary>
+/// Holds no members.
+/// </summary>
+public abstract class UIButtonDefinitions
+{
+}
+}
