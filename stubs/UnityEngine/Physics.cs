@@ -1,0 +1,7 @@
+namespace UnityEngine
+{
+    public static class Physics
+    {
+        internal static void Step(float dt) { }
+    }
+}
