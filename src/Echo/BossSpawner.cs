@@ -1,4 +1,3 @@
-using VelvaLia.Core;
 using UnityEngine;
 
 namespace Echo

@@ -5,9 +5,7 @@ using VelvaLia;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Acquire.Stats;
 using Echo;
-using Stores;
 
 namespace Echo
 {

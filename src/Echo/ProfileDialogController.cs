@@ -2,7 +2,6 @@ using VelvaLia;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Acquire.Stats;
 
 namespace Echo
 {

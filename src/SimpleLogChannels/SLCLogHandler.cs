@@ -51,6 +51,7 @@ namespace SimpleLogChannels {
 			if(m_fileStream != null) {
 				m_fileStream.Close();
 			}
+			m_fileLogEnabled = false;
 		}
 
 		public void LogFormat(LogType logType, Object context, string format, params object[] args) {

@@ -298,37 +298,58 @@ namespace SimpleLogChannels {
 	/// Simple log channels (SLC) Main Interface.
 	/// </summary>
 	public static class SLC {
+		private static SLCData s_data;
+		private static SLCLogHandler s_logHandler;
+		private static Action s_listeners;
+
 		static SLC() {
+			LoadData();
+			s_logHandler = new SLCLogHandler();
 		}
 
 		public static void EnableFileLog(string logName) {
+			s_logHandler.EnableFileLog(logName);
 		}
 
 		public static void DisableFileLog(string logName) {
+			s_logHandler.DisableFileLog();
 		}
 
 		public static void CloseFileLog() {
+			s_logHandler.CloseFileLog();
 		}
 
 		public static void LoadData() {
+			if (s_data == null) {
+				s_data = ScriptableObject.CreateInstance<SLCData>();
+			}
 		}
 
+		// The channels live in memory only; there is nothing to write back outside the editor.
 		public static void SaveData() {
 		}
 
 		public static void AddListener(Action callback) {
+			s_listeners += callback;
 		}
 
 		public static void RemoveListener(Action callback) {
+			s_listeners -= callback;
 		}
 
 		public static void SetChannelColor(string channelName, Color color) {
+			s_data.SetChannelColor(channelName, color);
 		}
 
 		public static void Log(string msg, string channelName = SLCData.kDefaultChannelName, LogType logType = LogType.Log) {
+			s_data.Log(msg, channelName, logType);
+			if (s_listeners != null) {
+				s_listeners();
+			}
 		}
 
 		public static void LogToConsole(string msg, LogType logType) {
+			s_logHandler.LogToConsole(msg, logType);
 		}
 	} // class SLC
 

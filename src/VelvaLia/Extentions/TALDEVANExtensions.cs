@@ -29,7 +29,7 @@ namespace VelvaLia.Extentions
         /// <typeparam name="T">Whatever interface you want.</typeparam>
         /// <param name="inObj"></param>
         /// <returns></returns>
-        public static T GetInterface<T>(GameObject inObj)
+        public static T GetInterface<T>(this GameObject inObj)
             where T : class
         {
 
@@ -70,7 +70,7 @@ namespace VelvaLia.Extentions
             return (from component in components.OfType<T>() select component).FirstOrDefault();
         }
 
-        public static IEnumerable<T> GetInterfaces<T>(GameObject inObj)
+        public static IEnumerable<T> GetInterfaces<T>(this GameObject inObj)
             where T : class
         {
 
@@ -88,7 +88,7 @@ namespace VelvaLia.Extentions
             return from component in components.OfType<T>() select component;
         }
 
-        public static Vector3 GetColliderPosition(GameObject go)
+        public static Vector3 GetColliderPosition(this GameObject go)
         {
             if (go != null)
             {

@@ -1,0 +1,9 @@
+namespace VelvaLia.Util.API
+{
+    /// <summary>
+    /// Marks the component of a prefab that describes it.
+    /// </summary>
+    public interface IESPBlueprint
+    {
+    }
+}
