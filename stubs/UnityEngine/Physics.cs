@@ -111,7 +111,7 @@ namespace UnityEngine
 
     public class Collision
     {
-        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+        public GameObject gameObject { get { return ReferenceEquals(collider, null) ? null : collider.gameObject; } }
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
     }
