@@ -70,7 +70,7 @@ public class DestroyVehicleCondition : MissionCompleteConditionBase
             else if (heli != null)
             {
                 // Helicopters have no AiNavBrain, so all of them count as this one type.
-                vehicleType = (int)AiChaserSpawnerScript.AiType.HELICOPTER_2;
+                vehicleType = (int)AiChaserSpawnerScript.AiType.Copter;
             }
             
             // Objects that are neither AI cars nor helicopters keep -1 and never count.

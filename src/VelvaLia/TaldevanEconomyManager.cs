@@ -193,7 +193,7 @@ public class TaldevanEconomyManager : MonoBehaviour, IStoreListener
 					s_storeController.InitiatePurchase(product);
 					// The transaction is recorded when the purchase is started, before the store
 					// confirms it.
-					Analytics.Transaction(product.definition.id, product.metadata.localizedPrice, product.metadata.isoCurrencyCode, GooglePlayTangle.Data().ToString(), null);
+					UnityEngine.Analytics.Analytics.Transaction(product.definition.id, product.metadata.localizedPrice, product.metadata.isoCurrencyCode, GooglePlayTangle.Data().ToString(), null);
 					// True only means the purchase was started. The outcome arrives later through
 					// the store callbacks.
 					return true;
