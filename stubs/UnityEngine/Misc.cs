@@ -28,7 +28,8 @@ namespace UnityEngine
 
         public static string deviceName { get; set; } = Environment.MachineName;
         public static string deviceModel { get; set; } = FirstLine("/sys/class/dmi/id/product_name") ?? Unsupported;
-        public static string deviceUniqueIdentifier { get; set; } = FirstLine("/etc/machine-id") ?? Unsupported;
+        // a hash of the machine id, so the id itself is not handed on
+        public static string deviceUniqueIdentifier { get; set; } = Hash(FirstLine("/etc/machine-id")) ?? Unsupported;
         public static string operatingSystem { get; set; } = RuntimeInformation.OSDescription;
         public static string processorType { get; set; } = CpuInfo("model name") ?? RuntimeInformation.ProcessArchitecture.ToString();
         public static int processorFrequency { get; set; } = (int)ParseOrZero(CpuInfo("cpu MHz"));
@@ -65,6 +66,13 @@ namespace UnityEngine
             {
                 return null;
             }
+        }
+
+        static string Hash(string text)
+        {
+            if (text == null) return null;
+            byte[] digest = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(text));
+            return Convert.ToHexString(digest).ToLowerInvariant();
         }
 
         static string CpuInfo(string key)

@@ -235,7 +235,9 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         string m_text = "";
+        float m_offsetZ;
 
         public string text { get { return m_text; } set { m_text = value; } }
+        public float offsetZ { get { return m_offsetZ; } set { m_offsetZ = value; } }
     }
 }
