@@ -113,6 +113,8 @@ namespace UnityEngine
             return a;
         }
 
+        public void SetLookRotation(Vector3 view) { this = LookRotation(view, Vector3.up); }
+
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
