@@ -45,3 +45,12 @@ namespace UnityEngine
         public int order { get; set; }
     }
 }
+
+namespace UnityEngine
+{
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
+    }
+}
