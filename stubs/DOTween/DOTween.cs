@@ -1,5 +1,6 @@
 // Stand-in for DOTween's static side (DOTween is not available here): creates tweens and sequences, advances the
 // playing ones once per frame (scaled time, or unscaled time after SetUpdate(true)) and kills them by id.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,14 +9,23 @@ namespace DG.Tweening
     public static class DOTween
     {
         static readonly List<Tween> s_active = new List<Tween>();
+        static int s_lastFrame;
 
         static DOTween()
         {
             EngineHost.OnFrame += Update;
         }
 
+        // the frame count going back means the host reset the engine for a fresh run: the old tweens go with the scene
+        static void CheckReset()
+        {
+            if (Time.frameCount < s_lastFrame) s_active.Clear();
+            s_lastFrame = Time.frameCount;
+        }
+
         internal static T Register<T>(T t) where T : Tween
         {
+            CheckReset();
             s_active.Add(t);
             return t;
         }
@@ -62,8 +72,10 @@ namespace DG.Tweening
             t.Goto(t.FullDuration, true, nestedCallbacks);
         }
 
+        // an exception from a target or a callback is reported like the engine's own and ends that tween
         static void Update()
         {
+            CheckReset();
             foreach (Tween t in s_active.ToArray())
             {
                 if (!t.active || t.parent != null)
@@ -78,7 +90,17 @@ namespace DG.Tweening
                     continue;
                 }
                 float dt = t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime;
-                t.Goto(t.elapsed + dt, true, true);
+                try
+                {
+                    t.Goto(t.elapsed + dt, true, true);
+                }
+                catch (Exception e)
+                {
+                    EngineHost.Exceptions.Add(e);
+                    Debug.LogException(e);
+                    Kill(t);
+                    continue;
+                }
                 if (t.completed) Kill(t);
             }
         }

@@ -145,6 +145,7 @@ namespace UnityEngine.Purchasing
         static readonly Dictionary<string, string> s_owned = new Dictionary<string, string>();
         static readonly List<KeyValuePair<int, Action>> s_later = new List<KeyValuePair<int, Action>>();
         static int s_transactions;
+        static int s_lastFrame;
 
         readonly IStoreListener m_listener;
 
@@ -168,18 +169,36 @@ namespace UnityEngine.Purchasing
 
         public ProductCollection products { get; private set; }
 
+        // the frame count going back means the host reset the engine for a fresh run: pending answers are dropped
+        static void CheckReset()
+        {
+            if (Time.frameCount < s_lastFrame) s_later.Clear();
+            s_lastFrame = Time.frameCount;
+        }
+
         internal static void Later(Action action)
         {
+            CheckReset();
             s_later.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
         }
 
+        // an exception from the listener is reported like the engine's own
         static void RunDue()
         {
+            CheckReset();
             foreach (KeyValuePair<int, Action> due in s_later.ToArray())
             {
                 if (due.Key >= Time.frameCount) continue;
                 s_later.Remove(due);
-                due.Value();
+                try
+                {
+                    due.Value();
+                }
+                catch (Exception e)
+                {
+                    EngineHost.Exceptions.Add(e);
+                    Debug.LogException(e);
+                }
             }
         }
 
