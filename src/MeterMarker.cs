@@ -10,7 +10,7 @@ public class MeterMarker : MonoBehaviour
 		string valueText = _value.ToString();
 		// Picks the text position for the digit count; the array needs 7 entries, one for each
 		// length from 0 to 6.
-		int index = Mathf.Clamp( valueText.Length, 0, 7 );
+		int index = Mathf.Clamp( valueText.Length, 0, 6 );
 		m_textMesh.transform.localPosition = m_position[index];
 		switch( valueText.Length )
 		{

@@ -14,7 +14,7 @@ namespace Echo
 		GameObject m_smartAi;
 
 		float m_chaseFodderModeZAdjust;
-		float m_smartAiRespawnTimer;
+		float m_smartAiRespawnTimer = 2.0f;
 		float m_smartAiTimeSinceLastSpawn;
 		float m_lastSpawnDistance;
 

@@ -11,7 +11,7 @@ namespace Echo
 		private AiChaserSpawnerScript m_aiSpawner = null;
 		private Vector2 m_scrollPosition = Vector2.zero;
 		private bool m_spawnerEnabled = true;
-		private AiChaserSpawnerScript.AiType m_aiType = AiChaserSpawnerScript.AiType.SPECIAL_NIGHTMARE;
+		private AiChaserSpawnerScript.AiType m_aiType = AiChaserSpawnerScript.AiType.BossJet;
 
 		protected DebugMenuAiSpawnerPage() { }
 		
@@ -50,10 +50,10 @@ namespace Echo
 			{
 				this.m_aiType--;
 
-				// Wraps from the first value to SPECIAL_NIGHTMARE, which is treated as the last.
+				// Wraps from the first value to BossJet, the last type.
 				if((int)m_aiType < 0)
 				{
-					m_aiType = AiChaserSpawnerScript.AiType.SPECIAL_NIGHTMARE;
+					m_aiType = AiChaserSpawnerScript.AiType.BossJet;
 				}
 
 				EchoServiceLocator.singleton.AiSpawner.m_SpawnOverride = m_aiType;
@@ -63,10 +63,10 @@ namespace Echo
 			{
 				this.m_aiType++;
 
-				// Wraps past SPECIAL_NIGHTMARE to NONE.
-				if((int)m_aiType > (int)AiChaserSpawnerScript.AiType.SPECIAL_NIGHTMARE)
+				// Wraps past BossJet to MaxTypes, which means no override.
+				if((int)m_aiType > (int)AiChaserSpawnerScript.AiType.BossJet)
 				{
-					m_aiType = AiChaserSpawnerScript.AiType.NONE;
+					m_aiType = AiChaserSpawnerScript.AiType.MaxTypes;
 				}
 
 				EchoServiceLocator.singleton.AiSpawner.m_SpawnOverride = m_aiType;

@@ -122,7 +122,7 @@ namespace Echo
 					m_levelTypeOverride = LevelTypeOverride.Day;
 				}
 
-				// Selecting None leaves both GameInfo overrides as they were.
+				// Selecting None clears both GameInfo overrides.
 				if(m_levelTypeOverride == LevelTypeOverride.Day)
 				{
 					EchoServiceLocator.singleton.GameInfo.DayLevelOverride = true;
@@ -131,6 +131,11 @@ namespace Echo
 				else if(m_levelTypeOverride == LevelTypeOverride.Night)
 				{
 					EchoServiceLocator.singleton.GameInfo.NightLevelOverride = true;
+					EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
+				}
+				else
+				{
+					EchoServiceLocator.singleton.GameInfo.NightLevelOverride = false;
 					EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
 				}
 			}
@@ -151,6 +156,11 @@ namespace Echo
 				else if(m_levelTypeOverride == LevelTypeOverride.Night)
 				{
 					EchoServiceLocator.singleton.GameInfo.NightLevelOverride = true;
+					EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
+				}
+				else
+				{
+					EchoServiceLocator.singleton.GameInfo.NightLevelOverride = false;
 					EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
 				}
 			}

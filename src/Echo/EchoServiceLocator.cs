@@ -441,6 +441,7 @@ public class EchoServiceLocator : MonoBehaviour
 		
 		// Successfully created the EchoServiceLocator, notify the EchoStateMachine.
 		EchoSignalManager.Instance.SubscribeToSignal<string>("LoadLevel", LoadLevel);
+		m_stateMachine = new EchoStateMachine();
 		// "Initialization Complete" goes out only after every manager above exists, so the state
 		// machine can use any of them once it moves on.
 		EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Initialization Complete");

@@ -168,12 +168,11 @@ namespace Echo
         }
 
         /// <summary>
-        /// Called by the spline as a command. The null-guard checks the player gun while the fodder
-        /// gun is the one fired. The target may be null when no traffic is ahead.
+        /// Called by the spline as a command. The target may be null when no traffic is ahead.
         /// </summary>
         void ShootFodderLeft(SplineKitPro.SKCmd cmd)
         {
-            if (m_leftFireManager != null)
+            if (m_leftFodderFireManager != null)
             {
                 GameObject target = FindClosetFodder(true);
                 if (target != null)
@@ -187,7 +186,7 @@ namespace Echo
 
         void ShootFodderRight(SplineKitPro.SKCmd cmd)
         {
-            if (m_rightFireManager != null)
+            if (m_rightFodderFireManager != null)
             {
                 GameObject target = FindClosetFodder(false);
                 if (target != null)

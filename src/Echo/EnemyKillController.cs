@@ -52,6 +52,10 @@ namespace Echo
 
 		public void KillEnemy()
 		{
+			if( m_enemyCount >= 0 && m_enemyCount < m_enemies.Count )
+			{
+				m_enemies[m_enemyCount].KillNextChild();
+			}
 		}
 
 		private void OnPlayerDestroyedObj( GameObject destroyedObj, int points, bool fromRam, string hitType )

@@ -276,7 +276,6 @@ namespace Echo
 			string currentCar;
 			EchoServiceLocator.singleton.GameInfo.GetInfoItem("PlayerCar",out currentCar);
 			m_selectedCarIdx = GetInGameSelectedCarIndex( currentCar );
-			m_lastSelectedCarIdx = m_selectedCarIdx;
 
 			float xPos = 0;
 			for( int i=0; i<m_carPrototypes.Count; ++i )
@@ -320,6 +319,7 @@ namespace Echo
 			// cars actually built.
 			if( m_selectedCarIdx < 0 || m_selectedCarIdx >= m_carPrototypes.Count )
 				m_selectedCarIdx = 0;
+			m_lastSelectedCarIdx = m_selectedCarIdx;
 		}
 
 		void SetLastSkin( int _carIndex )
@@ -338,11 +338,12 @@ namespace Echo
 
 				SkinManifest skin = sc.GetSkin( lastskin );
 				if( skin != null )
+				{
 					car.ChangeSkin( skin );
 
-
-				//Color
-				OnColorizerChange( _carIndex, skin );
+					//Color
+					OnColorizerChange( _carIndex, skin );
+				}
 
 			}
 			else

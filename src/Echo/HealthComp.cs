@@ -179,12 +179,11 @@ namespace Echo
             // Walks backwards so RemoveAt does not skip the next entry.
             for ( int i = m_dpsEntries.Count - 1; i >= 0; --i )
             {
-                // Per-frame share of the rate, e.g. 4 per second at 0.02 s gives 0.08. It is
-                // passed as a positive delta, so it only lowers health if the caller gave a
-                // negative rate.
+                // Per-frame share of the rate, e.g. 4 per second at 0.02 s gives 0.08, taken off
+                // health.
                 float dps = m_dpsEntries[i].DPS * Time.deltaTime;
 
-                AddDelta( dps, transform.position, m_dpsEntries[i].FromCar, m_dpsEntries[i].HitByType );
+                AddDelta( -dps, transform.position, m_dpsEntries[i].FromCar, m_dpsEntries[i].HitByType );
 
                 m_dpsEntries[i].DPSTimer -= Time.deltaTime;
                 if ( m_dpsEntries[i].DPSTimer <= 0.0f )

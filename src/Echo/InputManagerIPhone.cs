@@ -205,7 +205,7 @@ namespace Echo
 						{
 							EchoInputSignalManager.Instance.EmitSignal("ShootTap");
 						}
-						EchoInputSignalManager.Instance.EmitSignal("InputEnded");
+						EchoInputSignalManager.Instance.EmitSignal("InputEnded", 0);
 						// When touch 0 lifts, the other finger becomes index 0 from the next frame
 						// on. Touch 1's tracking state is copied over so its gesture continues
 						// without a jump.
@@ -225,8 +225,7 @@ namespace Echo
 					}
 				}
 				// Touch 1 follows the same rules as touch 0, except that "InputBegan" and
-				// "InputEnded" carry index 1. Its Ended case also emits a second, argument-less
-				// "InputEnded".
+				// "InputEnded" carry index 1. Its Ended case also emits a second "InputEnded" 1.
 				if (Input.touchCount > 1 && !InputInTouchCullRect(Input.GetTouch(1)))
 				{
 					Touch touch = Input.GetTouch(1);
@@ -312,7 +311,7 @@ namespace Echo
 						{
 							EchoInputSignalManager.Instance.EmitSignal("ShootTap");
 						}
-						EchoInputSignalManager.Instance.EmitSignal("InputEnded");
+						EchoInputSignalManager.Instance.EmitSignal("InputEnded", 1);
 						break;
 					}
 				}

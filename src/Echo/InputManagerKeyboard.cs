@@ -89,12 +89,12 @@ namespace Echo
 			if (Input.GetKeyUp(KeyCode.C) || Input.GetKeyUp(KeyCode.Space))
 			{
 				EchoInputSignalManager.Instance.EmitSignal("kShootSwipeUp");
-				EchoInputSignalManager.Instance.EmitSignal("InputEnded");
+				EchoInputSignalManager.Instance.EmitSignal("InputEnded", 0);
 			}
 			if (Input.GetKeyUp(KeyCode.V))
 			{
 				EchoInputSignalManager.Instance.EmitSignal("kShootSwipeDown");
-				EchoInputSignalManager.Instance.EmitSignal("InputEnded");
+				EchoInputSignalManager.Instance.EmitSignal("InputEnded", 0);
 			}
 
 			// Keys above still work over excluded areas; only mouse dragging is blocked.

@@ -94,14 +94,15 @@ namespace Echo
 		}
 
 		/// <summary>
-		/// A trash press queues the cell index and runs the slide-out at once, without the clear
-		/// delay.
+		/// A trash press marks the mission Trashed, queues the cell index and runs the slide-out at
+		/// once, without the clear delay.
 		/// </summary>
 		protected override void OnUIButtonPressed(string buttonType, object parameter)
 		{
 			switch (buttonType)
 			{
 			case "MissionsDialogCell_Trash":
+					EchoServiceLocator.singleton.MissionManager.GetActiveManifests()[(int) parameter].CurrentState = MissionManifest.MissionState.Trashed;
 					toTrash.Add((int) parameter);
 					OnSlideInComplete(false);
 					break;

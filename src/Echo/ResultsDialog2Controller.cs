@@ -114,9 +114,9 @@ namespace Echo
 		
 			m_messageFsm.FsmVariables.GetFsmArray("messages").Values = messages;
 			m_messageFsm.FsmVariables.GetFsmInt("messageCount").Value = messages.Length;
-			// Drives the FSM's level-up branch; uses strict greater-than, same as
-			// SetExperienceDoIt, so landing exactly on the goal is not a rollover.
-			m_fsm.FsmVariables.GetFsmBool("rollover").Value = (m_experience + m_experienceEarned) > m_experienceGoal;
+			// Drives the FSM's level-up branch; like StatsManager and SetExperienceDoIt, landing
+			// exactly on the goal is a rollover.
+			m_fsm.FsmVariables.GetFsmBool("rollover").Value = (m_experience + m_experienceEarned) >= m_experienceGoal;
 
 			m_fsm.SendEvent( "BeginResults" );
 
@@ -261,9 +261,8 @@ namespace Echo
 			int totalExperience = m_experience + m_experienceEarned;
 
 
-			// Strict comparison: total equal to the goal fills the bar to 1.0 via the else branch
-			// and finishes without a level-up.
-			if( totalExperience > m_experienceGoal )
+			// A total equal to the goal is a level-up, as StatsManager records it.
+			if( totalExperience >= m_experienceGoal )
 			{
 				// Only the part that fits in this level is consumed; e.g. goal 1000, experience
 				// 800, earned 500 leaves 300 earned for the next level after the rollover.

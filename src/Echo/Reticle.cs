@@ -27,7 +27,7 @@ namespace Echo
         {
             // Nothing updates without both a player car and a target, so the reticle stays where
             // it last was.
-            if (EchoServiceLocator.singleton.PlayerCar.gameObject == null || EchoServiceLocator.singleton.Target == null)
+            if (EchoServiceLocator.singleton.PlayerCar == null || EchoServiceLocator.singleton.Target == null)
             {
                 return;
             }

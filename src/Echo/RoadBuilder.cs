@@ -259,6 +259,7 @@ public class RoadBuilder : MonoBehaviour {
 			// stage of Open; the log shows only in debug builds.
 			if (nextBlock == null && Debug.isDebugBuild)
 				Debug.LogError("FAILED TO CREATE TILE!!! pTileType: " + prevTileScript.MyTileType + " pTileStage: " + prevTileScript.MyTileStage);
+		}
 
 
 		m_Blocks.Add (nextBlock);
@@ -277,6 +278,9 @@ public class RoadBuilder : MonoBehaviour {
 
 		if (nextTileScript.MyLaneRestriction != RoadTileScript.LaneRestriction.CenterBlocked)
 			m_numDividedRoadBlocksInRow = 0;
+
+		if (nextTileScript.MyTileType != RoadTileScript.TileType.Forest)
+			m_numForestBlocksInRow = 0;
 
 		// A centre-blocked city tile belongs to the divided-road run and does not count toward the
 		// city run.
@@ -340,7 +344,6 @@ public class RoadBuilder : MonoBehaviour {
 			meter2TextMesh.offsetZ = meter2TextMesh.offsetZ - fodge;
 
 			Debug.Log ("distance fudge: " + fodge);
-		}
 		}
 
 		nextBlock.transform.parent = this.transform;
@@ -473,6 +476,10 @@ public class RoadBuilder : MonoBehaviour {
 
 	void Update()
 	{
+		// Keeps the build-out ahead of the car; BuildNextBlock returns at once while enough road lies ahead.
+		if (EchoServiceLocator.singleton.PlayerCar == null) return;
+
+		BuildNextBlock();
 	}
 
 	public void StartGame() {

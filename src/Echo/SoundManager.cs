@@ -100,6 +100,8 @@ namespace Echo
                 "SetStateTrigger", OnStateTriggerSet);
             EchoSignalManager.Instance.SubscribeToSignal<string>(
                 "PlayClip", OnPlayClip);
+            VelvaLia.TaldevanSignalManager.Instance.SubscribeToSignal<string>(
+                "PlayAudioClip", OnPlayClip);
         }
 
         /// <summary>
@@ -118,6 +120,8 @@ namespace Echo
                 "SetStateTrigger", OnStateTriggerSet);
             EchoSignalManager.Instance.UnsubscribeToSignal<string>(
                 "PlayClip", OnPlayClip);
+            VelvaLia.TaldevanSignalManager.Instance.UnsubscribeToSignal<string>(
+                "PlayAudioClip", OnPlayClip);
         }
         #endregion Unity Methods
 

@@ -283,6 +283,8 @@ public class StatsManager : MonoBehaviour
         sessionResults.distanceTraveled = (int)m_currentSessionStats.Distance;
         sessionResults.bonusScore = m_currentSessionStats.BonusScore;
         sessionResults.prevHighScore = prevHighScore;
+        sessionResults.expPtsNeededForThis = GetExperienceNeededForLevel( prevLevel );
+        sessionResults.expPtsNeededForNext = GetExperienceNeededForLevel( prevLevel + 1 );
 
         int pts = prevExpPoints;                                      // Pts to level (start point)
         int newExp = m_currentSessionStats.Experience;                // New exp earned from game

@@ -102,6 +102,7 @@ namespace Echo
 
             EchoInputSignalManager.Instance.UnsubscribeToSignal<float>("MoveLeft", SelectNextLeft);
             EchoInputSignalManager.Instance.UnsubscribeToSignal<float>("MoveRight", SelectNextRight);
+            EchoSignalManager.Instance.UnsubscribeToSignal<string>("SetStateTrigger", OnStateChanged);
         }
 
         /// <summary>
@@ -132,8 +133,6 @@ namespace Echo
                 EchoInputSignalManager.Instance.SubscribeToSignal<float>("MoveLeft", SelectNextLeft);
                 EchoInputSignalManager.Instance.SubscribeToSignal<float>("MoveRight", SelectNextRight);
 
-                // This is never unsubscribed in Clear, so each call adds another subscription to
-                // SetStateTrigger.
                 EchoSignalManager.Instance.SubscribeToSignal<string>("SetStateTrigger", OnStateChanged);
 
                 ResetTargeting();

@@ -13,9 +13,8 @@ namespace Echo
 
         public void OnPressed()
         {
-            // Without a receiver on the car the press does nothing, because the receiver is not
-            // required.
-            EchoServiceLocator.singleton.PlayerCar.gameObject.SendMessage("OnTATNextButtonPressed",
+            // Broadcast, as the receiving TATFireManager sits on a child of the car.
+            EchoServiceLocator.singleton.PlayerCar.gameObject.BroadcastMessage("OnTATNextButtonPressed",
                 SendMessageOptions.DontRequireReceiver);
         }
     }

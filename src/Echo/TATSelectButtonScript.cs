@@ -44,9 +44,8 @@ namespace Echo
 
         public void OnPressed()
         {
-            // Selecting a target is sent to the car; nothing happens if the car does not handle
-            // it.
-            EchoServiceLocator.singleton.PlayerCar.gameObject.SendMessage("OnTATTargetSelected",
+            // Broadcast, as the receiving TATFireManager sits on a child of the car.
+            EchoServiceLocator.singleton.PlayerCar.gameObject.BroadcastMessage("OnTATTargetSelected",
                 SendMessageOptions.DontRequireReceiver);
         }           
     }

@@ -152,7 +152,7 @@ namespace Echo
                 WeaponUnlockAtLevelButtonGameObject.SetActive(false);
                 WeaponInfoBacking.SetActive(false);
                 WeaponMoreGameObject.SetActive(true);
-                for (int i = 0; i < inventoryManager.GetWeaponCount() && i < weaponImage3DObjects.Count; i++)
+                for (int i = 0; i < inventoryManager.GetWeaponCount(); i++)
                 {
                     WeaponManifest weaponManifest = inventoryManager.GetWeaponManifest(i);
                     if (weaponManifest.Icon3D != null)
@@ -185,7 +185,7 @@ namespace Echo
             }
             
             // only display selected weapon 3d image
-            for (int i = 0; i < inventoryManager.GetWeaponCount() && i < weaponImage3DObjects.Count; i++)
+            for (int i = 0; i < inventoryManager.GetWeaponCount(); i++)
             {
                 WeaponManifest weaponManifest = inventoryManager.GetWeaponManifest(i);
                 if(weaponManifest.Icon3D != null)
@@ -438,6 +438,9 @@ namespace Echo
             {
                 GameObject.Destroy(cellTransformsToRemove[i].gameObject);
             }
+            // Destroy waits for the end of the frame; detached now, the old cells no longer take the
+            // child indexes of the new ones.
+            WeaponSelectScrollRect.content.DetachChildren();
 
             weaponImage3DObjects.Clear();
         }

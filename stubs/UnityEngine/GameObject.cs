@@ -127,6 +127,13 @@ namespace UnityEngine
                 list.AddRange(t.gameObject.GetComponents<T>());
             return list.ToArray();
         }
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            List<T> list = new List<T>();
+            for (Transform t = m_transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            return list.ToArray();
+        }
 
         public void SetActive(bool value)
         {

@@ -12,7 +12,7 @@ namespace VelvaLia.Util.Impl
             GameObject.Destroy(_obj, _t);
         }
 
-        public static void Exterminate(this GameObject _obj, float _t)
+        public static void Exterminate(this GameObject _obj, float _t = 0.0f)
         {
             Exterminate((UnityEngine.Object)_obj, _t);
         }

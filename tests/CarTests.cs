@@ -1,0 +1,774 @@
+using System.Collections.Generic;
+using Echo;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The car and combat jobs. Each test gets a hub (EchoServiceLocator.singleton) holding the services the car code
+    /// reads: GameInfo, InventoryManager with weapon manifests, SoundManager, the poolable manager, the global
+    /// "Weapons" map and an AI and a traffic spawner; and a player car built as the start builds it.
+    /// </summary>
+    public class CarTests : GameTest
+    {
+        readonly GameObject m_holder = PrefabHolder();
+        readonly EchoServiceLocator m_hub;
+        readonly PrefabMap m_global;
+        readonly List<WeaponManifest> m_weapons = new List<WeaponManifest>();
+        readonly List<string> m_signals = new List<string>();
+
+        public CarTests()
+        {
+            GameObject hubObject = new GameObject("Hub");
+            hubObject.SetActive(false);
+            m_hub = hubObject.AddComponent<EchoServiceLocator>();
+            EchoServiceLocator.singleton = m_hub;
+
+            GameObject services = new GameObject("Services");
+            services.SetActive(false);
+            GameInfo info = services.AddComponent<GameInfo>();
+            Set(info, "m_initCarUnlocks", ScriptableObject.CreateInstance<InventoryManifest>());
+            InventoryManager inventory = services.AddComponent<InventoryManager>();
+            Set(inventory, "m_weapons", m_weapons);
+            SoundManager sound = services.AddComponent<SoundManager>();
+            List<SoundManager.NamedClip> clips = new List<SoundManager.NamedClip>();
+            foreach (string clip in new[] { "Shoot", "Missile Impact", "LOB explosion", "Lightning weapon", "Health Charge" })
+                clips.Add(new SoundManager.NamedClip { m_name = clip, m_clips = new[] { AudioClip.Create(clip, 100, 1, 44100, false) }, m_mixerGroup = new UnityEngine.Audio.AudioMixerGroup() });
+            sound.m_clips = clips.ToArray();
+            sound.m_groupSettings = new SoundManager.MixerGroupSettings[0];
+            sound.m_soundSourcePrefab = new GameObject("Source", typeof(AudioSource)).GetComponent<AudioSource>();
+            sound.m_soundSourcePrefab.transform.SetParent(m_holder.transform);
+            VelvaLia.Util.Impl.TALDEVANPoolableManager pool = services.AddComponent<VelvaLia.Util.Impl.TALDEVANPoolableManager>();
+            services.SetActive(true);
+            Set(m_hub, "m_gameInfo", info);
+            Set(m_hub, "m_inventoryManager", inventory);
+            Set(m_hub, "<SoundManager>k__BackingField", sound);
+            Set(m_hub, "<PoolableManager>k__BackingField", pool);
+
+            m_global = new GameObject("GlobalMap").AddComponent<PrefabMap>();
+            m_global.Categories = new List<Category>();
+            Set(m_hub, "m_globalPrefabFactory", new EchoPrefabFactory(m_global));
+            PrefabMap level = new GameObject("LevelMap").AddComponent<PrefabMap>();
+            level.Categories = new List<Category>();
+            m_hub.PrefabMap = level;
+
+            // Awake makes their lists; their own Update needs the road, which these jobs do not.
+            m_hub.AiSpawner = new GameObject("AiSpawner").AddComponent<AiChaserSpawnerScript>();
+            m_hub.AiSpawner.enabled = false;
+            m_hub.FodderSpawner = new GameObject("FodderSpawner").AddComponent<EndlessFodderSpawner>();
+            m_hub.FodderSpawner.enabled = false;
+        }
+
+        // ---- helpers ---------------------------------------------------------------------------------------------
+
+        GameObject Prefab(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(m_holder.transform);
+            return go;
+        }
+
+        T Weapon<T>(string id, GameObject visual, float damageModifier = 1.0f) where T : WeaponManifest
+        {
+            T weapon = ScriptableObject.CreateInstance<T>();
+            Set(weapon, "m_id", id);
+            Set(weapon, "m_upgradeLevels", new List<WeaponUpgradeLevel> { new WeaponUpgradeLevel { VisualPrefab = visual, DamageModifier = damageModifier } });
+            m_weapons.Add(weapon);
+            return weapon;
+        }
+
+        /// <summary>The player car, after its first frame: CarScript, HealthComp, PlayerDyn, TargetCone and a front launcher "front".</summary>
+        CarScript PlayerCar(float speed = 0.0f)
+        {
+            GameObject car = new GameObject("Spectre");
+            car.SetActive(false);
+            car.tag = "Player";
+            car.layer = LayerMask.NameToLayer("Player");
+            car.AddComponent<BoxCollider>();
+            CarScript carScript = car.AddComponent<CarScript>();
+            Set(car.AddComponent<HealthComp>(), "m_health", 100.0f);
+            car.AddComponent<PlayerDyn>();
+            car.AddComponent<TargetCone>();
+            car.AddComponent<PlayerWeaponManager>();
+            GameObject front = new GameObject("FrontGun");
+            front.transform.SetParent(car.transform);
+            GameObject fireLoc = new GameObject("FireLoc");
+            fireLoc.transform.SetParent(front.transform);
+            fireLoc.transform.localPosition = new Vector3(0, 1, 2);
+            WeaponLauncher launcher = front.AddComponent<WeaponLauncher>();
+            Set(launcher, "m_fireLoc", fireLoc.transform);
+            Set(launcher, "m_launcherId", "front");
+            m_hub.PlayerCar = carScript;
+            carScript.Speed = speed;
+            car.SetActive(true);
+            EngineHost.Frame();
+            return carScript;
+        }
+
+        /// <summary>An enemy car, after its first frame, on layer and tag AiCar (or Fodder) with the given health.</summary>
+        GameObject Enemy(Vector3 pos, float health = 10.0f, string tag = "AiCar")
+        {
+            GameObject car = new GameObject(tag + "Car");
+            car.SetActive(false);
+            car.tag = tag;
+            car.layer = LayerMask.NameToLayer(tag);
+            car.transform.position = pos;
+            car.AddComponent<BoxCollider>();
+            car.AddComponent<CarScript>();
+            Set(car.AddComponent<HealthComp>(), "m_health", health);
+            car.SetActive(true);
+            EngineHost.Frame();
+            return car;
+        }
+
+        void Watch(string signal) { EchoSignalManager.Instance.SubscribeToSignal(signal, () => m_signals.Add(signal)); }
+
+        void NoExceptions() { Assert.Empty(EngineHost.Exceptions); }
+
+        // ---- car and weapons -------------------------------------------------------------------------------------
+
+        [Fact]
+        public void PlayerCarDrivesForwardReportsDistanceAndKeepsPlayerZ()
+        {
+            float moved = 0.0f;
+            EchoSignalManager.Instance.SubscribeToSignal<float>("kPlayerMovedForward", d => moved += d);
+            CarScript car = PlayerCar(60.0f);
+            CarScript traffic = Enemy(new Vector3(0, 0, 10), 10, "Fodder").GetComponent<CarScript>();
+            traffic.Speed = 30.0f;
+            traffic.SetTargetSpeed(40.0f);
+
+            EngineHost.RunFor(1.0f);
+
+            Assert.InRange(car.transform.position.z, 60.0f, 62.0f);
+            Assert.InRange(moved, 60.0f, 62.0f);
+            Assert.Equal((int)car.transform.position.z, m_hub.GameInfo.PlayerZ);
+            Assert.InRange(traffic.Speed, 39.9f, 40.1f);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ProjectileFliesHitsAndKillsAnAiCar()
+        {
+            EchoSignalManager.Instance.SubscribeToSignal<Projectile, CarScript, CarScript>("ProjectileHit", (p, from, to) => m_signals.Add(to.name));
+            List<GameObject> killed = new List<GameObject>();
+            EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (go, p, r, t) => killed.Add(go));
+            CarScript car = PlayerCar();
+            GameObject bullet = Prefab("bullet01");
+            bullet.AddComponent<Projectile>();
+            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
+            GameObject enemy = Enemy(new Vector3(0, 1, 8));
+
+            System.Console.WriteLine("DBG map " + m_global.Categories.Count + " " + (m_global.GetPrefab("Weapons","bullet01")==null) + " " + m_hub.GlobalPrefabFactory.GetType() + " " + (Get<VelvaLia.Util.API.IPrefabMap>(m_hub.GlobalPrefabFactory, "m_prefabMap") == (object)m_global));
+            var tst = m_hub.GlobalPrefabFactory.GetSpecific("Weapons", "bullet01", Vector3.zero, Quaternion.identity);
+            System.Console.WriteLine("DBG direct " + (tst == null) + " " + (tst != null ? tst.activeInHierarchy + " " + (tst.GetComponent<Projectile>() != null) + " n=" + Object.FindObjectsOfType<Projectile>().Length: ""));
+            car.GetComponentInChildren<WeaponLauncher>().Shoot("bullet01", 0);
+            for (int i = 0; i < 12; i++) { var pp = Object.FindObjectOfType<Projectile>(); System.Console.WriteLine("DBG " + (pp == null ? "none" : pp.transform.position.ToString() + " " + pp.transform.forward+ " " + pp.gameObject.activeInHierarchy)); EngineHost.Frame(); }
+            EngineHost.RunFor(0.5f);
+
+            Assert.Equal(new List<GameObject> { enemy }, killed);
+            Assert.Equal(new[] { "AiCarCar" }, m_signals);
+            Assert.Null(Object.FindObjectOfType<Projectile>());
+            Assert.True(enemy == null);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ProjectileDamageAppliesWeaponModifierStreakAndArmour()
+        {
+            CarScript car = PlayerCar();
+            GameObject missile = Prefab("Missile");
+            Set(missile.AddComponent<Projectile>(), "m_weaponId", "homingWeapon");
+            WeaponManifest manifest = Weapon<WeaponManifest>("homingWeapon", missile, 2.0f);
+            manifest.GetUpgradeLevel(0).ConsecutiveHitModifiers = new[] { 1.0f, 1.5f };
+            GameObject enemy = Enemy(new Vector3(0, 1, 8), 100);
+            HealthComp health = enemy.GetComponent<HealthComp>();
+            WeaponLauncher launcher = car.GetComponentInChildren<WeaponLauncher>();
+
+            launcher.Shoot("homingWeapon", 0);
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(80.0f, health.Health, 3);   // 10 x 2, first hit of the streak
+
+            launcher.Shoot("homingWeapon", 0);
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(50.0f, health.Health, 3);   // 10 x 2 x 1.5 on the second hit in a row
+
+            enemy.GetComponent<CarScript>().SetArmorLevel(7);
+            launcher.Shoot("homingWeapon", 0);
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(35.0f, health.Health, 3);   // armour 7 halves the 30
+            NoExceptions();
+        }
+
+        [Fact]
+        public void PlayerBulletsTakeThePlayersTint()
+        {
+            CarScript car = PlayerCar();
+            Set(car.GetComponent<PlayerDyn>(), "m_bulletTint", Color.red);
+            GameObject bullet = Prefab("bullet01");
+            bullet.AddComponent<MeshRenderer>();
+            bullet.AddComponent<Projectile>();
+            Set(bullet.AddComponent<BulletColor>(), "m_colorize", new List<GameObject> { bullet });
+            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
+
+            car.GetComponentInChildren<WeaponLauncher>().Shoot("bullet01", 0);
+            EngineHost.Frame();
+
+            MeshRenderer shot = Object.FindObjectOfType<Projectile>().GetComponent<MeshRenderer>();
+            Assert.Equal(Color.red, shot.material.GetColor("_Color"));
+            NoExceptions();
+        }
+
+        [Fact]
+        public void LobShellHitsDirectlyThenItsShockwaveHitsTheRest()
+        {
+            CarScript car = PlayerCar();
+            GameObject shockwavePrefab = Prefab("Shockwave");
+            ParticleSystem ps = shockwavePrefab.AddComponent<ParticleSystem>();
+            ps.startSize = 100.0f;
+            shockwavePrefab.AddComponent<Shockwave>();
+            GameObject lob = new GameObject("Lob");
+            lob.SetActive(false);
+            Set(lob.AddComponent<LobProjectile>(), "m_shockwavePrefab", shockwavePrefab);
+            lob.SetActive(true);
+            lob.GetComponent<LobProjectile>().Car = car;
+            Weapon<WeaponManifest>("lobWeapon", lob);
+            GameObject direct = Enemy(new Vector3(0, 0, 0), 1000);
+            GameObject near = Enemy(new Vector3(2, 0, 0), 1000);
+
+            Call(lob.GetComponent<LobProjectile>(), "OnTriggerEnter", direct.GetComponent<Collider>());
+            EngineHost.RunFor(1.0f);
+
+            Assert.Equal(900.0f, direct.GetComponent<HealthComp>().Health, 3);
+            Assert.True(lob == null);
+            Assert.True(near.GetComponent<HealthComp>().Health < 1000.0f);
+            Assert.Null(Object.FindObjectOfType<Shockwave>());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ChainLightningStunsAndDamagesTheChainUntilItsTimeRunsOut()
+        {
+            List<float> ammo = new List<float>();
+            EchoSignalManager.Instance.SubscribeToSignal<string, float>("WeapAmmoPercentUpdated", (id, pct) => ammo.Add(pct));
+            CarScript car = PlayerCar();
+            GameObject fireManagerObject = new GameObject("FireManagers");
+            fireManagerObject.transform.SetParent(car.transform);
+            LightningFireManager fireManager = fireManagerObject.AddComponent<LightningFireManager>();
+            fireManager.m_powerupCategory = "lightningWeapon";
+            fireManager.ClassHitPFXList.Add(new LightningFireManager.ClassHitPFX { AiCarType = AiChaserSpawnerScript.AiType.MaxTypes });
+            GameObject generator = Prefab("Generator");
+            generator.AddComponent<DigitalRuby.ThunderAndLightning.LightningBoltScript>();
+            GameObject lightning = Prefab("Lightning");
+            Set(lightning.AddComponent<LightningProjectile>(), "m_lightningGeneratorPrefab", generator);
+            LightningWeaponManifest manifest = Weapon<LightningWeaponManifest>("lightningWeapon", lightning);
+            manifest.Levels.Add(new LightningWeaponManifest.LightningLevel { ChainNumber = 1, MaxRange = 50, JumpRadius = 20, StunTime = 1, DamageModifier = 1, Duration = 1 });
+            GameObject first = Enemy(new Vector3(0, 0, 10), 100);
+            GameObject second = Enemy(new Vector3(3, 0, 25), 100);
+            GameObject outOfReach = Enemy(new Vector3(0, 0, 70), 100);
+            m_hub.AiSpawner.AiCars.AddRange(new[] { first, second, outOfReach });
+
+            EchoInputSignalManager.Instance.EmitSignal("ShootTap");           // no lightning ammo yet
+            EngineHost.Frame();
+            Assert.Null(Object.FindObjectOfType<LightningProjectile>());
+            EchoSignalManager.Instance.EmitSignal<string, string, int>("kChangeWeapAmmoType", "lightningWeapon", "lightningWeapon", 1);
+            EchoInputSignalManager.Instance.EmitSignal("ShootTap");
+            EngineHost.RunFor(0.5f);
+
+            Assert.NotNull(Object.FindObjectOfType<LightningProjectile>());
+            Assert.InRange(first.GetComponent<HealthComp>().Health, 94.0f, 96.0f);
+            Assert.InRange(second.GetComponent<HealthComp>().Health, 94.0f, 96.0f);
+            Assert.Equal(100.0f, outOfReach.GetComponent<HealthComp>().Health);
+
+            EngineHost.RunFor(0.6f);
+            Assert.Null(Object.FindObjectOfType<LightningProjectile>());
+            Assert.InRange(ammo[ammo.Count - 1], -0.05f, 0.02f);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void NukeDetonatesOnEveryEnemyAndTraffic()
+        {
+            Watch("kScreenWipeImmediate");
+            PlayerCar();
+            GameObject blast = Prefab("Blast");
+            Weapon<SpecialWeaponManifest>("nukeWeapon", blast, 2.0f);
+            m_hub.GameInfo.SetWeaponLevel("nukeWeapon", 0);
+            GameObject ai = Enemy(new Vector3(0, 0, 500), 200);
+            GameObject traffic = Enemy(new Vector3(5, 0, -50), 200, "Fodder");
+            m_hub.AiSpawner.AiCars.Add(ai);
+            m_hub.FodderSpawner.FodderCars.Add(traffic.GetComponent<CarScript>());
+            GameObject nuke = new GameObject("Nuke");
+            nuke.SetActive(false);
+            nuke.AddComponent<AudioSource>();
+            AudioClip clip = AudioClip.Create("n", 10, 1, 44100, false);
+            Set(nuke.AddComponent<Nuke>(), "m_clips", new[] { clip, clip, clip });
+            nuke.SetActive(true);
+
+            Object.Destroy(nuke);
+            EngineHost.Frame();
+
+            Assert.Equal(100.0f, ai.GetComponent<HealthComp>().Health, 3);
+            Assert.Equal(100.0f, traffic.GetComponent<HealthComp>().Health, 3);
+            Assert.Equal(new[] { "kScreenWipeImmediate" }, m_signals);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void FireConfigManagerMountsTheFireManagersAndTheyFireThroughTheLaunchers()
+        {
+            List<string> ammoUpdates = new List<string>();
+            EchoSignalManager.Instance.SubscribeToSignal<string, int>("kWeapAmmoUpdated", (c, n) => ammoUpdates.Add(c + " " + n));
+            List<int> ammoChanges = new List<int>();
+            EchoSignalManager.Instance.SubscribeToSignal<int>("kAddWeapAmmo", n => ammoChanges.Add(n));
+            GameObject bullet = Prefab("bullet01");
+            bullet.AddComponent<Projectile>();
+            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
+            GameObject missile = Prefab("Missile");
+            Set(missile.AddComponent<Projectile>(), "m_weaponId", "homingWeapon");
+            Weapon<WeaponManifest>("homingWeapon", missile);
+            GameObject managers = Prefab("FireManagers");
+            FixedRateFireManager gun = managers.AddComponent<FixedRateFireManager>();
+            gun.OnlyOnInputDown = true;
+            gun.FireInterval = 0.25f;
+            gun.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "bullet01" });
+            BurstFireManager burst = managers.AddComponent<BurstFireManager>();
+            burst.m_powerupCategory = "homingWeapon";
+            burst.UseTapToShoot = true;
+            burst.ProjectilesPerBurst = 3;
+            burst.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "homingWeapon" });
+            CarScript car = PlayerCar();
+            car.gameObject.SetActive(false);
+            FireConfigManager config = car.gameObject.AddComponent<FireConfigManager>();
+            Set(config, "FireManagerPrefab", gun);
+            Set(config, "CarsWeaponLaunchers", car.GetComponentsInChildren<WeaponLauncher>());
+            car.gameObject.SetActive(true);
+            m_hub.AiSpawner.transform.position = Vector3.zero;
+
+            EchoInputSignalManager.Instance.EmitSignal("InputBegan", 0);
+            EngineHost.RunFor(0.6f);                                      // the gun fires at 0, 0.25 and 0.5
+            EchoInputSignalManager.Instance.EmitSignal("InputEnded", 0);
+            Assert.Equal(3, Object.FindObjectsOfType<Projectile>().Length);
+
+            EchoInputSignalManager.Instance.EmitSignal("ShootTap");           // no missiles held: nothing
+            EchoSignalManager.Instance.EmitSignal<string, string, int>("kChangeWeapAmmoType", "homingWeapon", "homingWeapon", 2);
+            EchoInputSignalManager.Instance.EmitSignal("ShootTap");
+            EngineHost.RunFor(0.5f);
+            Projectile[] shots = Object.FindObjectsOfType<Projectile>();
+            Assert.Equal(3, System.Array.FindAll(shots, p => p.WeaponId == "homingWeapon").Length);
+            Assert.Equal(car.GetComponentInChildren<WeaponLauncher>().gameObject, shots[0].Launcher);
+            Assert.Equal(new[] { "homingWeapon 2", "homingWeapon 1" }, ammoUpdates);
+            Assert.Equal(new[] { 2, -1 }, ammoChanges);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AiBurstFireManagerAutoFiresAndClearsDelayedShots()
+        {
+            PlayerCar();
+            GameObject bullet = Prefab("bullet01");
+            bullet.AddComponent<Projectile>();
+            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
+            GameObject ai = Enemy(new Vector3(0, 0, 30));
+            GameObject mount = new GameObject("Mount");
+            mount.transform.SetParent(ai.transform);
+            WeaponLauncher launcher = mount.AddComponent<WeaponLauncher>();
+            Set(launcher, "m_fireLoc", mount.transform);
+            BurstFireManager burst = ai.AddComponent<BurstFireManager>();
+            burst.ProjectilesPerBurst = 4;
+            burst.ProjectilesPerSec = 2;
+            burst.m_managedShots.Add(new ManagedShot { m_launcher = launcher, m_projectileType = "bullet01" });
+
+            burst.Shoot();
+            EngineHost.RunFor(0.6f);                                      // rounds at 0 and 0.5
+            burst.ClearDelayedShots();
+            EngineHost.RunFor(1.0f);
+            Assert.Equal(2, Object.FindObjectsOfType<Projectile>().Length);
+
+            burst.BurstInterval = 10.0f;
+            burst.BurstTimer = 0.1f;
+            burst.ProjectilesPerBurst = 1;
+            burst.AutoFire = true;
+            EngineHost.RunFor(0.2f);
+            Assert.Equal(3, Object.FindObjectsOfType<Projectile>().Length);
+            NoExceptions();
+        }
+
+        // ---- targeting mode --------------------------------------------------------------------------------------
+
+        [Fact]
+        public void TargetingModeAssignsMissilesToBossMountsAndFiresThemOnExit()
+        {
+            Application.targetFrameRate = 60;
+            Watch("kDeactivateTAT");
+            GameObject mainCamera = new GameObject("Main Camera", typeof(Camera));
+            mainCamera.tag = "MainCamera";
+            new GameObject("CurvedWorld").AddComponent<VacuumShaders.CurvedWorld.CurvedWorld_Controller>();
+
+            GameObject ui = new GameObject("TAT UI");
+            ui.SetActive(false);
+            ui.tag = "TAT UI";
+            TATUIManager uiManager = ui.AddComponent<TATUIManager>();
+            TATButtonScript activate = TATButton<TATButtonScript>(ui);
+            TATNextButtonScript next = TATButton<TATNextButtonScript>(ui);
+            TATSelectButtonScript select = TATButton<TATSelectButtonScript>(ui);
+            Set(uiManager, "m_tatActivateButtonScript", activate);
+            Set(uiManager, "m_tatNextButtonScript", next);
+            Set(uiManager, "m_tatSelectButtonScript", select);
+            Text assigned = new GameObject("Assigned").AddComponent<Text>();
+            Text remaining = new GameObject("Remaining").AddComponent<Text>();
+            Set(uiManager, "m_tatAssignedText", assigned);
+            Set(uiManager, "m_tatRemainingText", remaining);
+            ui.SetActive(true);
+
+            GameObject boss = new GameObject("BossCream_AI");
+            WeaponLauncher[] mounts = new WeaponLauncher[2];
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject mount = new GameObject("Mount" + i);
+                mount.transform.SetParent(boss.transform);
+                mount.transform.position = new Vector3(i * 4, 0, 40);
+                mounts[i] = mount.AddComponent<WeaponLauncher>();
+                Set(mounts[i], "m_tatViewLoc", mount.transform);
+            }
+
+            CarScript car = PlayerCar();
+            GameObject bullet = Prefab("bullet01");
+            bullet.AddComponent<Projectile>();
+            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
+            GameObject tatCamera = Prefab("TATCamera");
+            tatCamera.AddComponent<Camera>();
+            GameObject managers = Prefab("FireManagers");
+            TATFireManager tat = managers.AddComponent<TATFireManager>();
+            Set(tat, "m_tatCameraPrefab", tatCamera);
+            for (int i = 0; i < 3; i++)
+                tat.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "bullet01", m_headingSmoother = 1 });
+            car.gameObject.SetActive(false);
+            FireConfigManager config = car.gameObject.AddComponent<FireConfigManager>();
+            Set(config, "FireManagerPrefab", tat);
+            Set(config, "CarsWeaponLaunchers", car.GetComponentsInChildren<WeaponLauncher>());
+            car.gameObject.SetActive(true);
+            TATFireManager live = car.GetComponentInChildren<TATFireManager>();
+            VelvaLia.Util.Impl.TALDEVANBulletTime.SetBlendCompleteCallbacks(
+                () => EchoSignalManager.Instance.EmitSignal("BulletTimeInComplete"),
+                () => EchoSignalManager.Instance.EmitSignal("BulletTimeOutComplete"));
+            EngineHost.OnFrame += VelvaLia.Util.Impl.TALDEVANBulletTime.Update;
+
+            GameObject pickup = new GameObject("TATPickup");
+            pickup.AddComponent<TATPickupComp>();
+            Call(pickup.GetComponent<TATPickupComp>(), "OnTriggerEnter", car.GetComponent<Collider>());
+            Assert.Equal(TATState.BLEND_IN, Get<TATState>(live, "m_state"));
+            Assert.Equal(0.0f, Time.timeScale, 2);
+            EngineHost.RunFor(1.5f);
+            Assert.Equal(TATState.INTERACT, Get<TATState>(live, "m_state"));
+
+            select.OnPressed();
+            select.OnPressed();
+            Assert.Equal("x2", assigned.text);
+            next.OnPressed();
+            EngineHost.RunFor(1.2f);
+            select.OnPressed();
+            Assert.Equal("0", remaining.text);
+            activate.OnPressed();
+            EngineHost.RunFor(1.5f);
+
+            List<Projectile> shots = new List<Projectile>(Object.FindObjectsOfType<Projectile>());
+            Assert.Equal(3, shots.Count);
+            Assert.Equal(2, shots.FindAll(p => Get<GameObject>(p, "m_target") == mounts[0].gameObject).Count);
+            Assert.Equal(1, shots.FindAll(p => Get<GameObject>(p, "m_target") == mounts[1].gameObject).Count);
+            Assert.Equal(TATState.DISABLED, Get<TATState>(live, "m_state"));
+            Assert.Equal(1.0f, Time.timeScale, 2);
+            Assert.Contains("kDeactivateTAT", m_signals);
+            EngineHost.OnFrame -= VelvaLia.Util.Impl.TALDEVANBulletTime.Update;
+            NoExceptions();
+        }
+
+        static T TATButton<T>(GameObject ui) where T : Component
+        {
+            GameObject button = new GameObject(typeof(T).Name, typeof(Image), typeof(Button));
+            button.transform.SetParent(ui.transform);
+            button.GetComponent<Button>().image = button.GetComponent<Image>();
+            return button.AddComponent<T>();
+        }
+
+        // ---- pickups ---------------------------------------------------------------------------------------------
+
+        [Fact]
+        public void PickupSpawnerDropsAPickupAheadOfThePlayer()
+        {
+            CarScript car = PlayerCar();
+            car.transform.position = new Vector3(0, 0, 50);
+            m_hub.FodderSpawner.StaticHazards.Clear();
+            GameObject stats = new GameObject("Stats");
+            Set(m_hub, "m_statsManager", stats.AddComponent<StatsManager>());
+            GameObject ftueObject = new GameObject("FTUE");
+            ftueObject.SetActive(false);
+            FTUEManager ftue = ftueObject.AddComponent<FTUEManager>();
+            Set(ftue, "hasSeenGameFTUE", true);
+            Set(m_hub, "<FTUEManager>k__BackingField", ftue);
+            GameObject ammo = Prefab("Ammo");
+            ammo.AddComponent<AmmoPickupComp>();
+            GameObject spawnerObject = new GameObject("Spawner");
+            spawnerObject.SetActive(false);
+            spawnerObject.AddComponent<Rigidbody>();
+            WeaponPickupSpawner spawner = spawnerObject.AddComponent<WeaponPickupSpawner>();
+            Set(spawner, "m_SpawnPointTrigger", new GameObject("Trigger"));
+            spawner.DropRateItems = new[] { new WeaponPickupSpawner.DropRateInfo { PickupPrefab = ammo, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 1), new Keyframe(50, 1)) } };
+            spawnerObject.SetActive(true);
+
+            EchoSignalManager.Instance.EmitSignal("StartGame");
+            EngineHost.RunFor(5.1f);
+
+            AmmoPickupComp[] drops = Object.FindObjectsOfType<AmmoPickupComp>();
+            Assert.Single(drops);
+            Assert.Equal(1.25f, drops[0].transform.position.y, 3);
+            Assert.Equal(50.0f + 100.0f * MathHelper.FeetToMeters, drops[0].transform.position.z, 1);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void HealthAmmoAndTargetingPickupsActOnThePlayerOnce()
+        {
+            Watch("kActivateTAT");
+            List<string> collected = new List<string>();
+            EchoSignalManager.Instance.SubscribeToSignal<HealthPickupComp>("HealthPickupCollected", p => collected.Add("health"));
+            EchoSignalManager.Instance.SubscribeToSignal<AmmoPickupComp>("AmmoPickupCollected", p => collected.Add("ammo"));
+            List<string> ammo = new List<string>();
+            EchoSignalManager.Instance.SubscribeToSignal<string, int>("kWeapAmmoUpdated", (c, n) => ammo.Add(c + " " + n));
+            CarScript car = PlayerCar();
+            HealthComp health = car.GetComponent<HealthComp>();
+            EngineHost.Frame();
+            health.Health = 50.0f;
+            Collider player = car.GetComponent<Collider>();
+
+            GameObject healthPickup = new GameObject("Health");
+            healthPickup.AddComponent<HealthPickupComp>();
+            GameObject ammoPickup = new GameObject("Ammo");
+            ammoPickup.SetActive(false);
+            Set(ammoPickup.AddComponent<AmmoPickupComp>(), "m_category", "homingWeapon");
+            ammoPickup.SetActive(true);
+            GameObject tatPickup = new GameObject("TAT");
+            tatPickup.AddComponent<TATPickupComp>();
+            EngineHost.Frame();
+            foreach (GameObject pickup in new[] { healthPickup, ammoPickup, tatPickup })
+                foreach (MonoBehaviour comp in pickup.GetComponents<MonoBehaviour>())
+                {
+                    Call(comp, "OnTriggerEnter", player);
+                    Call(comp, "OnTriggerEnter", player);
+                }
+            EngineHost.Frame();
+
+            Assert.Equal(60.0f, health.Health, 3);
+            Assert.Equal(new[] { "health", "ammo" }, collected);
+            Assert.Equal(new[] { "homingWeapon 10" }, ammo);
+            Assert.Equal(new[] { "kActivateTAT" }, m_signals);
+            Assert.True(healthPickup == null && ammoPickup == null && tatPickup == null);
+            NoExceptions();
+        }
+
+        // ---- health, meter, reticle ------------------------------------------------------------------------------
+
+        [Fact]
+        public void HealthCompTakesDamageDiesAndCreditsThePlayer()
+        {
+            List<string> killed = new List<string>();
+            EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (go, p, r, t) => killed.Add(go.name + " " + p + " " + t));
+            CarScript car = PlayerCar();
+            GameObject enemy = Enemy(Vector3.zero, 10);
+            HealthComp health = enemy.GetComponent<HealthComp>();
+            EngineHost.Frame();
+
+            health.TakeDamage(4, Vector3.zero, car.gameObject, "x");
+            Assert.Equal(6.0f, health.Health, 3);
+            health.TakeDamagePerSecond(2.0f, 1.0f, car.gameObject, "burn");
+            EngineHost.RunFor(1.0f);
+            Assert.InRange(health.Health, 3.9f, 4.1f);
+            health.TakeDamage(10, Vector3.zero, car.gameObject, "x");
+            EngineHost.Frame();
+
+            Assert.Equal(new[] { "AiCarCar 25 x" }, killed);
+            Assert.True(enemy == null);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void KillTallyMarksTheNextKillOnTheRowItShows()
+        {
+            PlayerCar();
+            GameObject tally = new GameObject("Tally");
+            tally.SetActive(false);
+            EnemyKillController controller = tally.AddComponent<EnemyKillController>();
+            for (int row = 0; row < 2; row++)
+            {
+                EnemyKillParent parent = new GameObject("Row" + row).AddComponent<EnemyKillParent>();
+                parent.transform.SetParent(tally.transform);
+                for (int i = 0; i <= row; i++)
+                {
+                    GameObject node = new GameObject("Node");
+                    node.transform.SetParent(parent.transform);
+                    EnemyKillNode killNode = node.AddComponent<EnemyKillNode>();
+                    killNode.m_glow = new GameObject("Glow").transform;
+                    killNode.m_x = new GameObject("X").transform;
+                    parent.m_nodes.Add(killNode);
+                }
+                controller.m_enemies.Add(parent);
+            }
+            m_hub.GameInfo.EnemyCount = 2;
+            tally.SetActive(true);
+            EngineHost.Frame();
+            GameObject ai = Enemy(Vector3.zero);
+            ai.AddComponent<AiNavBrain>().enabled = false;
+
+            EchoSignalManager.Instance.EmitSignal<GameObject, int, bool, string>("PlayerDestroyedObj", ai, 25, false, "x");
+
+            Assert.False(controller.m_enemies[0].gameObject.activeSelf);
+            Assert.Equal(1, Get<int>(controller.m_enemies[1], "m_nextDeadChild"));
+        }
+
+        [Fact]
+        public void SpecialMeterChargesByKillsAndTimeAndFiresTheNukeWhenFull()
+        {
+            Watch("SpecialFired");
+            bool charged = false;
+            EchoInputSignalManager.Instance.SubscribeToSignal("SpecialCharged", () => charged = true);
+            CarScript car = PlayerCar();
+            GameObject meterObject = new GameObject("Meter");
+            meterObject.SetActive(false);
+            SpecialMeter meter = meterObject.AddComponent<SpecialMeter>();
+            Slider slider = meterObject.AddComponent<Slider>();
+            Set(meter, "m_slider", slider);
+            Set(meter, "m_fill", meterObject.AddComponent<Image>());
+            meterObject.SetActive(true);
+            EngineHost.Frame();
+            GameObject fodder = Enemy(Vector3.zero, 10, "Fodder");
+
+            EchoSignalManager.Instance.EmitSignal<GameObject, int, bool, string>("PlayerDestroyedObj", fodder, 25, false, "x");
+            Assert.InRange(meter.ChargePercent, 0.069f, 0.072f);
+            EngineHost.RunFor(60.0f);
+            Assert.Equal(1.0f, meter.ChargePercent);
+            Assert.True(charged);
+
+            GameObject nuke = Prefab("Nuke");
+            nuke.AddComponent<Nuke>().enabled = false;
+            Set(car.GetComponent<PlayerWeaponManager>(), "m_specialPrefab", nuke);
+            SpecialWeaponManifest special = Weapon<SpecialWeaponManifest>("nukeWeapon", null);
+            Set(special, "m_unlockLevel", 0);
+            GameObject level = ((PrefabMap)m_hub.PrefabMap).gameObject;
+            new GameObject("Drops", typeof(Rigidbody)).transform.SetParent(level.transform);
+            level.transform.GetChild(0).gameObject.AddComponent<WeaponPickupSpawner>().DropRateItems = new WeaponPickupSpawner.DropRateInfo[0];
+            Set(m_hub, "m_statsManager", new GameObject("Stats").AddComponent<StatsManager>());
+            Assert.True(car.GetComponent<PlayerWeaponManager>().IsSpecialUnlocked);
+            EchoInputSignalManager.Instance.EmitSignal("kShootSwipeUp");
+            Assert.Equal(0.0f, meter.ChargePercent);
+            Assert.Equal(new[] { "SpecialFired" }, m_signals);
+        }
+
+        [Fact]
+        public void ReticleLocksOnStageByStageWithLineOfSight()
+        {
+            GameObject camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            PlayerCar().gameObject.layer = LayerMask.NameToLayer("AiCar");
+            GameObject target = Enemy(new Vector3(0, 0, 20));
+            m_hub.Target = target;
+            GameObject reticleObject = new GameObject("Reticle", typeof(RectTransform), typeof(Image));
+            reticleObject.SetActive(false);
+            Reticle reticle = reticleObject.AddComponent<Reticle>();
+            System.Type stageType = typeof(Reticle).GetNestedType("Stage", System.Reflection.BindingFlags.NonPublic);
+            System.Collections.IList stages = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(stageType));
+            Sprite[] sprites = new Sprite[3];
+            for (int i = 0; i < 3; i++)
+            {
+                object stage = System.Activator.CreateInstance(stageType);
+                sprites[i] = new Sprite();
+                Set(stage, "sprite", sprites[i]);
+                Set(stage, "duration", 0.5f);
+                stages.Add(stage);
+            }
+            Set(reticle, "m_stages", stages);
+            reticleObject.SetActive(true);
+
+            EngineHost.RunFor(1.1f);
+
+            Assert.Equal(sprites[2], reticleObject.GetComponent<Image>().sprite);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ReticleWaitsWithoutAPlayerCar()
+        {
+            new GameObject("Reticle", typeof(RectTransform), typeof(Image), typeof(Reticle));
+            EngineHost.Frames(2);
+            NoExceptions();
+        }
+
+        // ---- camera, movers, world bend, performance -------------------------------------------------------------
+
+        [Fact]
+        public void CameraShakesOnTheSignalAndSettlesBack()
+        {
+            GameObject cam = new GameObject("Cam");
+            cam.transform.position = new Vector3(1, 2, 3);
+            cam.AddComponent<CameraShaker>();
+            EngineHost.Frame();
+
+            EchoSignalManager.Instance.EmitSignal<string>("kShakeCamera", "0.5,0.25,0.015");
+            EngineHost.Frames(3);
+            Assert.NotEqual(new Vector3(1, 2, 3), cam.transform.position);
+            EngineHost.RunFor(0.6f);
+            Assert.Equal(1.0f, cam.transform.position.x, 3);
+            Assert.Equal(2.0f, cam.transform.position.y, 3);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void SplineMoverFollowsThePlayersZ()
+        {
+            CarScript car = PlayerCar();
+            GameObject mover = new GameObject("Mover");
+            mover.transform.position = new Vector3(5, 1, 10);
+            mover.AddComponent<SplineMover>();
+            EngineHost.Frame();
+
+            car.transform.position = new Vector3(0, 0, 100);
+            EngineHost.Frame();
+
+            Assert.Equal(new Vector3(5, 1, 110), mover.transform.position);
+        }
+
+        [Fact]
+        public void WorldBendSwingsBetweenItsLimits()
+        {
+            PlayerCar();
+            VacuumShaders.CurvedWorld.CurvedWorld_Controller world = new GameObject("World").AddComponent<VacuumShaders.CurvedWorld.CurvedWorld_Controller>();
+            BenderRTController bender = new GameObject("Bender").AddComponent<BenderRTController>();
+            bender.MaxHill = 2;
+            bender.MovingHillDelta = 1;
+            List<float> hills = new List<float>();
+            for (int i = 0; i < 7; i++)
+            {
+                EngineHost.Frame();
+                hills.Add(world._V_CW_Bend_X);
+            }
+            Assert.Equal(new[] { 0f, 0f, -1f, 0f, 1f, 2f, 1f }, hills.ConvertAll(h => (float)System.Math.Round(h, 3)));
+        }
+
+        [Fact]
+        public void PerformanceLevelSwitchesGatedObjectsOff()
+        {
+            GameObject perf = new GameObject("Perf");
+            EchoPerformanceManager manager = perf.AddComponent<EchoPerformanceManager>();
+            Set(m_hub, "m_performanceManager", manager);
+            typeof(EchoPerformanceManager).GetProperty("CurrentDPL").SetValue(manager, EchoPerformanceManager.DevicePerformanceLevel.DPL_Medium);
+            GameObject fancy = new GameObject("Fancy");
+            fancy.SetActive(false);
+            GameObjectDPLController gate = fancy.AddComponent<GameObjectDPLController>();
+            Set(gate, "_EnableLevel", EchoPerformanceManager.DevicePerformanceLevel.DPL_High);
+            fancy.SetActive(true);
+            EngineHost.Frame();
+
+            Assert.False(fancy.activeSelf);
+        }
+    }
+}

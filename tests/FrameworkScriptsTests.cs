@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DigitalRuby.ThunderAndLightning;
+using Echo;
+using Fox;
+using SimpleLogChannels;
+using SplineKitPro;
+using UnityEngine;
+using UnityStandardAssets.Water;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The loose scripts: their result is what they set on objects, materials and shader globals.</summary>
+    public class FrameworkScriptsTests : GameTest
+    {
+        /// <summary>An inactive object with the component, so fields can be set before it wakes.</summary>
+        static T Sleeping<T>(string name, out GameObject go) where T : Component
+        {
+            go = new GameObject(name);
+            go.SetActive(false);
+            return go.AddComponent<T>();
+        }
+
+        static MeshRenderer Rendered(string name)
+        {
+            MeshRenderer r = new GameObject(name).AddComponent<MeshRenderer>();
+            r.sharedMaterial = new Material(Shader.Find("Standard"));
+            return r;
+        }
+
+        [Fact]
+        public void WaterScriptsSwitchKeywordsAndFollowTheLight()
+        {
+            GerstnerDisplace displace = Sleeping<GerstnerDisplace>("Water", out GameObject water);
+            WaterBase waterBase = water.GetComponent<WaterBase>();
+            waterBase.sharedMaterial = new Material(Shader.Find("Water"));
+            SpecularLighting spec = water.AddComponent<SpecularLighting>();
+            spec.specularLight = new GameObject("Sun").transform;
+            spec.specularLight.rotation = Quaternion.Euler(90, 0, 0);
+            water.SetActive(true);
+            Assert.True(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_ON"));
+            Assert.False(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_OFF"));
+            displace.enabled = false;
+            Assert.True(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_OFF"));
+            Assert.False(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_ON"));
+
+            EngineHost.Frame();
+            Vector4 dir = waterBase.sharedMaterial.GetVector("_WorldLightDir");
+            Assert.Equal(-1f, dir.y, 4);
+
+            Mesh mesh = new Mesh { vertices = new Vector3[2], normals = new Vector3[2] };
+            MeshContainer container = new MeshContainer(mesh);
+            container.vertices[1] = new Vector3(1, 2, 3);
+            container.normals[1] = Vector3.up;
+            container.Update();
+            Assert.Equal(new Vector3(1, 2, 3), mesh.vertices[1]);
+            Assert.Equal(Vector3.up, mesh.normals[1]);
+        }
+
+        [Fact]
+        public void MaskScalesToItsParentAndAnchorSitsOnTheSpline()
+        {
+            RectTransform panel = (RectTransform)new GameObject("Panel", typeof(RectTransform)).transform;
+            panel.sizeDelta = new Vector2(300, 50);
+            ScaleMaskRT mask = new GameObject("Mask").AddComponent<ScaleMaskRT>();
+            mask.ParentRect = panel;
+            mask.UpdateEveryFrame = true;
+            EngineHost.Frame();
+            Assert.Equal(300f, mask.transform.localScale.x);
+            panel.sizeDelta = new Vector2(120, 50);
+            EngineHost.Frame();
+            Assert.Equal(120f, mask.transform.localScale.x);
+
+            GameObject spline = new GameObject("Spline", typeof(SKSpline));
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject node = new GameObject("Node", typeof(SKNode));
+                node.transform.SetParent(spline.transform);
+                node.transform.position = new Vector3(i * 10, 0, 0);
+            }
+            SKAnchorNode anchor = new GameObject("Anchor").AddComponent<SKAnchorNode>();
+            anchor.transform.SetParent(spline.transform);
+            anchor.SetStartTValue(0.5f);
+            Assert.Equal(0.5f, anchor.tVal);
+            Assert.Equal(5f, anchor.transform.position.x, 3);
+
+            SKAnchorNode lone = new GameObject("Lone", typeof(SKSpline)).AddComponent<SKAnchorNode>();
+            lone.transform.position = new Vector3(0, 7, 0);
+            lone.SetStartTValue(0.5f);
+            Assert.Equal(0f, lone.tVal);
+            Assert.Equal(7f, lone.transform.position.y);
+        }
+
+        [Fact]
+        public void SpawnerAndButtonScriptsDoTheirOneThing()
+        {
+            GameObject holder = PrefabHolder();
+            GameObject item = new GameObject("Item", typeof(BossDestroyedEffect));
+            item.transform.SetParent(holder.transform);
+            new GameObject("Cloner").AddComponent<Cloner>().m_testitem = item;
+            InstantiateIt many = new GameObject("Many").AddComponent<InstantiateIt>();
+            many.m_prefab = item;
+            many.m_count = 3;
+            EngineHost.Frame();
+            float[] xs = UnityEngine.Object.FindObjectsOfType<BossDestroyedEffect>().Select(e => e.transform.position.x).OrderBy(x => x).ToArray();
+            Assert.Equal(new[] { 0f, 5f, 10f, 10f }, xs);
+
+            MakeMeInactive hide = new GameObject("Hide").AddComponent<MakeMeInactive>();
+            hide.MakeInactive();
+            Assert.False(hide.gameObject.activeSelf);
+
+            List<string> triggers = new List<string>();
+            EchoSignalManager.Instance.SubscribeToSignal<string>("SetStateTrigger", triggers.Add);
+            new GameObject("Quit").AddComponent<QuitButtonPressed>().Quit();
+            Assert.Equal(new[] { "End Game" }, triggers);
+        }
+
+        [Fact]
+        public void MaterialScriptsSetTheirShaderValues()
+        {
+            MeshRenderer sign = Rendered("Sign");
+            sign.gameObject.AddComponent<ColorizeSign>();
+            Assert.Contains(sign.material.GetColor("_WindowColor"), new[] { Color.magenta, Color.green, Color.yellow });
+
+            ESPUVScroller scroller = Rendered("Belt").gameObject.AddComponent<ESPUVScroller>();
+            scroller.UScrollSpeed = 0.5f;
+            scroller.VScrollSpeed = 0.25f;
+            new GameObject("Tint").AddComponent<LevelTintControl>().LevelTintColor = Color.red;
+            new GameObject("Curve").AddComponent<CurveTester>();
+            LineAnimScript line = new GameObject("Line", typeof(LineRenderer)).AddComponent<LineAnimScript>();
+            line.startColor = Color.blue;
+            line.endColor = Color.green;
+            new GameObject("Shadows").AddComponent<TALDEVANShadowControl>().ShadowDistance = 42f;
+            MeshRenderer fur = Rendered("Fur");
+            fur.gameObject.AddComponent<FurTexture>().Density = 50;
+            EngineHost.RunFor(2.5f);
+
+            Vector2 offset = scroller.GetComponent<Renderer>().material.GetTextureOffset("_MainTex");
+            Assert.Equal(Time.time * 0.5f % 1, offset.x, 4);
+            Assert.Equal(Time.time * 0.25f % 1, offset.y, 4);
+            Assert.Equal(Color.red, Shader.GetGlobalColor("GlobalLevelTint"));
+            Assert.InRange(Shader.GetGlobalVector("_gCurvature").x, -2.21f, 2.21f);
+            Assert.True(Shader.GetGlobalVector("_gCurvature").x < 2f);
+            Assert.Equal(Color.blue, line.GetComponent<LineRenderer>().startColor);
+            Assert.Equal(Color.green, line.GetComponent<LineRenderer>().endColor);
+            Assert.Equal(42f, QualitySettings.shadowDistance);
+            QualitySettings.shadowDistance = 150f;
+            Texture2D tex = (Texture2D)fur.sharedMaterial.GetTexture("_FurTex");
+            int red = 0;
+            for (int x = 0; x < 128; x++)
+                for (int y = 0; y < 128; y++)
+                    if (tex.GetPixel(x, y).r == 1f) red++;
+            Assert.InRange(red, 40, 50);
+        }
+
+        [Fact]
+        public void LightmapsAreRestoredAndParticlesRunUnpaused()
+        {
+            TALDEVANLightMapBake bake = Sleeping<TALDEVANLightMapBake>("Baked", out GameObject baked);
+            MeshRenderer r = Rendered("Rock");
+            Type infoType = typeof(TALDEVANLightMapBake).GetNestedType("RendererInfo", BindingFlags.NonPublic);
+            object info = Activator.CreateInstance(infoType);
+            infoType.GetField("renderer").SetValue(info, r);
+            infoType.GetField("lightmapIndex").SetValue(info, 2);
+            infoType.GetField("lightmapOffsetScale").SetValue(info, new Vector4(0.5f, 0.5f, 0.25f, 0f));
+            Array infos = Array.CreateInstance(infoType, 1);
+            infos.SetValue(info, 0);
+            Set(bake, "m_RendererInfo", infos);
+            baked.SetActive(true);
+            Assert.Equal(2, r.lightmapIndex);
+            Assert.Equal(new Vector4(0.5f, 0.5f, 0.25f, 0f), r.lightmapScaleOffset);
+
+            GameObject fx = new GameObject("Fx");
+            ParticleSystem sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
+            sparks.transform.SetParent(fx.transform);
+            sparks.duration = 5f;
+            fx.AddComponent<NoPauseParticle>();
+            Time.timeScale = 0f;
+            try
+            {
+                EngineHost.Frames(30);
+                Assert.Equal(0.5f, sparks.time, 3);
+            }
+            finally { Time.timeScale = 1f; }
+        }
+
+        [Fact]
+        public void FlashAndFadeTweensRunToTheirValues()
+        {
+            MeshRenderer hull = Rendered("Hull"), turret = Rendered("Turret");
+            TakeDamageFlash flash = Sleeping<TakeDamageFlash>("Car", out GameObject car);
+            flash.m_flashableItems.AddRange(new[] { hull.gameObject, turret.gameObject, null });
+            car.SetActive(true);
+            flash.Flash();
+            EngineHost.RunFor(0.1f);
+            Assert.Equal(0.4f, hull.material.GetFloat("_Flash"), 3);
+            Assert.Equal(0.4f, turret.material.GetFloat("_Flash"), 3);
+            EngineHost.RunFor(0.55f);
+            Assert.Equal(0f, hull.material.GetFloat("_Flash"), 3);
+            Assert.Equal(0f, turret.material.GetFloat("_Flash"), 3);
+
+            PanelFader fader = new GameObject("Panel").AddComponent<PanelFader>();
+            CanvasGroup group = fader.GetComponent<CanvasGroup>();
+            fader.FadeOut(0.5f);
+            EngineHost.RunFor(0.25f);
+            Assert.InRange(group.alpha, 0.1f, 0.9f);
+            fader.FadeIn(0.2f);
+            EngineHost.RunFor(0.5f);
+            Assert.True(fader.gameObject.activeSelf);
+            Assert.Equal(1f, group.alpha);
+            fader.FadeOut(0.2f);
+            EngineHost.RunFor(0.25f);
+            Assert.False(fader.gameObject.activeSelf);
+            Assert.Equal(0f, group.alpha);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void MeterMarkerStacksDigitsAndPlacesTheText()
+        {
+            MeterMarker marker = new GameObject("Meter").AddComponent<MeterMarker>();
+            marker.m_textMesh = new GameObject("Text").AddComponent<TextMesh>();
+            marker.m_textMesh.transform.SetParent(marker.transform);
+            for (int i = 0; i < 7; i++) marker.m_position[i] = new Vector3(i, 0, 0);
+
+            marker.SetMileMark(123);
+            Assert.Equal("1\n2\n3", marker.m_textMesh.text);
+            Assert.Equal(new Vector3(3, 0, 0), marker.m_textMesh.transform.localPosition);
+            marker.SetMileMark(1234567);
+            Assert.Equal("1\n2\n3\n4\n5\n6", marker.m_textMesh.text);
+            Assert.Equal(new Vector3(6, 0, 0), marker.m_textMesh.transform.localPosition);
+        }
+
+        [Fact]
+        public void ResultsLightningMakesOneDelayedBolt()
+        {
+            ResultsLightning results = Sleeping<ResultsLightning>("Results", out GameObject go);
+            go.AddComponent<LightningBoltScript>();
+            go.SetActive(true);
+            results.MakeLightning(new Vector3(-1, 0, 0), new Vector3(1, 2, 0), 0.2f);
+            LightningBoltParameters p = results.Bolt.Parameters;
+            Assert.Equal(new Vector3(-1, 0, 0), p.Start);
+            Assert.Equal(new Vector3(1, 2, 0), p.End);
+            Assert.Equal(0.2f, p.Delay);
+            Assert.Equal(6, p.Generations);
+            Assert.InRange(p.LifeTime, 1f / 30f, 0.3f);
+            EngineHost.RunFor(0.2f + p.LifeTime + 0.05f);
+            Assert.True(results.Bolt == null);
+        }
+
+        [Fact]
+        public void LogDemoWritesToItsChannels()
+        {
+            string[] channels = { "Green Channel", "Sounds", "Physics", "Bob", "MyMessages" };
+            new GameObject("Demo").AddComponent<SLCDemo>();
+            EngineHost.Frame();
+            SLCData data = (SLCData)typeof(SLC).GetField("s_data", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            int Count() => channels.Sum(c => data.GetChannel(c).m_logMessages.Count);
+            int before = Count();
+            Assert.EndsWith("[Log]: First message. This is a multi\nline message...\n", data.GetChannelLog("Green Channel"));
+            Assert.Equal(Color.green, data.GetChannelColor("Green Channel"));
+            EngineHost.RunFor(5.1f);
+            Assert.Equal(before + 1, Count());
+        }
+
+        [Fact]
+        public void EnemyKillRowCrossesNodesOffInOrder()
+        {
+            EnemyKillParent row = Sleeping<EnemyKillParent>("Row", out GameObject go);
+            for (int i = 0; i < 2; i++)
+            {
+                EnemyKillNode node = new GameObject("Node" + i).AddComponent<EnemyKillNode>();
+                node.transform.SetParent(go.transform);
+                node.m_glow = new GameObject("Glow").transform;
+                node.m_x = new GameObject("X").transform;
+                node.m_glow.SetParent(node.transform);
+                node.m_x.SetParent(node.transform);
+                row.m_nodes.Add(node);
+            }
+            go.SetActive(true);
+            EngineHost.Frame();
+            Assert.Equal(Vector3.zero, row.m_nodes[0].m_x.localScale);
+
+            Assert.False(row.KillNextChild());
+            Assert.False(row.m_nodes[0].m_glow.gameObject.activeSelf);
+            Assert.True(row.m_nodes[1].m_glow.gameObject.activeSelf);
+            EngineHost.RunFor(0.25f);
+            Assert.Equal(1f, row.m_nodes[0].m_x.localScale.x, 3);
+            Assert.True(row.KillNextChild());
+            Assert.True(row.KillNextChild());
+        }
+    }
+}

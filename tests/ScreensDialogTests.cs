@@ -1,0 +1,662 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Echo;
+using UnityEngine;
+using UnityEngine.UI;
+using VelvaLia;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// <summary>
+    /// The menus and dialogs (J18-J29), the HUD bits (J32, J34) and the in-game HUD, each shown by
+    /// name through UIManager from a prefab built here.
+    /// </summary>
+    public class ScreensDialogTests : ScreensTest
+    {
+        public ScreensDialogTests()
+        {
+            Sound();
+            Manager<EchoLocalizationManager>("m_locMgr");
+            EngineHost.Frame();
+        }
+
+        static Text[] Texts(Transform parent, int count)
+        {
+            return Enumerable.Range(0, count).Select(i => Add<Text>("Text" + i, parent)).ToArray();
+        }
+
+        // ---- weapons: the stats, the inventory and the level map whose pickup spawner unlocks them
+
+        StatsManager m_stats;
+        InventoryManager m_inventory;
+
+        /// <summary>A weapon unlocked from level 0, with these upgrade costs (level 0 first).</summary>
+        SpecialWeaponManifest Weapon(string id, GameObject icon3D, params int[] costs)
+        {
+            SpecialWeaponManifest weapon = ScriptableObject.CreateInstance<SpecialWeaponManifest>();
+            Set(weapon, "m_id", id);
+            Set(weapon, "m_name", "loc_WEAPON_NUKE");
+            Set(weapon, "m_icon3D", icon3D);
+            Set(weapon, "m_unlockLevel", 0);
+            Set(weapon, "m_upgradeLevels", costs.Select(c => new WeaponUpgradeLevel { UpgradeCost = c, UpgradeDescription = "loc_UPGRADE_DAMAGE" }).ToList());
+            return weapon;
+        }
+
+        void Weapons(params WeaponManifest[] weapons)
+        {
+            m_stats = Manager<StatsManager>("m_statsManager");
+            m_inventory = Manager<InventoryManager>("m_inventoryManager", m => Set(m, "m_weapons", weapons.ToList()));
+            PrefabMap map = Manager<PrefabMap>("m_prefabMap", m => m.Categories = new List<Category>());
+            WeaponPickupSpawner spawner = Add<WeaponPickupSpawner>("WeaponPickups", map.transform);
+            spawner.DropRateItems = new WeaponPickupSpawner.DropRateInfo[0];
+            Set(spawner, "m_SpawnPointTrigger", new GameObject("Trigger"));
+            spawner.OnDisableWeaponSpawn();
+            Info.SetInfoItem("TotalCoins", "500");
+            Info.AddInventoryItemToCategory("FTUECategory", "HasSeenGameFTUE", "True");
+            Manager<FTUEManager>("FTUEManager");
+            EngineHost.Frame();
+        }
+
+        /// <summary>A 3D weapon icon prefab with its idle and "SelectedEffects" effects.</summary>
+        GameObject Icon3D(string name)
+        {
+            WeaponUIItem item = Add<WeaponUIItem>(name, Holder.transform);
+            item.transform.localPosition = new Vector3(0, 5, 10);
+            GameObject selected = Node("SelectedEffects", item.transform);
+            selected.SetActive(false);
+            Set(item, "m_selectedEffects", selected);
+            Set(item, "m_defaultEffects", Node("DefaultEffects", item.transform));
+            return item.gameObject;
+        }
+
+        // ---- dialog prefabs
+
+        PopupMenuRightController RightMenu()
+        {
+            PopupMenuRightController menu = Dialog<PopupMenuRightController>("PopupMenuRight");
+            Set(menu, "NotificationBadges", new[] { Add<Image>("GarageBadge", menu.transform), Add<Image>("WeaponsBadge", menu.transform), Add<Image>("LootBadge", menu.transform) });
+            Set(menu, "MenuNotificationBadge", Add<Image>("MenuBadge", menu.transform));
+            menu.Buttons = new[] { "Open", "Garage", "Weapons" }.Select(n => Add<Button>(n, menu.transform)).ToArray();
+            return menu;
+        }
+
+        void Pointer()
+        {
+            FTUEForceFlowPointer pointer = Dialog<FTUEForceFlowPointer>("FTUEForceFlowPointer");
+            Set(pointer, "Pointer", Node("Arrow", pointer.transform).transform);
+        }
+
+        WeaponsDialogController WeaponsDialog()
+        {
+            WeaponsDialogController d = Dialog<WeaponsDialogController>("WeaponsDialog");
+            Transform t = d.transform;
+            d.WeaponNameLabel = Add<Text>("Name", t);
+            d.WeaponImage = Add<Image>("WeaponImage", t);
+            d.WeaponStageTitleLabel = Add<Text>("Stage", t);
+            d.WeaponStageTitleButton = SignalButton("StageButton", t, "WeaponsDialog_StageButton");
+            d.WeaponStageImages = Enumerable.Range(0, 3).Select(i => Add<Image>("Pip" + i, t)).ToArray();
+            d.WeaponStageDescriptionLabel = Add<Text>("Description", t);
+            d.WeaponStageCostLabel = Add<Text>("Cost", t);
+            d.WeaponUpgradeButtonGameObject = SignalButton("Upgrade", t, "WeaponsDialog_UpgradeButton").gameObject;
+            d.WeaponUnlockAtLevelLabel = Add<Text>("UnlockLevel", t);
+            d.WeaponUnlockAtLevelButtonGameObject = Node("UnlockButton", t);
+            d.TotalCoinLabel = Add<Text>("Coins", t);
+            d.WeaponInfoBacking = Node("InfoBacking", t);
+            d.WeaponMoreGameObject = Node("More", t);
+            d.WeaponSelectScrollRect = SnapScroll(t);
+            d.BackButton = Add<Button>("Back", t);
+            GameObject cell = Node("WeaponCell", Holder.transform, typeof(Image), typeof(WeaponSelectCell));
+            ((RectTransform)cell.transform).sizeDelta = new Vector2(200, 200);
+            cell.GetComponent<WeaponSelectCell>().BadgeImage = Add<Image>("Badge", cell.transform);
+            SignalButton("Button", cell.transform, "WeaponsDialog_SelectWeaponButton");
+            d.WeaponSelectCellPrefab = cell;
+            return d;
+        }
+
+        MissionsDialogController MissionsDialog()
+        {
+            MissionsDialogController d = Dialog<MissionsDialogController>("MissionsDialog");
+            Set(d, "CoinLabel", Add<Text>("Coins", d.transform));
+            Set(d, "MissionUnlockTimeLabel", Add<Text>("UnlockTime", d.transform));
+            Set(d, "CellHolder", Node("Cells", d.transform).transform);
+            Set(d, "InputBlocker", Node("InputBlocker", d.transform));
+            MissionsDialogCell cell = Add<MissionsDialogCell>("MissionCell", Holder.transform);
+            Transform slide = Node("Slide", cell.transform).transform;
+            Set(cell, "NameLabel", Add<Text>("Name", slide));
+            Set(cell, "ProgressLabel", Add<Text>("Progress", slide));
+            Set(cell, "Button", SignalButton("Trash", slide, "MissionsDialogCell_Trash"));
+            Set(d, "CellPrefab", cell);
+            MissionsDialogW2ECell w2e = Add<MissionsDialogW2ECell>("W2ECell", Holder.transform);
+            Set(w2e, "Button", SignalButton("Watch", Node("Slide", w2e.transform).transform, "MissionsDialogW2ECell_Watch"));
+            Set(d, "W2ECellPrefab", w2e);
+            return d;
+        }
+
+        /// <summary>Slot 0 holds a complete mission, slot 1 one under way, slot 2 none.</summary>
+        MissionManager ActiveMissions(bool refreshable = false)
+        {
+            if (refreshable) Manager<PrefabMap>("m_prefabMap", m => m.Categories = new List<Category>());
+            MissionManager missions = Missions(MissionPrefab("m_done"), MissionPrefab("m_busy"), MissionPrefab("m_new"));
+            EngineHost.Frame();
+            MissionManifest[] prefabs = missions.GetManifestPrefabs();
+            missions.AddMission(prefabs[0], 0);
+            missions.AddMission(prefabs[1], 1);
+            missions.GetActiveManifests()[0].CurrentState = MissionManifest.MissionState.Complete;
+            return missions;
+        }
+
+        // ---- J18-J21 tutorial dialogs
+
+        [Fact]
+        public void FiringAPowerupEndsTheGameTutorial()
+        {
+            Weapons();
+            Sleeping<EndlessFodderSpawner>("m_fodderSpawner").SpawnFodder = false;
+            Sleeping<AiChaserSpawnerScript>("m_aiSpawner").m_SpawnAi = false;
+            Sleeping<EchoSocialManager>("SocialManager");
+            InGameHud();
+            Dialog<FTUEGameFirePowerupDialog>("FTUEGameFirePowerupDialog");
+            Info.ClearInventoryCategory("FTUECategory");
+            Show<FTUEGameFirePowerupDialog>("FTUEGameFirePowerupDialog");
+
+            EchoSignalManager.Instance.EmitSignal<int>("kAddWeapAmmo", 5);
+            Assert.True(Ui.IsDialogShowing("FTUEGameFirePowerupDialog"));
+            EchoSignalManager.Instance.EmitSignal<int>("kAddWeapAmmo", -1);
+            WeaponPickupSpawner spawner = ((PrefabMap)Hub.PrefabMap).GetComponentInChildren<WeaponPickupSpawner>();
+            Assert.True(Get<bool>(spawner, "m_spawnPickups"));
+            spawner.OnDisableWeaponSpawn();
+
+            Assert.Equal("True", Info.GetInventoryValueForKey("FTUECategory", "HasSeenGameFTUE"));
+            Assert.True(Hub.FodderSpawner.SpawnFodder);
+            Assert.True(Hub.AiSpawner.m_SpawnAi);
+            EngineHost.Frame();
+            Assert.False(Ui.IsDialogShowing("FTUEGameFirePowerupDialog"));
+            AssertNoExceptions();
+        }
+
+        InGameHudInputHandler InGameHud()
+        {
+            InGameHudInputHandler hud = Dialog<InGameHudInputHandler>("GameHud");
+            Set(hud, "PauseButton", SignalButton("Pause", hud.transform, "GameHud_PauseButton").GetComponent<Button>());
+            return Show<InGameHudInputHandler>("GameHud");
+        }
+
+        [Fact]
+        public void TheSpecialTutorialPausesUntilTheSwipeAndFreesThePauseButton()
+        {
+            Info.AddInventoryItemToCategory("FTUECategory", "HasSeenGameFTUE", "True");
+            Manager<FTUEManager>("FTUEManager");
+            SpecialMeter meter = Sleeping<SpecialMeter>("m_specialMeter");
+            Set(meter, "m_slider", Add<Slider>("Meter", meter.transform));
+            Set(meter, "m_fill", Add<Image>("Fill", meter.transform));
+            Sleeping<CarScript>("m_playerCar").gameObject.AddComponent<PlayerWeaponManager>();
+            InGameHudInputHandler hud = InGameHud();
+            hud.EnablePauseButton(false);
+            Dialog<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog");
+
+            Show<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog");
+            Assert.Equal(1f, Hub.SpecialMeter.ChargePercent);
+            EngineHost.RunFor(1.3f);
+            Assert.Equal(0f, Time.timeScale);
+
+            EchoInputSignalManager.Instance.EmitSignal("kShootSwipeUp");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal("True", Info.GetInventoryValueForKey("FTUECategory", "HasSeenSpecialFTUE"));
+            Assert.True(Get<Button>(hud, "PauseButton").interactable);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ANewWeaponCardShowsItsNameAndHighlightedIcon()
+        {
+            FTUENewWeaponDialog card = Dialog<FTUENewWeaponDialog>("FTUENewWeaponDialog");
+            Set(card, "WeaponNameText", Add<Text>("Name", card.transform));
+            Set(card, "WeaponIconTargetTransform", Node("Icon", card.transform).transform);
+            PlainDialogs("PopupMenuLeft");
+            int shown = 0;
+            EchoSignalManager.Instance.SubscribeToSignal("ShowFTUEDialog", () => shown++);
+            Show<ScreensPlainDialog>("PopupMenuLeft");
+
+            Show<FTUENewWeaponDialog>("FTUENewWeaponDialog", Weapon("w0", Icon3D("NukeIcon"), 0));
+
+            Assert.Equal("Nuke", Get<Text>(card = (FTUENewWeaponDialog)Ui.GetChildDialog("FTUENewWeaponDialog", true), "WeaponNameText").text);
+            Transform icon = Get<RectTransform>(card, "WeaponIconTargetTransform").GetChild(0);
+            Assert.Equal(new Vector3(0, 5, 10), icon.localPosition);
+            Assert.True(icon.Find("SelectedEffects").gameObject.activeSelf);
+            Assert.Equal(1, shown);
+            EngineHost.Frame();
+            Assert.False(Ui.IsDialogShowing("PopupMenuLeft"));
+        }
+
+        [Fact]
+        public void TheUpgradeTutorialLeadsThePointerToTheWeaponsButton()
+        {
+            Weapons(Weapon("w0", Icon3D("Icon"), 0, 100));
+            FTUEWeaponUpgradeDialog ftue = Dialog<FTUEWeaponUpgradeDialog>("FTUEWeaponUpgradeDialog");
+            Set(ftue, "WeaponNameText", Add<Text>("Name", ftue.transform));
+            Set(ftue, "WeaponIconTargetTransform", Node("Icon", ftue.transform).transform);
+            RightMenu();
+            Pointer();
+            PlainDialogs("TitleUI", "PopupMenuLeft", "WeaponsDialog");
+            Show<ScreensPlainDialog>("TitleUI");
+
+            Assert.True(Hub.FTUEManager.TryShowForceWeaponUpgradeFTUE());
+            PopupMenuRightController menu = (PopupMenuRightController)Ui.GetChildDialog("PopupMenuRight", true);
+            RectTransform arrow = Get<RectTransform>(Ui.GetChildDialog("FTUEForceFlowPointer", true), "Pointer");
+            Assert.Equal(menu.Buttons[0].transform.position + new Vector3(-110, 0), arrow.position);
+            EngineHost.Frame();
+            Assert.False(Ui.IsDialogShowing("TitleUI"));
+
+            Press("Title_RightMenuButton");
+            Assert.Equal(menu.Buttons[2].transform.position + new Vector3(-110, 110), arrow.position);
+            Assert.Equal(new[] { false, false, true }, menu.Buttons.Select(b => b.interactable));
+
+            Press("PopupMenuRight_WeaponsButton", 1);
+            EngineHost.Frame();
+            Assert.False(Ui.IsDialogShowing("FTUEWeaponUpgradeDialog"));
+            Assert.True(Ui.IsDialogShowing("WeaponsDialog"));
+            AssertNoExceptions();
+        }
+
+        // ---- J22, J23 missions screen and pause menu
+
+        [Fact]
+        public void TheMissionsScreenClearsACompleteMissionThenGoesToTheResults()
+        {
+            MissionManager missions = ActiveMissions();
+            MissionsDialog();
+            PlainDialogs("ResultsDialog2");
+            Info.SetInfoItem("TotalCoins", "20");
+
+            MissionsDialogController d = Show<MissionsDialogController>("MissionsDialog", true);
+            Transform cells = Get<Transform>(d, "CellHolder");
+            Assert.Equal(3, cells.childCount);
+            Assert.Equal("New mission in", Get<Text>(d, "MissionUnlockTimeLabel").text.Substring(0, 14));
+            Assert.Contains(AndroidJavaObject.Calls, c => c.Method == "ShowMsg" && (string)c.Args[0] == "mission");
+            EngineHost.RunFor(6f);
+
+            Assert.Equal("", Info.GetInventoryValueForKey("MissionsCategory", "ActiveMission_0"));
+            Assert.True(missions.IsMissionComplete("m_done"));
+            Assert.Contains("Go To Results", Triggers);
+            Assert.True(Ui.IsDialogShowing("ResultsDialog2"));
+            Assert.False(Ui.IsDialogShowing("MissionsDialog"));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TrashingAMissionRecordsItAndARefreshFillsTheEmptySlot()
+        {
+            MissionManager missions = ActiveMissions(true);
+            MissionsDialog();
+            MissionsDialogController d = Show<MissionsDialogController>("MissionsDialog", false);
+            EngineHost.RunFor(6f);
+            Assert.False(Get<GameObject>(d, "InputBlocker").activeSelf);
+            Transform cells = Get<Transform>(d, "CellHolder");
+            Assert.IsType<MissionsDialogW2ECell>(cells.GetChild(0).GetComponent<MissionsDialogCell>());
+            Assert.Equal("m_busy", cells.GetChild(1).GetComponent<MissionsDialogCell>().ManifestId);
+
+            cells.GetChild(1).GetComponentInChildren<Button>().onClick.Invoke();
+            EngineHost.RunFor(3f);
+            Assert.True(missions.IsMissionTrashed("m_busy"));
+            Assert.Null(missions.GetActiveManifests()[1]);
+
+            d.ExeMission("");
+            EngineHost.RunFor(3f);
+            Assert.Single(missions.GetActiveManifests(), m => m != null);
+            Assert.Equal(2, cells.GetComponentsInChildren<MissionsDialogW2ECell>().Length);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ThePauseMenuListsMissionsAndResumesQuitsOrRestarts()
+        {
+            ActiveMissions();
+            PauseDialogController pause = Dialog<PauseDialogController>("PauseDialog");
+            Set(pause, "MissionsLabels", Texts(pause.transform, 3));
+            Set(pause, "MissionsProgression", Texts(pause.transform, 3));
+            Set(pause, "MissionCompleteProgressColor", Color.green);
+            InGameHud();
+            PlainDialogs("ResumeCountdownDialog");
+            List<string> order = new List<string>();
+            EchoSignalManager.Instance.SubscribeToSignal("PrepForGameRestart", () => order.Add("prep"));
+            EchoSignalManager.Instance.SubscribeToSignal("StartGame", () => order.Add("start"));
+
+            Press("GameHud_PauseButton");
+            Assert.Equal(0f, Time.timeScale);
+            pause = (PauseDialogController)Ui.GetChildDialog("PauseDialog", true);
+            Text[] progress = Get<Text[]>(pause, "MissionsProgression");
+            Assert.Equal(new[] { "0/3", "0/3", "" }, progress.Select(p => p.text));
+            Assert.Equal(Color.green, progress[0].color);
+            Assert.StartsWith("New mission in", Get<Text[]>(pause, "MissionsLabels")[2].text);
+
+            pause.PauseMenuResumeButtonPressed();
+            ScreensPlainDialog countdown = (ScreensPlainDialog)Ui.GetChildDialog("ResumeCountdownDialog", true);
+            Assert.Equal(0f, Time.timeScale);
+            ((Action)countdown.Parameter)();
+            Assert.Equal("Resume", Triggers.Last());
+            Assert.Equal(1f, Time.timeScale);
+
+            Show<PauseDialogController>("PauseDialog").PauseMenuRestartButtonPressed();
+            Assert.Equal(new[] { "Player Restart" }, Triggers.Skip(1));
+            Assert.Equal(new[] { "prep", "start" }, order);
+            Assert.True(Ui.IsDialogShowing("GameHud"));
+
+            Show<PauseDialogController>("PauseDialog").PauseMenuQuitButtonPressed();
+            Assert.Equal("Quit", Triggers.Last());
+            AssertNoExceptions();
+        }
+
+        // ---- J24-J26 menus and profile
+
+        [Fact]
+        public void TheLeftMenuTogglesItsDialogsAgainstTheTitle()
+        {
+            PopupMenuLeftController menu = Dialog<PopupMenuLeftController>("PopupMenuLeft");
+            Set(menu, "AchievementIcon", Add<Image>("AchievementIcon", menu.transform));
+            Set(menu, "AchievementIosIcon", Add<Image>("AchievementIosIcon", menu.transform));
+            Set(menu, "MenuButtons", Enumerable.Range(0, 4).Select(i => Add<CanvasGroup>("Group" + i, menu.transform)).ToList());
+            foreach (string name in new[] { "AchievementButton", "LeaderboardButton", "SettingsButton" }) Add<Button>(name, menu.transform);
+            PlainDialogs("TitleUI", "ProfileDialog", "LeaderboardDialog", "AchievementDialog", "SettingsDialog", "MissionsDialog");
+            Show<ScreensPlainDialog>("TitleUI");
+
+            menu = Show<PopupMenuLeftController>("PopupMenuLeft");
+            Assert.False(menu.transform.Find("LeaderboardButton").gameObject.activeSelf);
+            Assert.Equal(1450f, menu.transform.Find("SettingsButton").localPosition.y);
+
+            Press("PopupMenuLeft_ProfileButton", 0);
+            EngineHost.Frame();
+            Assert.True(Ui.IsDialogShowing("ProfileDialog"));
+            Assert.False(Ui.IsDialogShowing("TitleUI"));
+            List<CanvasGroup> groups = Get<List<CanvasGroup>>(menu, "MenuButtons");
+            Assert.Equal(new[] { 1f, 0.5f, 0.5f, 0.5f }, groups.Select(g => g.alpha));
+
+            Press("PopupMenuLeft_ProfileButton", 0);
+            EngineHost.Frame();
+            Assert.False(Ui.IsDialogShowing("ProfileDialog"));
+            Assert.True(Ui.IsDialogShowing("TitleUI"));
+            Assert.All(groups, g => Assert.Equal(1f, g.alpha));
+        }
+
+        [Fact]
+        public void TheRightMenuShowsBadgesAndOpensTheChosenScreen()
+        {
+            Weapons(Weapon("w0", null, 0, 100));
+            RightMenu();
+            PlainDialogs("TitleUI", "GarageUI", "WeaponsDialog");
+            Show<ScreensPlainDialog>("TitleUI");
+            Info.SetInfoItem("HasNewCarNotification", "True");
+
+            PopupMenuRightController menu = Show<PopupMenuRightController>("PopupMenuRight");
+            Image[] badges = Get<Image[]>(menu, "NotificationBadges");
+            Assert.Equal(new[] { true, true, false }, badges.Select(b => b.gameObject.activeSelf));
+            Assert.True(Get<Image>(menu, "MenuNotificationBadge").gameObject.activeSelf);
+
+            Press("PopupMenuRight_WeaponsButton", 1);
+            EngineHost.Frame();
+            Assert.True(Ui.IsDialogShowing("WeaponsDialog"));
+            Assert.False(Ui.IsDialogShowing("TitleUI"));
+            Assert.False(Ui.IsDialogShowing("PopupMenuRight"));
+
+            Show<PopupMenuRightController>("PopupMenuRight");
+            Press("PopupMenuRight_GarageButton", 0);
+            Assert.True(Ui.IsDialogShowing("GarageUI"));
+            Assert.Equal("Enter Garage", Triggers.Last());
+        }
+
+        [Fact]
+        public void TheProfileCardShowsTheRecordsAndHidesCredits()
+        {
+            StatsManager stats = Manager<StatsManager>("m_statsManager");
+            Sleeping<EchoSocialManager>("SocialManager");
+            EngineHost.Frame();
+            stats.SetIntItem("kExpLevel", 3);
+            stats.SetIntItem("kHighScore", 12345);
+            stats.CheckHighValueFloat("kHighDist", 1234.5f);
+            ProfileDialogController card = Dialog<ProfileDialogController>("ProfileDialog");
+            Text[] texts = Texts(card.transform, 4);
+            foreach (var (field, i) in new[] { ("AliasLabel", 0), ("LevelLabel", 1), ("LongestDistanceLabel", 2), ("HighScoreLabel", 3) }) Set(card, field, texts[i]);
+            Add<Button>("Button", card.transform);
+
+            card = Show<ProfileDialogController>("ProfileDialog");
+
+            Assert.Equal(new[] { "Me", "3", "1,234.50", "12,345" }, card.GetComponentsInChildren<Text>().Select(t => t.text));
+            Assert.False(card.transform.Find("Button").gameObject.activeSelf);
+        }
+
+        // ---- J27, J28 results
+
+        SessionStatsEarnedData Session(StatsManager stats)
+        {
+            ExperienceTable table = ScriptableObject.CreateInstance<ExperienceTable>();
+            Set(table, "m_experienceTable", new List<ExperienceTable.ExperienceItem> { new ExperienceTable.ExperienceItem { amount = 1000 }, new ExperienceTable.ExperienceItem { amount = 1200 }, new ExperienceTable.ExperienceItem { amount = 2000 } });
+            Set(stats, "m_experienceTable", table);
+            SessionStatsEarnedData session = new SessionStatsEarnedData
+            {
+                baseExpLevel = 1, baseExpPtsLevel = 800, expPtsFromDestructionEarned = 400, expPtsFromMissionsEarned = 100,
+                baseCoins = 100, coinsEarned = 50, distanceTraveled = 300, destructionScore = 200, bonusScore = 10, prevHighScore = 400,
+                expPtsNeededForThis = 1500, expPtsNeededForNext = 2000
+            };
+            Set(stats, "m_lastSessionStats", session);
+            return session;
+        }
+
+        ResultsDialog2Controller Results2()
+        {
+            ResultsDialog2Controller d = Dialog<ResultsDialog2Controller>("ResultsDialog2");
+            d.gameObject.AddComponent<PlayMakerFSM>();
+            d.gameObject.AddComponent<Animator>();
+            d.gameObject.AddComponent<DigitalRuby.ThunderAndLightning.LightningBoltScript>();
+            d.gameObject.AddComponent<ResultsLightning>();
+            Transform t = d.transform;
+            d.m_messageFsm = Add<PlayMakerFSM>("Messages", t);
+            d.m_lookPrizeFxParent = Ui.transform;
+            d.m_bar = Add<Slider>("Bar", t);
+            d.m_levelUpText = Node("LevelUp", t);
+            d.m_okButton = Node("OK", t);
+            d.m_barxpText = Add<Text>("BarXP", t);
+            d.m_levelText = Add<Text>("Level", t);
+            d.m_highScoreText = Add<Text>("HighScore", t);
+            d.m_scoreTotalText = Add<Text>("Total", t);
+            d.m_coinsText = Add<Text>("Coins", t);
+            d.m_bonusCoinsText = Add<Text>("BonusCoins", t);
+            d.m_bonusCoinEffect = Node("CoinEffect", t);
+            d.m_BarStart = Node("BarStart", t).transform;
+            d.m_BarEnd = Node("BarEnd", t).transform;
+            d.m_electricBarSizzle = Node("Sizzle", t);
+            d.m_electricBarBurst = Node("Burst", t);
+            return d;
+        }
+
+        [Fact]
+        public void TheResultsCountUpLevelUpAndPayTheBonus()
+        {
+            StatsManager stats = Manager<StatsManager>("m_statsManager");
+            EngineHost.Frame();
+            Session(stats);
+            Results2();
+            PlainDialogs("LootCrateDialog");
+
+            ResultsDialog2Controller d = Show<ResultsDialog2Controller>("ResultsDialog2");
+            PlayMakerFSM fsm = d.GetComponent<PlayMakerFSM>();
+            Assert.Equal(510, fsm.FsmVariables.GetFsmInt("scoreTotal").Value);
+            Assert.Equal(500, fsm.FsmVariables.GetFsmInt("xpTotal").Value);
+            Assert.True(fsm.FsmVariables.GetFsmBool("rollover").Value);
+            Assert.Equal("BeginResults", fsm.ReceivedEvents.Last());
+            Assert.Contains(AndroidJavaObject.Calls, c => (string)c.Args[0] == "2222");
+
+            d.UpdateTotalScore();
+            d.SetExperience();
+            EngineHost.RunFor(8f);
+            Assert.Equal("2", d.m_levelText.text);
+            Assert.Equal("510", d.m_scoreTotalText.text);
+            Assert.Equal("HIGH SCORE 510", d.m_highScoreText.text);
+            Assert.Equal("150", d.m_coinsText.text);
+            Assert.True(d.m_okButton.activeSelf);
+            Assert.True(d.GetComponent<Animator>().GetBool("WonLoot"));
+
+            d.ResultsLootButtonPressed();
+            Assert.Equal("HandleLootBox", fsm.ReceivedEvents.Last());
+            d.ResultsLootButtonPressedDoIt();
+            Assert.True(Ui.IsDialogShowing("LootCrateDialog"));
+            d.ResultsDoneButtonPressedDoIt();
+            Assert.Equal("End Game Complete", Triggers.Last());
+        }
+
+        [Fact]
+        public void ARunLandingExactlyOnTheGoalIsShownAsTheLevelUpItIs()
+        {
+            StatsManager stats = Manager<StatsManager>("m_statsManager");
+            EngineHost.Frame();
+            Session(stats).expPtsFromMissionsEarned = 0;
+            Results2();
+
+            ResultsDialog2Controller d = Show<ResultsDialog2Controller>("ResultsDialog2");
+            Assert.True(d.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("rollover").Value);
+            d.SetExperience();
+            EngineHost.RunFor(6f);
+            Assert.Equal("2", d.m_levelText.text);
+        }
+
+        [Fact]
+        public void TheOlderResultsScreenCountsEachStageToTheRunsValues()
+        {
+            StatsManager stats = Manager<StatsManager>("m_statsManager");
+            EngineHost.Frame();
+            SessionStatsEarnedData session = Session(stats);
+            ResultsDialogController d = Dialog<ResultsDialogController>("ResultsDialog");
+            string[] names = { "m_totalScore", "m_distance", "m_killScore", "m_bonus", "m_level", "m_highScore", "m_nextLevelXP", "m_xpEarned" };
+            foreach (string name in names) Set(d, name, Add<Text>(name, d.transform));
+            Set(d, "m_levelBar", Add<Slider>("Bar", d.transform));
+            foreach (string name in new[] { "m_resultsGameObject", "m_levelUpGameObject", "m_okButtonGameObject" }) Set(d, name, Node(name, d.transform));
+
+            d = Show<ResultsDialogController>("ResultsDialog");
+            EngineHost.RunFor(5f);
+
+            Assert.Equal("300", Get<Text>(d, "m_distance").text);
+            Assert.Equal("200", Get<Text>(d, "m_killScore").text);
+            Assert.Equal("10", Get<Text>(d, "m_bonus").text);
+            Assert.True(Get<GameObject>(d, "m_okButtonGameObject").activeSelf);
+        }
+
+        // ---- J29 weapons screen
+
+        [Fact]
+        public void TheWeaponsScreenUpgradesAWeaponTheCoinsAllow()
+        {
+            Weapons(Weapon("w0", null, 0, 500, 700, 900));
+            Info.AddInventoryItemToCategory("FTUECategory", "HasSeenForceWeaponUpgradeFTUE", "True");
+            WeaponsDialog();
+            PlainDialogs("CoinPurchaseDialog");
+            Info.SetInfoItem("TotalCoins", "800");
+            List<string> upgraded = new List<string>();
+            EchoSignalManager.Instance.SubscribeToSignal<string>("WeapLevelUpgrade", upgraded.Add);
+
+            WeaponsDialogController d = Show<WeaponsDialogController>("WeaponsDialog");
+            Assert.True(Ui.GetComponent<Canvas>().worldCamera.orthographic);
+            Assert.Equal(2, d.WeaponSelectScrollRect.content.childCount);
+            Assert.Equal("STOCK", d.WeaponStageTitleLabel.text);
+            Assert.Equal("500", d.WeaponStageCostLabel.text);
+            Assert.Equal("More damage", d.WeaponStageDescriptionLabel.text);
+
+            Press("WeaponsDialog_UpgradeButton");
+            Assert.Equal(1, Info.GetWeaponLevel("w0"));
+            Assert.Equal(300, Info.GetRequiredInfoItemInt("TotalCoins"));
+            Assert.Equal(new[] { "w0" }, upgraded);
+            Assert.Equal("STAGE 1", d.WeaponStageTitleLabel.text);
+            Assert.Equal("300", d.TotalCoinLabel.text);
+
+            Press("WeaponsDialog_UpgradeButton");
+            Assert.Equal(1, Info.GetWeaponLevel("w0"));
+            Assert.True(Ui.IsDialogShowing("CoinPurchaseDialog"));
+            EngineHost.Frame();
+            Assert.False(Ui.IsDialogShowing("WeaponsDialog"));
+            Assert.False(Ui.GetComponent<Canvas>().worldCamera.orthographic);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TheSelectedWeaponsPreviewShowsEvenAfterWeaponsWithout3DIcons()
+        {
+            Weapons(Weapon("w0", null, 0, 500), Weapon("w1", Icon3D("Icon1"), 0, 500));
+            Info.AddInventoryItemToCategory("FTUECategory", "HasSeenForceWeaponUpgradeFTUE", "True");
+            WeaponsDialog();
+
+            WeaponsDialogController d = Show<WeaponsDialogController>("WeaponsDialog", 1);
+
+            Transform preview = d.WeaponImage.transform.GetChild(0);
+            Assert.True(preview.gameObject.activeSelf);
+            Assert.True(preview.Find("SelectedEffects").gameObject.activeSelf);
+            Assert.Equal(Color.clear, d.WeaponImage.color);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TheFirstUpgradeNoticeForcesTheUpgradeAndAReshownScreenClearsTheNewBadge()
+        {
+            Weapons(Weapon("w0", null, 0, 100), Weapon("w1", null, 0, 100));
+            WeaponsDialogController prefab = WeaponsDialog();
+            prefab.BaseSettings.KeepAliveAfterClosed = true;
+            Pointer();
+            Info.SetInfoItem("TotalCoins", "500");
+            Ui.ShowDialog("FTUEForceFlowPointer", new FTUEForceFlowPointer.PointerParameters { Target = (RectTransform)Ui.transform });
+
+            WeaponsDialogController d = Show<WeaponsDialogController>("WeaponsDialog");
+            Assert.False(d.BackButton.interactable);
+            Assert.False(d.WeaponSelectScrollRect.enabled);
+            Press("WeaponsDialog_UpgradeButton");
+            Assert.True(d.BackButton.interactable);
+            Assert.Equal("True", Info.GetInventoryValueForKey("FTUECategory", "HasSeenForceWeaponUpgradeFTUE"));
+            Assert.Equal(1, Info.GetWeaponLevel("w0"));
+
+            Ui.CloseDialog("WeaponsDialog");
+            EngineHost.Frame();
+            Show<WeaponsDialogController>("WeaponsDialog", 1);
+            EngineHost.Frame();
+            Transform content = d.WeaponSelectScrollRect.content;
+            Assert.Equal(3, content.childCount);
+            Assert.False(content.GetChild(1).GetComponent<WeaponSelectCell>().BadgeImage.gameObject.activeSelf);
+            AssertNoExceptions();
+        }
+
+        // ---- J32, J34 HUD bits
+
+        [Fact]
+        public void AFlyUpScoreIsColouredByItsSizeAndCountsWhenItFades()
+        {
+            _ = Ui;
+            HudFlyUpText fly = Add<HudFlyUpText>("FlyUp", Ui.transform);
+            fly.m_text = fly.gameObject.AddComponent<Text>();
+            List<int> scores = new List<int>();
+            EchoSignalManager.Instance.SubscribeToSignal<int>("kUpdateScoreNow", scores.Add);
+
+            fly.FlyUpText(30);
+            Assert.Equal(Color.yellow, fly.m_text.color);
+            EngineHost.RunFor(0.4f);
+            Assert.Empty(scores);
+            EngineHost.RunFor(0.3f);
+            Assert.Equal(new[] { 30 }, scores);
+            Assert.True(fly == null);
+
+            HudFlyUpText text = Add<HudFlyUpText>("FlyUp", Ui.transform);
+            text.m_text = text.gameObject.AddComponent<Text>();
+            text.FlyUpText("Combo!");
+            Assert.Equal(Color.white, text.m_text.color);
+            EngineHost.RunFor(0.7f);
+            Assert.True(text == null);
+            Assert.Single(scores);
+        }
+
+        [Fact]
+        public void AWidthBarSpansItsRangeByValue()
+        {
+            WidthSlider bar = Add<WidthSlider>("Bar", null);
+            bar.MinWidth = 20;
+            bar.Value = 0.5f;
+            EngineHost.Frame();
+            Assert.Equal(60f, ((RectTransform)bar.transform).sizeDelta.x);
+        }
+    }
+}
