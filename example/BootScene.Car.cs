@@ -1,7 +1,7 @@
 // The car area of the start: the player car prefab ("Player Cars"/"Spectre") with its real components, its weapon
 // launcher and the FireManager prefab its FireConfigManager instantiates, the projectiles (the "Weapons" prefabs and
-// the weapon manifests' visual prefabs), the special weapon, the pickups with their drop scheduler, and the sound
-// clips these parts play.
+// the weapon manifests' visual prefabs), the special weapon, the pickups with their drop scheduler, the world bend on
+// the main camera and the sound clips these parts play; and the car's parts of the in-game HUD (AddCarHud).
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -13,9 +13,19 @@ static partial class BootScene
 	{
 		AddCarClips("Missile Impact", "LOB explosion", "Lightning weapon", "Health Charge", "Pickup");
 
+		// The chase camera is the main camera (the reticle and the targeting mode read Camera.main); it swings the
+		// world's bend.
+		GameObject chaseCamera = (GameObject)typeof(CarCameraMgr).GetField("m_chaseCameraPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(HubPrefab<CarCameraMgr>("m_cameraManagerPrefab"));
+		chaseCamera.tag = "MainCamera";
+		BenderRTController bender = chaseCamera.AddComponent<BenderRTController>();
+		bender.MaxHill = 2.0f;
+		bender.MovingHillDelta = 0.01f;
+		bender.MaxCurvature = 2.0f;
+		bender.MovingCurveDelta = 0.005f;
+
 		// Projectiles
 		GameObject bullet = Prefab("bullet01");
-		bullet.AddComponent<MeshRenderer>();
+		bullet.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		bullet.AddComponent<Projectile>();
 		Set(bullet.AddComponent<BulletColor>(), "m_colorize", new List<GameObject> { bullet });
 		AddToMap(GlobalMap, "Weapons", "bullet01", bullet);
@@ -127,7 +137,76 @@ static partial class BootScene
 		{
 			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = homingAmmo, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 1), new Keyframe(50, 1)) },
 			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = lightningAmmo, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0), new Keyframe(2, 0.5f), new Keyframe(50, 0.5f)) },
+			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = health, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0.3f), new Keyframe(50, 0.3f)) },
+			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = tatPickup, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0.1f), new Keyframe(50, 0.1f)) },
 		};
+	}
+
+	/// <summary>The car's parts of the in-game HUD, put under the HUD by the screens part: the special-charge meter, the
+	/// lock-on reticle, the enemy-kill tally (rows for 1 to 3 enemies) and the targeting-mode UI tagged "TAT UI".</summary>
+	static void AddCarHud(Transform hud)
+	{
+		GameObject meter = new GameObject("SpecialMeter", typeof(RectTransform));
+		meter.transform.SetParent(hud, false);
+		SpecialMeter special = meter.AddComponent<SpecialMeter>();
+		Set(special, "m_slider", meter.AddComponent<UnityEngine.UI.Slider>());
+		Set(special, "m_fill", meter.AddComponent<UnityEngine.UI.Image>());
+
+		GameObject reticle = new GameObject("Reticle", typeof(RectTransform), typeof(UnityEngine.UI.Image));
+		reticle.transform.SetParent(hud, false);
+		Reticle lockOn = reticle.AddComponent<Reticle>();
+		System.Type stageType = typeof(Reticle).GetNestedType("Stage", BindingFlags.NonPublic);
+		System.Collections.IList stages = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(stageType));
+		for (int i = 0; i < 3; i++)
+		{
+			object stage = System.Activator.CreateInstance(stageType);
+			Set(stage, "sprite", new Sprite());
+			Set(stage, "duration", 0.5f);
+			stages.Add(stage);
+		}
+		Set(lockOn, "m_stages", stages);
+
+		GameObject tally = new GameObject("EnemyKills", typeof(RectTransform));
+		tally.transform.SetParent(hud, false);
+		EnemyKillController kills = tally.AddComponent<EnemyKillController>();
+		for (int row = 1; row <= 3; row++)
+		{
+			EnemyKillParent parent = new GameObject("Row" + row, typeof(RectTransform)).AddComponent<EnemyKillParent>();
+			parent.transform.SetParent(tally.transform, false);
+			for (int i = 0; i < row; i++)
+			{
+				EnemyKillNode node = new GameObject("Enemy" + i, typeof(RectTransform)).AddComponent<EnemyKillNode>();
+				node.transform.SetParent(parent.transform, false);
+				node.m_glow = new GameObject("Glow", typeof(RectTransform)).transform;
+				node.m_glow.SetParent(node.transform, false);
+				node.m_x = new GameObject("X", typeof(RectTransform)).transform;
+				node.m_x.SetParent(node.transform, false);
+				parent.m_nodes.Add(node);
+			}
+			kills.m_enemies.Add(parent);
+		}
+
+		GameObject tat = new GameObject("TAT UI", typeof(RectTransform));
+		tat.tag = "TAT UI";
+		tat.transform.SetParent(hud, false);
+		TATUIManager tatUI = tat.AddComponent<TATUIManager>();
+		Set(tatUI, "m_tatActivateButtonScript", TATButton<TATButtonScript>("Activate", tat.transform));
+		Set(tatUI, "m_tatNextButtonScript", TATButton<TATNextButtonScript>("Next", tat.transform));
+		Set(tatUI, "m_tatSelectButtonScript", TATButton<TATSelectButtonScript>("Select", tat.transform));
+		foreach (string text in new[] { "m_tatAssignedText", "m_tatRemainingText" })
+		{
+			GameObject label = new GameObject(text, typeof(RectTransform));
+			label.transform.SetParent(tat.transform, false);
+			Set(tatUI, text, label.AddComponent<UnityEngine.UI.Text>());
+		}
+	}
+
+	static T TATButton<T>(string name, Transform parent) where T : Component
+	{
+		GameObject button = new GameObject(name, typeof(RectTransform), typeof(UnityEngine.UI.Image));
+		button.transform.SetParent(parent, false);
+		button.AddComponent<UnityEngine.UI.Button>().image = button.GetComponent<UnityEngine.UI.Image>();
+		return button.AddComponent<T>();
 	}
 
 	static GameObject Pickup<T>(string name, System.Action<T> setup) where T : Component
@@ -138,13 +217,18 @@ static partial class BootScene
 		return pickup;
 	}
 
-	/// <summary>Adds silent clips under these names to the hub's SoundManager prefab.</summary>
+	/// <summary>Adds silent clips under these names to the hub's SoundManager prefab; every clip gets a mixer group, as
+	/// SoundManager looks each clip's group up.</summary>
 	static void AddCarClips(params string[] names)
 	{
 		SoundManager sounds = (SoundManager)typeof(EchoServiceLocator).GetField("m_soundManagerPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Hub);
 		List<SoundManager.NamedClip> clips = new List<SoundManager.NamedClip>(sounds.m_clips);
 		foreach (string name in names)
 			clips.Add(new SoundManager.NamedClip { m_name = name, m_clips = new[] { AudioClip.Create(name, 22050, 1, 44100, false) } });
+		UnityEngine.Audio.AudioMixerGroup sfx = new UnityEngine.Audio.AudioMixerGroup();
+		foreach (SoundManager.NamedClip clip in clips)
+			if (clip.m_mixerGroup == null)
+				clip.m_mixerGroup = sfx;
 		sounds.m_clips = clips.ToArray();
 	}
 }

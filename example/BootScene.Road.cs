@@ -88,12 +88,12 @@ static partial class BootScene
 		// The helicopter flies its spline, which keeps pace with the player, and fires on the spline's commands
 		GameObject heli = Body("EnemyHeli", "AiCar", 60f, typeof(SKSplineAnimator));
 		heli.tag = "AiCar";
-		heli.transform.position = new Vector3(0f, 8f, 0f);
+		heli.GetComponent<SKSplineAnimator>().Velocity = 15f;
 		EnemyHeliBrain heliBrain = heli.AddComponent<EnemyHeliBrain>();
 		foreach (string gun in new[] { "m_leftFireManager", "m_centerFireManager", "m_rightFireManager", "m_leftFodderFireManager", "m_rightFodderFireManager" })
 			Set(heliBrain, gun, Gun(heli, gun));
 		AddToMap(LevelMap, "AI Helicopters", "EnemyHeli", heli);
-		AddToMap(LevelMap, "Enemy Heli Splines", "FlyBy", Spline("HeliFlyBy", new Vector3(-8f, 8f, -20f), new Vector3(0f, 8f, 40f), new Vector3(8f, 8f, 60f), new Vector3(0f, 12f, 120f),
+		AddToMap(LevelMap, "Enemy Heli Splines", "FlyBy", Spline("HeliFlyBy", true, new Vector3(-8f, 8f, -20f), new Vector3(0f, 8f, 40f), new Vector3(8f, 8f, 60f), new Vector3(0f, 12f, 120f),
 			null, "Shoot", "ShootFodderLeft", "SplineAnimatorFinish"));
 
 		AddToMap(LevelMap, "Bosses", "BossCream", BossCream());
@@ -165,8 +165,10 @@ static partial class BootScene
 		return go;
 	}
 
-	/// <summary>A burst gun on the object: one launcher child firing "bullet01".</summary>
-	static BurstFireManager Gun(GameObject owner, string name)
+	/// <summary>A burst gun: a launcher child firing "bullet01", with its BurstFireManager on that child, or on the owner for
+	/// an AI car, whose chase behaviour wakes the guns on its own object (spline commands such as "Shoot" reach every
+	/// component of the object they fly).</summary>
+	static BurstFireManager Gun(GameObject owner, string name, bool onMount = true)
 	{
 		GameObject mount = new GameObject(name);
 		mount.transform.SetParent(owner.transform);
@@ -175,7 +177,7 @@ static partial class BootScene
 		fireLoc.transform.localPosition = new Vector3(0f, 1f, 2.5f);
 		WeaponLauncher launcher = mount.AddComponent<WeaponLauncher>();
 		Set(launcher, "m_fireLoc", fireLoc.transform);
-		BurstFireManager gun = owner.AddComponent<BurstFireManager>();
+		BurstFireManager gun = (onMount ? mount : owner).AddComponent<BurstFireManager>();
 		gun.ProjectilesPerBurst = 3;
 		gun.m_managedShots.Add(new ManagedShot { m_launcher = launcher, m_projectileType = "bullet01" });
 		return gun;
@@ -187,16 +189,18 @@ static partial class BootScene
 		car.AddComponent<CarVisualDynScript>();
 		car.AddComponent<AiNavBrain>().m_buzziness = buzziness;
 		car.AddComponent<AiChaseBehavior>();
-		Gun(car, "FrontGun").AutoFire = true;
+		Gun(car, "FrontGun", false).AutoFire = true;
 		return car;
 	}
 
-	/// <summary>A spline of nodes (local positions) whose commands call the named methods on the object that flies it.</summary>
-	static GameObject Spline(string name, Vector3 a, Vector3 b, Vector3 c, Vector3 d, params string[] commands)
+	/// <summary>A spline of nodes (local positions) whose commands call the named methods on the object that flies it;
+	/// a follow spline keeps pace with the player by itself.</summary>
+	static GameObject Spline(string name, bool follow, Vector3 a, Vector3 b, Vector3 c, Vector3 d, params string[] commands)
 	{
 		GameObject spline = Prefab(name);
 		spline.AddComponent<SKSpline>();
-		spline.AddComponent<SplineMover>();
+		if (follow)
+			spline.AddComponent<SplineMover>();
 		Vector3[] points = { a, b, c, d };
 		for (int i = 0; i < points.Length; i++)
 		{
@@ -248,6 +252,7 @@ static partial class BootScene
 
 		GameObject cone = Prefab("Cone");
 		cone.AddComponent<SphereCollider>().isTrigger = true;
+		cone.AddComponent<SKSplineAnimator>().Velocity = 40f;
 		cone.AddComponent<StaticProjectile>();
 		cone.AddComponent<SKLobGenerator>().LobPaths.Add(new SKLobPath());
 		Set(brain, "m_conePrefab", cone);
@@ -259,7 +264,9 @@ static partial class BootScene
 		GameObject boss = AiCar("BossGhost", 800f, 0f);
 		boss.AddComponent<Animator>();
 		boss.AddComponent<Propulsion>();
-		boss.AddComponent<SKSplineAnimator>();
+		SKSplineAnimator splineRun = boss.AddComponent<SKSplineAnimator>();
+		splineRun.Run = true;
+		splineRun.Velocity = 10f;
 		boss.AddComponent<SKDemoCarController>();
 		BossGhostBrain brain = boss.AddComponent<BossGhostBrain>();
 		foreach (string gun in new[] { "m_mineFireManager", "m_missileFireManager", "m_turretFireManager" })
@@ -268,9 +275,10 @@ static partial class BootScene
 		Set(brain, "m_undercarriage", Child(boss, "Undercarriage"));
 		Set(brain, "m_dustLoc", Child(boss, "DustLoc").transform);
 		Set(brain, "m_splineTargetLane", 2);
-		Set(brain, "m_splinePrefab", Spline("GhostSwingIn", new Vector3(0f, 0f, 40f), new Vector3(4f, 0f, 60f), new Vector3(0f, 0f, 80f), new Vector3(0f, 0f, 90f),
+		// The swing splines start where the boss is; the brain keeps them level with the player.
+		Set(brain, "m_splinePrefab", Spline("GhostSwingIn", false, Vector3.zero, new Vector3(4f, 0f, 20f), new Vector3(0f, 0f, 40f), new Vector3(0f, 0f, 50f),
 			null, null, null, "DeactivateSplineInController"));
-		Set(brain, "m_splinePrefabOut", Spline("GhostSwingOut", new Vector3(0f, 0f, 90f), new Vector3(-4f, 0f, 110f), new Vector3(0f, 0f, 130f), new Vector3(0f, 0f, 140f),
+		Set(brain, "m_splinePrefabOut", Spline("GhostSwingOut", false, Vector3.zero, new Vector3(-4f, 0f, 20f), new Vector3(0f, 0f, 40f), new Vector3(0f, 0f, 50f),
 			null, null, null, "DeactivateSplineOutController"));
 		return boss;
 	}

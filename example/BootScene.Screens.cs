@@ -20,6 +20,10 @@ static partial class BootScene
 		List<SoundManager.NamedClip> clips = new List<SoundManager.NamedClip>(sounds.m_clips);
 		foreach (string name in new[] { "Garage Car cycle", "UI Music", "Results countdowns", "Results XP bar", "Looping Coin", "Level Up" })
 			clips.Add(new SoundManager.NamedClip { m_name = name, m_clips = new[] { AudioClip.Create(name, 22050, 1, 44100, false) } });
+		// SoundManager keys its group limits by mixer group, so every clip needs one (the "SFX" group here).
+		AudioMixerGroup sfx = new AudioMixerGroup { name = "SFX" };
+		foreach (SoundManager.NamedClip clip in clips)
+			clip.m_mixerGroup = clip.m_mixerGroup ?? sfx;
 		sounds.m_clips = clips.ToArray();
 		sounds.MenuSnapshot = new AudioMixerSnapshot();
 
@@ -134,6 +138,10 @@ static partial class BootScene
 
 		InGameHudInputHandler hud = ScreenDialog<InGameHudInputHandler>("GameHud");
 		Set(hud, "PauseButton", UiButton("Pause", hud.transform, "GameHud_PauseButton").GetComponent<Button>());
+		HudFlyUpText flyUp = ScreenPrefab<HudFlyUpText>("FlyUpText");
+		flyUp.m_text = flyUp.gameObject.AddComponent<Text>();
+		Set(hud, "FlyUpTextPrefab", flyUp);
+		AddCarHud(hud.transform);
 	}
 
 	static void AddResults()
@@ -161,7 +169,7 @@ static partial class BootScene
 		d.m_BarEnd = UiNode("BarEnd", t).transform;
 		d.m_electricBarSizzle = UiNode("Sizzle", t);
 		d.m_electricBarBurst = UiNode("Burst", t);
-		d.m_lookPrizeFxParent = UiNode("ResultsRoot", null).transform;
+		d.m_lookPrizeFxParent = UiNode("PrizeFx", t).transform;
 	}
 
 	static void AddMenus()

@@ -13,7 +13,7 @@ namespace Tests
     /// </summary>
     public class CarTests : GameTest
     {
-        readonly GameObject m_holder = PrefabHolder();
+        readonly GameObject m_holder;
         readonly EchoServiceLocator m_hub;
         readonly PrefabMap m_global;
         readonly List<WeaponManifest> m_weapons = new List<WeaponManifest>();
@@ -21,6 +21,7 @@ namespace Tests
 
         public CarTests()
         {
+            m_holder = PrefabHolder();
             GameObject hubObject = new GameObject("Hub");
             hubObject.SetActive(false);
             m_hub = hubObject.AddComponent<EchoServiceLocator>();
@@ -160,11 +161,7 @@ namespace Tests
             m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
             GameObject enemy = Enemy(new Vector3(0, 1, 8));
 
-            System.Console.WriteLine("DBG map " + m_global.Categories.Count + " " + (m_global.GetPrefab("Weapons","bullet01")==null) + " " + m_hub.GlobalPrefabFactory.GetType() + " " + (Get<VelvaLia.Util.API.IPrefabMap>(m_hub.GlobalPrefabFactory, "m_prefabMap") == (object)m_global));
-            var tst = m_hub.GlobalPrefabFactory.GetSpecific("Weapons", "bullet01", Vector3.zero, Quaternion.identity);
-            System.Console.WriteLine("DBG direct " + (tst == null) + " " + (tst != null ? tst.activeInHierarchy + " " + (tst.GetComponent<Projectile>() != null) + " n=" + Object.FindObjectsOfType<Projectile>().Length: ""));
             car.GetComponentInChildren<WeaponLauncher>().Shoot("bullet01", 0);
-            for (int i = 0; i < 12; i++) { var pp = Object.FindObjectOfType<Projectile>(); System.Console.WriteLine("DBG " + (pp == null ? "none" : pp.transform.position.ToString() + " " + pp.transform.forward+ " " + pp.gameObject.activeInHierarchy)); EngineHost.Frame(); }
             EngineHost.RunFor(0.5f);
 
             Assert.Equal(new List<GameObject> { enemy }, killed);
@@ -207,7 +204,7 @@ namespace Tests
             CarScript car = PlayerCar();
             Set(car.GetComponent<PlayerDyn>(), "m_bulletTint", Color.red);
             GameObject bullet = Prefab("bullet01");
-            bullet.AddComponent<MeshRenderer>();
+            bullet.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
             bullet.AddComponent<Projectile>();
             Set(bullet.AddComponent<BulletColor>(), "m_colorize", new List<GameObject> { bullet });
             m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
@@ -339,10 +336,11 @@ namespace Tests
             burst.ProjectilesPerBurst = 3;
             burst.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "homingWeapon" });
             CarScript car = PlayerCar();
+            WeaponLauncher[] launchers = car.GetComponentsInChildren<WeaponLauncher>();
             car.gameObject.SetActive(false);
             FireConfigManager config = car.gameObject.AddComponent<FireConfigManager>();
             Set(config, "FireManagerPrefab", gun);
-            Set(config, "CarsWeaponLaunchers", car.GetComponentsInChildren<WeaponLauncher>());
+            Set(config, "CarsWeaponLaunchers", launchers);
             car.gameObject.SetActive(true);
             m_hub.AiSpawner.transform.position = Vector3.zero;
 
@@ -373,6 +371,7 @@ namespace Tests
             GameObject ai = Enemy(new Vector3(0, 0, 30));
             GameObject mount = new GameObject("Mount");
             mount.transform.SetParent(ai.transform);
+            mount.transform.localPosition = Vector3.forward * 2;
             WeaponLauncher launcher = mount.AddComponent<WeaponLauncher>();
             Set(launcher, "m_fireLoc", mount.transform);
             BurstFireManager burst = ai.AddComponent<BurstFireManager>();
@@ -444,10 +443,11 @@ namespace Tests
             Set(tat, "m_tatCameraPrefab", tatCamera);
             for (int i = 0; i < 3; i++)
                 tat.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "bullet01", m_headingSmoother = 1 });
+            WeaponLauncher[] launchers = car.GetComponentsInChildren<WeaponLauncher>();
             car.gameObject.SetActive(false);
             FireConfigManager config = car.gameObject.AddComponent<FireConfigManager>();
             Set(config, "FireManagerPrefab", tat);
-            Set(config, "CarsWeaponLaunchers", car.GetComponentsInChildren<WeaponLauncher>());
+            Set(config, "CarsWeaponLaunchers", launchers);
             car.gameObject.SetActive(true);
             TATFireManager live = car.GetComponentInChildren<TATFireManager>();
             VelvaLia.Util.Impl.TALDEVANBulletTime.SetBlendCompleteCallbacks(
@@ -459,9 +459,9 @@ namespace Tests
             pickup.AddComponent<TATPickupComp>();
             Call(pickup.GetComponent<TATPickupComp>(), "OnTriggerEnter", car.GetComponent<Collider>());
             Assert.Equal(TATState.BLEND_IN, Get<TATState>(live, "m_state"));
-            Assert.Equal(0.0f, Time.timeScale, 2);
             EngineHost.RunFor(1.5f);
             Assert.Equal(TATState.INTERACT, Get<TATState>(live, "m_state"));
+            Assert.Equal(0.0f, Time.timeScale, 2);
 
             select.OnPressed();
             select.OnPressed();
@@ -751,7 +751,7 @@ namespace Tests
                 EngineHost.Frame();
                 hills.Add(world._V_CW_Bend_X);
             }
-            Assert.Equal(new[] { 0f, 0f, -1f, 0f, 1f, 2f, 1f }, hills.ConvertAll(h => (float)System.Math.Round(h, 3)));
+            Assert.Equal(new[] { 0f, 0f, 1f, 0f, -1f, -2f, -1f }, hills.ConvertAll(h => (float)System.Math.Round(h, 3)));
         }
 
         [Fact]

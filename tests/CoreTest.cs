@@ -26,6 +26,7 @@ namespace Tests
         {
             EchoStateMachine.s_currentState = string.Empty;
             Holder = PrefabHolder();
+            UnityEngine.Object.DontDestroyOnLoad(Holder);
             HubPrefab = Add<EchoServiceLocator>("Hub");
             InventoryManifest init = ScriptableObject.CreateInstance<InventoryManifest>();
             Set(init, "m_items", new List<string> { "Bolt" });
@@ -135,6 +136,26 @@ namespace Tests
             GameObject go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(Holder.transform);
             return go.AddComponent<T>();
+        }
+
+        /// <summary>Keeps the road builder from building (no road data here) once a player car is set.</summary>
+        protected void NoRoadAhead()
+        {
+            Set(Get<GameObject>(HubPrefab, "m_laneBuilderPrefab").GetComponent<RoadBuilder>(), "m_BuildOutDistance", -1f);
+        }
+
+        /// <summary>A level map in the scene, set on the hub, with a weapon pickup spawner whose lobWeapon drops from level 3.</summary>
+        protected PrefabMap LevelMap()
+        {
+            PrefabMap map = new GameObject("LevelMap").AddComponent<PrefabMap>();
+            map.Categories = new List<Category>();
+            AmmoPickupComp pickup = Add<AmmoPickupComp>("LobPickup");
+            Set(pickup, "m_category", "lobWeapon");
+            WeaponPickupSpawner spawner = new GameObject("Spawner").AddComponent<WeaponPickupSpawner>();
+            spawner.transform.SetParent(map.transform);
+            Set(spawner, "DropRateItems", new[] { new WeaponPickupSpawner.DropRateInfo { PickupPrefab = pickup.gameObject, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0), new Keyframe(2.5f, 0), new Keyframe(3, 1)) } });
+            Hub.PrefabMap = map;
+            return map;
         }
 
         protected T Add<T>(string name, Action<T> init = null) where T : Component

@@ -103,6 +103,18 @@ namespace Tests
         }
 
         [Fact]
+        public void LootBoxCoinRangeAndOpeningWithoutABox()
+        {
+            Loot[0] = new LootItem { itemName = "COIN_20,80", lootPriority = 1 };
+            Boot();
+            LootBoxOpenResult none = Info.OpenLootBox();
+            Assert.Equal("", none.reward);
+            Assert.Equal(0, Info.GetRequiredInfoItemInt("TotalCoins"));
+            Info.AddLootBoxToPlayerInventory("Standard_LB");
+            Assert.InRange(Info.OpenLootBox().coinDelta, 20, 79);
+        }
+
+        [Fact]
         public void AllCarsCommandRollsOnlyLootableCars()
         {
             Cars[0].m_isLootable = false;
@@ -130,13 +142,7 @@ namespace Tests
         public void WeaponsUnlockByDropTableOrSpecialLevel()
         {
             Boot();
-            PrefabMap map = new GameObject("LevelMap").AddComponent<PrefabMap>();
-            AmmoPickupComp pickup = Add<AmmoPickupComp>("LobPickup");
-            Set(pickup, "m_category", "lobWeapon");
-            WeaponPickupSpawner spawner = new GameObject("Spawner").AddComponent<WeaponPickupSpawner>();
-            spawner.transform.SetParent(map.transform);
-            Set(spawner, "DropRateItems", new[] { new WeaponPickupSpawner.DropRateInfo { PickupPrefab = pickup.gameObject, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0), new Keyframe(2.5f, 0), new Keyframe(3, 1)) } });
-            Hub.PrefabMap = map;
+            LevelMap();
 
             Assert.Equal(3, Info.GetWeaponUnlockLevel("lobWeapon"));
             Assert.False(Info.GetWeaponUnlocked("lobWeapon", 2));
@@ -174,11 +180,14 @@ namespace Tests
             boss.AddComponent<BossDesignator>();
             Destroyed(boss);
             Destroyed(Destroyable("AiCar", 0, 0));
+            Info.SetInfoItem("CoinDoubler", "1");
+            EchoSignalManager.Instance.EmitSignal<int>("kPlayerCollectedCoin", 5);
             StatsManager.SessionStats run = Hub.StatsManager.CurrentSessionStats;
             Assert.Equal(12 + 300 + 50, run.Score);
             Assert.Equal(10, run.Experience);
             Assert.Equal(1, run.BossKilled);
             Assert.Equal(1, run.AIKilled);
+            Assert.Equal(10, run.Coins);
             EngineHost.RunFor(0.1f);
             Assert.True(scoreBeats >= 2);
 

@@ -106,6 +106,35 @@ namespace Tests
         }
 
         [Fact]
+        public void PoolRecreatesDestroyedMembersAndRepoolsOrRefillsEverything()
+        {
+            GameObject holder = PrefabHolder();
+            GameObject prefab = Poolable(holder, "Spark", 2, PoolExpandType.NONE);
+            TALDEVANPoolableManager mgr = Manager(prefab);
+            UnityEngine.Object.Destroy(mgr.transform.GetChild(0).gameObject);
+            EngineHost.Frame();
+            GameObject a = mgr.Get(prefab), b = mgr.Get(prefab);
+            Assert.True(a != null && a.activeSelf);
+            Assert.NotSame(a, b);
+
+            mgr.RepoolAllLiveObjectsOfType(prefab);
+            Assert.False(a.activeSelf || b.activeSelf);
+            Assert.Equal(2, mgr.ObjectPool[prefab].Count);
+            mgr.FlushAndInitPool();
+            EngineHost.Frame();
+            Assert.True(a == null && b == null);
+            Assert.Equal(2, mgr.ObjectPool[prefab].Count);
+
+            GameObject other = Poolable(holder, "Smoke", 3, PoolExpandType.NONE);
+            GameObject plain = new GameObject("Plain");
+            plain.transform.SetParent(holder.transform);
+            mgr.AddPoolablePrefab(other);
+            mgr.AddPoolablePrefab(plain);
+            Assert.Equal(3, mgr.ObjectPool[other].Count);
+            Assert.False(mgr.IsPrefabPooled(plain));
+        }
+
+        [Fact]
         public void PrefabFactorySpawnsFromTheMapAndDestroys()
         {
             GameObject meter = new GameObject("Meter");

@@ -145,13 +145,14 @@ namespace Tests
             return go;
         }
 
-        /// <summary>A gun on the object: a BurstFireManager with one shot from a launcher child.</summary>
-        protected static BurstFireManager Gun(GameObject owner)
+        /// <summary>A gun: a launcher child of the object and a BurstFireManager on it (or on the object) with one shot, held
+        /// long enough for the tests to count the queued bursts.</summary>
+        protected static BurstFireManager Gun(GameObject owner, bool onMount = true)
         {
             WeaponLauncher launcher = Child(owner, "Mount").AddComponent<WeaponLauncher>();
             Set(launcher, "m_fireLoc", launcher.transform);
-            BurstFireManager gun = owner.AddComponent<BurstFireManager>();
-            gun.m_managedShots.Add(new ManagedShot { m_launcher = launcher, m_projectileType = "bullet01" });
+            BurstFireManager gun = (onMount ? launcher.gameObject : owner).AddComponent<BurstFireManager>();
+            gun.m_managedShots.Add(new ManagedShot { m_launcher = launcher, m_projectileType = "bullet01", m_delay = 1000f });
             return gun;
         }
 
@@ -160,7 +161,7 @@ namespace Tests
             GameObject car = Body(name, "AiCar", 50f, typeof(CarScript));
             car.AddComponent<AiNavBrain>();
             car.AddComponent<AiChaseBehavior>();
-            Gun(car);
+            Gun(car, false);
             return car;
         }
 
@@ -385,6 +386,410 @@ namespace Tests
             Assert.Contains("HealthPickup(Clone)", cleaned);
             Assert.Contains("City(Clone)", cleaned);
             Assert.True(Road.Blocks[0].transform.position.z > 0f);
+        }
+
+        // ---- J6-J11: AI cars -----------------------------------------------------------------------------------------
+
+        [Fact]
+        public void AiWavesSpawnFromBehindAndTheNextComesWhenTheyDie()
+        {
+            Level();
+            Drive(8f, () => Ai.NumAiWavesSpawned == 1 && Get<int>(Ai, "m_numSmartAiSpawned") == Get<int>(Ai, "m_numSmartAiToSpawn"));
+            Assert.Equal(1, Ai.NumAiWavesSpawned);
+            Assert.InRange(Ai.AiCars.Count, 2, 3);
+            Assert.All(Ai.AiCars, car =>
+            {
+                Assert.Equal(AiType.Chaser, car.GetComponent<AiNavBrain>().AiCarType);
+                Assert.Same(Ai.transform, car.transform.parent);
+                Assert.Same(Player.gameObject, car.GetComponent<CarScript>().Target);
+            });
+
+            foreach (GameObject car in Ai.AiCars.ToList())
+                Object.Destroy(car);
+            EngineHost.Frame();
+            Assert.Empty(Ai.AiCars);
+            Drive(3f, () => Ai.NumAiWavesSpawned == 2);
+            Assert.Equal(2, Ai.NumAiWavesSpawned);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void PlayerTargetsTheNearestAiCarInItsCone()
+        {
+            Level();
+            Drive(8f, () => Ai.AiCars.Count == 2);
+            GameObject near = Ai.AiCars[0], far = Ai.AiCars[1];
+            foreach (GameObject car in Ai.AiCars)
+                car.GetComponent<CarScript>().Speed = Player.Speed;
+            float z = Player.transform.position.z;
+            near.transform.position = new Vector3(near.transform.position.x, 0f, z + 30f);
+            far.transform.position = new Vector3(far.transform.position.x, 0f, z + 60f);
+            EngineHost.Frame();
+            Assert.Same(near, Player.Target);
+
+            near.transform.position = new Vector3(near.transform.position.x, 0f, Player.transform.position.z - 20f);
+            EngineHost.Frame();
+            Assert.Same(far, Player.Target);
+
+            far.transform.position = new Vector3(far.transform.position.x, 0f, Player.transform.position.z - 30f);
+            EngineHost.Frame();
+            Assert.Null(Player.Target);
+        }
+
+        GameObject SpawnAi(float lane, float aheadOfPlayer)
+        {
+            Vector3 at = new Vector3(MathHelper.calcuateXFromLane((int)lane), 0f, Player.transform.position.z + aheadOfPlayer);
+            return Object.Instantiate(LevelMap.GetPrefab("AI Chasers", "Chaser"), at, Quaternion.identity);
+        }
+
+        [Fact]
+        public void ChaseCarWakesUpNearThePlayerAndSideWipersMatchItsSpeed()
+        {
+            Level(false);
+            GameObject waiting = SpawnAi(1, 20f);
+            waiting.GetComponent<CarScript>().Speed = 30f;
+            waiting.GetComponent<AiChaseBehavior>().AiMode = AiChaseBehavior.SmartAiMode.saiSpawnedAndWaiting;
+            GameObject wiper = SpawnAi(3, -5f);
+            wiper.GetComponent<AiChaseBehavior>().AiMode = AiChaseBehavior.SmartAiMode.saiSideWipe;
+            EngineHost.Frame();
+            Assert.InRange(waiting.GetComponent<CarScript>().Speed, 71f, 73f);
+            Assert.True(waiting.GetComponent<BurstFireManager>().enabled);
+            Assert.False(wiper.GetComponent<BurstFireManager>().enabled);
+
+            wiper.transform.position += new Vector3(0f, 0f, 10f);
+            EngineHost.Frame();
+            Assert.Equal(75.75f, wiper.GetComponent<CarScript>().Speed, 3);
+        }
+
+        [Fact]
+        public void AiCarSteersAroundTrafficInItsLane()
+        {
+            Level(false);
+            Assert.True(Player.GetComponent<AiNavBrain>().enabled);
+            Traffic.SpawnFodder = false;
+            foreach (CarScript car in Traffic.FodderCars)
+                Object.Destroy(car.gameObject);
+            Traffic.FodderCars.Clear();
+            Player.Speed = 0f;
+            Player.transform.position = new Vector3(6.096f, 0f, 0f);
+            GameObject ai = SpawnAi(1, 10f);
+            GameObject blocker = Object.Instantiate(LevelMap.GetPrefab("Fodder Cars", "Sedan"), ai.transform.position + new Vector3(0f, 0f, 20f), Quaternion.identity);
+            Traffic.FodderCars.Add(blocker.GetComponent<CarScript>());
+            Drive(1.5f);
+            AiNavBrain nav = ai.GetComponent<AiNavBrain>();
+            Assert.NotEqual(1, nav.TargetLane);
+            Assert.NotEqual(1, nav.CurrentLane);
+            Assert.Equal(MathHelper.calcuateXFromLane(nav.TargetLane), ai.transform.position.x, 2);
+        }
+
+        [Fact]
+        public void LightningStunsAnAiCarThenGivesItsGunsBackOrBlowsItUp()
+        {
+            Set(HubPrefab, "m_stunShockwavePrefab", Add<Transform>("StunShockwave").gameObject);
+            Level(false);
+            GameObject zap = Add<Transform>("Zap").gameObject;
+            GameObject car = SpawnAi(1, 40f);
+            Object.Destroy(car.GetComponent<AiChaseBehavior>());
+            EngineHost.Frame();
+            BurstFireManager gun = car.GetComponent<BurstFireManager>();
+            AiNavBrain nav = car.GetComponent<AiNavBrain>();
+            nav.HitByLightning(zap, zap, 1f, false);
+            Assert.False(gun.enabled);
+            Assert.Equal(2, car.GetComponentsInChildren<Transform>().Count(t => t.name == "Zap(Clone)"));
+            nav.LightningDone();
+            Drive(1.1f);
+            Assert.True(gun.enabled);
+            Assert.True(car);
+            Assert.Empty(car.GetComponentsInChildren<Transform>().Where(t => t.name == "Zap(Clone)"));
+
+            nav.HitByLightning(null, null, 0.5f, true);
+            Drive(0.6f);
+            Assert.False(car);
+            Assert.NotNull(GameObject.Find("StunShockwave(Clone)"));
+        }
+
+        [Fact]
+        public void FormationCarsTakeOverFromTheNavBrainAndTheGroupEndsWithThem()
+        {
+            Level(false);
+            Traffic.SpawnFodder = false;
+            AiFormationGroup prefab = Add<AiFormationGroup>("Squad");
+            prefab.m_introTime = 0.5f;
+            prefab.m_carFormations.Add(new AiFormationGroup.FormationCarDesc { m_carPrefab = LevelMap.GetPrefab("AI Chasers", "Chaser"),
+                m_info = { new AiFormationGroup.FormationBlock { lane = 1, sepDistance = 20f, time = 3f } } });
+            AiFormationGroup group = Object.Instantiate(prefab);
+            group.SpawnGroup();
+            GameObject car = group.transform.GetChild(0).gameObject;
+            Assert.Equal(-6.096f, car.transform.position.x, 3);
+            Assert.Equal(Player.transform.position.z - 6.096f, car.transform.position.z, 3);
+            Drive(2f);
+            Assert.False(car.GetComponent<AiNavBrain>().enabled);
+            Assert.False(car.GetComponent<AiChaseBehavior>().enabled);
+            Assert.Equal(-3.048f, car.transform.position.x, 2);
+
+            Object.Destroy(car);
+            EngineHost.Frames(2);
+            Assert.False(group);
+        }
+
+        // ---- J12-J18: bosses and the helicopter ------------------------------------------------------------------
+
+        Dictionary<string, int> Emits(params string[] signals)
+        {
+            Dictionary<string, int> counts = signals.ToDictionary(n => n, n => 0);
+            foreach (string name in signals)
+                EchoSignalManager.Instance.SubscribeToSignal(name, () => counts[name]++);
+            return counts;
+        }
+
+        GameObject CreamPrefab()
+        {
+            GameObject boss = Body("BossCream", "AiCar", 1000f, typeof(Animator));
+            Set(boss.GetComponent<HealthComp>(), "m_onHealthChangeSignal", "BossHealthChange");
+            boss.AddComponent<CarScript>();
+            boss.AddComponent<Propulsion>();
+            boss.AddComponent<BossCreamAiNavBrain>();
+            BossCreamAiBrain brain = boss.AddComponent<BossCreamAiBrain>();
+            foreach (string gun in new[] { "m_rocketFireManager01", "m_rocketFireManager02", "m_rocketFireManager03", "m_leftFireManager", "m_rightFireManager" })
+                Set(brain, gun, Gun(boss));
+            Set(brain, "m_shield", Child(boss, "Shield"));
+            Set(brain, "m_tankBody", Child(boss, "TankBody"));
+            Set(brain, "m_coneStartLoc", Child(boss, "ConeStart"));
+            GameObject coneRoot = Child(boss, "ConePatterns");
+            GameObject pattern = Child(coneRoot, "Row");
+            pattern.AddComponent<BossConePattern>();
+            for (int lane = 1; lane <= 3; lane++)
+            {
+                GameObject loc = Child(pattern, "Cone" + lane);
+                loc.transform.localPosition = new Vector3(MathHelper.calcuateXFromLane(lane), 0f, -20f);
+                Set(loc.AddComponent<BossConeLocator>(), "m_delay", 0.2f * lane);
+            }
+            System.Collections.IList states = Get<System.Collections.IList>(brain, "m_damageStateCfg");
+            foreach (float endsAt in new[] { 0.5f, 0f })
+            {
+                object state = System.Activator.CreateInstance(typeof(BossCreamAiBrain).GetNestedType("DamageStateConfig", System.Reflection.BindingFlags.NonPublic));
+                Set(state, "m_coneLocRoot", coneRoot);
+                Set(state, "m_endsAt", endsAt);
+                Set(state, "m_dropConeInterval", new Vector2(0.5f, 0.5f));
+                states.Add(state);
+            }
+            GameObject cone = Add<SphereCollider>("Cone").gameObject;
+            cone.GetComponent<SphereCollider>().isTrigger = true;
+            cone.AddComponent<SKSplineAnimator>().Velocity = 40f;
+            cone.AddComponent<StaticProjectile>();
+            cone.AddComponent<SKLobGenerator>().LobPaths.Add(new SKLobPath());
+            Set(brain, "m_conePrefab", cone);
+            return boss;
+        }
+
+        [Fact]
+        public void CreamBossRunsItsPhasesDropsConesAndDies()
+        {
+            Level(false);
+            Dictionary<string, int> seen = Emits("kLowerHazards", "kDisplayBossDefeatedTitle", "kScreenWipe");
+            List<bool> healthBar = new List<bool>();
+            EchoSignalManager.Instance.SubscribeToSignal<bool>("kEnableBossHealthBar", healthBar.Add);
+            GameObject boss = Object.Instantiate(CreamPrefab(), new Vector3(0f, 0f, Player.transform.position.z + 40f), Quaternion.identity);
+            BossCreamAiBrain brain = boss.GetComponent<BossCreamAiBrain>();
+            Animator anim = boss.GetComponent<Animator>();
+            BurstFireManager left = Get<BurstFireManager>(brain, "m_leftFireManager");
+            EngineHost.Frame();
+            Assert.False(left.AutoFire);
+            Assert.Same(boss, Player.Target);
+            Assert.Equal(new List<bool> { true }, healthBar);
+            Assert.Equal(1, seen["kLowerHazards"]);
+            Assert.False(Get<GameObject>(brain, "m_shield").activeSelf);
+
+            brain.IsWave = true;
+            brain.BossLandComplete();
+            EngineHost.Frame();
+            Assert.Equal(1f, anim.GetFloat("TopSpinSpeed"));
+            brain.OnFaceBackwardComplete();
+            Assert.True(left.AutoFire);
+            Assert.False(boss.GetComponent<HealthComp>().GodMode);
+
+            // face forward again: shield up, then the cones drop from the centre lane after the drop interval
+            Set(brain, "m_holdTurnTimer", 0.01f);
+            Drive(0.1f);
+            brain.OnFaceForwardComplete();
+            Assert.True(boss.GetComponent<HealthComp>().GodMode);
+            Assert.True(Get<GameObject>(brain, "m_shield").activeSelf);
+            Drive(3f, () => anim.GetBool("BackDoorOpen"));
+            Assert.True(anim.GetBool("BackDoorOpen"));
+            Assert.Equal(2, boss.GetComponent<BossCreamAiNavBrain>().CurrentLane);
+            brain.OnRearDoorsOpen();
+            Assert.Equal(3, Object.FindObjectsOfType<StaticProjectile>().Length);
+            Drive(3f, () => anim.GetBool("BackDoorClose"));
+            Assert.True(anim.GetBool("BackDoorClose"));
+            Assert.False(boss.GetComponent<BossCreamAiNavBrain>().ForceToCenter);
+
+            EchoSignalManager.Instance.EmitSignal<float>("BossHealthChange", 0.4f);
+            Assert.True(anim.GetBool("RumbleHeavy"));
+            boss.GetComponent<HealthComp>().GodMode = false;
+            boss.GetComponent<HealthComp>().AddDelta(-1000f, Vector3.zero, Player.gameObject, "x");
+            Assert.Equal(1, seen["kDisplayBossDefeatedTitle"]);
+            Drive(0.1f);
+            Assert.False(boss);
+            Assert.Equal(1, seen["kScreenWipe"]);
+            Assert.Equal(false, healthBar.Last());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void IntroCarFiresOnCommandAndBlowsUpOnceOnTheBoss()
+        {
+            Level(false);
+            GameObject car = Body("IntroCar", "AiCar", 10f, typeof(BossCreamIntroAiCarBrain));
+            Set(car.GetComponent<BossCreamIntroAiCarBrain>(), "m_leftFireManager", Gun(car));
+            car = Object.Instantiate(car, new Vector3(0f, 0f, Player.transform.position.z + 50f), Quaternion.identity);
+            EngineHost.Frame();
+            car.SendMessage("ShootLeft", new SKCmd());
+            Assert.Single(Get<System.Collections.IList>(car.GetComponentInChildren<BurstFireManager>(), "m_pendingShots"));
+
+            int kills = 0;
+            EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (go, score, ram, type) => kills++);
+            car.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+            Assert.Equal(0f, car.GetComponent<HealthComp>().Health);
+            Assert.Equal(1, kills);
+            car.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+            Assert.Equal(1, kills);
+        }
+
+        [Fact]
+        public void GhostBossSwingsOntoItsSplineAndBackFacingBackward()
+        {
+            Level(false);
+            GameObject prefab = AiCar("BossGhost");
+            prefab.AddComponent<Animator>();
+            prefab.AddComponent<Propulsion>();
+            prefab.AddComponent<SKSplineAnimator>();
+            prefab.AddComponent<SKDemoCarController>();
+            prefab.AddComponent<CarVisualDynScript>();
+            BossGhostBrain brain = prefab.AddComponent<BossGhostBrain>();
+            foreach (string gun in new[] { "m_mineFireManager", "m_missileFireManager", "m_turretFireManager" })
+                Set(brain, gun, Gun(prefab));
+            Set(brain, "m_body", Child(prefab, "Body"));
+            Set(brain, "m_undercarriage", Child(prefab, "Undercarriage"));
+            Set(brain, "m_turnInInterval", 0.1f);
+            Set(brain, "m_splineTargetLane", 3);
+            GameObject spline = Add<SKSpline>("SwingIn").gameObject;
+            Child(spline, "A").AddComponent<SKNode>();
+            Child(spline, "B").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 0f, 50f);
+            Set(brain, "m_splinePrefab", spline);
+            Set(brain, "m_splinePrefabOut", spline);
+
+            GameObject boss = Object.Instantiate(prefab, new Vector3(MathHelper.calcuateXFromLane(3), 0f, Player.transform.position.z + 50f), Quaternion.identity);
+            boss.GetComponent<AiNavBrain>().AiCarType = AiType.BossGhost;
+            Drive(0.2f);
+            Assert.Equal(3, boss.GetComponent<AiNavBrain>().ForceToLane);
+            Drive(0.6f);
+            Assert.True(boss.GetComponent<SKSplineAnimator>().enabled);
+            Assert.True(boss.GetComponent<SKDemoCarController>().enabled);
+            Assert.False(boss.GetComponent<AiNavBrain>().enabled);
+            Assert.False(boss.GetComponent<CarScript>().enabled);
+
+            boss.SendMessage("DeactivateSplineInController", new SKCmd());
+            Assert.Equal(2, boss.GetComponent<AiNavBrain>().ForceToLane);
+            Assert.True(boss.GetComponent<Animator>().GetBool("StartTurretFire"));
+            Assert.True(Get<FireManager>(boss.GetComponent<BossGhostBrain>(), "m_turretFireManager").enabled);
+            Assert.True(boss.GetComponent<AiNavBrain>().enabled);
+        }
+
+        [Fact]
+        public void JetBossFiresPlasmaAtTheCentreLaneAndStaggeredMissileVolleys()
+        {
+            Level(false);
+            Player.Speed = 0f;
+            Player.GetComponent<AiNavBrain>().enabled = false;
+            Player.transform.position = Vector3.zero;
+            GameObject prefab = Add<BossJetBrain>("BossJet").gameObject;
+            BurstFireManager plasma = Gun(prefab);
+            BurstFireManager[] missiles = { Gun(prefab), Gun(prefab), Gun(prefab), Gun(prefab) };
+            Set(prefab.GetComponent<BossJetBrain>(), "m_plasmaManager", plasma);
+            Set(prefab.GetComponent<BossJetBrain>(), "m_missileManagers", missiles);
+            GameObject boss = Object.Instantiate(prefab);
+            BurstFireManager[] guns = boss.GetComponentsInChildren<BurstFireManager>();
+            int Pending(BurstFireManager gun) => Get<System.Collections.IList>(gun, "m_pendingShots").Count;
+            Drive(10.1f, () => guns.Skip(1).Any(g => Pending(g) > 0));
+            Assert.True(Time.time >= 10f);
+            Assert.Equal(3, guns.Skip(1).Count(g => Pending(g) > 0));
+            Assert.Equal(0, Pending(guns[0]));
+            float volley = Time.time;
+            Drive(2.1f, () => guns.Skip(1).Count(g => Pending(g) > 0) == 4);
+            Assert.Equal(volley + 2f, Time.time, 0.05f);
+            Assert.InRange(Pending(guns[0]), 1, 2);
+        }
+
+        [Fact]
+        public void BossSpawnerKeepsOneBossOnTheRoadAhead()
+        {
+            Level(false);
+            GameObject boss = Add<CarScript>("Cream").gameObject;
+            boss.AddComponent<BossScript>();
+            Map("Bosses", "Cream", boss);
+            BossSpawner prefab = Add<BossSpawner>("BossRush");
+            Set(prefab, "m_bossName", "Cream");
+            BossSpawner spawner = Object.Instantiate(prefab);
+            Drive(1.9f);
+            Assert.Equal(0, spawner.transform.childCount);
+            Drive(0.2f, () => spawner.transform.childCount == 1);
+            GameObject first = spawner.transform.GetChild(0).gameObject;
+            Assert.Contains(new[] { 0, 1, 2, 3 }, lane => Mathf.Abs(MathHelper.calcuateXFromLane(lane) - first.transform.position.x) < 0.001f);
+            Assert.Equal(Player.transform.position.z + 35f, first.transform.position.z, 1.5f);
+            Assert.Equal(50f, first.GetComponent<CarScript>().Speed);
+            Assert.Same(first, Hub.Target);
+            Assert.Same(first, Player.Target);
+
+            Object.Destroy(first);
+            EngineHost.Frame();
+            Assert.Null(Hub.Target);
+            Drive(2.1f);
+            Assert.Equal(1, spawner.transform.childCount);
+            Assert.Same(spawner.transform.GetChild(0).gameObject, Hub.Target);
+        }
+
+        [Fact]
+        public void HelicopterShootsByLaneAndAtTrafficThenLeavesTheWave()
+        {
+            Level();
+            Ai.m_SpawnOverride = AiType.Copter;
+            GameObject heli = Body("EnemyHeli", "AiCar", 60f, typeof(SKSplineAnimator));
+            EnemyHeliBrain brain = heli.AddComponent<EnemyHeliBrain>();
+            foreach (string gun in new[] { "m_leftFireManager", "m_centerFireManager", "m_rightFireManager", "m_leftFodderFireManager", "m_rightFodderFireManager" })
+                Set(brain, gun, Gun(heli));
+            Map("AI Helicopters", "EnemyHeli", heli);
+            GameObject spline = Add<SKSpline>("FlyBy").gameObject;
+            spline.AddComponent<SplineMover>();
+            Child(spline, "A").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 8f, -20f);
+            Child(spline, "B").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 8f, 200f);
+            Map("Enemy Heli Splines", "FlyBy", spline);
+            Dictionary<string, int> seen = Emits("kLowerHazards");
+            Drive(4f, () => Ai.AiCars.Count == 1);
+            heli = Assert.Single(Ai.AiCars);
+            EngineHost.Frame();
+            Assert.Equal(2, seen["kLowerHazards"]);
+            BurstFireManager[] guns = heli.GetComponentsInChildren<BurstFireManager>();
+            System.Func<BurstFireManager, int> pending = g => Get<System.Collections.IList>(g, "m_pendingShots").Count;
+
+            Player.transform.position = new Vector3(0f, 0f, Player.transform.position.z);
+            int[] before = guns.Select(pending).ToArray();
+            heli.SendMessage("Shoot", new SKCmd());
+            Assert.Equal(new[] { 0, 1, 0, 0, 0 }, guns.Select((g, i) => pending(g) - before[i]));
+
+            GameObject traffic = Traffic.FodderCars.Where(c => c.transform.position.z > heli.transform.position.z && c.transform.position.x < heli.transform.position.x)
+                .OrderBy(c => Vector3.Distance(c.transform.position, heli.transform.position)).First().gameObject;
+            heli.SendMessage("ShootFodderLeft", new SKCmd());
+            Assert.Equal(before[3] + 1, pending(guns[3]));
+            Assert.Same(traffic, Get<GameObject>(guns[3], "m_target"));
+            Set(heli.GetComponent<EnemyHeliBrain>(), "m_leftFireManager", null);
+            heli.SendMessage("ShootFodderLeft", new SKCmd());
+            Assert.Equal(before[3] + 2, pending(guns[3]));
+
+            heli.GetComponent<HealthComp>().AddDelta(-60f, Vector3.zero, Player.gameObject, "x");
+            Drive(0.1f);
+            Assert.False(heli);
+            Assert.Equal(2, Ai.NumAiWavesSpawned);
+            Assert.Equal(AiType.Chaser, Ai.CurrentSpawnType);
         }
     }
 }

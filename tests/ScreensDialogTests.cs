@@ -30,9 +30,6 @@ namespace Tests
 
         // ---- weapons: the stats, the inventory and the level map whose pickup spawner unlocks them
 
-        StatsManager m_stats;
-        InventoryManager m_inventory;
-
         /// <summary>A weapon unlocked from level 0, with these upgrade costs (level 0 first).</summary>
         SpecialWeaponManifest Weapon(string id, GameObject icon3D, params int[] costs)
         {
@@ -47,8 +44,8 @@ namespace Tests
 
         void Weapons(params WeaponManifest[] weapons)
         {
-            m_stats = Manager<StatsManager>("m_statsManager");
-            m_inventory = Manager<InventoryManager>("m_inventoryManager", m => Set(m, "m_weapons", weapons.ToList()));
+            Manager<StatsManager>("m_statsManager");
+            Manager<InventoryManager>("m_inventoryManager", m => Set(m, "m_weapons", weapons.ToList()));
             PrefabMap map = Manager<PrefabMap>("m_prefabMap", m => m.Categories = new List<Category>());
             WeaponPickupSpawner spawner = Add<WeaponPickupSpawner>("WeaponPickups", map.transform);
             spawner.DropRateItems = new WeaponPickupSpawner.DropRateInfo[0];
@@ -181,6 +178,9 @@ namespace Tests
         {
             InGameHudInputHandler hud = Dialog<InGameHudInputHandler>("GameHud");
             Set(hud, "PauseButton", SignalButton("Pause", hud.transform, "GameHud_PauseButton").GetComponent<Button>());
+            HudFlyUpText flyUp = Add<HudFlyUpText>("FlyUpText", Holder.transform);
+            flyUp.m_text = flyUp.gameObject.AddComponent<Text>();
+            Set(hud, "FlyUpTextPrefab", flyUp);
             return Show<InGameHudInputHandler>("GameHud");
         }
 
@@ -275,7 +275,7 @@ namespace Tests
             Transform cells = Get<Transform>(d, "CellHolder");
             Assert.Equal(3, cells.childCount);
             Assert.Equal("New mission in", Get<Text>(d, "MissionUnlockTimeLabel").text.Substring(0, 14));
-            Assert.Contains(AndroidJavaObject.Calls, c => c.Method == "ShowMsg" && (string)c.Args[0] == "mission");
+            Assert.Contains(AndroidJavaObject.Calls, c => c.Method == "ShowMsg" && "mission".Equals(c.Args[0]));
             EngineHost.RunFor(6f);
 
             Assert.Equal("", Info.GetInventoryValueForKey("MissionsCategory", "ActiveMission_0"));
@@ -410,7 +410,7 @@ namespace Tests
         public void TheProfileCardShowsTheRecordsAndHidesCredits()
         {
             StatsManager stats = Manager<StatsManager>("m_statsManager");
-            Sleeping<EchoSocialManager>("SocialManager");
+            EchoSocialManager social = Sleeping<EchoSocialManager>("SocialManager");
             EngineHost.Frame();
             stats.SetIntItem("kExpLevel", 3);
             stats.SetIntItem("kHighScore", 12345);
@@ -422,7 +422,7 @@ namespace Tests
 
             card = Show<ProfileDialogController>("ProfileDialog");
 
-            Assert.Equal(new[] { "Me", "3", "1,234.50", "12,345" }, card.GetComponentsInChildren<Text>().Select(t => t.text));
+            Assert.Equal(new[] { social.GetLocalUserName(), "3", "1,234.50", "12,345" }, card.GetComponentsInChildren<Text>().Select(t => t.text));
             Assert.False(card.transform.Find("Button").gameObject.activeSelf);
         }
 
@@ -452,7 +452,7 @@ namespace Tests
             d.gameObject.AddComponent<ResultsLightning>();
             Transform t = d.transform;
             d.m_messageFsm = Add<PlayMakerFSM>("Messages", t);
-            d.m_lookPrizeFxParent = Ui.transform;
+            d.m_lookPrizeFxParent = Node("PrizeFx", t).transform;
             d.m_bar = Add<Slider>("Bar", t);
             d.m_levelUpText = Node("LevelUp", t);
             d.m_okButton = Node("OK", t);
@@ -485,7 +485,7 @@ namespace Tests
             Assert.Equal(500, fsm.FsmVariables.GetFsmInt("xpTotal").Value);
             Assert.True(fsm.FsmVariables.GetFsmBool("rollover").Value);
             Assert.Equal("BeginResults", fsm.ReceivedEvents.Last());
-            Assert.Contains(AndroidJavaObject.Calls, c => (string)c.Args[0] == "2222");
+            Assert.Contains(AndroidJavaObject.Calls, c => c.Method == "ShowMsg" && "2222".Equals(c.Args[0]));
 
             d.UpdateTotalScore();
             d.SetExperience();
@@ -624,15 +624,15 @@ namespace Tests
         // ---- J32, J34 HUD bits
 
         [Fact]
-        public void AFlyUpScoreIsColouredByItsSizeAndCountsWhenItFades()
+        public void PointsForADestroyedObjectFlyUpFromItColouredBySizeAndCountWhenFaded()
         {
-            _ = Ui;
-            HudFlyUpText fly = Add<HudFlyUpText>("FlyUp", Ui.transform);
-            fly.m_text = fly.gameObject.AddComponent<Text>();
+            InGameHudInputHandler hud = InGameHud();
             List<int> scores = new List<int>();
             EchoSignalManager.Instance.SubscribeToSignal<int>("kUpdateScoreNow", scores.Add);
 
-            fly.FlyUpText(30);
+            EchoSignalManager.Instance.EmitSignal<int, GameObject>("kDestructionScoreChanged", 30, new GameObject("Wreck"));
+            HudFlyUpText fly = hud.GetComponentInChildren<HudFlyUpText>();
+            Assert.Equal("30", fly.m_text.text);
             Assert.Equal(Color.yellow, fly.m_text.color);
             EngineHost.RunFor(0.4f);
             Assert.Empty(scores);
@@ -640,13 +640,13 @@ namespace Tests
             Assert.Equal(new[] { 30 }, scores);
             Assert.True(fly == null);
 
-            HudFlyUpText text = Add<HudFlyUpText>("FlyUp", Ui.transform);
-            text.m_text = text.gameObject.AddComponent<Text>();
+            HudFlyUpText text = Object.Instantiate(Get<HudFlyUpText>(hud, "FlyUpTextPrefab"));
             text.FlyUpText("Combo!");
             Assert.Equal(Color.white, text.m_text.color);
             EngineHost.RunFor(0.7f);
             Assert.True(text == null);
             Assert.Single(scores);
+            AssertNoExceptions();
         }
 
         [Fact]

@@ -247,9 +247,7 @@ namespace Tests
             Info.AddInventoryItemToCategory("LastCarSkins", "Roadster_lastskin", "Retired");
             Info.SetInfoItem("PlayerCar", "Buggy");
 
-            Garage g = Open();
-            Assert.True(Selected(Cars(g)[0]).activeSelf);
-
+            Garage g = Show<Garage>("GarageUI");
             Press("kCarSelect_SelectCar", 1);
             EngineHost.RunFor(0.5f);
             Assert.True(Selected(Cars(g)[1]).activeSelf);

@@ -11,7 +11,7 @@ namespace Echo
 	{
 		protected bool complete;
 
-		public bool IsComplete { get { return complete; } }
+		internal bool IsComplete { get { return complete; } }
 
 		public abstract string GetProgressString();
 

@@ -1,7 +1,7 @@
 // Stand-in for Spline Kit Pro's spline animator (the kit is not available here): while Run is on it moves its object
 // along the spline at Velocity (world units a second, changed by Acceleration), facing along the spline; passing a
-// node queues the node's commands, each sent after its delay; reaching the end stops it and emits
-// "kSplineAnimComplete" on SKSplineSignalManager.
+// node queues the node's commands, each sent after its delay; reaching the end holds it there (Run stays on, so a new
+// spline or tVal 0 starts it again) and emits "kSplineAnimComplete" on SKSplineSignalManager.
 using System.Collections.Generic;
 using SKSignals;
 using UnityEngine;
@@ -114,9 +114,8 @@ namespace SplineKitPro
                     else Send(cmd);
                 }
             }
-            if (m_t >= 1f)
+            if (m_t >= 1f && from < 1f)
             {
-                Run = false;
                 SKSplineSignalManager.Instance.EmitSignal<SKSplineAnimator>("kSplineAnimComplete", this);
             }
         }

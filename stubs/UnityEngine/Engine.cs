@@ -77,6 +77,7 @@ namespace UnityEngine
                 if (go.transform.parent == null) go.DestroyNow();
             s_pendingStart.Clear();
             s_pendingDestroy.Clear();
+            s_endOfFrame = null;
             s_fixedAccumulator = 0f;
             Exceptions.Clear();
             Time.Reset();

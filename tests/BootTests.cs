@@ -1,0 +1,340 @@
+using System.Collections.Generic;
+using System.Linq;
+using Echo;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The hub's boot and restart, the state machine, signals, input, prefab maps and the level registrars.</summary>
+    public class BootTests : CoreTest
+    {
+        readonly List<string> m_flow = new List<string>();
+
+        void Record(params string[] signals)
+        {
+            foreach (string s in signals)
+                EchoSignalManager.Instance.SubscribeToSignal(s, () => m_flow.Add(s));
+            EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state => m_flow.Add("Enter " + state));
+        }
+
+        static void Trigger(string trigger)
+        {
+            EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", trigger);
+        }
+
+        [Fact]
+        public void BootStartsEveryManagerAndEntersTheTitleState()
+        {
+            Boot();
+            Assert.NotNull(Hub);
+            Assert.Equal(25, Hub.transform.childCount);
+            Assert.IsType<InputManagerKeyboard>(Hub.InputManager);
+            Assert.NotNull(Hub.AdManager);
+            Assert.NotNull(Hub.GlobalPrefabFactory);
+            Assert.Equal(new[] { "Initialization Complete" }, Triggers);
+            Assert.Equal("TitleState", EchoStateMachine.s_currentState);
+            Assert.Empty(EngineHost.Exceptions);
+
+            GameObject second = Object.Instantiate(HubPrefab.gameObject);
+            EngineHost.Frame();
+            Assert.True(second == null);
+            Assert.Same(Hub, EchoServiceLocator.singleton);
+        }
+
+        [Fact]
+        public void RestartAndStopRebuildTheLevelServices()
+        {
+            Boot();
+            AiChaserSpawnerScript ai = Hub.AiSpawner;
+            CarCameraMgr camera = Hub.CameraMgr;
+            EchoSignalManager.Instance.EmitSignal("PrepForGameRestart");
+            Assert.NotSame(ai, Hub.AiSpawner);
+            EngineHost.Frame();
+            Assert.True(ai == null);
+            Assert.True(camera == null);
+            RoadBuilder road = Hub.LaneBuilder;
+            EchoSignalManager.Instance.EmitSignal("StopGame");
+            Assert.NotSame(road, Hub.LaneBuilder);
+        }
+
+        [Fact]
+        public void TriggersEnterStatesAndEmitTheFlowSignals()
+        {
+            Boot();
+            UI();
+            Record("StartGame", "PrepForGameRestart", "StopGame", "kPlayerDeathStart");
+            Trigger("Play Game");
+            Trigger("Pause Game");
+            Assert.Equal("PauseState", EchoStateMachine.s_currentState);
+            Trigger("Resume");
+            Trigger("Player Dieing");
+            Trigger("Player Restart");
+            Trigger("Quit");
+            Trigger("No Such Trigger");
+            Trigger("Enter Garage");
+            Assert.Equal(new[]
+            {
+                "Enter InGameState", "StartGame", "Enter PauseState", "Enter InGameState", "Enter PlayerDeathState", "kPlayerDeathStart",
+                "Enter InGameState", "PrepForGameRestart", "StartGame", "Enter TitleState", "StopGame", "Enter GarageState",
+            }, m_flow);
+            Assert.Equal("GarageState", EchoStateMachine.s_currentState);
+        }
+
+        [Fact]
+        public void OrientationChangesSignalOnceAndBulletTimeTicks()
+        {
+            Screen.width = 800;
+            Screen.height = 600;
+            Boot();
+            List<EchoServiceLocator.OrientationEnum> seen = new List<EchoServiceLocator.OrientationEnum>();
+            EchoSignalManager.Instance.SubscribeToSignal<EchoServiceLocator.OrientationEnum>("OrientationChanged", seen.Add);
+            EngineHost.Frame();
+            Screen.width = 600;
+            Screen.height = 800;
+            EngineHost.Frames(2);
+            Assert.Equal(new[] { EchoServiceLocator.OrientationEnum.kPortrait }, seen);
+
+            Record("BulletTimeInComplete");
+            VelvaLia.Util.Impl.TALDEVANBulletTime.ActivateIn(0.5f, 0.5f, 0.01f);
+            EngineHost.Frames(30);
+            Assert.Equal(0.5f, Time.timeScale);
+            Assert.Contains("BulletTimeInComplete", m_flow);
+            VelvaLia.Util.Impl.TALDEVANBulletTime.Deactivate();
+        }
+
+        [Fact]
+        public void LoadLevelSignalLoadsTheSceneAndOneShotPrefabsSpawnActive()
+        {
+            Boot();
+            EchoSignalManager.Instance.EmitSignal<string>("LoadLevel", "Garage");
+            EngineHost.Frame();
+            Assert.Equal("Garage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Same(Hub, EchoServiceLocator.singleton);
+
+            GameObject prefab = Add<BoxCollider>("Fx").gameObject;
+            prefab.SetActive(false);
+            GameObject fx = Hub.InstantiateOneShotPrefab(prefab, Hub.transform, new Vector3(1, 2, 3));
+            Assert.True(fx.activeSelf);
+            Assert.Same(Hub.transform, fx.transform.parent);
+            Assert.Equal(new Vector3(1, 2, 3), fx.transform.localPosition);
+        }
+
+        [Fact]
+        public void KeysBecomeMoveShootAndInputSignals()
+        {
+            Boot();
+            List<string> seen = new List<string>();
+            foreach (string s in new[] { "MoveLeft", "MoveRight", "MoveUp", "MoveDown" })
+                EchoInputSignalManager.Instance.SubscribeToSignal<float>(s, v => seen.Add(s + " " + v));
+            EchoInputSignalManager.Instance.SubscribeToSignal<int>("InputBegan", i => seen.Add("InputBegan " + i));
+            EchoInputSignalManager.Instance.SubscribeToSignal<int>("InputEnded", i => seen.Add("InputEnded " + i));
+            EchoInputSignalManager.Instance.SubscribeToSignal("kShootSwipeUp", () => seen.Add("kShootSwipeUp"));
+            void Press(KeyCode key)
+            {
+                Input.SetKey(key, true);
+                EngineHost.Frame();
+                Input.SetKey(key, false);
+                EngineHost.Frame();
+            }
+
+            Press(KeyCode.LeftArrow);
+            Press(KeyCode.UpArrow);
+            Press(KeyCode.Space);
+            EchoStateMachine.s_currentState = "PauseState";
+            Press(KeyCode.RightArrow);
+            Assert.Equal(new[] { "MoveLeft -0.075", "MoveUp 0.075", "InputBegan 0", "kShootSwipeUp", "InputEnded 0" }, seen);
+        }
+
+        [Fact]
+        public void TouchSwipeUpShootsOnPhones()
+        {
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                Boot();
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.LinuxPlayer;
+            }
+            Assert.IsType<InputManagerIPhone>(Hub.InputManager);
+            List<string> seen = new List<string>();
+            EchoInputSignalManager.Instance.SubscribeToSignal("kShootSwipeUp", () => seen.Add("kShootSwipeUp"));
+            EchoInputSignalManager.Instance.SubscribeToSignal("ShootTap", () => seen.Add("ShootTap"));
+            EchoInputSignalManager.Instance.SubscribeToSignal<int>("InputEnded", i => seen.Add("InputEnded " + i));
+            EchoStateMachine.s_currentState = "InGameState";
+            Screen.dpi = 326;
+            Input.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(100, 100) });
+            EngineHost.Frame();
+            Input.SetTouches(new Touch { phase = TouchPhase.Ended, position = new Vector2(100, 170) });
+            EngineHost.Frame();
+            Input.SetTouches();
+            Assert.Equal(new[] { "kShootSwipeUp", "InputEnded 0" }, seen);
+        }
+
+        [Fact]
+        public void PrefabMapLooksUpByCategoryAndGarageRegistersIt()
+        {
+            Boot();
+            GameObject spectre = Add<BoxCollider>("Spectre").gameObject;
+            GameObject garage = new GameObject("Garage");
+            garage.SetActive(false);
+            PrefabMap map = garage.AddComponent<PrefabMap>();
+            map.Categories = new List<Category> { new Category("Player Cars") { list = { new WeightedPrefab { name = "Spectre", prefab = spectre } } } };
+            garage.AddComponent<GaragePrefabMapRegistrar>();
+            garage.SetActive(true);
+
+            Assert.Same(map, Hub.PrefabMap);
+            Assert.NotNull(Hub.PrefabFactory);
+            Assert.Same(spectre, map.GetPrefab("Player Cars", "Spectre"));
+            Assert.Null(map.GetPrefab("Player Cars", "Bolt"));
+            Assert.Equal(new[] { "Spectre" }, map.GetNamesForCategory("Player Cars"));
+            Assert.Single(map.GetPrefabsWithComponent<BoxCollider>());
+        }
+
+        [Fact]
+        public void FireConfigHandsTheLaunchersToItsFireManagers()
+        {
+            WeaponLauncher launcher = Add<WeaponLauncher>("Front");
+            Set(launcher, "m_launcherId", "front");
+            FireManager fire = Add<FireManager>("Fire");
+            fire.m_managedShots.Add(new ManagedShot { m_launcherId = "front" });
+            GameObject go = new GameObject("Config");
+            go.SetActive(false);
+            FireConfigManager config = go.AddComponent<FireConfigManager>();
+            Set(config, "FireManagerPrefab", fire);
+            Set(config, "CarsWeaponLaunchers", new[] { launcher });
+            go.SetActive(true);
+            Assert.Same(launcher, go.GetComponentInChildren<FireManager>().m_managedShots[0].m_launcher);
+        }
+
+        [Fact]
+        public void LaneMathAndScoreAdjustment()
+        {
+            Assert.Equal(2, MathHelper.calculateLane(0f));
+            Assert.Equal(3.048f, MathHelper.calcuateXFromLane(3), 3);
+            Assert.True(EnumMaskAttribute.ContainsValue(5, 2));
+            Assert.False(EnumMaskAttribute.ContainsValue(5, 1));
+            ScoreData score = Add<ScoreData>("Score");
+            Set(score, "m_onDestoryPoints", 100);
+            score.SetAdjustment = 1.5f;
+            score.SetAdjustment = -1f;
+            Assert.Equal(150, score.OnDestroyPoints);
+        }
+
+        [Fact]
+        public void CameraShakesThroughTheSignalAndFollowsItsTarget()
+        {
+            NoRoadAhead();
+            Boot();
+            string shake = null;
+            EchoSignalManager.Instance.SubscribeToSignal<string>("kShakeCamera", s => shake = s);
+            Hub.PlayerCar = Add<CarScript>("Car");
+            Hub.CameraMgr.StartUp();
+            Hub.CameraMgr.StartShake(0.35f, 0.5f, 0.025f, 0f);
+            Assert.Equal(string.Format("{0},{1},{2}", 0.35f, 0.5f, 0.025f), shake);
+            GameObject target = new GameObject("Target");
+            target.transform.position = new Vector3(3, 0, 100);
+            Hub.CameraMgr.SetTarget(target);
+            EngineHost.Frame();
+            Assert.Equal(88f, Hub.CameraMgr.GetCurrentChaseCamera().transform.position.z);
+            Assert.Equal(0f, Hub.CameraMgr.GetCurrentChaseCamera().transform.position.x);
+        }
+    
+        /// <summary>The level scene: the registrar with an endless and a boss mode, each with its map holding the
+        /// player car (CarScript, Rigidbody, PlayerDyn, PlayerSkinController with a "Red" skin, HealthComp) and the
+        /// rear cleanup trigger.</summary>
+        LevelSpecificPrefabMapRegistrar Level()
+        {
+            NoRoadAhead();
+            Boot();
+            UI();
+            SkinManifest red = ScriptableObject.CreateInstance<SkinManifest>();
+            Set(red, "m_codeName", "Red");
+            Set(red, "m_garageSkin", new Material(Shader.Find("Standard")));
+            GameObject level = new GameObject("Level");
+            level.SetActive(false);
+            LevelSpecificPrefabMapRegistrar registrar = level.AddComponent<LevelSpecificPrefabMapRegistrar>();
+            System.Type modeType = typeof(LevelSpecificPrefabMapRegistrar).GetNestedType("GameMode", System.Reflection.BindingFlags.NonPublic);
+            System.Collections.IList modes = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(modeType));
+            foreach (string id in new[] { "Endless", "BossBattle_BossCream" })
+            {
+                GameObject root = new GameObject(id);
+                root.transform.SetParent(level.transform);
+                PrefabMap map = root.AddComponent<PrefabMap>();
+                GameObject car = Add<CarScript>("Spectre").gameObject;
+                car.AddComponent<Rigidbody>().isKinematic = true;
+                car.AddComponent<PlayerDyn>();
+                Set(car.AddComponent<HealthComp>(), "m_health", 100f);
+                PlayerSkinController skins = car.AddComponent<PlayerSkinController>();
+                Set(skins, "m_skins", new List<SkinManifest> { red });
+                Set(skins, "m_renderers", new Renderer[] { car.AddComponent<MeshRenderer>() });
+                map.Categories = new List<Category>
+                {
+                    new Category("Player Cars") { list = { new WeightedPrefab { name = "Spectre", prefab = car } } },
+                    new Category("Startup") { list = { new WeightedPrefab { name = "Player Rear Cleanup Trigger", prefab = Add<BoxCollider>("Rear").gameObject } } },
+                };
+                object mode = System.Activator.CreateInstance(modeType);
+                Set(mode, "m_id", id);
+                Set(mode, "m_root", root);
+                modes.Add(mode);
+            }
+            Set(registrar, "m_gameModes", modes);
+            Info.SetInfoItem("PlayerCar", "Spectre");
+            Info.AddInventoryItemToCategory("LastCarSkins", "Spectre_lastskin", "Red");
+            Info.AddInventoryItemToCategory("CarColors", "Spectre_skm_RedR", "0.5");
+            level.SetActive(true);
+            EngineHost.Frame();
+            return registrar;
+        }
+
+        [Fact]
+        public void LevelCreatesTheSkinnedPlayerUnderAiControl()
+        {
+            Level();
+            CarScript car = Hub.PlayerCar;
+            Assert.NotNull(car);
+            Assert.Equal(75f, car.Speed);
+            Assert.False(car.GetComponent<PlayerDyn>().enabled);
+            Assert.False(car.GetComponent<Rigidbody>().isKinematic);
+            Material paint = car.GetComponent<MeshRenderer>().material;
+            Assert.Equal(0.5f, paint.color.r);
+            Assert.Equal(1f, paint.color.g);
+            Assert.NotNull(Hub.CameraMgr.GetCurrentChaseCamera());
+        }
+
+        [Fact]
+        public void GameModeSwitchRebuildsThePlayerAndStartGiveTheWeapon()
+        {
+            LevelSpecificPrefabMapRegistrar level = Level();
+            CarScript first = Hub.PlayerCar;
+            string changed = null;
+            EchoSignalManager.Instance.SubscribeToSignal<string>("GameModeChanged", m => changed = m);
+            EchoSignalManager.Instance.EmitSignal<string>("SetGameMode", "BossBattle_BossCream");
+            Assert.Equal("BossBattle_BossCream", changed);
+            Assert.Equal("BossBattle_BossCream", Info.GameMode);
+            Assert.NotSame(first, Hub.PlayerCar);
+            Assert.False(level.transform.Find("Endless").gameObject.activeSelf);
+
+            string ammo = null;
+            EchoSignalManager.Instance.SubscribeToSignal<string, string, int>("kChangeWeapAmmoType", (a, b, n) => ammo = a + "," + b + "," + n);
+            level.StartGame();
+            Assert.Equal("homingWeapon,homingWeapon,30", ammo);
+        }
+
+        [Fact]
+        public void ReviveRestoresThePlayerAtItsRoadPosition()
+        {
+            Level();
+            GameObject car = Hub.PlayerCar.gameObject;
+            car.GetComponent<HealthComp>().Health = 70f;
+            car.SetActive(false);
+            Info.PlayerZ = 42;
+            EchoSignalManager.Instance.EmitSignal("Revive");
+            Assert.True(car.activeSelf);
+            Assert.Equal(100f, car.GetComponent<HealthComp>().Health);
+            Assert.Equal(new Vector3(0, 0, 42f), car.transform.position);
+        }
+    }
+}
