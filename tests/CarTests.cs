@@ -62,6 +62,12 @@ namespace Tests
             m_hub.FodderSpawner.enabled = false;
         }
 
+        public override void Dispose()
+        {
+            EngineHost.OnFrame -= VelvaLia.Util.Impl.TALDEVANBulletTime.Update;
+            base.Dispose();
+        }
+
         // ---- helpers ---------------------------------------------------------------------------------------------
 
         GameObject Prefab(string name)
@@ -394,6 +400,30 @@ namespace Tests
             NoExceptions();
         }
 
+        [Fact]
+        public void DroppedConeHurtsOtherCarsButNotItsOwner()
+        {
+            CarScript player = PlayerCar();
+            GameObject boss = Enemy(new Vector3(0, 0, 20), 100);
+            GameObject cone = new GameObject("Cone");
+            cone.SetActive(false);
+            cone.AddComponent<SphereCollider>().isTrigger = true;
+            Set(cone.AddComponent<StaticProjectile>(), "m_damage", 15.0f);
+            cone.SetActive(true);
+            cone.GetComponent<StaticProjectile>().Car = boss.GetComponent<CarScript>();
+
+            Call(cone.GetComponent<StaticProjectile>(), "OnTriggerEnter", boss.GetComponent<Collider>());
+            EngineHost.Frame();
+            Assert.True(cone != null);
+            Call(cone.GetComponent<StaticProjectile>(), "OnTriggerEnter", player.GetComponent<Collider>());
+            EngineHost.Frame();
+
+            Assert.Equal(100.0f, boss.GetComponent<HealthComp>().Health);
+            Assert.Equal(85.0f, player.GetComponent<HealthComp>().Health);
+            Assert.True(cone == null);
+            NoExceptions();
+        }
+
         // ---- targeting mode --------------------------------------------------------------------------------------
 
         [Fact]
@@ -480,7 +510,6 @@ namespace Tests
             Assert.Equal(TATState.DISABLED, Get<TATState>(live, "m_state"));
             Assert.Equal(1.0f, Time.timeScale, 2);
             Assert.Contains("kDeactivateTAT", m_signals);
-            EngineHost.OnFrame -= VelvaLia.Util.Impl.TALDEVANBulletTime.Update;
             NoExceptions();
         }
 

@@ -662,7 +662,9 @@ namespace Tests
             GameObject prefab = AiCar("BossGhost");
             prefab.AddComponent<Animator>();
             prefab.AddComponent<Propulsion>();
-            prefab.AddComponent<SKSplineAnimator>();
+            SKSplineAnimator run = prefab.AddComponent<SKSplineAnimator>();
+            run.Run = true;
+            run.Velocity = 50f;
             prefab.AddComponent<SKDemoCarController>();
             prefab.AddComponent<CarVisualDynScript>();
             BossGhostBrain brain = prefab.AddComponent<BossGhostBrain>();
@@ -671,28 +673,45 @@ namespace Tests
             Set(brain, "m_body", Child(prefab, "Body"));
             Set(brain, "m_undercarriage", Child(prefab, "Undercarriage"));
             Set(brain, "m_turnInInterval", 0.1f);
+            Set(brain, "m_turnOutInterval", 0.5f);
             Set(brain, "m_splineTargetLane", 3);
-            GameObject spline = Add<SKSpline>("SwingIn").gameObject;
-            Child(spline, "A").AddComponent<SKNode>();
-            Child(spline, "B").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 0f, 50f);
-            Set(brain, "m_splinePrefab", spline);
-            Set(brain, "m_splinePrefabOut", spline);
+            foreach (string end in new[] { "DeactivateSplineInController", "DeactivateSplineOutController" })
+            {
+                GameObject spline = Add<SKSpline>(end).gameObject;
+                Child(spline, "A").AddComponent<SKNode>();
+                Child(spline, "B").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 0f, 50f);
+                Child(spline, "C").AddComponent<SKNode>().Commands.Add(new SKCmd { Function = end });
+                spline.transform.GetChild(2).localPosition = new Vector3(0f, 0f, 60f);
+                Set(brain, end.Contains("In") ? "m_splinePrefab" : "m_splinePrefabOut", spline);
+            }
 
             GameObject boss = Object.Instantiate(prefab, new Vector3(MathHelper.calcuateXFromLane(3), 0f, Player.transform.position.z + 50f), Quaternion.identity);
-            boss.GetComponent<AiNavBrain>().AiCarType = AiType.BossGhost;
+            AiNavBrain nav = boss.GetComponent<AiNavBrain>();
+            FireManager turret = Get<FireManager>(boss.GetComponent<BossGhostBrain>(), "m_turretFireManager");
+            nav.AiCarType = AiType.BossGhost;
             Drive(0.2f);
-            Assert.Equal(3, boss.GetComponent<AiNavBrain>().ForceToLane);
+            Assert.Equal(3, nav.ForceToLane);
             Drive(0.6f);
             Assert.True(boss.GetComponent<SKSplineAnimator>().enabled);
             Assert.True(boss.GetComponent<SKDemoCarController>().enabled);
-            Assert.False(boss.GetComponent<AiNavBrain>().enabled);
+            Assert.False(nav.enabled);
             Assert.False(boss.GetComponent<CarScript>().enabled);
 
-            boss.SendMessage("DeactivateSplineInController", new SKCmd());
-            Assert.Equal(2, boss.GetComponent<AiNavBrain>().ForceToLane);
+            // the spline's last command hands back to lane driving, facing backward with the turret firing
+            Drive(2f, () => nav.enabled);
+            Assert.Equal(2, nav.ForceToLane);
             Assert.True(boss.GetComponent<Animator>().GetBool("StartTurretFire"));
-            Assert.True(Get<FireManager>(boss.GetComponent<BossGhostBrain>(), "m_turretFireManager").enabled);
-            Assert.True(boss.GetComponent<AiNavBrain>().enabled);
+            Assert.True(turret.enabled);
+            Assert.False(boss.GetComponent<SKSplineAnimator>().enabled);
+
+            // after the turn-out interval it swings out on the other spline and drives forward again
+            Drive(0.6f, () => !nav.enabled);
+            Assert.False(nav.enabled);
+            Assert.False(turret.enabled);
+            Drive(2f, () => nav.enabled);
+            Assert.Equal(-1, nav.ForceToLane);
+            Assert.Equal(Player.Speed + 15f, boss.GetComponent<CarScript>().Speed, 1);
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
@@ -790,6 +809,26 @@ namespace Tests
             Assert.False(heli);
             Assert.Equal(2, Ai.NumAiWavesSpawned);
             Assert.Equal(AiType.Chaser, Ai.CurrentSpawnType);
+        }
+
+        [Fact]
+        public void RoadStripesSwapOnlyOnTheNightFreewayMaterial()
+        {
+            Material freeway = new Material(Shader.Find("Standard")) { name = "NightFreeway" };
+            Material kerb = new Material(Shader.Find("Standard")) { name = "Kerb" };
+            Texture stripes = new Texture(), plain = new Texture();
+            GameObject road = new GameObject("Road", typeof(MeshRenderer));
+            road.GetComponent<MeshRenderer>().materials = new[] { freeway, kerb };
+            RoadTextureSwaperScript swapper = road.AddComponent<RoadTextureSwaperScript>();
+            swapper.m_defaultTexture = stripes;
+            swapper.m_noStripeTexture = plain;
+
+            road.SendMessage("TurnOffStripeTexture");
+            Material[] now = road.GetComponent<MeshRenderer>().materials;
+            Assert.Same(plain, now[0].GetTexture("_MainTex"));
+            Assert.Null(now[1].GetTexture("_MainTex"));
+            road.SendMessage("TurnOnStripeTexture");
+            Assert.Same(stripes, road.GetComponent<MeshRenderer>().materials[0].GetTexture("_MainTex"));
         }
     }
 }

@@ -49,9 +49,19 @@ namespace Echo
             }
         }
 
+        /// <summary>
+        /// Also turns the managed shots' launchers toward the target.
+        /// </summary>
         public void SetTarget(GameObject target)
         {
             m_target = target;
+            foreach (ManagedShot shot in m_managedShots)
+            {
+                if (shot != null && shot.m_launcher != null)
+                {
+                    shot.m_launcher.SetTarget(target);
+                }
+            }
         }
 
         public void ClearDelayedShots()
