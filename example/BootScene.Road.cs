@@ -29,7 +29,8 @@ static partial class BootScene
 		HubPrefab<AiChaserSpawnerScript>("m_aiSpawnerPrefab").m_waveSets = new List<AiChaserSpawnerScript.WaveSet>
 		{
 			Waves(60f, 0, 5, Wave(AiType.Chaser, 2, 4), Wave(AiType.Buzzer, 1, 3), Wave(AiType.Copter, 1, 1)),
-			Waves(90f, 6, 11, Wave(AiType.Dropper, 2, 4), Wave(AiType.Chaser2, 2, 4), Wave(AiType.Behemoth, 1, 2), Wave(AiType.BossCream, 1, 1)),
+			// no BossCream wave: it starts fighting on its landing animation's events, which the Animator stand-in does not fire
+			Waves(90f, 6, 11, Wave(AiType.Dropper, 2, 4), Wave(AiType.Chaser2, 2, 4), Wave(AiType.Behemoth, 1, 2)),
 			Waves(120f, 12, 99, Wave(AiType.Random2, 2, 4), Wave(AiType.Buzzer2, 2, 4), Wave(AiType.Dropper2, 2, 4), Wave(AiType.Random, 2, 4),
 				Wave(AiType.BossGhost, 1, 1), Wave(AiType.BossJet, 1, 1)),
 		};
