@@ -51,8 +51,6 @@ namespace Tests
         [Fact]
         public void PurchasesFailUnpaidAndUnlockWhenTheStoreIsPaid()
         {
-            ResetStatic("VelvaLia.TaldevanEconomyManager", "s_storeController");
-            ResetStatic("VelvaLia.TaldevanEconomyManager", "s_storeExtensions");
             FrameworkTestShop shop = new GameObject("Shop").AddComponent<FrameworkTestShop>();
             Assert.False(shop.Buy("fw.coins"));
             Assert.Equal(new[] { "error IAP not ready." }, shop.Seen);

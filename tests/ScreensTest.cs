@@ -25,8 +25,6 @@ namespace Tests
 
         protected ScreensTest()
         {
-            ResetStatic("VelvaLia.TaldevanEconomyManager", "s_storeController");
-            ResetStatic("VelvaLia.TaldevanEconomyManager", "s_storeExtensions");
             Holder = PrefabHolder();
             GameObject hub = new GameObject("EchoServiceLocator");
             hub.SetActive(false);
