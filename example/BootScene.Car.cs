@@ -92,7 +92,9 @@ static partial class BootScene
 		GameObject car = Prefab("Spectre");
 		car.tag = "Player";
 		car.layer = LayerMask.NameToLayer("Player");
-		car.AddComponent<Rigidbody>().isKinematic = true;
+		Rigidbody carBody = car.AddComponent<Rigidbody>();
+		carBody.isKinematic = true;
+		carBody.useGravity = false;
 		car.AddComponent<BoxCollider>();
 		GameObject body = new GameObject("Body");
 		body.transform.SetParent(car.transform);
@@ -116,6 +118,7 @@ static partial class BootScene
 		Set(fireConfig, "FireManagerPrefab", gun);
 		Set(fireConfig, "CarsWeaponLaunchers", new[] { launcher });
 		AddToMap(LevelMap, "Player Cars", "Spectre", car);
+		AddToMap(LevelMap, "Player Cars", "Roadster", car);
 
 		// Pickups, dropped ahead of the player by the spawner under the level's map
 		GameObject homingAmmo = Pickup<AmmoPickupComp>("HomingAmmo", p => { Set(p, "m_category", "homingWeapon"); Set(p, "m_projectileType", "homingWeapon"); });

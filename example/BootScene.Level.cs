@@ -1,0 +1,64 @@
+// The start's `play` option: does what the engine does when the level scene loads (one scene object with the
+// registrar, whose "Endless" mode's root is a scene instance of the endless mode's prefab map) and what the title's
+// Play does, then plays 30 seconds as a player would (fire held in stretches, lane taps, the special now and then),
+// printing the run every 5 seconds, and ends the run as quitting to results does.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Echo;
+
+static partial class BootScene
+{
+	static partial void PlayLevel()
+	{
+		GameObject level = new GameObject("Level");
+		level.SetActive(false);
+		LevelSpecificPrefabMapRegistrar registrar = level.AddComponent<LevelSpecificPrefabMapRegistrar>();
+		GameObject root = UnityEngine.Object.Instantiate(LevelMap.gameObject, level.transform);
+		root.name = "Endless";
+		Type modeType = typeof(LevelSpecificPrefabMapRegistrar).GetNestedType("GameMode", System.Reflection.BindingFlags.NonPublic);
+		IList modes = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(modeType));
+		object mode = Activator.CreateInstance(modeType);
+		Set(mode, "m_id", "Endless");
+		Set(mode, "m_root", root);
+		modes.Add(mode);
+		Set(registrar, "m_gameModes", modes);
+		level.SetActive(true);
+		EngineHost.Frames(5);
+
+		Console.WriteLine("Play");
+		EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Play Game");
+		for (int f = 1; f <= 30 * 60; f++)
+		{
+			Input.SetKey(KeyCode.X, f % 360 < 240);
+			Input.SetKey(KeyCode.LeftArrow, f % 300 < 2);
+			Input.SetKey(KeyCode.RightArrow, f % 300 >= 150 && f % 300 < 152);
+			Input.SetKey(f % 840 < 420 ? KeyCode.Space : KeyCode.C, f % 420 == 200);
+			EngineHost.Frame();
+			if (f % 300 == 0)
+				PrintRun(f / 60);
+		}
+
+		foreach (KeyCode key in new[] { KeyCode.X, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Space, KeyCode.C })
+			Input.SetKey(key, false);
+		EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Go To Results");
+		EngineHost.Frames(10);
+		StatsManager stats = EchoServiceLocator.singleton.StatsManager;
+		SessionStatsEarnedData last = stats.LastSessionStats;
+		Console.WriteLine("Results (" + EchoStateMachine.s_currentState + "): score " + (last.distanceTraveled + last.destructionScore + last.bonusScore)
+			+ " (distance " + last.distanceTraveled + ", destruction " + last.destructionScore + ", bonus " + last.bonusScore + "), high score was " + last.prevHighScore
+			+ ", coins " + last.baseCoins + " + " + last.coinsEarned + ", experience " + (last.expPtsFromDestructionEarned + last.expPtsFromMissionsEarned)
+			+ ", level " + last.baseExpLevel + " -> " + stats.GetIntItem(StatsManager.kExpLevel) + " (" + (stats.GetIntItem(StatsManager.kExpLevel) - last.baseExpLevel) + " level-ups)");
+	}
+
+	static void PrintRun(int seconds)
+	{
+		Vector3 player = EchoServiceLocator.singleton.PlayerCar.transform.position;
+		StatsManager.SessionStats run = EchoServiceLocator.singleton.StatsManager.CurrentSessionStats;
+		Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
+			"t={0,2}s player x={1:F1} y={2:F2} z={3:F0} score={4} distance={5:F0} tiles={6} traffic={7} ai={8} state={9}",
+			seconds, player.x, player.y, player.z, run.Score, run.Distance, UnityEngine.Object.FindObjectsOfType<RoadTileScript>().Length,
+			GameObject.FindGameObjectsWithTag("Fodder").Length, GameObject.FindGameObjectsWithTag("AiCar").Length, EchoStateMachine.s_currentState));
+	}
+}
