@@ -76,7 +76,7 @@ namespace Tests
             Assert.Equal(new[]
             {
                 "Enter InGameState", "StartGame", "Enter PauseState", "Enter InGameState", "Enter PlayerDeathState", "kPlayerDeathStart",
-                "Enter InGameState", "PrepForGameRestart", "StartGame", "Enter TitleState", "StopGame", "Enter GarageState",
+                "Enter InGameState", "Enter TitleState", "StopGame", "Enter GarageState",
             }, m_flow);
             Assert.Equal("GarageState", EchoStateMachine.s_currentState);
         }

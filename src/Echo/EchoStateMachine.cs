@@ -6,7 +6,9 @@ namespace Echo
 	/// <summary>
 	/// The game's state machine. Each "SetStateTrigger" leads to a state, which becomes
 	/// s_currentState and is announced with "EnterState"; triggers whose listeners wait for a flow
-	/// signal also emit it. The hub creates it before "Initialization Complete".
+	/// signal also emit it. "Player Restart" emits none: the pause and results buttons that send it
+	/// emit "PrepForGameRestart" and "StartGame" themselves. The hub creates it before
+	/// "Initialization Complete".
 	/// </summary>
 	public class EchoStateMachine
 	{
@@ -52,10 +54,6 @@ namespace Echo
 			switch (trigger)
 			{
 				case "Play Game":
-					EchoSignalManager.Instance.EmitSignal("StartGame");
-					break;
-				case "Player Restart":
-					EchoSignalManager.Instance.EmitSignal("PrepForGameRestart");
 					EchoSignalManager.Instance.EmitSignal("StartGame");
 					break;
 				case "Quit":
