@@ -105,7 +105,6 @@ namespace Tests
             Assert.Equal("", social.GetUserName("stranger"));
 
             social.ReportAchievementProgress("fw.half", 0.456);
-            social.ReportAchievementProgress("fw.half", 0.456);
             social.ReportAchievementProgress("fw.done", 1.0);
             social.ReportAchievementProgress("fw.none", 0.0);
             Dictionary<string, double> progress = new Dictionary<string, double>();
