@@ -296,8 +296,8 @@ namespace Tests
             Watch("kScreenWipeImmediate");
             PlayerCar();
             GameObject blast = Prefab("Blast");
-            Weapon<SpecialWeaponManifest>("nukeWeapon", blast, 2.0f);
-            m_hub.GameInfo.SetWeaponLevel("nukeWeapon", 0);
+            Weapon<SpecialWeaponManifest>("special", blast, 2.0f);
+            m_hub.GameInfo.SetWeaponLevel("special", 0);
             GameObject ai = Enemy(new Vector3(0, 0, 500), 200);
             GameObject traffic = Enemy(new Vector3(5, 0, -50), 200, "Fodder");
             m_hub.AiSpawner.AiCars.Add(ai);
@@ -349,11 +349,16 @@ namespace Tests
             Set(config, "CarsWeaponLaunchers", launchers);
             car.gameObject.SetActive(true);
             m_hub.AiSpawner.transform.position = Vector3.zero;
+            GameObject flash = Prefab("Flash");
+            flash.AddComponent<ParticleSystem>();
+            ((PrefabMap)m_hub.PrefabMap).Categories.Add(new Category("ParticleFX") { list = { new WeightedPrefab { name = "Flash", prefab = flash } } });
+            Set(launchers[0], "m_muzzleFlash", "Flash");
 
             EchoInputSignalManager.Instance.EmitSignal("InputBegan", 0);
             EngineHost.RunFor(0.6f);                                      // the gun fires at 0, 0.25 and 0.5
             EchoInputSignalManager.Instance.EmitSignal("InputEnded", 0);
             Assert.Equal(3, Object.FindObjectsOfType<Projectile>().Length);
+            Assert.False(launchers[0].GetComponentInChildren<ParticleSystem>().isPlaying);   // each round's flash stops
 
             EchoInputSignalManager.Instance.EmitSignal("ShootTap");           // no missiles held: nothing
             EchoSignalManager.Instance.EmitSignal<string, string, int>("kChangeWeapAmmoType", "homingWeapon", "homingWeapon", 2);
@@ -681,7 +686,7 @@ namespace Tests
             GameObject nuke = Prefab("Nuke");
             nuke.AddComponent<Nuke>().enabled = false;
             Set(car.GetComponent<PlayerWeaponManager>(), "m_specialPrefab", nuke);
-            SpecialWeaponManifest special = Weapon<SpecialWeaponManifest>("nukeWeapon", null);
+            SpecialWeaponManifest special = Weapon<SpecialWeaponManifest>("special", null);
             Set(special, "m_unlockLevel", 0);
             GameObject level = ((PrefabMap)m_hub.PrefabMap).gameObject;
             new GameObject("Drops", typeof(Rigidbody)).transform.SetParent(level.transform);

@@ -9,7 +9,7 @@ namespace Tests
     /// <summary>
     /// Base of the core tests: the hub prefab with every manager the boot scene gives it (small data: cars
     /// Spectre/Roadster/Bolt in the "initial_cml" bundle, loot box Standard_LB paying 50 coins, weapons homingWeapon,
-    /// lobWeapon and the special nukeWeapon, an experience table 100/150, missions added by the test), booted by Boot().
+    /// lobWeapon and the special weapon "special", an experience table 100/150, missions added by the test), booted by Boot().
     /// </summary>
     public abstract class CoreTest : GameTest
     {
@@ -58,7 +58,7 @@ namespace Tests
             Field("m_echoCrashReportManagerPrefab", Add<EchoCrashReportManager>("Crash"));
             Weapons.Add(Weapon<WeaponManifest>("homingWeapon", 0, 100));
             Weapons.Add(Weapon<WeaponManifest>("lobWeapon", 0, 100, 200));
-            SpecialWeaponManifest nuke = Weapon<SpecialWeaponManifest>("nukeWeapon", 0);
+            SpecialWeaponManifest nuke = Weapon<SpecialWeaponManifest>("special", 0);
             Set(nuke, "m_unlockLevel", 3);
             Weapons.Add(nuke);
             Field("m_inventoryManagerPrefab", Add<InventoryManager>("Inventory", m =>

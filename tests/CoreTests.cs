@@ -146,8 +146,8 @@ namespace Tests
 
             Assert.Equal(3, Info.GetWeaponUnlockLevel("lobWeapon"));
             Assert.False(Info.GetWeaponUnlocked("lobWeapon", 2));
-            Assert.True(Info.GetWeaponUnlocked("nukeWeapon", 3));
-            Assert.Equal(3, Info.GetWeaponUnlockLevel("nukeWeapon"));
+            Assert.True(Info.GetWeaponUnlocked("special", 3));
+            Assert.Equal(3, Info.GetWeaponUnlockLevel("special"));
         }
     
         GameObject Destroyable(string tag, int points, int exp)

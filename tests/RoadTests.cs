@@ -612,6 +612,7 @@ namespace Tests
             Set(brain, "m_holdTurnTimer", 0.01f);
             Drive(0.1f);
             brain.OnFaceForwardComplete();
+            Assert.Equal(Player.Speed * 1.5f, boss.GetComponent<CarScript>().GetTargetSpeed());
             Assert.True(boss.GetComponent<HealthComp>().GodMode);
             Assert.True(Get<GameObject>(brain, "m_shield").activeSelf);
             Drive(3f, () => anim.GetBool("BackDoorOpen"));

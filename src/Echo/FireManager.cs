@@ -124,8 +124,13 @@ namespace Echo
             }
         }
 
+        /// <summary>
+        /// Fires the queued shots whose delay has run out; once a round is over, the launchers'
+        /// muzzle flashes stop.
+        /// </summary>
         public virtual void Update()
         {
+            bool firing = m_pendingShots.Count > 0;
             for (int i = 0; i < m_pendingShots.Count; i++)
             {
                 PendingShot pending = m_pendingShots[i];
@@ -134,6 +139,17 @@ namespace Echo
                 {
                     m_pendingShots.RemoveAt(i--);
                     pending.Shot.Fire(pending.Target);
+                }
+            }
+
+            if (firing && m_pendingShots.Count == 0)
+            {
+                foreach (ManagedShot shot in m_managedShots)
+                {
+                    if (shot != null && shot.m_launcher != null)
+                    {
+                        shot.m_launcher.StopMuzzleFlash();
+                    }
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace Echo
 		{
 			SKSplineSignalManager.Instance.SubscribeToSignal<SKSplineAnimator>("kSplineAnimComplete", OnSplineAnimComplete);
 
-			int level = EchoServiceLocator.singleton.GameInfo.GetWeaponLevel(EchoServiceLocator.singleton.GameInfo.GetCurrentSpecialWeapon().Id);
+			int level = EchoServiceLocator.singleton.GameInfo.GetWeaponLevel("special");
 			AudioSource audio = GetComponent<AudioSource>();
 			// Picks the audio clip by special weapon level: below 3, below 6, and anything higher.
 			// m_clips needs at least 3 entries.
@@ -88,7 +88,7 @@ namespace Echo
 			// is credited as the attacker.
 			for( int i = 0; i < EchoServiceLocator.singleton.AiSpawner.AiCars.Count; i++ )
 			{
-				float damage = m_damage * EchoServiceLocator.singleton.GameInfo.GetWeaponDamageModifier( mine.Id );
+				float damage = m_damage * EchoServiceLocator.singleton.GameInfo.GetWeaponDamageModifier( "special" );
 				GameObject enemyHit = EchoServiceLocator.singleton.AiSpawner.AiCars[i];
 				HealthComp healthComp = enemyHit.GetComponent<HealthComp>();
 				healthComp.TakeDamage( damage, enemyHit.transform.position, EchoServiceLocator.singleton.PlayerCar.gameObject, "Nuke" );
@@ -96,7 +96,7 @@ namespace Echo
 
 			for( int i = 0; i < EchoServiceLocator.singleton.FodderSpawner.FodderCars.Count; i++ )
 			{
-				float damage = m_damage * EchoServiceLocator.singleton.GameInfo.GetWeaponDamageModifier( mine.Id );
+				float damage = m_damage * EchoServiceLocator.singleton.GameInfo.GetWeaponDamageModifier( "special" );
 				CarScript enemyHit = EchoServiceLocator.singleton.FodderSpawner.FodderCars[i];
 				HealthComp healthComp = enemyHit.GetComponent<HealthComp>();
 				healthComp.TakeDamage( damage, enemyHit.transform.position, EchoServiceLocator.singleton.PlayerCar.gameObject, "Nuke" );

@@ -3,21 +3,23 @@ using UnityEngine;
 namespace Echo
 {
     /// <summary>
-    /// Spins a car's wheels to match its driving speed.
+    /// The engine of a boss car: while it is enabled, the speed it is given becomes the speed its
+    /// CarScript eases toward.
     /// </summary>
     public class Propulsion : MonoBehaviour
     {
-        [SerializeField] private Transform[] m_wheels = new Transform[0];
-        [SerializeField] private float m_wheelRadius = 0.5f;
+        private float m_speed;
 
-        public float Speed { get; set; }
-
-        void Update()
+        public float Speed
         {
-            float degrees = Speed * Time.deltaTime / m_wheelRadius * Mathf.Rad2Deg;
-            foreach (Transform wheel in m_wheels)
+            get { return m_speed; }
+            set
             {
-                wheel.Rotate(Vector3.right, degrees);
+                m_speed = value;
+                if (isActiveAndEnabled)
+                {
+                    GetComponent<CarScript>().SetTargetSpeed(value);
+                }
             }
         }
     }
