@@ -195,6 +195,7 @@ namespace Tests
             Sleeping<CarScript>("m_playerCar").gameObject.AddComponent<PlayerWeaponManager>();
             InGameHudInputHandler hud = InGameHud();
             hud.EnablePauseButton(false);
+            Assert.False(Get<Button>(hud, "PauseButton").interactable);
             Dialog<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog");
 
             Show<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog");
@@ -326,6 +327,7 @@ namespace Tests
 
             Press("GameHud_PauseButton");
             Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("Pause Game", Triggers.Last());
             pause = (PauseDialogController)Ui.GetChildDialog("PauseDialog", true);
             Text[] progress = Get<Text[]>(pause, "MissionsProgression");
             Assert.Equal(new[] { "0/3", "0/3", "" }, progress.Select(p => p.text));
@@ -340,7 +342,7 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
 
             Show<PauseDialogController>("PauseDialog").PauseMenuRestartButtonPressed();
-            Assert.Equal(new[] { "Player Restart" }, Triggers.Skip(1));
+            Assert.Equal(new[] { "Player Restart" }, Triggers.Skip(2));
             Assert.Equal(new[] { "prep", "start" }, order);
             Assert.True(Ui.IsDialogShowing("GameHud"));
 

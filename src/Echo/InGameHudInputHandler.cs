@@ -45,6 +45,7 @@ namespace Echo
 			switch (buttonType)
 			{
 			case "GameHud_PauseButton":
+				EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Pause Game");
 				Time.timeScale = 0f;
 				UIManager.singleton.SwapDialogs("PauseDialog", "GameHud");
 				break;
