@@ -95,7 +95,9 @@ static partial class BootScene
 		Rigidbody carBody = car.AddComponent<Rigidbody>();
 		carBody.isKinematic = true;
 		carBody.useGravity = false;
-		car.AddComponent<BoxCollider>();
+		BoxCollider carBox = car.AddComponent<BoxCollider>();
+		carBox.center = new Vector3(0f, 0.75f, 0f);
+		carBox.size = new Vector3(2f, 1.5f, 4.5f);
 		GameObject body = new GameObject("Body");
 		body.transform.SetParent(car.transform);
 		car.AddComponent<CarScript>();
@@ -208,8 +210,11 @@ static partial class BootScene
 	{
 		GameObject button = new GameObject(name, typeof(RectTransform), typeof(UnityEngine.UI.Image));
 		button.transform.SetParent(parent, false);
-		button.AddComponent<UnityEngine.UI.Button>().image = button.GetComponent<UnityEngine.UI.Image>();
-		return button.AddComponent<T>();
+		UnityEngine.UI.Button click = button.AddComponent<UnityEngine.UI.Button>();
+		click.image = button.GetComponent<UnityEngine.UI.Image>();
+		T script = button.AddComponent<T>();
+		click.onClick.AddPersistentListener((UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), script, "OnPressed"));
+		return script;
 	}
 
 	static GameObject Pickup<T>(string name, System.Action<T> setup) where T : Component

@@ -1,6 +1,7 @@
 // The start's `play` option: does what the engine does when the level scene loads (one scene object with the
 // registrar, whose "Endless" mode's root is a scene instance of the endless mode's prefab map) and what the title's
-// Play does, then plays 30 seconds as a player would (fire held in stretches, lane taps, the special now and then),
+// Play does, then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now
+// and then),
 // printing the run every 5 seconds, and ends the run as quitting to results does.
 using System;
 using System.Collections;
@@ -27,7 +28,9 @@ static partial class BootScene
 		level.SetActive(true);
 		EngineHost.Frames(5);
 
+		// The title's Play: the in-game HUD and the trigger.
 		Console.WriteLine("Play");
+		VelvaLia.UIManager.singleton.ShowDialog("GameHud");
 		EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Play Game");
 		for (int f = 1; f <= 30 * 60; f++)
 		{
@@ -35,6 +38,11 @@ static partial class BootScene
 			Input.SetKey(KeyCode.LeftArrow, f % 300 < 2);
 			Input.SetKey(KeyCode.RightArrow, f % 300 >= 150 && f % 300 < 152);
 			Input.SetKey(f % 840 < 420 ? KeyCode.Space : KeyCode.C, f % 420 == 200);
+			Input.SetKey(KeyCode.Z, f % 180 < 2);
+			// On a first run the tutorial's drag step (a dialog the scripts do not hold) ends after 5 seconds and
+			// hands on to its next step, which ends when a powerup is fired (Z taps fire the homing missiles).
+			if (f == 5 * 60 && EchoServiceLocator.singleton.FTUEManager.ShouldShowGameFTUE())
+				VelvaLia.UIManager.singleton.ShowDialog("FTUEGameFirePowerupDialog");
 			EngineHost.Frame();
 			if (f % 300 == 0)
 				PrintRun(f / 60);

@@ -159,9 +159,16 @@ static partial class BootScene
 		Rigidbody rb = go.AddComponent<Rigidbody>();
 		rb.isKinematic = layer != "AiCar";
 		rb.useGravity = false;
-		go.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4.5f);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.center = new Vector3(0f, 0.75f, 0f);
+		box.size = new Vector3(2f, 1.5f, 4.5f);
 		if (health > 0f)
+		{
 			Set(go.AddComponent<HealthComp>(), "m_health", health);
+			ScoreData score = go.AddComponent<ScoreData>();
+			Set(score, "m_onDestoryPoints", (int)health);
+			Set(score, "m_onDestoryExp", (int)health / 10);
+		}
 		go.AddComponent(component);
 		return go;
 	}

@@ -80,6 +80,14 @@ static partial class BootScene
 		g.CarSelectScrollRect = SnapScroll(t);
 		g.m_selectedCarParent = UiNode("SelectedCar", t).transform;
 		g.CarSelectCellPrefab = Cell("CarCell", "kCarSelect_SelectCar");
+		// the buttons and sliders wired in the inspector
+		g.m_buyButton.onClick.AddPersistentListener(g.OnBuyButtonPressed);
+		g.m_buyColorizerButton.onClick.AddPersistentListener(g.OnBuyColorizerButtonPressed);
+		g.m_ColorHue.onValueChanged.AddPersistentListener(g.OnHueChange);
+		g.m_ColorSaturation.onValueChanged.AddPersistentListener(g.OnSaturationChange);
+		g.m_ColorValue.onValueChanged.AddPersistentListener(g.OnValueChange);
+		Ui<Button>("Back", t).onClick.AddPersistentListener(g.OnBackButtonPressed);
+		Ui<Button>("CoinStore", t).onClick.AddPersistentListener(g.OnCoinsButtonPressed);
 	}
 
 	static void AddWeaponsDialog()
@@ -102,6 +110,7 @@ static partial class BootScene
 		d.WeaponMoreGameObject = UiNode("More", t);
 		d.WeaponSelectScrollRect = SnapScroll(t);
 		d.BackButton = Ui<Button>("Back", t);
+		Ui<Button>("CoinStore", t).onClick.AddPersistentListener(d.OnCoinsButtonPressed);
 		GameObject cell = Cell("WeaponCell", "WeaponsDialog_SelectWeaponButton");
 		cell.AddComponent<Image>();
 		cell.AddComponent<WeaponSelectCell>().BadgeImage = Ui<Image>("Badge", cell.transform);
@@ -135,6 +144,9 @@ static partial class BootScene
 		Set(pause, "MissionsProgression", Enumerable.Range(0, 3).Select(i => Ui<Text>("Progress" + i, pause.transform)).ToArray());
 		Set(pause, "MissionIncompleteProgressColor", Color.white);
 		Set(pause, "MissionCompleteProgressColor", Color.green);
+		Ui<Button>("Resume", pause.transform).onClick.AddPersistentListener(pause.PauseMenuResumeButtonPressed);
+		Ui<Button>("Quit", pause.transform).onClick.AddPersistentListener(pause.PauseMenuQuitButtonPressed);
+		Ui<Button>("Restart", pause.transform).onClick.AddPersistentListener(pause.PauseMenuRestartButtonPressed);
 
 		InGameHudInputHandler hud = ScreenDialog<InGameHudInputHandler>("GameHud");
 		Set(hud, "PauseButton", UiButton("Pause", hud.transform, "GameHud_PauseButton").GetComponent<Button>());
@@ -170,6 +182,9 @@ static partial class BootScene
 		d.m_electricBarSizzle = UiNode("Sizzle", t);
 		d.m_electricBarBurst = UiNode("Burst", t);
 		d.m_lookPrizeFxParent = UiNode("PrizeFx", t).transform;
+		Ui<Button>("Play", t).onClick.AddPersistentListener(d.ResultsPlayButtonPressed);
+		Ui<Button>("Done", t).onClick.AddPersistentListener(d.ResultsDoneButtonPressed);
+		Ui<Button>("Loot", t).onClick.AddPersistentListener(d.ResultsLootButtonPressed);
 	}
 
 	static void AddMenus()
@@ -197,7 +212,7 @@ static partial class BootScene
 		ProfileDialogController profile = ScreenDialog<ProfileDialogController>("ProfileDialog");
 		foreach (string label in new[] { "AliasLabel", "LevelLabel", "LongestDistanceLabel", "HighScoreLabel" })
 			Set(profile, label, Ui<Text>(label, profile.transform));
-		Ui<Button>("Button", profile.transform);
+		Ui<Button>("Button", profile.transform).onClick.AddPersistentListener(profile.OnCreditsButtonPressed);
 	}
 
 	static void AddTutorials()

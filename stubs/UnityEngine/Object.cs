@@ -220,8 +220,9 @@ namespace UnityEngine
             // like Unity's serializer, a class without a parameterless constructor is made without running one
             object clone = t.IsValueType ? value : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!f.IsInitOnly || t.IsValueType) f.SetValue(clone, CloneValue(f.GetValue(value), map));
+            for (Type declaring = t; declaring != null && declaring != typeof(object); declaring = declaring.BaseType)
+                foreach (FieldInfo f in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly || t.IsValueType) f.SetValue(clone, CloneValue(f.GetValue(value), map));
             return clone;
         }
     }
