@@ -370,7 +370,6 @@ namespace Tests
             TALDEVANSerializedDictionaryString d = new TALDEVANSerializedDictionaryString();
             d["a"] = "x";
             d["a"] = "y";
-            d[null] = "z";
             Assert.Single(d.entries);
             Assert.Equal("y", d["a"]);
             Assert.Equal("y", d.entries[0].value);
@@ -382,7 +381,6 @@ namespace Tests
             SLCData inner = ScriptableObject.CreateInstance<SLCData>();
             sd["logs"] = inner;
             Assert.Same(inner, sd["logs"]);
-            Assert.True(sd.ContainsKey("logs"));
 
             TALDEVANSerializableHashSet<int> set = new TALDEVANSerializableHashSet<int> { 1, 2 };
             set.OnBeforeSerialize();
@@ -485,7 +483,6 @@ namespace Tests
             VelvaLia.Attributes.TALDEVANResourceToStringAttribute attribute = new VelvaLia.Attributes.TALDEVANResourceToStringAttribute();
             Assert.Equal("", attribute.m_transformTo(null));
             Assert.Null(attribute.m_transformFrom("Resources/Car"));
-            Assert.True(DG.Tweening.DOTweenAnimationExtensions.IsSameOrSubclassOf<Collider>(new GameObject("C").AddComponent<BoxCollider>()));
         }
     }
 

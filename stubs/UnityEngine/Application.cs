@@ -78,16 +78,7 @@ namespace UnityEngine
         static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
 
         public static float GetFloat(string key, float defaultValue) { return s_values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static void SetFloat(string key, float value) { s_values[key] = value; }
-        public static int GetInt(string key, int defaultValue) { return s_values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static void SetInt(string key, int value) { s_values[key] = value; }
-        public static string GetString(string key, string defaultValue) { return s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-        public static void SetString(string key, string value) { s_values[key] = value; }
-        public static bool HasKey(string key) { return s_values.ContainsKey(key); }
-        public static void DeleteKey(string key) { s_values.Remove(key); }
-        public static void DeleteAll() { s_values.Clear(); }
-        public static void Save() { }
     }
 }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
         public float fieldOfView { get { return m_fieldOfView; } set { m_fieldOfView = value; } }
         public float farClipPlane { get { return m_farClipPlane; } set { m_farClipPlane = value; } }
         public bool orthographic { get { return m_orthographic; } set { m_orthographic = value; } }
-        public float orthographicSize { get { return m_orthographicSize; } set { m_orthographicSize = value; } }
 
         public static Camera main
         {

@@ -47,7 +47,5 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write(LogType.Error, message, context); }
         public static void LogFormat(string format, params object[] args) { logger.logHandler.LogFormat(LogType.Log, null, format, args); }
         public static void LogException(Exception exception) { logger.logHandler.LogException(exception, null); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 }

@@ -211,7 +211,6 @@ namespace UnityEngine
                 if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in s_all)

@@ -41,7 +41,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
         public static bool GetMouseButton(int button) { return s_mouseHeld[button]; }
         public static bool GetMouseButtonDown(int button) { return s_mouseDown[button]; }
-        public static bool GetMouseButtonUp(int button) { return s_mouseUp[button]; }
 
         // host side: takes effect at the start of the next frame
         public static void SetKey(KeyCode key, bool down) { s_pendingKeys[key] = down; }

@@ -203,13 +203,6 @@ namespace UnityEngine
             return d > 1f - kEpsilon ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
         }
 
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) return to;
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-        }
-
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object other) => other is Quaternion q && Equals(q);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
@@ -273,25 +266,6 @@ namespace UnityEngine
                     r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
             return r;
         }
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float px = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float py = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float pz = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float pw = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-            return new Vector3(px * pw, py * pw, pz * pw);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
-            m00 * p.x + m01 * p.y + m02 * p.z + m03,
-            m10 * p.x + m11 * p.y + m12 * p.z + m13,
-            m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-            m00 * v.x + m01 * v.y + m02 * v.z,
-            m10 * v.x + m11 * v.y + m12 * v.z,
-            m20 * v.x + m21 * v.y + m22 * v.z);
 
         public bool Equals(Matrix4x4 o)
         {

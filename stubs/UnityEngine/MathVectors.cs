@@ -91,44 +91,6 @@ namespace UnityEngine
             return current + d / dist * maxDistanceDelta;
         }
 
-        // Unity's short overloads default deltaTime to Time.deltaTime; pass it explicitly here.
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Mathf.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            Vector3 change = current - target;
-            Vector3 originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            float sq = change.sqrMagnitude;
-            if (sq > maxChange * maxChange) change = change / (float)Math.Sqrt(sq) * maxChange;
-            target = current - change;
-            Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-            if (Dot(originalTo - current, output - originalTo) > 0f)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float sq = Dot(onNormal, onNormal);
-            if (sq < Mathf.Epsilon) return zero;
-            return onNormal * Dot(vector, onNormal) / sq;
-        }
-
-        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-        {
-            float sq = vector.sqrMagnitude;
-            if (sq > maxLength * maxLength) return vector / (float)Math.Sqrt(sq) * maxLength;
-            return vector;
-        }
-
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);

@@ -111,16 +111,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
-
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)
@@ -138,19 +128,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
             else rotation = q * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
-        }
 
         public Transform GetChild(int index) { return m_children[index]; }
         public Transform Find(string n)
@@ -167,12 +144,6 @@ namespace UnityEngine
             return current;
         }
         public Transform FindChild(string n) { return Find(n); }
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_parent)
-                if (t == p) return true;
-            return false;
-        }
         public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
@@ -181,7 +152,6 @@ namespace UnityEngine
             m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
         }
         public void SetAsLastSibling() { if (m_parent != null) SetSiblingIndex(m_parent.m_children.Count); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void DetachChildren()
         {
             foreach (Transform child in m_children.ToArray()) child.SetParent(null, true);

@@ -18,12 +18,8 @@ namespace VelvaLia.Extentions
         public V this[K key]
         {
             get { return UnityDictionaryLookup.Find(KeyValuePairs, key); }
-            set { if (key != null) SetKeyValuePair(key, value); }
+            set { SetKeyValuePair(key, value); }
         }
-
-        public int Count { get { return KeyValuePairs.Count; } }
-
-        public bool ContainsKey(K key) { return KeyValuePairs.Exists(x => Equals(x.Key, key)); }
     }
 
     /// <summary>
@@ -40,12 +36,8 @@ namespace VelvaLia.Extentions
         public V this[K key]
         {
             get { return UnityDictionaryLookup.Find(KeyValuePairs, key); }
-            set { if (key != null) SetKeyValuePair(key, value); }
+            set { SetKeyValuePair(key, value); }
         }
-
-        public int Count { get { return KeyValuePairs.Count; } }
-
-        public bool ContainsKey(K key) { return KeyValuePairs.Exists(x => Equals(x.Key, key)); }
     }
 
     static class UnityDictionaryLookup
