@@ -1,5 +1,5 @@
-// Stand-in for Unity Ads (no ad service is reachable here): no ad is ever ready, and asking to show one answers
-// through the callback that none was shown.
+// Stand-in for Unity Ads (no ad service is reachable here): asking to show an ad answers through the callback that
+// none was shown.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -13,8 +13,6 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool IsReady() { return false; }
-
         public static void Show(ShowOptions options)
         {
             options?.resultCallback?.Invoke(ShowResult.Failed);

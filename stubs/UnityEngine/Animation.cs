@@ -1,26 +1,11 @@
 // Stand-in for Unity's Animator and its state types (Unity is not available here): parameters are kept and readable;
 // there is no state graph, so the current state is the one last given to Play (nothing before that) and triggers stay
-// set. A state's length is the length of the controller's clip of the same name; its normalized time advances with
-// scaled time. The stand-in has one layer, "Base Layer"; a layer index of -1 means that layer.
+// set. There are no clips, so a state has no length and its normalized time stays where Play put it. The stand-in has
+// one layer, "Base Layer"; a layer index of -1 means that layer.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class AnimationClip : Object
-    {
-        float m_length;
-
-        // not settable in Unity (it comes from the clip's keys); here the clip has no keys, so the length is set
-        public float length { get { return m_length; } set { m_length = value; } }
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
-        AnimationClip[] m_clips = new AnimationClip[0];
-
-        public AnimationClip[] animationClips { get { return m_clips; } set { m_clips = value ?? new AnimationClip[0]; } }
-    }
-
     public struct AnimatorStateInfo
     {
         int m_shortNameHash, m_fullPathHash;
@@ -55,13 +40,10 @@ namespace UnityEngine
     {
         const string BaseLayer = "Base Layer";
 
-        RuntimeAnimatorController m_controller;
         readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
         readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
         string m_state;
         float m_normalizedTime;
-
-        public RuntimeAnimatorController runtimeAnimatorController { get { return m_controller; } set { m_controller = value; } }
 
         // 32-bit FNV-1a of the characters
         public static int StringToHash(string name)
@@ -93,22 +75,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (m_state == null) return new AnimatorStateInfo(0, 0, 0f, 0f);
-            return new AnimatorStateInfo(StringToHash(m_state), StringToHash(BaseLayer + "." + m_state), m_normalizedTime, StateLength());
-        }
-
-        float StateLength()
-        {
-            if (m_controller == null) return 0f;
-            foreach (AnimationClip clip in m_controller.animationClips)
-                if (clip != null && clip.name == m_state) return clip.length;
-            return 0f;
-        }
-
-        void Update()
-        {
-            if (m_state == null) return;
-            float length = StateLength();
-            if (length > 0f) m_normalizedTime += Time.deltaTime / length;
+            return new AnimatorStateInfo(StringToHash(m_state), StringToHash(BaseLayer + "." + m_state), m_normalizedTime, 0f);
         }
 
         // as Unity does by default, disabling the animator drops its state and parameters

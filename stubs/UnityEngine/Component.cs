@@ -66,8 +66,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
         internal readonly List<EngineHost.Invocation> m_invokes = new List<EngineHost.Invocation>();
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");

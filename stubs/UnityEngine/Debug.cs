@@ -32,7 +32,6 @@ namespace UnityEngine
         }
 
         public static Logger logger { get; } = new Logger(new ConsoleLogHandler());
-        public static Logger unityLogger { get { return logger; } }
         public static bool isDebugBuild { get { return true; } }
 
         static void Write(LogType type, object message, Object context)

@@ -268,8 +268,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedTime { get { return time; } }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -340,7 +338,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -34,7 +34,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return m_activeSelf; } }
         public bool activeInHierarchy
         {

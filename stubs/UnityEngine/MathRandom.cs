@@ -25,18 +25,6 @@ namespace UnityEngine
             return minInclusive;
         }
 
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f) return v;
-                }
-            }
-        }
-
         public static Quaternion rotation
         {
             get

@@ -15,7 +15,6 @@ namespace UnityEngine
         string m_name;
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_instanceId; }
 
@@ -226,7 +225,4 @@ namespace UnityEngine
             return clone;
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -110,7 +110,6 @@ namespace UnityEngine
             Vector3 v = Quaternion.Inverse(m_localRotation) * (inParent - m_localPosition);
             return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)

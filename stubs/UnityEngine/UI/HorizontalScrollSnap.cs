@@ -21,8 +21,6 @@ namespace UnityEngine.UI.Extensions
         public event Action OnMoving;
         public event Action OnStopped;
 
-        public int CurrentPage { get { return m_currentPage; } }
-
         public void SetCurrentSnapItem(int index, bool animate)
         {
             RectTransform content = GetComponent<ScrollRect>().content;
