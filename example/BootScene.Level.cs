@@ -1,7 +1,6 @@
-// The start's `play` option: does what the engine does when the level scene loads (one scene object with the
-// registrar, whose "Endless" mode's root is a scene instance of the endless mode's prefab map) and what the title's
-// Play does, then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now
-// and then),
+// The level scene, which the start loads at boot (one scene object with the registrar, whose "Endless" mode's root is a
+// scene instance of the endless mode's prefab map), and the start's `play` option: does what the title's Play does,
+// then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now and then),
 // printing the run every 5 seconds, and ends the run as quitting to results does.
 using System;
 using System.Collections;
@@ -11,7 +10,8 @@ using Echo;
 
 static partial class BootScene
 {
-	static partial void PlayLevel()
+	/// <summary>The level scene, loaded at boot under the title.</summary>
+	public static void LoadLevel()
 	{
 		GameObject level = new GameObject("Level");
 		level.SetActive(false);
@@ -27,7 +27,10 @@ static partial class BootScene
 		Set(registrar, "m_gameModes", modes);
 		level.SetActive(true);
 		EngineHost.Frames(5);
+	}
 
+	static partial void PlayLevel()
+	{
 		// The title's Play: the in-game HUD and the trigger.
 		Console.WriteLine("Play");
 		VelvaLia.UIManager.singleton.ShowDialog("GameHud");

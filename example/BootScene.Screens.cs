@@ -75,6 +75,7 @@ static partial class BootScene
 		g.m_ColorHue = Ui<Slider>("Hue", t);
 		g.m_ColorSaturation = Ui<Slider>("Saturation", t);
 		g.m_ColorValue = Ui<Slider>("Value", t);
+		g.m_ColorValue.value = 1f; // as white has it
 		for (int i = 0; i < 4; i++)
 			g.m_skinThumbs.Add(Ui<SkinThumbController>("SkinThumb" + i, t));
 		g.CarSelectScrollRect = SnapScroll(t);

@@ -338,3 +338,26 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>The program's boot as the start joins it: the hub, then the level scene under the title.</summary>
+    public class StartBootTests : StartTest
+    {
+        [Fact]
+        public void TheLevelLoadsAtBootSoTheGarageOpensFromTheTitle()
+        {
+            EchoServiceLocator hub = Boot();
+            Assert.Equal("TitleState", EchoStateMachine.s_currentState);
+            Assert.NotNull(hub.PrefabMap);
+            Assert.NotNull(hub.PlayerCar);
+            VelvaLia.UIDialogBase menu = VelvaLia.UIManager.singleton.ShowDialog("PopupMenuRight");
+            EngineHost.Frames(2);
+            menu.transform.Find("GarageButton").GetComponent<VelvaLia.SignalButton>().SendClickSignal();
+            EngineHost.Frames(30);
+            Assert.Empty(EngineHost.Exceptions);
+            Assert.True(VelvaLia.UIManager.singleton.IsDialogShowing("GarageUI"));
+            Assert.Equal("GarageState", EchoStateMachine.s_currentState);
+        }
+    }
+}
