@@ -38,8 +38,8 @@ static partial class BootScene
 		for (int f = 1; f <= 30 * 60; f++)
 		{
 			Input.SetKey(KeyCode.X, f % 360 < 240);
-			Input.SetKey(KeyCode.LeftArrow, f % 300 < 2);
-			Input.SetKey(KeyCode.RightArrow, f % 300 >= 150 && f % 300 < 152);
+			Input.SetKey(KeyCode.LeftArrow, f % 600 < 2);
+			Input.SetKey(KeyCode.RightArrow, f % 600 >= 450 && f % 600 < 452);
 			Input.SetKey(f % 840 < 420 ? KeyCode.Space : KeyCode.C, f % 420 == 200);
 			Input.SetKey(KeyCode.Z, f % 180 < 2);
 			// On a first run the tutorial's drag step (a dialog the scripts do not hold) ends after 5 seconds and

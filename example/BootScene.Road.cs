@@ -72,7 +72,7 @@ static partial class BootScene
 		AddToMap(LevelMap, "Fodder Cars", "Sedan", Body("Sedan", "Fodder", 20f, typeof(CarScript)));
 		AddToMap(LevelMap, "Fodder Cars", "Van", Body("Van", "Fodder", 30f, typeof(CarScript)));
 		AddToMap(LevelMap, "Static Hazards", "Barricade", Body("Barricade", "StaticHazard", 40f, typeof(Animator)));
-		AddToMap(LevelMap, "Special Fodder", "Ramp", Body("Ramp", "FodderRamp", 0f, typeof(CarScript)));
+		AddToMap(LevelMap, "Special Fodder", "Ramp", Body("Ramp", "FodderRamp", 30f, typeof(CarScript)));
 		GameObject coin = Prefab("Coin");
 		coin.AddComponent<SphereCollider>().isTrigger = true;
 		AddToMap(LevelMap, "Pickups", "Coin", coin);

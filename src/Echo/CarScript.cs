@@ -87,7 +87,7 @@ namespace Echo
 
         public void SetArmorLevel(int level)
         {
-            m_armorLevel = level;
+            m_armorLevel = Mathf.Clamp(level, 0, 7);
         }
 
         public void SetWeaponLevel(int slot, int level)

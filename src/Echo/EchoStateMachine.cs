@@ -62,6 +62,7 @@ namespace Echo
 					break;
 				case "Player Dieing":
 					EchoSignalManager.Instance.EmitSignal("kPlayerDeathStart");
+					EchoSignalManager.Instance.EmitSignal<string>("PlayerDeath", string.Empty);
 					break;
 			}
 		}

@@ -135,8 +135,7 @@ namespace Echo
             if ( m_myCar != null )
             {
                 // Armour reduces damage linearly, by up to half at armour 7: armour 7 gives 10 *
-                // (1 - 0.5) = 5, armour 0 leaves 10 unchanged. Above 7 the reduction passes half,
-                // and from 14 up the factor is zero or negative.
+                // (1 - 0.5) = 5, armour 0 leaves 10 unchanged. CarScript keeps armour within 0..7.
                 damage *= (1f - m_myCar.GetArmorLevel()/7f * 0.5f);
             }
             // Throws if the collision has no contact points.

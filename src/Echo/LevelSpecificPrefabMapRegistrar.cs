@@ -194,7 +194,7 @@ namespace Echo
             
             var playerDyn = playerGameObject.GetComponent<PlayerDyn>();
             // PlayerDyn is turned off and the nav brain turned on, so the car drives under AI
-            // control at a speed of 75.
+            // control at a speed of 75; PlayerDyn's swipes still reach the nav brain as lane changes.
             playerDyn.enabled = false;
             
             carRef.Speed = 75.0f;

@@ -3,19 +3,14 @@ using UnityEngine;
 namespace Echo
 {
     /// <summary>
-    /// Steers the player's car by swipes: a move of the finger shifts the car sideways by the
-    /// move times SwipeSensitivity, kept on the road. Also holds the tint of the player's bullets.
+    /// Steers the player's car by swipes: a move left or right asks the car's nav brain to change
+    /// one lane that way. Also holds the tint of the player's bullets.
     /// </summary>
     public class PlayerDyn : MonoBehaviour
     {
         public static float SwipeSensitivity = 5.0f;
 
         [SerializeField] private Color m_bulletTint = Color.white;
-
-        /// <summary>
-        /// Half the road width in feet.
-        /// </summary>
-        private const float kMaxX = 22.0f;
 
         public Color BulletTint
         {
@@ -36,15 +31,11 @@ namespace Echo
 
         void OnMove(float delta)
         {
-            if (!isActiveAndEnabled)
-            {
-                return;
-            }
-
-            Vector3 pos = transform.position;
-            float maxX = kMaxX * MathHelper.FeetToMeters;
-            pos.x = Mathf.Clamp(pos.x + delta * SwipeSensitivity, -maxX, maxX);
-            transform.position = pos;
+            AiNavBrain navBrain = GetComponent<AiNavBrain>();
+            if (delta < 0)
+                navBrain.BumpPlayerToLeft();
+            else
+                navBrain.BumpPlayerToRight();
         }
     }
 }

@@ -6,13 +6,14 @@ namespace Echo
     /// <summary>
     /// A projectile that is lobbed onto the road and then stays there, such as the boss's cones.
     /// When its lob lands it reports "kDropConeComplete"; a car other than its owner that drives
-    /// into it takes m_damage and the projectile is removed.
+    /// into it takes m_damage and the projectile is removed, reported as done if it had not landed.
     /// </summary>
     public class StaticProjectile : MonoBehaviour
     {
         [SerializeField] private float m_damage = 10.0f;
 
         private CarScript m_car;
+        private bool m_landed;
 
         public CarScript Car
         {
@@ -34,6 +35,7 @@ namespace Echo
         {
             if (splineAnim != null && splineAnim.gameObject == gameObject)
             {
+                m_landed = true;
                 EchoSignalManager.Instance.EmitSignal<GameObject>("kDropConeComplete", gameObject);
             }
         }
@@ -48,6 +50,8 @@ namespace Echo
             }
 
             health.TakeDamage(m_damage, transform.position, m_car != null ? m_car.gameObject : null, "StaticProjectile");
+            if (!m_landed)
+                EchoSignalManager.Instance.EmitSignal<GameObject>("kDropConeComplete", gameObject);
             VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(gameObject);
         }
     }

@@ -80,7 +80,7 @@ namespace Echo
                     BenderRTController benderCtrl = m_gameCamera.GetComponent<BenderRTController>();
                     if (benderCtrl != null)
                     {
-                        benderCtrl.enabled = false;
+                        benderCtrl.enabled = true;
                     }
 
                     ResetTargeting();
@@ -434,7 +434,7 @@ namespace Echo
                     BenderRTController benderCtrl = m_gameCamera.GetComponent<BenderRTController>();
                     if (benderCtrl != null)
                     {
-                        benderCtrl.enabled = false;
+                        benderCtrl.enabled = true;
                     }
 
                     ResetTargeting();

@@ -295,8 +295,8 @@ namespace VelvaLia
 		}
 		
 		/// <summary>
-		/// Progress is a fraction from 0 to 1. Values strictly between 0 and 1 become an increment
-		/// of whole percent steps, for example 0.456 gives 45. Zero is sent only with forceShow,
+		/// Progress is a fraction from 0 to 1. Values strictly between 0 and 1 set the achievement to
+		/// at least that many whole percent steps, for example 0.456 gives 45. Zero is sent only with forceShow,
 		/// and 1 or more goes through ReportProgress as a percentage, for example 1.0 gives 100.
 		/// </summary>
 		public void ReportAchievementProgress(string achievementID, double progress, bool forceShow = false)
@@ -309,12 +309,12 @@ namespace VelvaLia
 					// pending.
 					m_isAchievementReporting = true;
 
-					// Use GooglePlayGames.PlayGamesPlatform instance to call IncrementAchievement() since Social.ReportProgress() doesn't support incremental achievements
+					// Use GooglePlayGames.PlayGamesPlatform instance to call SetStepsAtLeast() since Social.ReportProgress() doesn't support incremental achievements
 					if (progress > 0 && progress < 1)
 					{
-						// The floored percent is passed as an increment, so repeated calls add to
-						// the steps already recorded.
-						GooglePlayGames.PlayGamesPlatform.Instance.IncrementAchievement(achievementID, (int)(Mathf.Floor((float)progress * 100)), (bool success) =>
+						// The floored percent is the total of steps, so reporting the same total
+						// again leaves the achievement where it stands.
+						GooglePlayGames.PlayGamesPlatform.Instance.SetStepsAtLeast(achievementID, (int)(Mathf.Floor((float)progress * 100)), (bool success) =>
 						{
 							m_isAchievementReporting = false;
 							
@@ -322,12 +322,12 @@ namespace VelvaLia
 							{
 								if (Debug.isDebugBuild)
 								{
-									Debug.Log("TaldevanSocialManager PGP.IncrementAchievement(" + achievementID + ", " + progress + ") Success");
+									Debug.Log("TaldevanSocialManager PGP.SetStepsAtLeast(" + achievementID + ", " + progress + ") Success");
 								}
 							}
 							else if (Debug.isDebugBuild)
 							{
-								Debug.Log("TaldevanSocialManager PGP.IncrementAchievement(" + achievementID + ", " + progress + ") Failed");
+								Debug.Log("TaldevanSocialManager PGP.SetStepsAtLeast(" + achievementID + ", " + progress + ") Failed");
 							}
 						});
 					}

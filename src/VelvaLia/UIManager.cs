@@ -339,7 +339,8 @@ namespace VelvaLia
 
         public static Vector3 GetObjectNormalizedPosition(Vector3 _worldPos)
         {
-            return Vector3.Normalize(s_uiCamera.WorldToScreenPoint(_worldPos));
+            Vector3 screenPos = s_uiCamera.WorldToScreenPoint(_worldPos);
+            return new Vector3(screenPos.x / Screen.width, screenPos.y / Screen.height, screenPos.z);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games plug-in (no game service is reachable here): it runs on the in-memory Social
-// stand-in; an achievement increment adds its steps as percent, up to 100.
+// stand-in; an achievement's steps are its percent, raised to the steps set, up to 100.
 using System;
 using UnityEngine;
 
@@ -14,9 +14,9 @@ namespace GooglePlayGames
 
         public static PlayGamesPlatform Activate() { return Instance; }
 
-        public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
+        public void SetStepsAtLeast(string achievementID, int steps, Action<bool> callback)
         {
-            callback?.Invoke(Social.SetProgress(achievementID, p => p + steps));
+            callback?.Invoke(Social.SetProgress(achievementID, p => Math.Max(p, steps)));
         }
 
         // there is no screen to show the service's pages on

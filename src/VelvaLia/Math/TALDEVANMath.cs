@@ -93,16 +93,16 @@ public class TALDEVANMath {
 	}
 	
 	/// <summary>
-	/// Eases each Euler axis on its own through the float overload, then rebuilds the rotation.
+	/// Eases each Euler axis on its own through the float overload, in radians, then rebuilds the rotation.
 	/// </summary>
 	public static Quaternion SmoothEasyInAngle(Quaternion currentValue, Quaternion targetValue, float percent, float tolerance)
 	{
 		//returns a quaternion, using SmoothEasyInAngle(Float ... )
 		Vector3 tmpEulerAngles = Vector3.zero;
-		tmpEulerAngles.x = SmoothEasyInAngle( currentValue.eulerAngles.x, targetValue.eulerAngles.x, percent, tolerance );
-		tmpEulerAngles.y = SmoothEasyInAngle( currentValue.eulerAngles.y, targetValue.eulerAngles.y, percent, tolerance );
-		tmpEulerAngles.z = SmoothEasyInAngle( currentValue.eulerAngles.z, targetValue.eulerAngles.z, percent, tolerance );
-		return Quaternion.Euler (tmpEulerAngles);
+		tmpEulerAngles.x = SmoothEasyInAngle( currentValue.eulerAngles.x * Mathf.Deg2Rad, targetValue.eulerAngles.x * Mathf.Deg2Rad, percent, tolerance );
+		tmpEulerAngles.y = SmoothEasyInAngle( currentValue.eulerAngles.y * Mathf.Deg2Rad, targetValue.eulerAngles.y * Mathf.Deg2Rad, percent, tolerance );
+		tmpEulerAngles.z = SmoothEasyInAngle( currentValue.eulerAngles.z * Mathf.Deg2Rad, targetValue.eulerAngles.z * Mathf.Deg2Rad, percent, tolerance );
+		return Quaternion.Euler (tmpEulerAngles * Mathf.Rad2Deg);
 	}
 	
 /*************************************************************************************************
@@ -211,10 +211,10 @@ ensures that you hit your target within your target frame rate time.
 	{
 		//returns a quaternion, using SmoothEasyInAngleTC(Float ... )
 		Vector3 tmpEulerAngles = Vector3.zero;
-		tmpEulerAngles.x = SmoothEasyInAngleTC( currentValue.eulerAngles.x, targetValue.eulerAngles.x, percent, tolerance );
-		tmpEulerAngles.y = SmoothEasyInAngleTC( currentValue.eulerAngles.y, targetValue.eulerAngles.y, percent, tolerance );
-		tmpEulerAngles.z = SmoothEasyInAngleTC( currentValue.eulerAngles.z, targetValue.eulerAngles.z, percent, tolerance );
-		return Quaternion.Euler (tmpEulerAngles);
+		tmpEulerAngles.x = SmoothEasyInAngleTC( currentValue.eulerAngles.x * Mathf.Deg2Rad, targetValue.eulerAngles.x * Mathf.Deg2Rad, percent, tolerance );
+		tmpEulerAngles.y = SmoothEasyInAngleTC( currentValue.eulerAngles.y * Mathf.Deg2Rad, targetValue.eulerAngles.y * Mathf.Deg2Rad, percent, tolerance );
+		tmpEulerAngles.z = SmoothEasyInAngleTC( currentValue.eulerAngles.z * Mathf.Deg2Rad, targetValue.eulerAngles.z * Mathf.Deg2Rad, percent, tolerance );
+		return Quaternion.Euler (tmpEulerAngles * Mathf.Rad2Deg);
 	}
 
 //end class

@@ -1,0 +1,138 @@
+using System.IO;
+using System.Linq;
+using Echo;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using VelvaLia;
+using VelvaLia.Math;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Jobs driven from the start's run: the player's lanes, the end-of-run achievements, the targeting mode, the
+    /// HUD's fly-up score, the nuke, armour, the boss's cones and the death analytics.
+    /// </summary>
+    public class RunTests : StartTest
+    {
+        static void Tap(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineHost.Frames(2);
+            Input.SetKey(key, false);
+            EngineHost.Frames(60);
+        }
+
+        [Fact]
+        public void ArrowKeysMoveThePlayerOneLaneAndBack()
+        {
+            EchoServiceLocator hub = Boot();
+            Trigger("Play Game");
+            Tap(KeyCode.LeftArrow);
+            Assert.Equal(-10f * MathHelper.FeetToMeters, hub.PlayerCar.transform.position.x, 2);
+            Tap(KeyCode.RightArrow);
+            Assert.Equal(0f, hub.PlayerCar.transform.position.x, 2);
+        }
+
+        [Fact]
+        public void EachRunReportsTheLifetimeTotalNotAnIncrement()
+        {
+            EchoServiceLocator hub = Boot();
+            hub.StatsManager.SetIntItem("TotalEnemyKills", 2500);
+            for (int run = 0; run < 2; run++)
+            {
+                Trigger("Play Game");
+                Trigger("Go To Results");
+                EngineHost.RunFor(3f);
+            }
+            IAchievement[] all = null;
+            Social.LoadAchievements(a => all = a);
+            Assert.Equal(25, all.First(a => a.id == "ACHIEVEMENT_ENEMY_KILLS_3_ID").percentCompleted);
+        }
+
+        [Fact]
+        public void LeavingTheTargetingModeTurnsTheWorldBendBackOn()
+        {
+            Boot();
+            Trigger("Play Game");
+            UIManager.singleton.ShowDialog("GameHud");
+            BenderRTController bender = Camera.main.GetComponent<BenderRTController>();
+            GameObject mount = new GameObject("Mount");
+            mount.transform.SetParent(new GameObject("BossCream_AI").transform);
+            Set(mount.AddComponent<WeaponLauncher>(), "m_tatViewLoc", mount.transform);
+            EchoSignalManager.Instance.EmitSignal("kActivateTAT");
+            EngineHost.RunFor(1.5f);
+            Assert.False(bender.enabled);
+            Object.FindObjectOfType<TATButtonScript>().OnPressed();
+            EngineHost.RunFor(1.5f);
+            Assert.True(bender.enabled);
+        }
+
+        [Fact]
+        public void QuaternionEasingWorksInDegrees()
+        {
+            Quaternion from = Quaternion.Euler(0f, 10f, 0f), to = Quaternion.Euler(0f, 20f, 0f);
+            Assert.Equal(15f, TALDEVANMath.SmoothEasyInAngle(from, to, 0.5f, 0f).eulerAngles.y, 2);
+            Assert.Equal(20f, TALDEVANMath.SmoothEasyInAngleTC(from, to, 1f, 0f).eulerAngles.y, 2);
+        }
+
+        [Fact]
+        public void ScoreFliesUpFromWhereTheObjectIsOnScreen()
+        {
+            Boot();
+            UIDialogBase hud = UIManager.singleton.ShowDialog("GameHud");
+            GameObject destroyed = new GameObject("Destroyed");
+            destroyed.transform.position = UIManager.UICamera.transform.position + Vector3.forward * 10f;
+            EchoSignalManager.Instance.EmitSignal<int, GameObject>("kDestructionScoreChanged", 20, destroyed);
+            Assert.Equal(new Vector3(0f, 0f, 15f), hud.GetComponentInChildren<HudFlyUpText>().transform.localPosition);
+        }
+
+        [Fact]
+        public void TheNukeHitsEveryCarPastARamp()
+        {
+            EchoServiceLocator hub = Boot();
+            Trigger("Play Game");
+            foreach (string[] fodder in new[] { new[] { "Special Fodder", "Ramp" }, new[] { "Fodder Cars", "Sedan" } })
+                hub.FodderSpawner.FodderCars.Add(hub.PrefabFactory.GetSpecific(fodder[0], fodder[1], new Vector3(0f, 0f, 100f)).GetComponent<CarScript>());
+            HealthComp sedan = hub.FodderSpawner.FodderCars.Last().GetComponent<HealthComp>();
+            Object.Destroy(Object.Instantiate(Get<GameObject>(hub.PlayerCar.GetComponent<PlayerWeaponManager>(), "m_specialPrefab")));
+            EngineHost.Frames(2);
+            Assert.Empty(EngineHost.Exceptions);
+            Assert.True(sedan == null || sedan.Health <= 0f);
+        }
+
+        [Fact]
+        public void ArmourPastSevenStillLetsHalfTheDamageThrough()
+        {
+            EchoServiceLocator hub = Boot();
+            GameObject chaser = hub.PrefabFactory.GetSpecific("AI Chasers", "Chaser", new Vector3(0f, 0f, 50f));
+            EngineHost.Frame();
+            chaser.GetComponent<CarScript>().SetArmorLevel(14);
+            chaser.GetComponent<HealthComp>().TakeDamage(10f, chaser.transform.position, null, "Test");
+            Assert.Equal(35f, chaser.GetComponent<HealthComp>().Health);
+        }
+
+        [Fact]
+        public void ConesThatHitACarBeforeLandingStillCloseTheBossDoors()
+        {
+            EchoServiceLocator hub = Boot();
+            Trigger("Play Game");
+            GameObject boss = hub.PrefabFactory.GetSpecific("Bosses", "BossCream", hub.PlayerCar.transform.position + Vector3.forward * 40f);
+            EngineHost.Frame();
+            boss.GetComponent<BossCreamAiBrain>().OnRearDoorsOpen();
+            foreach (StaticProjectile cone in Object.FindObjectsOfType<StaticProjectile>())
+                Call(cone, "OnTriggerEnter", hub.PlayerCar.GetComponent<Collider>());
+            Assert.True(boss.GetComponent<Animator>().GetBool("BackDoorClose"));
+        }
+
+        [Fact]
+        public void DyingSendsTheDeathAnalytics()
+        {
+            EchoServiceLocator hub = Boot();
+            Trigger("Play Game");
+            Trigger("Player Dieing");
+            hub.GetComponentInChildren<EchoAnalyticsManager>().SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+            Assert.Contains(File.ReadAllLines(Path.Combine(DataPath, "EchoAnalyticsLog.txt")), l => l.Contains("player_died"));
+        }
+    }
+}
