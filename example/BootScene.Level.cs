@@ -1,6 +1,6 @@
 // The level scene, which the start loads at boot (one scene object with the registrar, whose "Endless" mode's root is a
-// scene instance of the endless mode's prefab map), and the start's `play` option: does what the title's Play does,
-// then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now and then),
+// scene instance of the endless mode's prefab map) with the title over it, and the start's `play` option: presses the
+// title's Play, then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now and then),
 // printing the run every 5 seconds, and ends the run as quitting to results does.
 using System;
 using System.Collections;
@@ -27,14 +27,16 @@ static partial class BootScene
 		Set(registrar, "m_gameModes", modes);
 		level.SetActive(true);
 		EngineHost.Frames(5);
+		// The title over the level, and again each time the game comes back to the title state.
+		ShowTitle();
+		EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state => { if (state == "TitleState") ShowTitle(); });
 	}
 
 	static partial void PlayLevel()
 	{
-		// The title's Play: the in-game HUD and the trigger.
+		// The title's Play button, pressed.
 		Console.WriteLine("Play");
-		VelvaLia.UIManager.singleton.ShowDialog("GameHud");
-		EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Play Game");
+		VelvaLia.UIManager.singleton.GetChildDialog("TitleUI", true).transform.Find("Play").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		for (int f = 1; f <= 30 * 60; f++)
 		{
 			Input.SetKey(KeyCode.X, f % 360 < 240);
@@ -42,10 +44,6 @@ static partial class BootScene
 			Input.SetKey(KeyCode.RightArrow, f % 300 >= 150 && f % 300 < 152);
 			Input.SetKey(f % 840 < 420 ? KeyCode.Space : KeyCode.C, f % 420 == 200);
 			Input.SetKey(KeyCode.Z, f % 180 < 2);
-			// On a first run the tutorial's drag step (a dialog the scripts do not hold) ends after 5 seconds and
-			// hands on to its next step, which ends when a powerup is fired (Z taps fire the homing missiles).
-			if (f == 5 * 60 && EchoServiceLocator.singleton.FTUEManager.ShouldShowGameFTUE())
-				VelvaLia.UIManager.singleton.ShowDialog("FTUEGameFirePowerupDialog");
 			EngineHost.Frame();
 			if (f % 300 == 0)
 				PrintRun(f / 60);

@@ -1,5 +1,6 @@
 // The screens area of the start: the dialog prefabs UIManager shows by name (garage, weapons, missions, pause, results,
-// pop-up menus, profile, tutorial dialogs and pointer, in-game HUD), built from the game's own classes with the plain UI
+// pop-up menus, profile, tutorial dialogs and pointer, in-game HUD, title, daily gift, settings, loot crate, coin store,
+// resume countdown), built from the game's own classes with the plain UI
 // stand-ins, the garage cars ("Garage Cars"/"<CodeName>_Garage") with their skins, and the clips these screens play.
 using System;
 using System.Collections.Generic;
@@ -37,6 +38,8 @@ static partial class BootScene
 		AddResults();
 		AddMenus();
 		AddTutorials();
+		AddTitleDialogs();
+		AddRunDialogs();
 	}
 
 	static GameObject GarageCar(string code)
@@ -241,6 +244,56 @@ static partial class BootScene
 			Set(icon, "m_selectedEffects", selected);
 			Set(weapon, "m_icon3D", icon.gameObject);
 		}
+	}
+
+	static void AddTitleDialogs()
+	{
+		TitleUI title = ScreenDialog<TitleUI>("TitleUI");
+		Set(title, "GameModeId", "Endless");
+		UiButton("LeftMenuButton", title.transform, "Title_LeftMenuButton", -1);
+		UiButton("RightMenuButton", title.transform, "Title_RightMenuButton");
+		Ui<Button>("Play", title.transform).onClick.AddPersistentListener(title.PlayButtonPressed);
+
+		DailyGiftDialog gift = ScreenDialog<DailyGiftDialog>("DailyGiftDialog");
+		Set(gift, "AmountLabel", Ui<Text>("Amount", gift.transform));
+		Ui<Button>("Claim", gift.transform).onClick.AddPersistentListener(gift.DailyGiftClaimButtonPressed);
+
+		SettingsDialog settings = ScreenDialog<SettingsDialog>("SettingsDialog");
+		Slider music = Ui<Slider>("Music", settings.transform);
+		Slider sfx = Ui<Slider>("SFX", settings.transform);
+		Set(settings, "MusicSlider", music);
+		Set(settings, "SFXSlider", sfx);
+		music.onValueChanged.AddPersistentListener(settings.OnMusicSliderChange);
+		sfx.onValueChanged.AddPersistentListener(settings.OnSFXSliderChange);
+
+		LootCrateDialog loot = ScreenDialog<LootCrateDialog>("LootCrateDialog");
+		Set(loot, "RewardLabel", Ui<Text>("Reward", loot.transform));
+		Set(loot, "CoinsLabel", Ui<Text>("Coins", loot.transform));
+		Set(loot, "DuplicateBadge", UiNode("Duplicate", loot.transform));
+		Ui<Button>("Done", loot.transform).onClick.AddPersistentListener(loot.LootCrateDoneButtonPressed);
+
+		// The store: a button per coin pack (its index in the packs on sale), then the other products.
+		Transform store = ScreenDialog<CoinPurchaseDialog>("CoinPurchaseDialog").transform;
+		for (int i = 0; i < 4; i++)
+			UiButton("Coins" + i, store, "CoinPurchase_CoinsButton", i);
+		UiButton("CoinDoubler", store, "CoinPurchase_CoinDoublerButton");
+		UiButton("LootBoxes", store, "CoinPurchase_LootBoxButton");
+		UiButton("EnergyRefill", store, "CoinPurchase_EnergyRefillButton");
+		UiButton("Back", store, "CoinPurchase_BackButton");
+	}
+
+	static void AddRunDialogs()
+	{
+		ResumeCountdownDialog countdown = ScreenDialog<ResumeCountdownDialog>("ResumeCountdownDialog");
+		Set(countdown, "CountdownLabel", Ui<Text>("Countdown", countdown.transform));
+		UiButton("Skip", ScreenDialog<FTUEGameDragDialog>("FTUEGameDragDialog").transform, "FTUE_GameDrag_SkipButton");
+	}
+
+	/// <summary>The title with its two menus, as the title state shows them.</summary>
+	static void ShowTitle()
+	{
+		foreach (string dialog in new[] { "TitleUI", "PopupMenuLeft", "PopupMenuRight" })
+			UIManager.singleton.ShowDialog(dialog);
 	}
 
 	// ---- UI building: RectTransform objects, parented before their components are added so prefabs never wake

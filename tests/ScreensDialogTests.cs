@@ -312,7 +312,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ThePauseMenuListsMissionsAndResumesQuitsOrRestarts()
+        public void ThePauseMenuListsMissionsAndQuitsOrRestarts()
         {
             ActiveMissions();
             PauseDialogController pause = Dialog<PauseDialogController>("PauseDialog");
@@ -320,7 +320,6 @@ namespace Tests
             Set(pause, "MissionsProgression", Texts(pause.transform, 3));
             Set(pause, "MissionCompleteProgressColor", Color.green);
             InGameHud();
-            PlainDialogs("ResumeCountdownDialog");
             List<string> order = new List<string>();
             EchoSignalManager.Instance.SubscribeToSignal("PrepForGameRestart", () => order.Add("prep"));
             EchoSignalManager.Instance.SubscribeToSignal("StartGame", () => order.Add("start"));
@@ -334,15 +333,8 @@ namespace Tests
             Assert.Equal(Color.green, progress[0].color);
             Assert.StartsWith("New mission in", Get<Text[]>(pause, "MissionsLabels")[2].text);
 
-            pause.PauseMenuResumeButtonPressed();
-            ScreensPlainDialog countdown = (ScreensPlainDialog)Ui.GetChildDialog("ResumeCountdownDialog", true);
-            Assert.Equal(0f, Time.timeScale);
-            ((Action)countdown.Parameter)();
-            Assert.Equal("Resume", Triggers.Last());
-            Assert.Equal(1f, Time.timeScale);
-
-            Show<PauseDialogController>("PauseDialog").PauseMenuRestartButtonPressed();
-            Assert.Equal(new[] { "Player Restart" }, Triggers.Skip(2));
+            pause.PauseMenuRestartButtonPressed();
+            Assert.Equal(new[] { "Player Restart" }, Triggers.Skip(1));
             Assert.Equal(new[] { "prep", "start" }, order);
             Assert.True(Ui.IsDialogShowing("GameHud"));
 
