@@ -141,14 +141,14 @@ static partial class BootScene
 		drops.DropRateItems = new[]
 		{
 			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = homingAmmo, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 1), new Keyframe(50, 1)) },
-			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = lightningAmmo, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0), new Keyframe(2, 0.5f), new Keyframe(50, 0.5f)) },
+			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = lightningAmmo, DropPercentPerLevel = new AnimationCurve(new Keyframe(1, 0), new Keyframe(2, 0.5f), new Keyframe(50, 0.5f)) },
 			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = health, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0.3f), new Keyframe(50, 0.3f)) },
 			new WeaponPickupSpawner.DropRateInfo { PickupPrefab = tatPickup, DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0.1f), new Keyframe(50, 0.1f)) },
 		};
 	}
 
 	/// <summary>The car's parts of the in-game HUD, put under the HUD by the screens part: the special-charge meter, the
-	/// lock-on reticle, the enemy-kill tally (rows for 1 to 3 enemies) and the targeting-mode UI tagged "TAT UI".</summary>
+	/// lock-on reticle, the enemy-kill tally (rows for 1 to 5 enemies, as GameInfo.EnemyCount can be) and the targeting-mode UI tagged "TAT UI".</summary>
 	static void AddCarHud(Transform hud)
 	{
 		GameObject meter = new GameObject("SpecialMeter", typeof(RectTransform));
@@ -174,7 +174,7 @@ static partial class BootScene
 		GameObject tally = new GameObject("EnemyKills", typeof(RectTransform));
 		tally.transform.SetParent(hud, false);
 		EnemyKillController kills = tally.AddComponent<EnemyKillController>();
-		for (int row = 1; row <= 3; row++)
+		for (int row = 1; row <= 5; row++)
 		{
 			EnemyKillParent parent = new GameObject("Row" + row, typeof(RectTransform)).AddComponent<EnemyKillParent>();
 			parent.transform.SetParent(tally.transform, false);

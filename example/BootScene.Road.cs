@@ -236,6 +236,8 @@ static partial class BootScene
 		boss.AddComponent<CarScript>();
 		boss.AddComponent<Propulsion>();
 		boss.AddComponent<BossCreamAiNavBrain>();
+		boss.AddComponent<BossDesignator>();
+		boss.AddComponent<BossScript>();
 		BossCreamAiBrain brain = boss.AddComponent<BossCreamAiBrain>();
 		foreach (string gun in new[] { "m_rocketFireManager01", "m_rocketFireManager02", "m_rocketFireManager03", "m_leftFireManager", "m_rightFireManager" })
 			Set(brain, gun, Gun(boss, gun));
@@ -276,6 +278,8 @@ static partial class BootScene
 		splineRun.Run = true;
 		splineRun.Velocity = 10f;
 		boss.AddComponent<SKDemoCarController>();
+		boss.AddComponent<BossDesignator>();
+		boss.AddComponent<BossScript>();
 		BossGhostBrain brain = boss.AddComponent<BossGhostBrain>();
 		foreach (string gun in new[] { "m_mineFireManager", "m_missileFireManager", "m_turretFireManager" })
 			Set(brain, gun, Gun(boss, gun));
@@ -294,6 +298,8 @@ static partial class BootScene
 	static GameObject BossJet()
 	{
 		GameObject boss = AiCar("BossJet", 600f, 0f);
+		boss.AddComponent<BossDesignator>();
+		boss.AddComponent<BossScript>();
 		BossJetBrain brain = boss.AddComponent<BossJetBrain>();
 		Set(brain, "m_plasmaManager", Gun(boss, "Plasma"));
 		BurstFireManager[] missiles = new BurstFireManager[4];

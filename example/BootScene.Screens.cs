@@ -111,6 +111,7 @@ static partial class BootScene
 		d.WeaponMoreGameObject = UiNode("More", t);
 		d.WeaponSelectScrollRect = SnapScroll(t);
 		d.BackButton = Ui<Button>("Back", t);
+		d.BackButton.onClick.AddPersistentListener(d.OnClose);
 		Ui<Button>("CoinStore", t).onClick.AddPersistentListener(d.OnCoinsButtonPressed);
 		GameObject cell = Cell("WeaponCell", "WeaponsDialog_SelectWeaponButton");
 		cell.AddComponent<Image>();
@@ -160,7 +161,7 @@ static partial class BootScene
 	static void AddResults()
 	{
 		ResultsDialog2Controller d = ScreenDialog<ResultsDialog2Controller>("ResultsDialog2");
-		d.gameObject.AddComponent<PlayMakerFSM>();
+		PlayMakerFSM fsm = d.gameObject.AddComponent<PlayMakerFSM>();
 		d.gameObject.AddComponent<Animator>();
 		d.gameObject.AddComponent<DigitalRuby.ThunderAndLightning.LightningBoltScript>();
 		d.gameObject.AddComponent<ResultsLightning>();
@@ -186,6 +187,16 @@ static partial class BootScene
 		Ui<Button>("Play", t).onClick.AddPersistentListener(d.ResultsPlayButtonPressed);
 		Ui<Button>("Done", t).onClick.AddPersistentListener(d.ResultsDoneButtonPressed);
 		Ui<Button>("Loot", t).onClick.AddPersistentListener(d.ResultsLootButtonPressed);
+		// The results graph: on BeginResults the total counts up and swells, then the experience bar fills (rolling over
+		// into the next levels when "rollover" is set) and swells, and the coins count up to the OK button; Play sets the
+		// state LeaveResults, Done sends the event LeaveResults and Loot sends HandleLootBox, each to its DoIt.
+		fsm.OnEvent("BeginResults", 0f, d, "UpdateTotalScore");
+		fsm.OnEvent("BeginResults", 0f, d, "MakeBig", d.m_scoreTotalText.gameObject, 1.0f);
+		fsm.OnEvent("BeginResults", 1.25f, d, "SetExperience");
+		fsm.OnEvent("BeginResults", 1.25f, d, "MakeBarBig", 1.5f, new HutongGames.PlayMaker.FsmBool { Name = "rollover" });
+		fsm.OnState("LeaveResults", 0f, d, "ResultsPlayButtonPressedDoIt");
+		fsm.OnEvent("LeaveResults", 0f, d, "ResultsDoneButtonPressedDoIt");
+		fsm.OnEvent("HandleLootBox", 0f, d, "ResultsLootButtonPressedDoIt");
 	}
 
 	static void AddMenus()

@@ -1,0 +1,109 @@
+using Echo;
+using UnityEngine;
+using UnityEngine.UI;
+using VelvaLia;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>What the start's scene, prefabs, clips and graphs hold, as the program runs them: the results graph, the
+    /// cream boss's clips, the boss markers, the HUD's kill tally, the weapons screen's Back and the new-weapon card.</summary>
+    public class StartSceneTests : StartTest
+    {
+        static UIManager Ui => UIManager.singleton;
+
+        static void Press(UIDialogBase dialog, string button)
+        {
+            dialog.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+            EngineHost.Frames(30);
+        }
+
+        /// <summary>A run past the tutorial with the HUD up, and an object of the level's map placed ahead of the player.</summary>
+        GameObject RunWith(string category, string name)
+        {
+            EchoServiceLocator hub = Boot();
+            Ui.ShowDialog("GameHud");
+            Trigger("Play Game");
+            EngineHost.Frames(2);
+            hub.FTUEManager.CompleteGameFTUE();
+            GameObject spawned = hub.PrefabFactory.GetSpecific(category, name, hub.PlayerCar.transform.position + new Vector3(0f, 0f, 40f));
+            EngineHost.Frames(2);
+            return spawned;
+        }
+
+        static void KillByPlayer(GameObject car)
+        {
+            car.GetComponent<HealthComp>().TakeDamage(5000f, car.transform.position, EchoServiceLocator.singleton.PlayerCar.gameObject, "bullet01");
+            EngineHost.Frames(2);
+        }
+
+        [Fact]
+        public void TheResultsCountUpAndTheirButtonsLeadOn()
+        {
+            KillByPlayer(RunWith("AI Chasers", "Chaser"));
+            EchoServiceLocator hub = EchoServiceLocator.singleton;
+            hub.StatsManager.SetIntItem(StatsManager.kExpForLevel, 99);
+            Trigger("Go To Results");
+            ResultsDialog2Controller results = (ResultsDialog2Controller)Ui.ShowDialog("ResultsDialog2");
+            EngineHost.RunFor(8f);
+            SessionStatsEarnedData run = hub.StatsManager.LastSessionStats;
+            Assert.Equal("1", results.m_levelText.text);
+            Assert.Equal((run.distanceTraveled + run.destructionScore + run.bonusScore).ToString("N0"), results.m_scoreTotalText.text);
+            Assert.True(results.m_okButton.activeSelf);
+
+            // Loot hands on to the loot crate (LootCrateDialog), closing the results
+            Press(results, "Loot");
+            Assert.False(Ui.IsDialogShowing("ResultsDialog2"));
+            Assert.Equal("ResultsState", EchoStateMachine.s_currentState);
+
+            Press(Ui.ShowDialog("ResultsDialog2"), "Play");
+            Assert.Equal("InGameState", EchoStateMachine.s_currentState);
+            Assert.NotNull(hub.PlayerCar);
+            Trigger("Go To Results");
+            Press(Ui.ShowDialog("ResultsDialog2"), "Done");
+            Assert.Equal("TitleState", EchoStateMachine.s_currentState);
+            Assert.False(Ui.IsDialogShowing("ResultsDialog2"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void BossKillsCountAsBossKillsAndTheBossIsTheTarget()
+        {
+            GameObject boss = RunWith("Bosses", "BossJet");
+            Assert.Same(boss, EchoServiceLocator.singleton.Target);
+            KillByPlayer(boss);
+            Assert.Equal(1, EchoServiceLocator.singleton.StatsManager.CurrentSessionStats.BossKilled);
+            Assert.Equal(0, EchoServiceLocator.singleton.StatsManager.CurrentSessionStats.AIKilled);
+        }
+
+        [Fact]
+        public void TheHudTallyShowsAndMarksTheEnemiesOfTheRun()
+        {
+            KillByPlayer(RunWith("AI Chasers", "Chaser"));
+            EnemyKillParent row = Ui.GetChildDialog("GameHud", true).transform.Find("EnemyKills/Row5").GetComponent<EnemyKillParent>();
+            Assert.True(row.gameObject.activeInHierarchy);
+            Assert.False(row.m_nodes[0].m_glow.gameObject.activeSelf);
+            Assert.True(row.m_nodes[1].m_glow.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheWeaponsScreensBackLeavesIt()
+        {
+            Boot();
+            UIDialogBase weapons = Ui.ShowDialog("WeaponsDialog");
+            EngineHost.Frames(2);
+            Press(weapons, "Back");
+            Assert.False(Ui.IsDialogShowing("WeaponsDialog"));
+        }
+
+        [Fact]
+        public void LightningIsANewWeaponAtLevelTwo()
+        {
+            EchoServiceLocator hub = Boot();
+            hub.StatsManager.SetIntItem(StatsManager.kExpLevel, 2);
+            Assert.True(hub.FTUEManager.TryShowNewWeaponFTUE());
+            Assert.True(Ui.IsDialogShowing("FTUENewWeaponDialog"));
+            Assert.Equal("True", hub.GameInfo.GetInventoryValueForKey("FTUECategory", FTUEManager.kHasSeenWeaponUnlockFTUE + "_lightningWeapon"));
+        }
+    }
+}
