@@ -29,8 +29,7 @@ static partial class BootScene
 		HubPrefab<AiChaserSpawnerScript>("m_aiSpawnerPrefab").m_waveSets = new List<AiChaserSpawnerScript.WaveSet>
 		{
 			Waves(60f, 0, 5, Wave(AiType.Chaser, 2, 4), Wave(AiType.Buzzer, 1, 3), Wave(AiType.Copter, 1, 1)),
-			// no BossCream wave: it starts fighting on its landing animation's events, which the Animator stand-in does not fire
-			Waves(90f, 6, 11, Wave(AiType.Dropper, 2, 4), Wave(AiType.Chaser2, 2, 4), Wave(AiType.Behemoth, 1, 2)),
+			Waves(90f, 6, 11, Wave(AiType.Dropper, 2, 4), Wave(AiType.Chaser2, 2, 4), Wave(AiType.Behemoth, 1, 2), Wave(AiType.BossCream, 1, 1)),
 			Waves(120f, 12, 99, Wave(AiType.Random2, 2, 4), Wave(AiType.Buzzer2, 2, 4), Wave(AiType.Dropper2, 2, 4), Wave(AiType.Random, 2, 4),
 				Wave(AiType.BossGhost, 1, 1), Wave(AiType.BossJet, 1, 1)),
 		};
@@ -239,11 +238,37 @@ static partial class BootScene
 		boss.AddComponent<BossDesignator>();
 		boss.AddComponent<BossScript>();
 		BossCreamAiBrain brain = boss.AddComponent<BossCreamAiBrain>();
-		foreach (string gun in new[] { "m_rocketFireManager01", "m_rocketFireManager02", "m_rocketFireManager03", "m_leftFireManager", "m_rightFireManager" })
-			Set(brain, gun, Gun(boss, gun));
+		// The model, found by name by the targeting mode, holds the turning tank body with the weapon mounts, each with
+		// the view the targeting camera blends to.
+		GameObject tankBody = Child(Child(boss, "BossCream_AI"), "TankBody");
+		string[] guns = { "m_rocketFireManager01", "m_rocketFireManager02", "m_rocketFireManager03", "m_leftFireManager", "m_rightFireManager" };
+		for (int i = 0; i < guns.Length; i++)
+		{
+			BurstFireManager gun = Gun(tankBody, guns[i]);
+			gun.transform.localPosition = new Vector3(i - 2f, 1.5f, 0f);
+			GameObject view = Child(gun.gameObject, "TATView");
+			view.transform.localPosition = new Vector3(0f, 2f, -5f);
+			Set(gun.GetComponent<WeaponLauncher>(), "m_tatViewLoc", view.transform);
+			Set(brain, guns[i], gun);
+		}
 		Set(brain, "m_shield", Child(boss, "Shield"));
-		Set(brain, "m_tankBody", Child(boss, "TankBody"));
+		Set(brain, "m_tankBody", tankBody);
 		Set(brain, "m_coneStartLoc", Child(boss, "ConeStart"));
+		Set(brain, "m_shockwavePrefab", Holder.transform.Find("Shockwave").gameObject);
+
+		// The clips: the landing (its events start the fight), the top spin that turns the tank body a full turn from
+		// facing backward (180) through forward (0, halfway) at the speed "TopSpinSpeed" gives, and the doors'.
+		Animator animator = boss.GetComponent<Animator>();
+		animator.clips.Add(Clip("BossLand", "Base Layer", 2f, false, null, "BossLand", 1f, "BossLandComplete", 2f));
+		AnimatorStateClip spin = Clip("TopSpin", "TopSpin", 2f, true, null, "OnFaceForwardComplete", 1f, "OnFaceBackwardComplete", 2f);
+		spin.speedParameter = "TopSpinSpeed";
+		spin.rotatePath = "BossCream_AI/TankBody";
+		spin.rotateFrom = new Vector3(0f, 180f, 0f);
+		spin.rotateTo = new Vector3(0f, -180f, 0f);
+		animator.clips.Add(spin);
+		animator.clips.Add(Clip("SideMissileDoor", "Doors", 1.5f, false, "SideMissileDoor", "OnSideMissileOpen", 0.5f, "OnSideMissileClosed", 1.5f));
+		animator.clips.Add(Clip("BackDoorOpen", "Doors", 1f, false, "BackDoorOpen", "OnRearDoorsOpen", 0.5f));
+		animator.clips[0].entry = true;
 
 		// One damage state with one drop pattern of three cones across the road behind the boss
 		GameObject coneRoot = Child(boss, "ConePatterns");
@@ -258,6 +283,9 @@ static partial class BootScene
 		IList states = (IList)typeof(BossCreamAiBrain).GetField("m_damageStateCfg", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(brain);
 		object state = Activator.CreateInstance(typeof(BossCreamAiBrain).GetNestedType("DamageStateConfig", BindingFlags.NonPublic));
 		Set(state, "m_coneLocRoot", coneRoot);
+		Set(state, "m_turnAndFireInterval", new Vector2(15f, 15f));
+		Set(state, "m_holdTurnInterval", new Vector2(5f, 5f));
+		Set(state, "m_rocketFireInterval", new Vector2(1.5f, 2f));
 		states.Add(state);
 
 		GameObject cone = Prefab("Cone");
@@ -267,6 +295,16 @@ static partial class BootScene
 		cone.AddComponent<SKLobGenerator>().LobPaths.Add(new SKLobPath());
 		Set(brain, "m_conePrefab", cone);
 		return boss;
+	}
+
+	/// <summary>An animator state's clip: its state, layer, length, looping, the trigger that starts it, and its events
+	/// (name, time in seconds).</summary>
+	static AnimatorStateClip Clip(string state, string layer, float length, bool loop, string trigger, params object[] events)
+	{
+		AnimatorStateClip clip = new AnimatorStateClip { state = state, layer = layer, length = length, loop = loop, trigger = trigger };
+		for (int i = 0; i < events.Length; i += 2)
+			clip.events.Add(new AnimationEvent { functionName = (string)events[i], time = (float)events[i + 1] });
+		return clip;
 	}
 
 	static GameObject BossGhost()

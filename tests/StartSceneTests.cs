@@ -12,20 +12,34 @@ namespace Tests
     {
         static UIManager Ui => UIManager.singleton;
 
+        // the targeting mode's bullet time is static
+        public override void Dispose()
+        {
+            VelvaLia.Util.Impl.TALDEVANBulletTime.Deactivate();
+            base.Dispose();
+        }
+
         static void Press(UIDialogBase dialog, string button)
         {
             dialog.transform.Find(button).GetComponent<Button>().onClick.Invoke();
             EngineHost.Frames(30);
         }
 
-        /// <summary>A run past the tutorial with the HUD up, and an object of the level's map placed ahead of the player.</summary>
-        GameObject RunWith(string category, string name)
+        /// <summary>A run past the tutorial with the HUD up.</summary>
+        EchoServiceLocator Run()
         {
             EchoServiceLocator hub = Boot();
             Ui.ShowDialog("GameHud");
             Trigger("Play Game");
             EngineHost.Frames(2);
             hub.FTUEManager.CompleteGameFTUE();
+            return hub;
+        }
+
+        /// <summary>A run with an object of the level's map placed ahead of the player.</summary>
+        GameObject RunWith(string category, string name)
+        {
+            EchoServiceLocator hub = Run();
             GameObject spawned = hub.PrefabFactory.GetSpecific(category, name, hub.PlayerCar.transform.position + new Vector3(0f, 0f, 40f));
             EngineHost.Frames(2);
             return spawned;
@@ -63,6 +77,35 @@ namespace Tests
             Press(Ui.ShowDialog("ResultsDialog2"), "Done");
             Assert.Equal("TitleState", EchoStateMachine.s_currentState);
             Assert.False(Ui.IsDialogShowing("ResultsDialog2"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        static bool Until(System.Func<bool> done, float seconds)
+        {
+            for (float t = 0f; t < seconds && !done(); t += EngineHost.FrameTime)
+                EngineHost.Frame();
+            return done();
+        }
+
+        [Fact]
+        public void TheCreamBossLandsFightsDropsConesAndIsTargeted()
+        {
+            EchoServiceLocator hub = Run();
+            hub.PlayerCar.GetComponent<HealthComp>().GodMode = true;
+            hub.AiSpawner.m_SpawnOverride = AiChaserSpawnerScript.AiType.BossCream; // as the debug menu's spawner page does
+            Assert.True(Until(() => GameObject.Find("BossCream_AI") != null, 6f));
+            GameObject boss = GameObject.Find("BossCream_AI");
+            Assert.True(Until(() => Object.FindObjectsOfType<Shockwave>().Length > 0, 3f));
+            Transform tankBody = boss.transform.Find("TankBody");
+            Assert.True(Until(() => tankBody.localEulerAngles.y > 269f, 5f));
+            Assert.True(Until(() => Object.FindObjectsOfType<StaticProjectile>().Length > 0, 20f));
+
+            hub.PrefabFactory.GetSpecific("Weapon Pickups", "TATPickup", hub.PlayerCar.transform.position);
+            TATFireManager tat = hub.PlayerCar.GetComponentInChildren<TATFireManager>();
+            Assert.True(Until(() => Get<object>(tat, "m_state").ToString() == "INTERACT", 5f));
+            Camera tatCamera = Get<Camera>(tat, "m_tatCamera");
+            Assert.True(tatCamera.enabled);
+            Assert.Equal(tankBody.GetComponentInChildren<WeaponLauncher>().TATViewLoc.position, tatCamera.transform.position);
             Assert.Empty(EngineHost.Exceptions);
         }
 

@@ -1,7 +1,12 @@
 // Stand-in for Unity's Animator and its state types (Unity is not available here): parameters are kept and readable;
-// there is no state graph, so the current state is the one last given to Play (nothing before that) and triggers stay
-// set. There are no clips, so a state has no length and its normalized time stays where Play put it. The stand-in has
-// one layer, "Base Layer"; a layer index of -1 means that layer.
+// there is no state graph. A layer's current state is the one last given to Play, or started by its clip's trigger or
+// as its layer's entry state; other triggers stay set. A state plays only the clip the host registers for it
+// (AnimatorStateClip): its length, looping (the normalized time kept within 0 to 1), its speed scaled by a float
+// parameter, the events it calls by name on the object as the engine does (when playback passes their time, either
+// way), and a local rotation it sets on a child over its length. Without a clip a state has no length and its
+// normalized time stays where Play put it. Layer 0 is "Base Layer", the clips' other layers follow in order; a layer
+// index of -1 means the state's own layer.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,6 +36,30 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Host side: what the animator controller and the clip hold for one state (see the top of the file); the
+    /// rotation is set on the child at rotatePath, from rotateFrom to rotateTo (Euler angles) over the length.</summary>
+    [Serializable]
+    public class AnimatorStateClip
+    {
+        public string state;
+        public string layer = "Base Layer";
+        public float length = 1f;
+        public bool loop;
+        public bool entry;
+        public string trigger;
+        public string speedParameter;
+        public List<AnimationEvent> events = new List<AnimationEvent>();
+        public string rotatePath;
+        public Vector3 rotateFrom, rotateTo;
+    }
+
+    [Serializable]
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
     public class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
@@ -40,10 +69,18 @@ namespace UnityEngine
     {
         const string BaseLayer = "Base Layer";
 
+        class Playing
+        {
+            public string state;
+            public float time;
+            public AnimatorStateClip clip;
+        }
+
         readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
         readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
-        string m_state;
-        float m_normalizedTime;
+        readonly Dictionary<int, Playing> m_playing = new Dictionary<int, Playing>();
+        /// <summary>Host side: the clips of this animator's states.</summary>
+        public List<AnimatorStateClip> clips = new List<AnimatorStateClip>();
 
         // 32-bit FNV-1a of the characters
         public static int StringToHash(string name)
@@ -60,29 +97,71 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_floats[name] = value; }
         public float GetFloat(string name) { return m_floats.TryGetValue(name, out float v) ? v : 0f; }
 
-        // a trigger reads as a bool, true until a transition would use it; there are no transitions here
-        public void SetTrigger(string name) { m_bools[name] = true; }
+        // a trigger that starts a clip's state is used by that transition; any other reads as a bool, true from then on
+        public void SetTrigger(string name)
+        {
+            AnimatorStateClip clip = clips.Find(c => c.trigger == name);
+            if (clip != null) Play(clip.state, GetLayerIndex(clip.layer), 0f);
+            else m_bools[name] = true;
+        }
         public bool GetBool(string name) { return m_bools.TryGetValue(name, out bool v) && v; }
 
-        public int GetLayerIndex(string layerName) { return layerName == BaseLayer ? 0 : -1; }
+        List<string> Layers()
+        {
+            List<string> layers = new List<string> { BaseLayer };
+            foreach (AnimatorStateClip clip in clips)
+                if (!layers.Contains(clip.layer)) layers.Add(clip.layer);
+            return layers;
+        }
+
+        public int GetLayerIndex(string layerName) { return Layers().IndexOf(layerName); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            m_state = stateName;
-            m_normalizedTime = normalizedTime;
+            AnimatorStateClip clip = clips.Find(c => c.state == stateName && (layer < 0 || GetLayerIndex(c.layer) == layer));
+            if (layer < 0) layer = clip != null ? GetLayerIndex(clip.layer) : 0;
+            m_playing[layer] = new Playing { state = stateName, time = normalizedTime, clip = clip };
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            if (m_state == null) return new AnimatorStateInfo(0, 0, 0f, 0f);
-            return new AnimatorStateInfo(StringToHash(m_state), StringToHash(BaseLayer + "." + m_state), m_normalizedTime, 0f);
+            if (!m_playing.TryGetValue(Math.Max(layerIndex, 0), out Playing p)) return new AnimatorStateInfo(0, 0, 0f, 0f);
+            return new AnimatorStateInfo(StringToHash(p.state), StringToHash(Layers()[Math.Max(layerIndex, 0)] + "." + p.state), p.time,
+                p.clip != null ? p.clip.length : 0f);
         }
 
-        // as Unity does by default, disabling the animator drops its state and parameters
+        void OnEnable()
+        {
+            foreach (AnimatorStateClip clip in clips)
+                if (clip.entry) Play(clip.state, GetLayerIndex(clip.layer), 0f);
+        }
+
+        // each playing clip moves on by the frame's time, sets its rotation, then calls the events it passed
+        void Update()
+        {
+            foreach (Playing p in new List<Playing>(m_playing.Values))
+            {
+                AnimatorStateClip clip = p.clip;
+                if (clip == null || clip.length <= 0f) continue;
+                float from = p.time;
+                float to = from + Time.deltaTime * (clip.speedParameter != null ? GetFloat(clip.speedParameter) : 1f) / clip.length;
+                p.time = clip.loop ? to - Mathf.Floor(to) : Mathf.Clamp01(to);
+                if (!clip.loop) to = p.time;
+                Transform child = clip.rotatePath != null ? transform.Find(clip.rotatePath) : null;
+                if (child != null) child.localEulerAngles = Vector3.Lerp(clip.rotateFrom, clip.rotateTo, p.time);
+                foreach (AnimationEvent e in clip.events)
+                    for (int loop = clip.loop ? -1 : 0; loop <= (clip.loop ? 1 : 0); loop++)
+                    {
+                        float at = e.time / clip.length + loop;
+                        if (to > from ? from < at && at <= to : to <= at && at < from) gameObject.SendMessage(e.functionName);
+                    }
+            }
+        }
+
+        // as Unity does by default, disabling the animator drops its states and parameters
         void OnDisable()
         {
-            m_state = null;
-            m_normalizedTime = 0f;
+            m_playing.Clear();
             m_floats.Clear();
             m_bools.Clear();
         }
