@@ -65,10 +65,9 @@ namespace Tests
             Assert.Equal((run.distanceTraveled + run.destructionScore + run.bonusScore).ToString("N0"), results.m_scoreTotalText.text);
             Assert.True(results.m_okButton.activeSelf);
 
-            // Loot hands on to the loot crate (LootCrateDialog), closing the results
             Press(results, "Loot");
             Assert.False(Ui.IsDialogShowing("ResultsDialog2"));
-            Assert.Equal("ResultsState", EchoStateMachine.s_currentState);
+            Assert.True(Ui.IsDialogShowing("LootCrateDialog"));
 
             Press(Ui.ShowDialog("ResultsDialog2"), "Play");
             Assert.Equal("InGameState", EchoStateMachine.s_currentState);
