@@ -1,7 +1,7 @@
 // The level scene, which the start loads at boot (one scene object with the registrar, whose "Endless" mode's root is a
 // scene instance of the endless mode's prefab map) with the title over it, and the start's `play` option: presses the
 // title's Play, then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now and then),
-// printing the run every 5 seconds, and ends the run as quitting to results does.
+// printing the run every 5 seconds, ends the run through the missions and results screens and presses Done.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,14 +51,20 @@ static partial class BootScene
 
 		foreach (KeyCode key in new[] { KeyCode.X, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Space, KeyCode.C })
 			Input.SetKey(key, false);
-		EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Go To Results");
-		EngineHost.Frames(10);
+		// The run's end as the game-over graph has it: the missions screen, from the game, hands on to the results.
+		VelvaLia.UIManager.singleton.ShowDialog("MissionsDialog", true);
+		EngineHost.RunFor(10f);
 		StatsManager stats = EchoServiceLocator.singleton.StatsManager;
 		SessionStatsEarnedData last = stats.LastSessionStats;
 		Console.WriteLine("Results (" + EchoStateMachine.s_currentState + "): score " + (last.distanceTraveled + last.destructionScore + last.bonusScore)
 			+ " (distance " + last.distanceTraveled + ", destruction " + last.destructionScore + ", bonus " + last.bonusScore + "), high score was " + last.prevHighScore
 			+ ", coins " + last.baseCoins + " + " + last.coinsEarned + ", experience " + (last.expPtsFromDestructionEarned + last.expPtsFromMissionsEarned)
 			+ ", level " + last.baseExpLevel + " -> " + stats.GetIntItem(StatsManager.kExpLevel) + " (" + (stats.GetIntItem(StatsManager.kExpLevel) - last.baseExpLevel) + " level-ups)");
+		ResultsDialog2Controller results = (ResultsDialog2Controller)VelvaLia.UIManager.singleton.GetChildDialog("ResultsDialog2", true);
+		Console.WriteLine("Results screen: total " + results.m_scoreTotalText.text + ", level " + results.m_levelText.text + ", coins " + results.m_coinsText.text);
+		results.transform.Find("Done").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		EngineHost.Frames(10);
+		Console.WriteLine("Done: " + EchoStateMachine.s_currentState);
 	}
 
 	static void PrintRun(int seconds)
