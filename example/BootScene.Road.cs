@@ -112,7 +112,7 @@ static partial class BootScene
 		AddToMap(LevelMap, "Startup", "Player Rear Cleanup Trigger", rear);
 	}
 
-	static T HubPrefab<T>(string field) where T : Component
+	public static T HubPrefab<T>(string field) where T : Component
 	{
 		return ((GameObject)typeof(EchoServiceLocator).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Hub)).GetComponent<T>();
 	}
@@ -150,7 +150,7 @@ static partial class BootScene
 	}
 
 	/// <summary>A car-sized body on a layer (and the tag of the same name where the game has one), with health and the given component.</summary>
-	static GameObject Body(string name, string layer, float health, Type component)
+	public static GameObject Body(string name, string layer, float health, Type component)
 	{
 		GameObject go = Prefab(name);
 		if (layer == "Fodder" || layer == "AiCar")
@@ -176,7 +176,7 @@ static partial class BootScene
 	/// <summary>A burst gun: a launcher child firing "bullet01", with its BurstFireManager on that child, or on the owner for
 	/// an AI car, whose chase behaviour wakes the guns on its own object (spline commands such as "Shoot" reach every
 	/// component of the object they fly).</summary>
-	static BurstFireManager Gun(GameObject owner, string name, bool onMount = true)
+	public static BurstFireManager Gun(GameObject owner, string name, bool onMount = true)
 	{
 		GameObject mount = new GameObject(name);
 		mount.transform.SetParent(owner.transform);
@@ -222,7 +222,7 @@ static partial class BootScene
 		return spline;
 	}
 
-	static GameObject Child(GameObject parent, string name)
+	public static GameObject Child(GameObject parent, string name)
 	{
 		GameObject child = new GameObject(name);
 		child.transform.SetParent(parent.transform);

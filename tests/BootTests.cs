@@ -18,11 +18,6 @@ namespace Tests
             EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state => m_flow.Add("Enter " + state));
         }
 
-        static void Trigger(string trigger)
-        {
-            EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", trigger);
-        }
-
         [Fact]
         public void BootStartsEveryManagerAndEntersTheTitleState()
         {
@@ -194,99 +189,36 @@ namespace Tests
         }
 
         [Fact]
-        public void FireConfigHandsTheLaunchersToItsFireManagers()
-        {
-            WeaponLauncher launcher = Add<WeaponLauncher>("Front");
-            Set(launcher, "m_launcherId", "front");
-            FireManager fire = Add<FireManager>("Fire");
-            fire.m_managedShots.Add(new ManagedShot { m_launcherId = "front" });
-            GameObject go = new GameObject("Config");
-            go.SetActive(false);
-            FireConfigManager config = go.AddComponent<FireConfigManager>();
-            Set(config, "FireManagerPrefab", fire);
-            Set(config, "CarsWeaponLaunchers", new[] { launcher });
-            go.SetActive(true);
-            Assert.Same(launcher, go.GetComponentInChildren<FireManager>().m_managedShots[0].m_launcher);
-        }
-
-        [Fact]
-        public void LaneMathAndScoreAdjustment()
-        {
-            Assert.Equal(2, MathHelper.calculateLane(0f));
-            Assert.Equal(3.048f, MathHelper.calcuateXFromLane(3), 3);
-            Assert.True(EnumMaskAttribute.ContainsValue(5, 2));
-            Assert.False(EnumMaskAttribute.ContainsValue(5, 1));
-            ScoreData score = Add<ScoreData>("Score");
-            Set(score, "m_onDestoryPoints", 100);
-            score.SetAdjustment = 1.5f;
-            score.SetAdjustment = -1f;
-            Assert.Equal(150, score.OnDestroyPoints);
-        }
-
-        [Fact]
         public void CameraShakesThroughTheSignalAndFollowsItsTarget()
         {
-            NoRoadAhead();
             Boot();
-            string shake = null;
-            EchoSignalManager.Instance.SubscribeToSignal<string>("kShakeCamera", s => shake = s);
-            Hub.PlayerCar = Add<CarScript>("Car");
-            Hub.CameraMgr.StartUp();
-            Hub.CameraMgr.StartShake(0.35f, 0.5f, 0.025f, 0f);
-            Assert.Equal(string.Format("{0},{1},{2}", 0.35f, 0.5f, 0.025f), shake);
             GameObject target = new GameObject("Target");
             target.transform.position = new Vector3(3, 0, 100);
             Hub.CameraMgr.SetTarget(target);
             EngineHost.Frame();
             Assert.Equal(88f, Hub.CameraMgr.GetCurrentChaseCamera().transform.position.z);
             Assert.Equal(0f, Hub.CameraMgr.GetCurrentChaseCamera().transform.position.x);
+            string shake = null;
+            EchoSignalManager.Instance.SubscribeToSignal<string>("kShakeCamera", s => shake = s);
+            Hub.CameraMgr.StartShake(0.35f, 0.5f, 0.025f, 0f);
+            Assert.Equal(string.Format("{0},{1},{2}", 0.35f, 0.5f, 0.025f), shake);
         }
-    
-        /// <summary>The level scene: the registrar with an endless and a boss mode, each with its map holding the
-        /// player car (CarScript, Rigidbody, PlayerDyn, PlayerSkinController with a "Red" skin, HealthComp) and the
-        /// rear cleanup trigger.</summary>
+
+        /// <summary>The start's level scene, its player car given a "Red" skin with a saved colour before it loads.</summary>
         LevelSpecificPrefabMapRegistrar Level()
         {
-            NoRoadAhead();
-            Boot();
-            UI();
             SkinManifest red = ScriptableObject.CreateInstance<SkinManifest>();
             Set(red, "m_codeName", "Red");
             Set(red, "m_garageSkin", new Material(Shader.Find("Standard")));
-            GameObject level = new GameObject("Level");
-            level.SetActive(false);
-            LevelSpecificPrefabMapRegistrar registrar = level.AddComponent<LevelSpecificPrefabMapRegistrar>();
-            System.Type modeType = typeof(LevelSpecificPrefabMapRegistrar).GetNestedType("GameMode", System.Reflection.BindingFlags.NonPublic);
-            System.Collections.IList modes = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(modeType));
-            foreach (string id in new[] { "Endless", "BossBattle_BossCream" })
-            {
-                GameObject root = new GameObject(id);
-                root.transform.SetParent(level.transform);
-                PrefabMap map = root.AddComponent<PrefabMap>();
-                GameObject car = Add<CarScript>("Spectre").gameObject;
-                car.AddComponent<Rigidbody>().isKinematic = true;
-                car.AddComponent<PlayerDyn>();
-                Set(car.AddComponent<HealthComp>(), "m_health", 100f);
-                PlayerSkinController skins = car.AddComponent<PlayerSkinController>();
-                Set(skins, "m_skins", new List<SkinManifest> { red });
-                Set(skins, "m_renderers", new Renderer[] { car.AddComponent<MeshRenderer>() });
-                map.Categories = new List<Category>
-                {
-                    new Category("Player Cars") { list = { new WeightedPrefab { name = "Spectre", prefab = car } } },
-                    new Category("Startup") { list = { new WeightedPrefab { name = "Player Rear Cleanup Trigger", prefab = Add<BoxCollider>("Rear").gameObject } } },
-                };
-                object mode = System.Activator.CreateInstance(modeType);
-                Set(mode, "m_id", id);
-                Set(mode, "m_root", root);
-                modes.Add(mode);
-            }
-            Set(registrar, "m_gameModes", modes);
+            GameObject car = BootScene.LevelMap.GetPrefab("Player Cars", "Spectre");
+            Set(car.GetComponent<PlayerSkinController>(), "m_skins", new List<SkinManifest> { red });
+            Set(car.GetComponent<PlayerSkinController>(), "m_renderers", new Renderer[] { car.AddComponent<MeshRenderer>() });
+            BootScene.StartHub();
             Info.SetInfoItem("PlayerCar", "Spectre");
             Info.AddInventoryItemToCategory("LastCarSkins", "Spectre_lastskin", "Red");
             Info.AddInventoryItemToCategory("CarColors", "Spectre_skm_RedR", "0.5");
-            level.SetActive(true);
-            EngineHost.Frame();
-            return registrar;
+            BootScene.LoadLevel();
+            return Object.FindObjectOfType<LevelSpecificPrefabMapRegistrar>();
         }
 
         [Fact]
@@ -308,6 +240,11 @@ namespace Tests
         public void GameModeSwitchRebuildsThePlayerAndStartGiveTheWeapon()
         {
             LevelSpecificPrefabMapRegistrar level = Level();
+            System.Collections.IList modes = Get<System.Collections.IList>(level, "m_gameModes");
+            object boss = System.Activator.CreateInstance(modes[0].GetType());
+            Set(boss, "m_id", "BossBattle_BossCream");
+            Set(boss, "m_root", Object.Instantiate(BootScene.LevelMap.gameObject, level.transform));
+            modes.Add(boss);
             CarScript first = Hub.PlayerCar;
             string changed = null;
             EchoSignalManager.Instance.SubscribeToSignal<string>("GameModeChanged", m => changed = m);

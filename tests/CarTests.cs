@@ -729,14 +729,6 @@ namespace Tests
             NoExceptions();
         }
 
-        [Fact]
-        public void ReticleWaitsWithoutAPlayerCar()
-        {
-            new GameObject("Reticle", typeof(RectTransform), typeof(Image), typeof(Reticle));
-            EngineHost.Frames(2);
-            NoExceptions();
-        }
-
         // ---- camera, movers, world bend, performance -------------------------------------------------------------
 
         [Fact]

@@ -9,22 +9,9 @@ namespace Tests
     /// <summary>Mission slots, unlock conditions and completion conditions, on a booted hub with a level map set.</summary>
     public class CoreMissionTests : CoreTest
     {
-        void BootWithMap()
-        {
-            Boot();
-            UI();
-            Hub.PrefabMap = new GameObject("LevelMap").AddComponent<PrefabMap>();
-            EngineHost.Frames(5);
-        }
-
         MissionManifest Active(string id)
         {
             return Hub.MissionManager.GetActiveManifests().First(m => m != null && m.MissionId == id);
-        }
-
-        static void Emit(string trigger)
-        {
-            EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", trigger);
         }
 
         [Fact]
@@ -32,21 +19,18 @@ namespace Tests
         {
             foreach (string id in new[] { "M1", "M2", "M3", "M4" })
                 Set(Mission<FireShotsCondition>(id, 2), "numShots", 1);
-            Boot();
-            UI();
             int refreshes = 0;
             EchoSignalManager.Instance.SubscribeToSignal("MissionRefresh", () => refreshes++);
             MissionManifest done = null;
             EchoSignalManager.Instance.SubscribeToSignal<MissionManifest>("MissionComplete", m => done = m);
-            Hub.PrefabMap = new GameObject("LevelMap").AddComponent<PrefabMap>();
-            EngineHost.Frames(5);
+            Boot();
 
             List<MissionManifest> active = Hub.MissionManager.GetActiveManifests();
             Assert.DoesNotContain(null, active);
             Assert.Equal(3, Hub.MissionManager.transform.childCount);
             Assert.True(refreshes > 0);
 
-            Emit("Play Game");
+            Trigger("Play Game");
             MissionManifest first = active[0];
             first.CompleteAllConditions();
             Assert.Same(first, done);
@@ -67,8 +51,8 @@ namespace Tests
             MissionManifest after = Mission<FireShotsCondition>("M2").GetComponent<MissionManifest>();
             Set(after.gameObject.AddComponent<CompleteMissionUnlockCondition>(), "RequiredMissionId", "M1");
             MissionManifest car = Mission<FireShotsCondition>("M3").GetComponent<MissionManifest>();
-            Set(car.gameObject.AddComponent<CarUnlockedCondition>(), "carCodeName", "Roadster");
-            BootWithMap();
+            Set(car.gameObject.AddComponent<CarUnlockedCondition>(), "carCodeName", "Bolt");
+            Boot();
 
             Assert.False(after.IsMissionUnlocked());
             Assert.False(car.IsMissionUnlocked());
@@ -76,7 +60,7 @@ namespace Tests
             m1.CurrentState = MissionManifest.MissionState.Trashed;
             Hub.MissionManager.RemoveMission(m1);
             Assert.True(after.IsMissionUnlocked());
-            Info.AddInventoryItemToCategory("kPlayerCarsCategory", "Roadster", "Roadster");
+            Info.AddInventoryItemToCategory("kPlayerCarsCategory", "Bolt", "Bolt");
             Assert.True(car.IsMissionUnlocked());
         }
 
@@ -84,7 +68,7 @@ namespace Tests
         public void PickupStreakCompletesAndResetsOnAMissedPickup()
         {
             Set(Mission<CollectPickupsConsecutivelyCondition>("M1"), "numPickups", 3);
-            BootWithMap();
+            Boot();
             AmmoPickupComp ammo = Add<AmmoPickupComp>("Ammo");
             EchoStateMachine.s_currentState = "InGameState";
             EchoSignalManager.Instance.EmitSignal<AmmoPickupComp>("AmmoPickupCollected", ammo);
@@ -106,14 +90,14 @@ namespace Tests
             Set(kills, "vehiclesToDestroy", (1 << (int)AiChaserSpawnerScript.AiType.Chaser) | (1 << (int)AiChaserSpawnerScript.AiType.Copter));
             Set(kills, "numToDestroy", 5);
             Set(kills, "weaponId", "lobWeapon");
-            BootWithMap();
+            Boot();
             GameObject chaser = Add<AiNavBrain>("Chaser", b => b.AiCarType = AiChaserSpawnerScript.AiType.Chaser).gameObject;
             GameObject heli = Add<EnemyHeliBrain>("Heli").gameObject;
             GameObject buzzer = Add<AiNavBrain>("Buzzer", b => b.AiCarType = AiChaserSpawnerScript.AiType.Buzzer).gameObject;
             void Kill(GameObject go, string hit) => EchoSignalManager.Instance.EmitSignal<GameObject, int, bool, string>("PlayerDestroyedObj", go, 0, false, hit);
 
             Kill(chaser, "lobWeapon");
-            Emit("Play Game");
+            Trigger("Play Game");
             Kill(chaser, "lobWeapon");
             Kill(heli, "Shockwave");
             Kill(buzzer, "lobWeapon");
@@ -128,14 +112,14 @@ namespace Tests
             FireShotsCondition shots = Mission<FireShotsCondition>("M1");
             Set(shots, "weaponId", "homingWeapon");
             Set(shots, "numShots", 10);
-            BootWithMap();
+            Boot();
             foreach (int ammo in new[] { 30, 27, 40, 36 })
                 EchoSignalManager.Instance.EmitSignal<string, int>("kWeapAmmoUpdated", "homingWeapon", ammo);
             EchoSignalManager.Instance.EmitSignal<string, int>("kWeapAmmoUpdated", "lobWeapon", 0);
             EchoStateMachine.s_currentState = "InGameState";
             Assert.Equal("7/10", Active("M1").GetProgressString());
 
-            Emit("Quit");
+            Trigger("Quit");
             MissionManifest copy = Object.Instantiate(Missions[0]);
             copy.Load();
             EchoStateMachine.s_currentState = "TitleState";

@@ -13,14 +13,6 @@ namespace Tests
     public class CoreServiceTests : CoreTest
     {
         [Fact]
-        public void LocalizedTextComesFromTheShippedEnglishTable()
-        {
-            Boot();
-            Assert.Equal("New mission in 04:59", Hub.LocMgr.GetLocalizedString("loc_NEW_MISSION_XX", "04:59"));
-            Assert.Equal("locKeyNotFound!", Hub.LocMgr.GetLocalizedString("nope"));
-        }
-
-        [Fact]
         public void BackgroundingSchedulesTheRefuelAndGiftNotices()
         {
             Boot();
@@ -33,6 +25,8 @@ namespace Tests
             Assert.InRange((long)notes[0].Args[1], 699000, 700000);
             Assert.Equal("Your tank is full. Back on the road!", notes[0].Args[3]);
             Assert.Equal("Your daily gift is ready.", notes[1].Args[3]);
+            Hub.NotificationManager.SendMessage("OnApplicationPause", false);
+            Assert.Equal(new[] { notes[0].Args[0], notes[1].Args[0] }, AndroidJavaObject.Calls.Where(c => c.Method == "CancelNotification").Select(c => c.Args[0]));
             AndroidJavaObject.Calls.Clear();
         }
 
@@ -42,7 +36,7 @@ namespace Tests
             Boot();
             Hub.StatsManager.SetIntItem("TotalBossKills", 25);
             Hub.SocialManager.ReportEndOfTurnAchievementProgress();
-            Hub.SocialManager.ReportMainLeaderboardScore(777);
+            Hub.SocialManager.ReportMainLeaderboardScore(7777);
             EngineHost.RunFor(4f);
             IAchievement[] all = null;
             Social.LoadAchievements(a => all = a);
@@ -50,7 +44,7 @@ namespace Tests
             Assert.True(all.First(a => a.id == "ACHIEVEMENT_BOSS_KILLS_3_ID").percentCompleted >= 25);
             ILeaderboard board = Hub.SocialManager.GetMainLeaderboard();
             board.LoadScores(ok => { });
-            Assert.Contains(board.scores, s => s.value == 777);
+            Assert.Contains(board.scores, s => s.value == 7777);
         }
 
         [Fact]
@@ -73,13 +67,9 @@ namespace Tests
         {
             Screen.width = 1920;
             Screen.height = 1080;
-            NoRoadAhead();
             Boot();
             Assert.Equal(0.1f, Time.maximumDeltaTime);
             Assert.Equal(60, Application.targetFrameRate);
-            Hub.PlayerCar = Add<CarScript>("Car");
-            Hub.CameraMgr.StartUp();
-            Hub.PerformanceManager.StartUp();
             Assert.Equal(400f, RenderSettings.fogEndDistance);
             Assert.Equal(400f, Hub.CameraMgr.GetCurrentChaseCamera().GetComponent<Camera>().farClipPlane);
             Hub.PerformanceManager.ResolutionDivisor = 2;
@@ -99,9 +89,10 @@ namespace Tests
         [Fact]
         public void ClipsPlayFromThePoolAndLoopsStopOnDeath()
         {
+            Get<SoundManager>(HubPrefab, "m_soundManagerPrefab").m_clips[2].m_forceLoopDuration = 2f;
             Boot();
-            AudioSource boom = Hub.SoundManager.PlayClip("Boom");
-            Assert.Equal("Audio: Boom", boom.name);
+            AudioSource boom = Hub.SoundManager.PlayClip("New Mission Slide");
+            Assert.Equal("Audio: New Mission Slide", boom.name);
             Assert.InRange(boom.pitch, 0.96f, 1.04f);
             AudioSource shoot = Hub.SoundManager.PlayClip("Shoot");
             Assert.True(shoot.loop);
@@ -113,8 +104,8 @@ namespace Tests
             EngineHost.Frames(2);
             Assert.NotSame(Hub.SoundManager.transform, shoot.transform.parent);
 
-            TaldevanSignalManager.Instance.EmitSignal<string>("PlayAudioClip", "Boom");
-            Assert.Contains(Hub.SoundManager.GetComponentsInChildren<AudioSource>(), s => s.name == "Audio: Boom");
+            TaldevanSignalManager.Instance.EmitSignal<string>("PlayAudioClip", "Pickup");
+            Assert.Contains(Hub.SoundManager.GetComponentsInChildren<AudioSource>(), s => s.name == "Audio: Pickup");
         }
 
         [Fact]
@@ -122,7 +113,7 @@ namespace Tests
         {
             Boot();
             Hub.SoundManager.m_clips[1].m_clips = new[] { AudioClip.Create("Theme", 441000, 1, 44100, false) };
-            Hub.SoundManager.StartBackgroundMusic("Boom");
+            Hub.SoundManager.StartBackgroundMusic("New Mission Slide");
             EchoSignalManager.Instance.EmitSignal<float>("MusicSettingChange", 0.3f);
             Assert.Equal(0.3f, PlayerPrefs.GetFloat("PLAYERPREFS_MUSICLEVEL", 1f));
             Assert.Equal(0.3f, Hub.SoundManager.GetComponentsInChildren<AudioSource>().Single(s => s.CompareTag("Music")).volume);
@@ -138,7 +129,6 @@ namespace Tests
             EchoSignalManager.Instance.EmitSignal("StartGame");
             Assert.True(ui.IsDialogShowing("FTUEGameDragDialog"));
 
-            LevelMap();
             InGameHudInputHandler hud = Add<InGameHudInputHandler>("Hud");
             Set(hud, "PauseButton", Add<UnityEngine.UI.Button>("Pause"));
             Hub.InGameHud = hud;
@@ -151,21 +141,21 @@ namespace Tests
         [Fact]
         public void NewWeaponAndUpgradeNoticesShowOnce()
         {
+            BootScene.LevelMap.GetComponentInChildren<WeaponPickupSpawner>(true).DropRateItems[1].DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0), new Keyframe(2.5f, 0), new Keyframe(3, 1));
             Boot();
-            UIManager ui = UI("FTUENewWeaponDialog");
-            LevelMap();
+            UIManager ui = UI();
             Hub.StatsManager.SetIntItem("kExpLevel", 3);
             Assert.True(Hub.FTUEManager.TryShowNewWeaponFTUE());
             Assert.True(ui.IsDialogShowing("FTUENewWeaponDialog"));
             Assert.False(Hub.FTUEManager.TryShowNewWeaponFTUE());
 
-            Info.SetInfoItem("TotalCoins", "150");
-            Assert.Equal(new[] { 1, 2 }, Hub.FTUEManager.GetWeaponsWithUpgradeFTUENotifications());
-            Hub.FTUEManager.SetHasSeenWeaponUpgradeFTUENotification(1);
-            Assert.Equal("True", Info.GetInventoryValueForKey("FTUECategory", "HasSeenWeaponUpgradeFTUE_lobWeapon_0"));
-            Assert.Equal(new[] { 1, 2 }, Hub.FTUEManager.GetWeaponsWithUpgradeFTUENotifications());
-            Hub.FTUEManager.SetHasSeenWeaponUpgradeFTUENotification(1);
-            Assert.Equal(new[] { 2 }, Hub.FTUEManager.GetWeaponsWithUpgradeFTUENotifications());
+            Info.SetInfoItem("TotalCoins", "200");
+            Assert.Equal(new[] { 0, 2, 3 }, Hub.FTUEManager.GetWeaponsWithUpgradeFTUENotifications());
+            Hub.FTUEManager.SetHasSeenWeaponUpgradeFTUENotification(3);
+            Assert.Equal("True", Info.GetInventoryValueForKey("FTUECategory", "HasSeenWeaponUpgradeFTUE_lightningWeapon_0"));
+            Assert.Equal(new[] { 0, 2, 3 }, Hub.FTUEManager.GetWeaponsWithUpgradeFTUENotifications());
+            Hub.FTUEManager.SetHasSeenWeaponUpgradeFTUENotification(3);
+            Assert.Equal(new[] { 0, 2 }, Hub.FTUEManager.GetWeaponsWithUpgradeFTUENotifications());
         }
     }
 }

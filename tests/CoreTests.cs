@@ -26,7 +26,7 @@ namespace Tests
             Info.SetInfoItem("TotalCoins", "5");
             JsonData blob = JsonMapper.ToObject(Decode(Path.Combine(DataPath, "user_blob.json")));
             Assert.Equal("5", (string)blob["gameInfo"]["TotalCoins"]);
-            Assert.True(blob["generalInventory"]["kPlayerCarsCategory"].Keys.SequenceEqual(new[] { "Spectre", "Bolt" }));
+            Assert.True(blob["generalInventory"]["kPlayerCarsCategory"].Keys.SequenceEqual(new[] { "Spectre", "Roadster" }));
 
             GameInfo again = UnityEngine.Object.Instantiate(Info);
             Assert.Equal(5, again.GetRequiredInfoItemInt("TotalCoins"));
@@ -82,7 +82,9 @@ namespace Tests
         [Fact]
         public void LootBoxPaysCoinsThenCarsThenDupes()
         {
+            Loot("COIN_50");
             Boot();
+            Assert.Equal("", Info.OpenLootBox().reward);
             Info.AddLootBoxToPlayerInventory("Standard_LB");
             LootBoxOpenResult coins = Info.OpenLootBox();
             Assert.Equal("COINS", coins.reward);
@@ -90,62 +92,43 @@ namespace Tests
             Assert.Equal(50, Info.GetRequiredInfoItemInt("TotalCoins"));
             Assert.Equal(0, Info.GetNumberOfLootBoxesInInventory());
 
-            Loot[0] = new LootItem { itemName = "Roadster", lootPriority = 1 };
+            Loot("Bolt");
             Info.AddLootBoxToPlayerInventory("Standard_LB");
             Info.AddLootBoxToPlayerInventory("Standard_LB");
             LootBoxOpenResult first = Info.OpenLootBox("Standard_LB");
             LootBoxOpenResult dupe = Info.OpenLootBox("Standard_LB");
             Assert.False(first.isDupe);
-            Assert.Equal(10, first.coinDelta);
-            Assert.True(Info.IsKeyInInventory("kPlayerCarsCategory", "Roadster"));
+            Assert.InRange(first.coinDelta, 100, 199);
+            Assert.True(Info.IsKeyInInventory("kPlayerCarsCategory", "Bolt"));
             Assert.True(dupe.isDupe);
-            Assert.Equal(100, dupe.coinDelta);
-        }
+            Assert.Equal(150, dupe.coinDelta);
 
-        [Fact]
-        public void LootBoxCoinRangeAndOpeningWithoutABox()
-        {
-            Loot[0] = new LootItem { itemName = "COIN_20,80", lootPriority = 1 };
-            Boot();
-            LootBoxOpenResult none = Info.OpenLootBox();
-            Assert.Equal("", none.reward);
-            Assert.Equal(0, Info.GetRequiredInfoItemInt("TotalCoins"));
-            Info.AddLootBoxToPlayerInventory("Standard_LB");
-            Assert.InRange(Info.OpenLootBox().coinDelta, 20, 79);
-        }
-
-        [Fact]
-        public void AllCarsCommandRollsOnlyLootableCars()
-        {
             Cars[0].m_isLootable = false;
             Cars[1].m_isLootable = false;
-            Loot[0] = new LootItem { itemName = "CMD_ALL_AVAILABLE_CAR", lootPriority = 1 };
-            Boot();
+            Loot("CMD_ALL_AVAILABLE_CAR");
             for (int i = 0; i < 5; i++)
-                Assert.Equal("Roadster", Hub.InventoryManager.GenerateRewardsFromLootBoxManifest("Standard_LB"));
+                Assert.Equal("Bolt", Hub.InventoryManager.GenerateRewardsFromLootBoxManifest("Standard_LB"));
         }
 
         [Fact]
         public void WeaponModifiersFollowTheUpgradeLevel()
         {
             Boot();
-            Info.SetWeaponLevel("lobWeapon", 2);
-            Assert.Equal(2, Info.GetWeaponLevel("lobWeapon"));
-            Assert.Equal(3f, Info.GetWeaponDamageModifier("lobWeapon"));
-            Assert.Equal(1f, Info.GetWeaponDamageModifier("homingWeapon"));
-            Assert.Equal(2f, Info.GetConsecutiveHitDamageModifier("lobWeapon", 99));
+            Info.SetWeaponLevel("homingWeapon", 2);
+            Assert.Equal(2, Info.GetWeaponLevel("homingWeapon"));
+            Assert.Equal(1.5f, Info.GetWeaponDamageModifier("homingWeapon"));
+            Assert.Equal(1f, Info.GetWeaponDamageModifier("lobWeapon"));
+            Assert.Equal(1.2f, Info.GetConsecutiveHitDamageModifier("homingWeapon", 99));
             Assert.Equal(1f, Info.GetWeaponDamageModifier(""));
-            Assert.Same(Weapons[2], Info.GetCurrentSpecialWeapon());
+            Assert.Same(BootScene.WeaponManifests[2], Info.GetCurrentSpecialWeapon());
         }
 
         [Fact]
         public void WeaponsUnlockByDropTableOrSpecialLevel()
         {
             Boot();
-            LevelMap();
-
-            Assert.Equal(3, Info.GetWeaponUnlockLevel("lobWeapon"));
-            Assert.False(Info.GetWeaponUnlocked("lobWeapon", 2));
+            Assert.Equal(1, Info.GetWeaponUnlockLevel("lightningWeapon"));
+            Assert.False(Info.GetWeaponUnlocked("lightningWeapon", 0));
             Assert.True(Info.GetWeaponUnlocked("special", 3));
             Assert.Equal(3, Info.GetWeaponUnlockLevel("special"));
         }
@@ -173,7 +156,7 @@ namespace Tests
             Hub.StatsManager.RecordStats = true;
             int scoreBeats = 0;
             EchoSignalManager.Instance.SubscribeToSignal<int>("kScoreChanged", s => scoreBeats++);
-            EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Play Game");
+            Trigger("Play Game");
             EchoSignalManager.Instance.EmitSignal<float>("kPlayerMovedForward", 12.9f);
             Destroyed(Destroyable("Fodder", 300, 10));
             GameObject boss = Destroyable("AiCar", 0, 0);
@@ -191,9 +174,10 @@ namespace Tests
             EngineHost.RunFor(0.1f);
             Assert.True(scoreBeats >= 2);
 
-            EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Player Dieing");
+            Trigger("Player Dieing");
+            float distance = Hub.StatsManager.CurrentSessionStats.Distance;
             EchoSignalManager.Instance.EmitSignal<float>("kPlayerMovedForward", 5f);
-            Assert.Equal(12.9f, Hub.StatsManager.CurrentSessionStats.Distance, 3);
+            Assert.Equal(distance, Hub.StatsManager.CurrentSessionStats.Distance);
         }
 
         [Fact]
@@ -203,18 +187,18 @@ namespace Tests
             UI();
             Hub.StatsManager.RecordStats = true;
             Hub.StatsManager.SetIntItem("kExpForLevel", 40);
-            EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Play Game");
-            Destroyed(Destroyable("Fodder", 250, 100));
-            EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Go To Results");
+            Trigger("Play Game");
+            Destroyed(Destroyable("Fodder", 950, 100));
+            Trigger("Go To Results");
 
             Assert.Equal(1, Hub.StatsManager.GetIntItem("kExpLevel"));
             Assert.Equal(40, Hub.StatsManager.GetIntItem("kExpForLevel"));
             Assert.Equal(1, Info.GetNumberOfLootBoxesInInventory());
-            Assert.Equal(20, Info.GetRequiredInfoItemInt("TotalCoins"));
+            Assert.Equal(10, Info.GetRequiredInfoItemInt("TotalCoins"));
             SessionStatsEarnedData last = Hub.StatsManager.LastSessionStats;
             Assert.Equal(100, last.expPtsNeededForThis);
             Assert.Equal(150, last.expPtsNeededForNext);
-            Assert.Equal(300, Hub.StatsManager.GetIntItem("kHighScore"));
+            Assert.Equal(1000, Hub.StatsManager.GetIntItem("kHighScore"));
             Assert.True(File.Exists(Path.Combine(DataPath, "user_stats.json")));
         }
 
@@ -242,10 +226,9 @@ namespace Tests
         }
 
         [Fact]
-        public void PaidPurchaseGrantsCoinsAndUnpaidGrantsNothing()
+        public void PurchasesPayOnlyWhenTheStorePaysAndOwnedOnesAreRestored()
         {
             Boot();
-            UI();
             bool? paid = null;
             EchoSignalManager.Instance.SubscribeToSignal<bool, int>("PurchasedCoins", (ok, n) => paid = ok);
             Assert.True(Hub.EconomyManager.PurchaseCoins(2500));
@@ -261,6 +244,20 @@ namespace Tests
             Assert.True(paid);
             Assert.Equal(2500, Info.GetRequiredInfoItemInt("TotalCoins"));
             Assert.Contains(Hub.SoundManager.GetComponentsInChildren<AudioSource>(), s => s.name == "Audio: Successful IAP");
+
+            // a bought non-consumable is delivered again by a restore (Apple platforms only)
+            StandInStore.PayNext = true;
+            Hub.EconomyManager.PurchaseCoinDoubler();
+            EngineHost.Frames(2);
+            Info.SetInfoItem("CoinDoubler", "0");
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            try
+            {
+                Hub.EconomyManager.RestorePurchases();
+                EngineHost.Frames(2);
+            }
+            finally { Application.platform = RuntimePlatform.LinuxPlayer; }
+            Assert.Equal(1, Info.GetRequiredInfoItemInt("CoinDoubler"));
         }
 
         [Fact]
@@ -270,8 +267,8 @@ namespace Tests
             Assert.False(Hub.EconomyManager.IsCoinDoublerOwned());
             Info.SetInfoItem("CoinDoubler", "1");
             Assert.True(Hub.EconomyManager.IsCoinDoublerOwned());
-            Assert.True(Hub.EconomyManager.IsVehicleUnlocked("Bolt"));
-            Assert.False(Hub.EconomyManager.IsVehicleUnlocked("Roadster"));
+            Assert.True(Hub.EconomyManager.IsVehicleUnlocked("Roadster"));
+            Assert.False(Hub.EconomyManager.IsVehicleUnlocked("Bolt"));
             Assert.Equal(5, Hub.EconomyManager.GetProductAmount("biz.velvalia.cvb.lootbox.5"));
             Assert.Equal("", Hub.EconomyManager.GetCoinsPrice(1000));
         }

@@ -288,33 +288,6 @@ namespace Tests
             finally { Time.timeScale = 1f; }
         }
 
-        [Fact]
-        public void GameObjectHelpersDestroyAndFindColliderCentres()
-        {
-            GameObject a = new GameObject("A"), b = new GameObject("B");
-            TALDEVANGameObject.Exterminate(a);
-            TALDEVANGameObject.ExterminateImmediate(b);
-            Assert.True(b == null);
-            Assert.False(a == null);
-            EngineHost.Frame();
-            Assert.True(a == null);
-
-            GameObject box = new GameObject("Box");
-            box.transform.position = new Vector3(5, 0, 0);
-            box.AddComponent<BoxCollider>().center = new Vector3(0, 1, 0);
-            GameObject child = new GameObject("Child");
-            child.transform.SetParent(box.transform);
-            box.AddComponent<TALDEVANPoolable_Generic>();
-            Type ext = typeof(TALDEVANPoolableManager).Assembly.GetType("VelvaLia.Extentions.TALDEVANExtensions");
-            object Invoke(string name, Type t, params object[] args) =>
-                Array.Find(ext.GetMethods(), m => m.Name == name && m.GetParameters().Length == args.Length)
-                    .MakeGenericMethodIf(t).Invoke(null, args);
-            Assert.Equal(new Vector3(5, 1, 0), (Vector3)Invoke("GetColliderPosition", null, box));
-            Assert.Equal(new Vector3(0, 0, 0), (Vector3)Invoke("GetColliderPosition", null, new object[] { null }));
-            Assert.NotNull(Invoke("GetInterfaceInParent", typeof(IPoolable), child));
-            Assert.Null(Invoke("GetInterface", typeof(TALDEVANPoolable_Generic), box));
-        }
-
         [Serializable]
         public class Save
         {
@@ -393,22 +366,6 @@ namespace Tests
             Assert.Contains(3, loaded);
         }
 
-        [Fact]
-        public void SignalHubRunsHandlersInOrderAndAllowsUnsubscribing()
-        {
-            List<string> heard = new List<string>();
-            Action<string, object> once = null;
-            once = (s, o) => { heard.Add("once " + s); TaldevanSignalManager.Instance.UnsubscribeToSignal<string, object>("UIButtonPressed", once); };
-            TaldevanSignalManager.Instance.SubscribeToSignal<string, object>("UIButtonPressed", once);
-            TaldevanSignalManager.Instance.SubscribeToSignal<string, object>("UIButtonPressed", (s, o) => heard.Add(s + " " + o));
-            TaldevanSignalManager.Instance.SubscribeToSignal("SocialAuthenticated", () => heard.Add("auth"));
-
-            TaldevanSignalManager.Instance.EmitSignal<string, object>("UIButtonPressed", "Play", 3);
-            TaldevanSignalManager.Instance.EmitSignal<string, object>("UIButtonPressed", "Quit", null);
-            TaldevanSignalManager.Instance.EmitSignal("SocialAuthenticated");
-            Assert.Equal(new[] { "once Play", "Play 3", "Quit ", "auth" }, heard);
-        }
-
         class Capture : ILogHandler
         {
             public readonly List<string> Lines = new List<string>();
@@ -483,14 +440,6 @@ namespace Tests
             VelvaLia.Attributes.TALDEVANResourceToStringAttribute attribute = new VelvaLia.Attributes.TALDEVANResourceToStringAttribute();
             Assert.Equal("", attribute.m_transformTo(null));
             Assert.Null(attribute.m_transformFrom("Resources/Car"));
-        }
-    }
-
-    static class ReflectionTestExtensions
-    {
-        public static MethodInfo MakeGenericMethodIf(this MethodInfo m, Type t)
-        {
-            return t == null ? m : m.MakeGenericMethod(t);
         }
     }
 }

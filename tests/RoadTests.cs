@@ -9,170 +9,56 @@ using AiType = Echo.AiChaserSpawnerScript.AiType;
 namespace Tests
 {
     /// <summary>
-    /// The road, traffic, AI and boss jobs. Level() boots the hub (CoreTest) with the road builder and spawners given
-    /// their data as the start gives them, and sets up the level as its scene would: the registrar with the endless
-    /// mode's prefab map (tiles 100 long, traffic, barricades, AI cars, the helicopter, bosses, the player car and the
-    /// rear cleanup trigger). The first-play tutorial counts as seen.
+    /// The road, traffic, AI and boss jobs on the start's level (CoreTest). Level() boots the hub and loads the level scene
+    /// with the endless mode's prefab map (tiles 100 long, traffic, barricades, AI cars, the helicopter, bosses, the player
+    /// car and the rear cleanup trigger); the AI waves are chasers only. The first-play tutorial counts as seen.
     /// </summary>
     public class RoadTests : CoreTest
     {
-        protected const float TileLength = 100f;
-        protected PrefabMap LevelMap;
-        protected readonly List<AiChaserSpawnerScript.WaveSet> WaveSets = new List<AiChaserSpawnerScript.WaveSet>
-        {
-            new AiChaserSpawnerScript.WaveSet { m_time = 60f, m_waveDefs = new List<AiChaserSpawnerScript.WaveDef> { new AiChaserSpawnerScript.WaveDef { m_type = AiType.Chaser, m_min = 2, m_max = 4 } } },
-        };
-        protected CarScript Player { get { return Hub.PlayerCar; } }
-        protected RoadBuilder Road { get { return Hub.LaneBuilder; } }
-        protected EndlessFodderSpawner Traffic { get { return Hub.FodderSpawner; } }
-        protected AiChaserSpawnerScript Ai { get { return Hub.AiSpawner; } }
+        const float TileLength = 100f;
+        static PrefabMap LevelMap { get { return BootScene.LevelMap; } }
+        CarScript Player { get { return Hub.PlayerCar; } }
+        RoadBuilder Road { get { return Hub.LaneBuilder; } }
+        EndlessFodderSpawner Traffic { get { return Hub.FodderSpawner; } }
+        AiChaserSpawnerScript Ai { get { return Hub.AiSpawner; } }
 
         public RoadTests()
         {
-            Set(Get<GameObject>(HubPrefab, "m_laneBuilderPrefab").GetComponent<RoadBuilder>(), "m_BuildOutDistance", 300f);
-            EndlessFodderSpawner fodder = Get<GameObject>(HubPrefab, "m_fodderSpawnerPrefab").GetComponent<EndlessFodderSpawner>();
-            fodder.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-            GameObject trigger = Child(fodder.gameObject, "SpawnPointTrigger");
-            trigger.AddComponent<BoxCollider>().isTrigger = true;
-            Set(fodder, "m_SpawnPointTrigger", trigger);
-            Get<GameObject>(HubPrefab, "m_aiSpawnerPrefab").GetComponent<AiChaserSpawnerScript>().m_waveSets = WaveSets;
-
-            LevelMap = Add<PrefabMap>("EndlessMode");
-            LevelMap.Categories = new List<Category>();
-            Map("RoadTiles", "City", Tile("City", RoadTileScript.TileType.City));
-            Map("Signs", "Meter", Sign());
-            Map("Fodder Cars", "Sedan", Body("Sedan", "Fodder", 20f, typeof(CarScript)));
-            Map("Static Hazards", "Barricade", Body("Barricade", "StaticHazard", 40f, typeof(Animator)));
-            Map("Special Fodder", "Ramp", Body("Ramp", "FodderRamp", 0f, typeof(CarScript)));
-            Map("Pickups", "Coin", Add<SphereCollider>("Coin").gameObject);
-            Map("AI Chasers", "Chaser", AiCar("Chaser"));
-            GameObject player = Body("Spectre", "Player", 100f, typeof(CarScript));
-            player.tag = "Player";
-            player.AddComponent<PlayerDyn>();
-            player.AddComponent<AiNavBrain>().enabled = false;
-            player.AddComponent<TargetCone>();
-            Map("Player Cars", "Spectre", player);
-            GameObject rear = Body("Player Rear Cleanup Trigger", "Default", 0f, typeof(PlayerRearCleanupTrigger));
-            rear.tag = "PlayerRearCleanupTrigger";
-            rear.GetComponent<BoxCollider>().isTrigger = true;
-            rear.GetComponent<BoxCollider>().size = new Vector3(30f, 10f, 1f);
-            Map("Startup", "Player Rear Cleanup Trigger", rear);
+            BootScene.HubPrefab<AiChaserSpawnerScript>("m_aiSpawnerPrefab").m_waveSets = new List<AiChaserSpawnerScript.WaveSet>
+            {
+                new AiChaserSpawnerScript.WaveSet { m_time = 60f, m_waveDefs = new List<AiChaserSpawnerScript.WaveDef> { new AiChaserSpawnerScript.WaveDef { m_type = AiType.Chaser, m_min = 2, m_max = 4 } } },
+            };
         }
 
-        // ---- level -----------------------------------------------------------------------------------------------
-
-        /// <summary>Boots the hub, then the level scene: the registrar with the endless mode's map starts the player,
-        /// the road and the spawners; inGame emits "StartGame".</summary>
-        protected void Level(bool inGame = true, int expLevel = 0)
+        /// <summary>Boots the hub, then loads the level scene, whose registrar starts the player, the road and the spawners;
+        /// inGame emits "StartGame".</summary>
+        void Level(bool inGame = true, int expLevel = 0)
         {
-            Boot();
+            BootScene.StartHub();
             Hub.StatsManager.SetIntItem("kExpLevel", expLevel);
             Set(Hub.FTUEManager, "hasSeenGameFTUE", true);
             Set(Hub.FTUEManager, "hasSeenSpecialFTUE", true);
             Traffic.SpawnFodder = true;
             Ai.m_SpawnAi = true;
-
-            GameObject scene = new GameObject("Level");
-            scene.SetActive(false);
-            LevelSpecificPrefabMapRegistrar registrar = scene.AddComponent<LevelSpecificPrefabMapRegistrar>();
-            object mode = System.Activator.CreateInstance(typeof(LevelSpecificPrefabMapRegistrar).GetNestedType("GameMode", System.Reflection.BindingFlags.NonPublic));
-            Set(mode, "m_id", "Endless");
-            Set(mode, "m_root", LevelMap.gameObject);
-            System.Collections.IList modes = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(mode.GetType()));
-            modes.Add(mode);
-            Set(registrar, "m_gameModes", modes);
-            scene.SetActive(true);
-            EngineHost.Frame();
+            BootScene.LoadLevel();
             if (inGame)
                 EchoSignalManager.Instance.EmitSignal("StartGame");
         }
 
-        // ---- prefabs ---------------------------------------------------------------------------------------------
-
-        protected void Map(string category, string name, GameObject prefab)
+        /// <summary>Adds a prefab to the level's live map.</summary>
+        void Map(string category, string name, GameObject prefab)
         {
-            Category cat = LevelMap.Categories.Find(c => c.name == category);
-            if (cat == null)
-                LevelMap.Categories.Add(cat = new Category(category));
-            cat.list.Add(new WeightedPrefab { name = name, prefab = prefab });
-        }
-
-        protected static GameObject Child(GameObject parent, string name)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            return child;
-        }
-
-        /// <summary>A tile 100 long: its kind, the end marker and the "RoadExtents" trigger over its length.</summary>
-        protected GameObject Tile(string name, RoadTileScript.TileType type, RoadTileScript.TileStage stage = RoadTileScript.TileStage.Open,
-            RoadTileScript.LaneRestriction lanes = RoadTileScript.LaneRestriction.None)
-        {
-            RoadTileScript tile = Add<RoadTileScript>(name);
-            Set(tile, "m_tileType", type);
-            Set(tile, "m_tileStage", stage);
-            Set(tile, "m_laneRestriction", lanes);
-            Child(tile.gameObject, "End").AddComponent<TileEndLocScript>().transform.localPosition = new Vector3(0f, 0f, TileLength);
-            GameObject extents = Child(tile.gameObject, "Extents");
-            extents.tag = "RoadExtents";
-            BoxCollider box = extents.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.center = new Vector3(0f, 1f, TileLength / 2f);
-            box.size = new Vector3(16f, 2f, TileLength);
-            return tile.gameObject;
-        }
-
-        GameObject Sign()
-        {
-            MeterMarker sign = Add<MeterMarker>("MeterSign");
-            sign.m_textMesh = Child(sign.gameObject, "Text").AddComponent<TextMesh>();
-            return sign.gameObject;
-        }
-
-        /// <summary>A car-sized body on a layer (tagged too for Fodder and AiCar), with health and the given component.</summary>
-        protected GameObject Body(string name, string layer, float health, System.Type component)
-        {
-            GameObject go = Add<Rigidbody>(name).gameObject;
-            if (layer == "Fodder" || layer == "AiCar")
-                go.tag = layer;
-            go.layer = LayerMask.NameToLayer(layer);
-            go.GetComponent<Rigidbody>().isKinematic = layer != "AiCar" && layer != "Player";
-            go.GetComponent<Rigidbody>().useGravity = false;
-            go.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4.5f);
-            if (health > 0f)
-                Set(go.AddComponent<HealthComp>(), "m_health", health);
-            go.AddComponent(component);
-            return go;
-        }
-
-        /// <summary>A gun: a launcher child of the object and a BurstFireManager on it (or on the object) with one shot, held
-        /// long enough for the tests to count the queued bursts.</summary>
-        protected static BurstFireManager Gun(GameObject owner, bool onMount = true)
-        {
-            WeaponLauncher launcher = Child(owner, "Mount").AddComponent<WeaponLauncher>();
-            Set(launcher, "m_fireLoc", launcher.transform);
-            BurstFireManager gun = (onMount ? launcher.gameObject : owner).AddComponent<BurstFireManager>();
-            gun.m_managedShots.Add(new ManagedShot { m_launcher = launcher, m_projectileType = "bullet01", m_delay = 1000f });
-            return gun;
-        }
-
-        protected GameObject AiCar(string name)
-        {
-            GameObject car = Body(name, "AiCar", 50f, typeof(CarScript));
-            car.AddComponent<AiNavBrain>();
-            car.AddComponent<AiChaseBehavior>();
-            Gun(car, false);
-            return car;
+            BootScene.AddToMap((PrefabMap)Hub.PrefabMap, category, name, prefab);
         }
 
         /// <summary>Runs frames while the player drives, stopping early once done() holds.</summary>
-        protected void Drive(float seconds, System.Func<bool> done = null)
+        void Drive(float seconds, System.Func<bool> done = null)
         {
             for (float t = 0f; t < seconds && (done == null || !done()); t += EngineHost.FrameTime)
                 EngineHost.Frame();
         }
 
-        protected List<string> Signals(string signal)
+        List<string> Signals(string signal)
         {
             List<string> seen = new List<string>();
             EchoSignalManager.Instance.SubscribeToSignal<GameObject>(signal, go => seen.Add(go.name));
@@ -203,35 +89,6 @@ namespace Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        /// <summary>Every tile kind RoadBuilder asks for, by its category and name.</summary>
-        void AllTiles()
-        {
-            var city = RoadTileScript.TileType.City;
-            var tunnel = RoadTileScript.TileType.Tunnel;
-            var hills = RoadTileScript.TileType.Hills;
-            var forest = RoadTileScript.TileType.Forest;
-            var start = RoadTileScript.TileStage.Start;
-            var mid = RoadTileScript.TileStage.Mid;
-            var end = RoadTileScript.TileStage.End;
-            var blocked = RoadTileScript.LaneRestriction.CenterBlocked;
-            Map("TunnelTiles", "TunnelStart", Tile("TunnelStart", tunnel, start));
-            Map("TunnelTiles", "TunnelMid", Tile("TunnelMid", tunnel, mid));
-            Map("TunnelTiles", "TunnelEnd", Tile("TunnelEnd", tunnel, end));
-            Map("TunnelMidBlocked", "TunnelStart", Tile("TunnelStartBlocked", tunnel, start, blocked));
-            Map("TunnelMidBlocked", "TunnelMid", Tile("TunnelMidBlocked", tunnel, mid, blocked));
-            Map("DividedRoad", "Start", Tile("DividedStart", city, start, blocked));
-            Map("DividedRoad", "Mid", Tile("DividedMid", city, mid, blocked));
-            Map("DividedRoad", "End", Tile("DividedEnd", city, end));
-            foreach (var stage in new[] { start, mid, end })
-            {
-                Map("BridgeTiles", "Bridge" + stage, Tile("Bridge" + stage, RoadTileScript.TileType.Bridge, stage));
-                Map("HillTiles", stage.ToString(), Tile("Hills" + stage, hills, stage));
-                Map("ForestTiles", stage.ToString(), Tile("Forest" + stage, forest, stage));
-            }
-            Map("HillTiles", "ToForest", Tile("HillsToForest", forest, mid));
-            Map("ForestTiles", "ToHills", Tile("ForestToHills", hills, mid));
-        }
-
         static readonly Dictionary<string, string[]> s_next = new Dictionary<string, string[]>
         {
             { "City", new[] { "City", "DividedStart", "BridgeStart", "TunnelStart", "TunnelStartBlocked" } },
@@ -259,7 +116,6 @@ namespace Tests
         [Fact]
         public void RoadFollowsTheTileGrammarAndAnswersLookAheadQueries()
         {
-            AllTiles();
             Level(true, 25);
             Hub.IsDayLevel = true;
             Traffic.SpawnFodder = false;
@@ -320,11 +176,12 @@ namespace Tests
             Level(false);
             float[] lanes = { -6.096f, -3.048f, 0f, 3.048f, 6.096f };
             List<CarScript> cars = Traffic.FodderCars;
-            Assert.Equal(14, cars.Count);
+            Assert.Equal(15, cars.Count);
+            Assert.InRange(cars[0].transform.position.z, 40f, 43f);
             for (int i = 0; i < cars.Count; i++)
             {
                 Assert.Contains(lanes, x => Mathf.Abs(x - cars[i].transform.position.x) < 0.001f);
-                Assert.Equal(40f + 20f * i, cars[i].transform.position.z, 0.6f);
+                Assert.Equal(cars[0].transform.position.z + 20f * i, cars[i].transform.position.z, 0.6f);
                 Assert.Equal(35f, cars[i].Speed);
                 Assert.Same(Player.gameObject, cars[i].Target);
                 if (i > 0)
@@ -368,9 +225,7 @@ namespace Tests
             Level(false);
             GameObject hazard = Object.Instantiate(LevelMap.GetPrefab("Static Hazards", "Barricade"), new Vector3(0f, 0.25f, 60f), Quaternion.identity);
             Traffic.StaticHazards.Add(hazard);
-            GameObject pickup = Add<HealthPickupComp>("HealthPickup").gameObject;
-            pickup.AddComponent<SphereCollider>().isTrigger = true;
-            pickup = Object.Instantiate(pickup, new Vector3(3f, 1.25f, 70f), Quaternion.identity);
+            GameObject pickup = Object.Instantiate(LevelMap.GetPrefab("Weapon Pickups", "HealthPickup"), new Vector3(3f, 1.25f, 70f), Quaternion.identity);
             GameObject stray = Object.Instantiate(LevelMap.GetPrefab("AI Chasers", "Chaser"), new Vector3(-3f, 0f, 80f), Quaternion.identity);
             stray.GetComponent<AiNavBrain>().enabled = false;
             Traffic.SpawnFodder = false;
@@ -500,7 +355,7 @@ namespace Tests
             Drive(1.1f);
             Assert.True(gun.enabled);
             Assert.True(car);
-            Assert.Empty(car.GetComponentsInChildren<Transform>().Where(t => t.name == "Zap(Clone)"));
+            Assert.DoesNotContain(car.GetComponentsInChildren<Transform>(), t => t.name == "Zap(Clone)");
 
             nav.HitByLightning(null, null, 0.5f, true);
             Drive(0.6f);
@@ -542,43 +397,17 @@ namespace Tests
             return counts;
         }
 
-        GameObject CreamPrefab()
+        /// <summary>The start's cream boss, given a second damage state from half health on; cones drop every 0.5 s.</summary>
+        static GameObject CreamPrefab()
         {
-            GameObject boss = Body("BossCream", "AiCar", 1000f, typeof(Animator));
-            Set(boss.GetComponent<HealthComp>(), "m_onHealthChangeSignal", "BossHealthChange");
-            boss.AddComponent<CarScript>();
-            boss.AddComponent<Propulsion>();
-            boss.AddComponent<BossCreamAiNavBrain>();
-            BossCreamAiBrain brain = boss.AddComponent<BossCreamAiBrain>();
-            foreach (string gun in new[] { "m_rocketFireManager01", "m_rocketFireManager02", "m_rocketFireManager03", "m_leftFireManager", "m_rightFireManager" })
-                Set(brain, gun, Gun(boss));
-            Set(brain, "m_shield", Child(boss, "Shield"));
-            Set(brain, "m_tankBody", Child(boss, "TankBody"));
-            Set(brain, "m_coneStartLoc", Child(boss, "ConeStart"));
-            GameObject coneRoot = Child(boss, "ConePatterns");
-            GameObject pattern = Child(coneRoot, "Row");
-            pattern.AddComponent<BossConePattern>();
-            for (int lane = 1; lane <= 3; lane++)
-            {
-                GameObject loc = Child(pattern, "Cone" + lane);
-                loc.transform.localPosition = new Vector3(MathHelper.calcuateXFromLane(lane), 0f, -20f);
-                Set(loc.AddComponent<BossConeLocator>(), "m_delay", 0.2f * lane);
-            }
-            System.Collections.IList states = Get<System.Collections.IList>(brain, "m_damageStateCfg");
-            foreach (float endsAt in new[] { 0.5f, 0f })
-            {
-                object state = System.Activator.CreateInstance(typeof(BossCreamAiBrain).GetNestedType("DamageStateConfig", System.Reflection.BindingFlags.NonPublic));
-                Set(state, "m_coneLocRoot", coneRoot);
-                Set(state, "m_endsAt", endsAt);
+            GameObject boss = LevelMap.GetPrefab("Bosses", "BossCream");
+            System.Collections.IList states = Get<System.Collections.IList>(boss.GetComponent<BossCreamAiBrain>(), "m_damageStateCfg");
+            Set(states[0], "m_endsAt", 0.5f);
+            object last = System.Activator.CreateInstance(states[0].GetType());
+            Set(last, "m_coneLocRoot", Get<GameObject>(states[0], "m_coneLocRoot"));
+            states.Add(last);
+            foreach (object state in states)
                 Set(state, "m_dropConeInterval", new Vector2(0.5f, 0.5f));
-                states.Add(state);
-            }
-            GameObject cone = Add<SphereCollider>("Cone").gameObject;
-            cone.GetComponent<SphereCollider>().isTrigger = true;
-            cone.AddComponent<SKSplineAnimator>().Velocity = 40f;
-            cone.AddComponent<StaticProjectile>();
-            cone.AddComponent<SKLobGenerator>().LobPaths.Add(new SKLobPath());
-            Set(brain, "m_conePrefab", cone);
             return boss;
         }
 
@@ -632,7 +461,7 @@ namespace Tests
             Drive(0.1f);
             Assert.False(boss);
             Assert.Equal(1, seen["kScreenWipe"]);
-            Assert.Equal(false, healthBar.Last());
+            Assert.False(healthBar.Last());
             Assert.Empty(EngineHost.Exceptions);
         }
 
@@ -640,12 +469,12 @@ namespace Tests
         public void IntroCarFiresOnCommandAndBlowsUpOnceOnTheBoss()
         {
             Level(false);
-            GameObject car = Body("IntroCar", "AiCar", 10f, typeof(BossCreamIntroAiCarBrain));
-            Set(car.GetComponent<BossCreamIntroAiCarBrain>(), "m_leftFireManager", Gun(car));
+            GameObject car = BootScene.Body("IntroCar", "AiCar", 10f, typeof(BossCreamIntroAiCarBrain));
+            Set(car.GetComponent<BossCreamIntroAiCarBrain>(), "m_leftFireManager", BootScene.Gun(car, "Left"));
             car = Object.Instantiate(car, new Vector3(0f, 0f, Player.transform.position.z + 50f), Quaternion.identity);
             EngineHost.Frame();
             car.SendMessage("ShootLeft", new SKCmd());
-            Assert.Single(Get<System.Collections.IList>(car.GetComponentInChildren<BurstFireManager>(), "m_pendingShots"));
+            Assert.Equal(3, Get<System.Collections.IList>(car.GetComponentInChildren<BurstFireManager>(), "m_pendingShots").Count);
 
             int kills = 0;
             EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (go, score, ram, type) => kills++);
@@ -660,32 +489,12 @@ namespace Tests
         public void GhostBossSwingsOntoItsSplineAndBackFacingBackward()
         {
             Level(false);
-            GameObject prefab = AiCar("BossGhost");
-            prefab.AddComponent<Animator>();
-            prefab.AddComponent<Propulsion>();
-            SKSplineAnimator run = prefab.AddComponent<SKSplineAnimator>();
-            run.Run = true;
-            run.Velocity = 50f;
-            prefab.AddComponent<SKDemoCarController>();
-            prefab.AddComponent<CarVisualDynScript>();
-            BossGhostBrain brain = prefab.AddComponent<BossGhostBrain>();
-            foreach (string gun in new[] { "m_mineFireManager", "m_missileFireManager", "m_turretFireManager" })
-                Set(brain, gun, Gun(prefab));
-            Set(brain, "m_body", Child(prefab, "Body"));
-            Set(brain, "m_undercarriage", Child(prefab, "Undercarriage"));
+            GameObject prefab = LevelMap.GetPrefab("Bosses", "BossGhost");
+            prefab.GetComponent<SKSplineAnimator>().Velocity = 50f;
+            BossGhostBrain brain = prefab.GetComponent<BossGhostBrain>();
             Set(brain, "m_turnInInterval", 0.1f);
             Set(brain, "m_turnOutInterval", 0.5f);
             Set(brain, "m_splineTargetLane", 3);
-            foreach (string end in new[] { "DeactivateSplineInController", "DeactivateSplineOutController" })
-            {
-                GameObject spline = Add<SKSpline>(end).gameObject;
-                Child(spline, "A").AddComponent<SKNode>();
-                Child(spline, "B").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 0f, 50f);
-                Child(spline, "C").AddComponent<SKNode>().Commands.Add(new SKCmd { Function = end });
-                spline.transform.GetChild(2).localPosition = new Vector3(0f, 0f, 60f);
-                Set(brain, end.Contains("In") ? "m_splinePrefab" : "m_splinePrefabOut", spline);
-            }
-
             GameObject boss = Object.Instantiate(prefab, new Vector3(MathHelper.calcuateXFromLane(3), 0f, Player.transform.position.z + 50f), Quaternion.identity);
             AiNavBrain nav = boss.GetComponent<AiNavBrain>();
             FireManager turret = Get<FireManager>(boss.GetComponent<BossGhostBrain>(), "m_turretFireManager");
@@ -722,13 +531,11 @@ namespace Tests
             Player.Speed = 0f;
             Player.GetComponent<AiNavBrain>().enabled = false;
             Player.transform.position = Vector3.zero;
-            GameObject prefab = Add<BossJetBrain>("BossJet").gameObject;
-            BurstFireManager plasma = Gun(prefab);
-            BurstFireManager[] missiles = { Gun(prefab), Gun(prefab), Gun(prefab), Gun(prefab) };
-            Set(prefab.GetComponent<BossJetBrain>(), "m_plasmaManager", plasma);
-            Set(prefab.GetComponent<BossJetBrain>(), "m_missileManagers", missiles);
-            GameObject boss = Object.Instantiate(prefab);
-            BurstFireManager[] guns = boss.GetComponentsInChildren<BurstFireManager>();
+            GameObject prefab = LevelMap.GetPrefab("Bosses", "BossJet");
+            foreach (BurstFireManager gun in prefab.GetComponentsInChildren<BurstFireManager>(true))
+                gun.m_managedShots[0].m_delay = 1000f;
+            BossJetBrain brain = Object.Instantiate(prefab).GetComponent<BossJetBrain>();
+            BurstFireManager[] guns = new[] { Get<BurstFireManager>(brain, "m_plasmaManager") }.Concat(Get<BurstFireManager[]>(brain, "m_missileManagers")).ToArray();
             int Pending(BurstFireManager gun) => Get<System.Collections.IList>(gun, "m_pendingShots").Count;
             Drive(10.1f, () => guns.Skip(1).Any(g => Pending(g) > 0));
             Assert.True(Time.time >= 10f);
@@ -737,7 +544,7 @@ namespace Tests
             float volley = Time.time;
             Drive(2.1f, () => guns.Skip(1).Count(g => Pending(g) > 0) == 4);
             Assert.Equal(volley + 2f, Time.time, 0.05f);
-            Assert.InRange(Pending(guns[0]), 1, 2);
+            Assert.InRange(Pending(guns[0]), 3, 6);
         }
 
         [Fact]
@@ -773,37 +580,29 @@ namespace Tests
         {
             Level();
             Ai.m_SpawnOverride = AiType.Copter;
-            GameObject heli = Body("EnemyHeli", "AiCar", 60f, typeof(SKSplineAnimator));
-            EnemyHeliBrain brain = heli.AddComponent<EnemyHeliBrain>();
-            foreach (string gun in new[] { "m_leftFireManager", "m_centerFireManager", "m_rightFireManager", "m_leftFodderFireManager", "m_rightFodderFireManager" })
-                Set(brain, gun, Gun(heli));
-            Map("AI Helicopters", "EnemyHeli", heli);
-            GameObject spline = Add<SKSpline>("FlyBy").gameObject;
-            spline.AddComponent<SplineMover>();
-            Child(spline, "A").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 8f, -20f);
-            Child(spline, "B").AddComponent<SKNode>().transform.localPosition = new Vector3(0f, 8f, 200f);
-            Map("Enemy Heli Splines", "FlyBy", spline);
             Dictionary<string, int> seen = Emits("kLowerHazards");
             Drive(4f, () => Ai.AiCars.Count == 1);
-            heli = Assert.Single(Ai.AiCars);
+            GameObject heli = Assert.Single(Ai.AiCars);
             EngineHost.Frame();
             Assert.Equal(2, seen["kLowerHazards"]);
             BurstFireManager[] guns = heli.GetComponentsInChildren<BurstFireManager>();
             System.Func<BurstFireManager, int> pending = g => Get<System.Collections.IList>(g, "m_pendingShots").Count;
 
             Player.transform.position = new Vector3(0f, 0f, Player.transform.position.z);
+            heli.transform.position = new Vector3(0f, 8f, heli.transform.position.z);
+            heli.transform.rotation = Quaternion.identity;
             int[] before = guns.Select(pending).ToArray();
             heli.SendMessage("Shoot", new SKCmd());
-            Assert.Equal(new[] { 0, 1, 0, 0, 0 }, guns.Select((g, i) => pending(g) - before[i]));
+            Assert.Equal(new[] { 0, 3, 0, 0, 0 }, guns.Select((g, i) => pending(g) - before[i]));
 
             GameObject traffic = Traffic.FodderCars.Where(c => c.transform.position.z > heli.transform.position.z && c.transform.position.x < heli.transform.position.x)
                 .OrderBy(c => Vector3.Distance(c.transform.position, heli.transform.position)).First().gameObject;
             heli.SendMessage("ShootFodderLeft", new SKCmd());
-            Assert.Equal(before[3] + 1, pending(guns[3]));
+            Assert.Equal(before[3] + 3, pending(guns[3]));
             Assert.Same(traffic, Get<GameObject>(guns[3], "m_target"));
             Set(heli.GetComponent<EnemyHeliBrain>(), "m_leftFireManager", null);
             heli.SendMessage("ShootFodderLeft", new SKCmd());
-            Assert.Equal(before[3] + 2, pending(guns[3]));
+            Assert.Equal(before[3] + 6, pending(guns[3]));
 
             heli.GetComponent<HealthComp>().AddDelta(-60f, Vector3.zero, Player.gameObject, "x");
             Drive(0.1f);

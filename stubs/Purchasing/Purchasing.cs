@@ -137,7 +137,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    // the local store behind UnityPurchasing; it keeps the non-consumables it sold for the rest of the run
+    // the local store behind UnityPurchasing; it keeps the non-consumables it sold until the host resets the engine
     public sealed class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         public static bool PayNext;
@@ -145,7 +145,6 @@ namespace UnityEngine.Purchasing
         static readonly Dictionary<string, string> s_owned = new Dictionary<string, string>();
         static readonly List<KeyValuePair<int, Action>> s_later = new List<KeyValuePair<int, Action>>();
         static int s_transactions;
-        static int s_lastFrame;
 
         readonly IStoreListener m_listener;
 
@@ -169,23 +168,22 @@ namespace UnityEngine.Purchasing
 
         public ProductCollection products { get; private set; }
 
-        // the frame count going back means the host reset the engine for a fresh run: pending answers are dropped
-        static void CheckReset()
+        // a fresh run (EngineHost.Reset): nothing is owned, pending answers are dropped, no purchase is set to pay
+        internal static void Reset()
         {
-            if (Time.frameCount < s_lastFrame) s_later.Clear();
-            s_lastFrame = Time.frameCount;
+            s_owned.Clear();
+            s_later.Clear();
+            PayNext = false;
         }
 
         internal static void Later(Action action)
         {
-            CheckReset();
             s_later.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
         }
 
         // an exception from the listener is reported like the engine's own
         static void RunDue()
         {
-            CheckReset();
             foreach (KeyValuePair<int, Action> due in s_later.ToArray())
             {
                 if (due.Key >= Time.frameCount) continue;

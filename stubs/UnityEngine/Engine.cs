@@ -70,7 +70,7 @@ namespace UnityEngine
             RunDestroys();
         }
 
-        // empties the scene and resets time and input, for a fresh run
+        // empties the scene and resets time, input and the purchase store, for a fresh run
         public static void Reset()
         {
             foreach (GameObject go in GameObject.s_all.ToArray())
@@ -82,6 +82,7 @@ namespace UnityEngine
             Exceptions.Clear();
             Time.Reset();
             Input.Reset();
+            UnityEngine.Purchasing.StandInStore.Reset();
         }
 
         static IEnumerable<Component> LiveComponents()
