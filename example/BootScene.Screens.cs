@@ -39,7 +39,7 @@ static partial class BootScene
 		AddTutorials();
 	}
 
-	static GameObject GarageCar(string code)
+	public static GameObject GarageCar(string code)
 	{
 		GameObject car = Prefab(code + "_Garage");
 		GameObject body = UiNode("Body", car.transform);
@@ -59,7 +59,7 @@ static partial class BootScene
 		return car;
 	}
 
-	static void AddGarage()
+	public static void AddGarage()
 	{
 		Garage g = ScreenDialog<Garage>("GarageUI");
 		g.gameObject.AddComponent<PlayMakerFSM>();
@@ -91,7 +91,7 @@ static partial class BootScene
 		Ui<Button>("CoinStore", t).onClick.AddPersistentListener(g.OnCoinsButtonPressed);
 	}
 
-	static void AddWeaponsDialog()
+	public static void AddWeaponsDialog()
 	{
 		WeaponsDialogController d = ScreenDialog<WeaponsDialogController>("WeaponsDialog");
 		Transform t = d.transform;
@@ -118,7 +118,7 @@ static partial class BootScene
 		d.WeaponSelectCellPrefab = cell;
 	}
 
-	static void AddMissionsDialog()
+	public static void AddMissionsDialog()
 	{
 		MissionsDialogController d = ScreenDialog<MissionsDialogController>("MissionsDialog");
 		Set(d, "CoinLabel", Ui<Text>("Coins", d.transform));
@@ -138,7 +138,7 @@ static partial class BootScene
 		Set(d, "W2ECellPrefab", w2e);
 	}
 
-	static void AddPauseAndHud()
+	public static void AddPauseAndHud()
 	{
 		PauseDialogController pause = ScreenDialog<PauseDialogController>("PauseDialog");
 		Set(pause, "MissionsLabels", Enumerable.Range(0, 3).Select(i => Ui<Text>("Mission" + i, pause.transform)).ToArray());
@@ -157,7 +157,7 @@ static partial class BootScene
 		AddCarHud(hud.transform);
 	}
 
-	static void AddResults()
+	public static void AddResults()
 	{
 		ResultsDialog2Controller d = ScreenDialog<ResultsDialog2Controller>("ResultsDialog2");
 		d.gameObject.AddComponent<PlayMakerFSM>();
@@ -188,7 +188,7 @@ static partial class BootScene
 		Ui<Button>("Loot", t).onClick.AddPersistentListener(d.ResultsLootButtonPressed);
 	}
 
-	static void AddMenus()
+	public static void AddMenus()
 	{
 		PopupMenuLeftController left = ScreenDialog<PopupMenuLeftController>("PopupMenuLeft");
 		Set(left, "AchievementIcon", Ui<Image>("AchievementIcon", left.transform));
@@ -216,7 +216,7 @@ static partial class BootScene
 		Ui<Button>("Button", profile.transform).onClick.AddPersistentListener(profile.OnCreditsButtonPressed);
 	}
 
-	static void AddTutorials()
+	public static void AddTutorials()
 	{
 		ScreenDialog<FTUEGameFirePowerupDialog>("FTUEGameFirePowerupDialog");
 		UiButton("Skip", ScreenDialog<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog").transform, "FTUE_GameFireSpecial_SkipButton");

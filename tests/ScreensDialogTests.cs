@@ -69,69 +69,6 @@ namespace Tests
             return item.gameObject;
         }
 
-        // ---- dialog prefabs
-
-        PopupMenuRightController RightMenu()
-        {
-            PopupMenuRightController menu = Dialog<PopupMenuRightController>("PopupMenuRight");
-            Set(menu, "NotificationBadges", new[] { Add<Image>("GarageBadge", menu.transform), Add<Image>("WeaponsBadge", menu.transform), Add<Image>("LootBadge", menu.transform) });
-            Set(menu, "MenuNotificationBadge", Add<Image>("MenuBadge", menu.transform));
-            menu.Buttons = new[] { "Open", "Garage", "Weapons" }.Select(n => Add<Button>(n, menu.transform)).ToArray();
-            return menu;
-        }
-
-        void Pointer()
-        {
-            FTUEForceFlowPointer pointer = Dialog<FTUEForceFlowPointer>("FTUEForceFlowPointer");
-            Set(pointer, "Pointer", Node("Arrow", pointer.transform).transform);
-        }
-
-        WeaponsDialogController WeaponsDialog()
-        {
-            WeaponsDialogController d = Dialog<WeaponsDialogController>("WeaponsDialog");
-            Transform t = d.transform;
-            d.WeaponNameLabel = Add<Text>("Name", t);
-            d.WeaponImage = Add<Image>("WeaponImage", t);
-            d.WeaponStageTitleLabel = Add<Text>("Stage", t);
-            d.WeaponStageTitleButton = SignalButton("StageButton", t, "WeaponsDialog_StageButton");
-            d.WeaponStageImages = Enumerable.Range(0, 3).Select(i => Add<Image>("Pip" + i, t)).ToArray();
-            d.WeaponStageDescriptionLabel = Add<Text>("Description", t);
-            d.WeaponStageCostLabel = Add<Text>("Cost", t);
-            d.WeaponUpgradeButtonGameObject = SignalButton("Upgrade", t, "WeaponsDialog_UpgradeButton").gameObject;
-            d.WeaponUnlockAtLevelLabel = Add<Text>("UnlockLevel", t);
-            d.WeaponUnlockAtLevelButtonGameObject = Node("UnlockButton", t);
-            d.TotalCoinLabel = Add<Text>("Coins", t);
-            d.WeaponInfoBacking = Node("InfoBacking", t);
-            d.WeaponMoreGameObject = Node("More", t);
-            d.WeaponSelectScrollRect = SnapScroll(t);
-            d.BackButton = Add<Button>("Back", t);
-            GameObject cell = Node("WeaponCell", Holder.transform, typeof(Image), typeof(WeaponSelectCell));
-            ((RectTransform)cell.transform).sizeDelta = new Vector2(200, 200);
-            cell.GetComponent<WeaponSelectCell>().BadgeImage = Add<Image>("Badge", cell.transform);
-            SignalButton("Button", cell.transform, "WeaponsDialog_SelectWeaponButton");
-            d.WeaponSelectCellPrefab = cell;
-            return d;
-        }
-
-        MissionsDialogController MissionsDialog()
-        {
-            MissionsDialogController d = Dialog<MissionsDialogController>("MissionsDialog");
-            Set(d, "CoinLabel", Add<Text>("Coins", d.transform));
-            Set(d, "MissionUnlockTimeLabel", Add<Text>("UnlockTime", d.transform));
-            Set(d, "CellHolder", Node("Cells", d.transform).transform);
-            Set(d, "InputBlocker", Node("InputBlocker", d.transform));
-            MissionsDialogCell cell = Add<MissionsDialogCell>("MissionCell", Holder.transform);
-            Transform slide = Node("Slide", cell.transform).transform;
-            Set(cell, "NameLabel", Add<Text>("Name", slide));
-            Set(cell, "ProgressLabel", Add<Text>("Progress", slide));
-            Set(cell, "Button", SignalButton("Trash", slide, "MissionsDialogCell_Trash"));
-            Set(d, "CellPrefab", cell);
-            MissionsDialogW2ECell w2e = Add<MissionsDialogW2ECell>("W2ECell", Holder.transform);
-            Set(w2e, "Button", SignalButton("Watch", Node("Slide", w2e.transform).transform, "MissionsDialogW2ECell_Watch"));
-            Set(d, "W2ECellPrefab", w2e);
-            return d;
-        }
-
         /// <summary>Slot 0 holds a complete mission, slot 1 one under way, slot 2 none.</summary>
         MissionManager ActiveMissions(bool refreshable = false)
         {
@@ -155,7 +92,7 @@ namespace Tests
             Sleeping<AiChaserSpawnerScript>("m_aiSpawner").m_SpawnAi = false;
             Sleeping<EchoSocialManager>("SocialManager");
             InGameHud();
-            Dialog<FTUEGameFirePowerupDialog>("FTUEGameFirePowerupDialog");
+            BootScene.AddTutorials();
             Info.ClearInventoryCategory("FTUECategory");
             Show<FTUEGameFirePowerupDialog>("FTUEGameFirePowerupDialog");
 
@@ -176,11 +113,7 @@ namespace Tests
 
         InGameHudInputHandler InGameHud()
         {
-            InGameHudInputHandler hud = Dialog<InGameHudInputHandler>("GameHud");
-            Set(hud, "PauseButton", SignalButton("Pause", hud.transform, "GameHud_PauseButton").GetComponent<Button>());
-            HudFlyUpText flyUp = Add<HudFlyUpText>("FlyUpText", Holder.transform);
-            flyUp.m_text = flyUp.gameObject.AddComponent<Text>();
-            Set(hud, "FlyUpTextPrefab", flyUp);
+            BootScene.AddPauseAndHud();
             return Show<InGameHudInputHandler>("GameHud");
         }
 
@@ -196,7 +129,7 @@ namespace Tests
             InGameHudInputHandler hud = InGameHud();
             hud.EnablePauseButton(false);
             Assert.False(Get<Button>(hud, "PauseButton").interactable);
-            Dialog<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog");
+            BootScene.AddTutorials();
 
             Show<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog");
             Assert.Equal(1f, Hub.SpecialMeter.ChargePercent);
@@ -213,17 +146,15 @@ namespace Tests
         [Fact]
         public void ANewWeaponCardShowsItsNameAndHighlightedIcon()
         {
-            FTUENewWeaponDialog card = Dialog<FTUENewWeaponDialog>("FTUENewWeaponDialog");
-            Set(card, "WeaponNameText", Add<Text>("Name", card.transform));
-            Set(card, "WeaponIconTargetTransform", Node("Icon", card.transform).transform);
-            PlainDialogs("PopupMenuLeft");
+            BootScene.AddTutorials();
+            BootScene.AddMenus();
             int shown = 0;
             EchoSignalManager.Instance.SubscribeToSignal("ShowFTUEDialog", () => shown++);
-            Show<ScreensPlainDialog>("PopupMenuLeft");
+            Show<PopupMenuLeftController>("PopupMenuLeft");
 
-            Show<FTUENewWeaponDialog>("FTUENewWeaponDialog", Weapon("w0", Icon3D("NukeIcon"), 0));
+            FTUENewWeaponDialog card = Show<FTUENewWeaponDialog>("FTUENewWeaponDialog", Weapon("w0", Icon3D("NukeIcon"), 0));
 
-            Assert.Equal("Nuke", Get<Text>(card = (FTUENewWeaponDialog)Ui.GetChildDialog("FTUENewWeaponDialog", true), "WeaponNameText").text);
+            Assert.Equal("Nuke", Get<Text>(card, "WeaponNameText").text);
             Transform icon = Get<RectTransform>(card, "WeaponIconTargetTransform").GetChild(0);
             Assert.Equal(new Vector3(0, 5, 10), icon.localPosition);
             Assert.True(icon.Find("SelectedEffects").gameObject.activeSelf);
@@ -236,12 +167,9 @@ namespace Tests
         public void TheUpgradeTutorialLeadsThePointerToTheWeaponsButton()
         {
             Weapons(Weapon("w0", Icon3D("Icon"), 0, 100));
-            FTUEWeaponUpgradeDialog ftue = Dialog<FTUEWeaponUpgradeDialog>("FTUEWeaponUpgradeDialog");
-            Set(ftue, "WeaponNameText", Add<Text>("Name", ftue.transform));
-            Set(ftue, "WeaponIconTargetTransform", Node("Icon", ftue.transform).transform);
-            RightMenu();
-            Pointer();
-            PlainDialogs("TitleUI", "PopupMenuLeft", "WeaponsDialog");
+            BootScene.AddTutorials();
+            BootScene.AddMenus();
+            PlainDialogs("TitleUI", "WeaponsDialog");
             Show<ScreensPlainDialog>("TitleUI");
 
             Assert.True(Hub.FTUEManager.TryShowForceWeaponUpgradeFTUE());
@@ -253,7 +181,7 @@ namespace Tests
 
             Press("Title_RightMenuButton");
             Assert.Equal(menu.Buttons[2].transform.position + new Vector3(-110, 110), arrow.position);
-            Assert.Equal(new[] { false, false, true }, menu.Buttons.Select(b => b.interactable));
+            Assert.Equal(new[] { false, false, true, false }, menu.Buttons.Select(b => b.interactable));
 
             Press("PopupMenuRight_WeaponsButton", 1);
             EngineHost.Frame();
@@ -268,7 +196,7 @@ namespace Tests
         public void TheMissionsScreenClearsACompleteMissionThenGoesToTheResults()
         {
             MissionManager missions = ActiveMissions();
-            MissionsDialog();
+            BootScene.AddMissionsDialog();
             PlainDialogs("ResultsDialog2");
             Info.SetInfoItem("TotalCoins", "20");
 
@@ -291,7 +219,7 @@ namespace Tests
         public void TrashingAMissionRecordsItAndARefreshFillsTheEmptySlot()
         {
             MissionManager missions = ActiveMissions(true);
-            MissionsDialog();
+            BootScene.AddMissionsDialog();
             MissionsDialogController d = Show<MissionsDialogController>("MissionsDialog", false);
             EngineHost.RunFor(6f);
             Assert.False(Get<GameObject>(d, "InputBlocker").activeSelf);
@@ -356,15 +284,11 @@ namespace Tests
         [Fact]
         public void TheLeftMenuTogglesItsDialogsAgainstTheTitle()
         {
-            PopupMenuLeftController menu = Dialog<PopupMenuLeftController>("PopupMenuLeft");
-            Set(menu, "AchievementIcon", Add<Image>("AchievementIcon", menu.transform));
-            Set(menu, "AchievementIosIcon", Add<Image>("AchievementIosIcon", menu.transform));
-            Set(menu, "MenuButtons", Enumerable.Range(0, 4).Select(i => Add<CanvasGroup>("Group" + i, menu.transform)).ToList());
-            foreach (string name in new[] { "AchievementButton", "LeaderboardButton", "SettingsButton" }) Add<Button>(name, menu.transform);
             PlainDialogs("TitleUI", "ProfileDialog", "LeaderboardDialog", "AchievementDialog", "SettingsDialog", "MissionsDialog");
+            BootScene.AddMenus();
             Show<ScreensPlainDialog>("TitleUI");
 
-            menu = Show<PopupMenuLeftController>("PopupMenuLeft");
+            PopupMenuLeftController menu = Show<PopupMenuLeftController>("PopupMenuLeft");
             Assert.False(menu.transform.Find("LeaderboardButton").gameObject.activeSelf);
             Assert.Equal(1450f, menu.transform.Find("SettingsButton").localPosition.y);
 
@@ -386,8 +310,8 @@ namespace Tests
         public void TheRightMenuShowsBadgesAndOpensTheChosenScreen()
         {
             Weapons(Weapon("w0", null, 0, 100));
-            RightMenu();
             PlainDialogs("TitleUI", "GarageUI", "WeaponsDialog");
+            BootScene.AddMenus();
             Show<ScreensPlainDialog>("TitleUI");
             Info.SetInfoItem("HasNewCarNotification", "True");
 
@@ -417,12 +341,9 @@ namespace Tests
             stats.SetIntItem("kExpLevel", 3);
             stats.SetIntItem("kHighScore", 12345);
             stats.CheckHighValueFloat("kHighDist", 1234.5f);
-            ProfileDialogController card = Dialog<ProfileDialogController>("ProfileDialog");
-            Text[] texts = Texts(card.transform, 4);
-            foreach (var (field, i) in new[] { ("AliasLabel", 0), ("LevelLabel", 1), ("LongestDistanceLabel", 2), ("HighScoreLabel", 3) }) Set(card, field, texts[i]);
-            Add<Button>("Button", card.transform);
+            BootScene.AddMenus();
 
-            card = Show<ProfileDialogController>("ProfileDialog");
+            ProfileDialogController card = Show<ProfileDialogController>("ProfileDialog");
 
             Assert.Equal(new[] { social.GetLocalUserName(), "3", "1,234.50", "12,345" }, card.GetComponentsInChildren<Text>().Select(t => t.text));
             Assert.False(card.transform.Find("Button").gameObject.activeSelf);
@@ -445,40 +366,13 @@ namespace Tests
             return session;
         }
 
-        ResultsDialog2Controller Results2()
-        {
-            ResultsDialog2Controller d = Dialog<ResultsDialog2Controller>("ResultsDialog2");
-            d.gameObject.AddComponent<PlayMakerFSM>();
-            d.gameObject.AddComponent<Animator>();
-            d.gameObject.AddComponent<DigitalRuby.ThunderAndLightning.LightningBoltScript>();
-            d.gameObject.AddComponent<ResultsLightning>();
-            Transform t = d.transform;
-            d.m_messageFsm = Add<PlayMakerFSM>("Messages", t);
-            d.m_lookPrizeFxParent = Node("PrizeFx", t).transform;
-            d.m_bar = Add<Slider>("Bar", t);
-            d.m_levelUpText = Node("LevelUp", t);
-            d.m_okButton = Node("OK", t);
-            d.m_barxpText = Add<Text>("BarXP", t);
-            d.m_levelText = Add<Text>("Level", t);
-            d.m_highScoreText = Add<Text>("HighScore", t);
-            d.m_scoreTotalText = Add<Text>("Total", t);
-            d.m_coinsText = Add<Text>("Coins", t);
-            d.m_bonusCoinsText = Add<Text>("BonusCoins", t);
-            d.m_bonusCoinEffect = Node("CoinEffect", t);
-            d.m_BarStart = Node("BarStart", t).transform;
-            d.m_BarEnd = Node("BarEnd", t).transform;
-            d.m_electricBarSizzle = Node("Sizzle", t);
-            d.m_electricBarBurst = Node("Burst", t);
-            return d;
-        }
-
         [Fact]
         public void TheResultsCountUpLevelUpAndPayTheBonus()
         {
             StatsManager stats = Manager<StatsManager>("m_statsManager");
             EngineHost.Frame();
             Session(stats);
-            Results2();
+            BootScene.AddResults();
             PlainDialogs("LootCrateDialog");
 
             ResultsDialog2Controller d = Show<ResultsDialog2Controller>("ResultsDialog2");
@@ -513,7 +407,7 @@ namespace Tests
             StatsManager stats = Manager<StatsManager>("m_statsManager");
             EngineHost.Frame();
             Session(stats).expPtsFromMissionsEarned = 0;
-            Results2();
+            BootScene.AddResults();
 
             ResultsDialog2Controller d = Show<ResultsDialog2Controller>("ResultsDialog2");
             Assert.True(d.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("rollover").Value);
@@ -550,7 +444,7 @@ namespace Tests
         {
             Weapons(Weapon("w0", null, 0, 500, 700, 900));
             Info.AddInventoryItemToCategory("FTUECategory", "HasSeenForceWeaponUpgradeFTUE", "True");
-            WeaponsDialog();
+            BootScene.AddWeaponsDialog();
             PlainDialogs("CoinPurchaseDialog");
             Info.SetInfoItem("TotalCoins", "800");
             List<string> upgraded = new List<string>();
@@ -584,7 +478,7 @@ namespace Tests
         {
             Weapons(Weapon("w0", null, 0, 500), Weapon("w1", Icon3D("Icon1"), 0, 500));
             Info.AddInventoryItemToCategory("FTUECategory", "HasSeenForceWeaponUpgradeFTUE", "True");
-            WeaponsDialog();
+            BootScene.AddWeaponsDialog();
 
             WeaponsDialogController d = Show<WeaponsDialogController>("WeaponsDialog", 1);
 
@@ -599,9 +493,9 @@ namespace Tests
         public void TheFirstUpgradeNoticeForcesTheUpgradeAndAReshownScreenClearsTheNewBadge()
         {
             Weapons(Weapon("w0", null, 0, 100), Weapon("w1", null, 0, 100));
-            WeaponsDialogController prefab = WeaponsDialog();
-            prefab.BaseSettings.KeepAliveAfterClosed = true;
-            Pointer();
+            BootScene.AddWeaponsDialog();
+            BootScene.UIPrefabs[0].BaseSettings.KeepAliveAfterClosed = true;
+            BootScene.AddTutorials();
             Info.SetInfoItem("TotalCoins", "500");
             Ui.ShowDialog("FTUEForceFlowPointer", new FTUEForceFlowPointer.PointerParameters { Target = (RectTransform)Ui.transform });
 

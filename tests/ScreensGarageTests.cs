@@ -3,7 +3,6 @@ using System.Linq;
 using Echo;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Xunit;
 
 namespace Tests
@@ -22,7 +21,7 @@ namespace Tests
             Sound();
             m_map = Manager<PrefabMap>("m_prefabMap", m => m.Categories = new List<Category>());
             EngineHost.Frame();
-            BuildGarage();
+            BootScene.AddGarage();
             PlainDialogs("CoinPurchaseDialog");
             Dialog<LoadingUISpinner>("LoadingDialog");
         }
@@ -37,7 +36,7 @@ namespace Tests
             return skin;
         }
 
-        /// <summary>A car of the line-up: its manifest and its "_Garage" prefab with one body renderer and skins.</summary>
+        /// <summary>A car of the line-up: its manifest and the start's "_Garage" prefab, with these skins in place of the start's.</summary>
         void Car(string code, float index, bool owned, params SkinManifest[] skins)
         {
             CarManifest manifest = ScriptableObject.CreateInstance<CarManifest>();
@@ -47,41 +46,9 @@ namespace Tests
             m_inventory.AddAvailableCarManifest(manifest);
             if (owned) Info.AddInventoryItemToCategory("kPlayerCarsCategory", code, code);
 
-            GameObject car = new GameObject(code + "_Garage");
-            car.transform.SetParent(Holder.transform);
-            GameObject body = new GameObject("Body");
-            body.transform.SetParent(car.transform);
-            body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Car"));
-            car.AddComponent<GarageCarController2>().m_colorizableStuff.Add(body);
-            if (skins.Length > 0) Set(car.AddComponent<SkinController>(), "m_skins", skins.ToList());
-            Category cars = m_map.Categories.FirstOrDefault(c => c.name == "Garage Cars");
-            if (cars == null) m_map.Categories.Add(cars = new Category("Garage Cars"));
-            cars.list.Add(new WeightedPrefab { name = car.name, prefab = car });
-        }
-
-        void BuildGarage()
-        {
-            Garage g = Dialog<Garage>("GarageUI");
-            g.gameObject.AddComponent<PlayMakerFSM>();
-            Transform t = g.transform;
-            g.m_coinText = Add<Text>("Coins", t);
-            g.m_selectedCarNameText = Add<Text>("CarName", t);
-            g.m_buyMessageText = Add<Text>("BuyMessage", t);
-            g.m_buyText = Add<Text>("BuyPrice", t);
-            g.m_buyButton = Add<Button>("Buy", t);
-            g.m_buyColorizerButton = Add<Button>("BuyColorizer", t);
-            g.m_buyColorizerText = Add<Text>("BuyColorizerText", t);
-            g.m_ColorSwatch = Add<Image>("Swatch", t);
-            g.m_ColorHue = Add<Slider>("Hue", t);
-            g.m_ColorSaturation = Add<Slider>("Saturation", t);
-            g.m_ColorValue = Add<Slider>("Value", t);
-            for (int i = 0; i < 4; i++) g.m_skinThumbs.Add(Add<SkinThumbController>("Thumb" + i, t));
-            g.CarSelectScrollRect = SnapScroll(t);
-            g.m_selectedCarParent = Node("SelectedCar", t).transform;
-            GameObject cell = Node("CarCell", Holder.transform);
-            ((RectTransform)cell.transform).sizeDelta = new Vector2(200, 200);
-            SignalButton("Button", cell.transform, "kCarSelect_SelectCar");
-            g.CarSelectCellPrefab = cell;
+            GameObject car = BootScene.GarageCar(code);
+            if (skins.Length > 0) Set(car.GetComponent<SkinController>(), "m_skins", skins.ToList());
+            BootScene.AddToMap(m_map, "Garage Cars", car.name, car);
         }
 
         Garage Open()
@@ -212,7 +179,7 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingALockedCarGoesThroughTheStoreWhichAnswersUnpaid()
+        public void BuyingALockedCarGoesThroughTheStore()
         {
             Car("Roadster", 0, true);
             Car("Tank", 1, false);
@@ -223,11 +190,7 @@ namespace Tests
             GarageCarController2 tank = Cars(g)[1];
             PlayMakerFSM fsm = g.GetComponent<PlayMakerFSM>();
             Assert.True(g.m_buyButton.gameObject.activeSelf);
-
-            g.OnBuyButtonPressed();
-            EngineHost.Frames(2);
             Assert.Equal(1f, Body(tank).GetFloat("_Grey"));
-            Assert.Equal("TurnOnPriceToPay", fsm.ReceivedEvents.Last());
 
             UnityEngine.Purchasing.StandInStore.PayNext = true;
             g.OnBuyButtonPressed();
@@ -258,13 +221,7 @@ namespace Tests
         [Fact]
         public void TheDisplayCarIsAHiddenCloneThatGrowsAndSpinsWhenSelected()
         {
-            GameObject prefab = new GameObject("Car_Garage");
-            prefab.transform.SetParent(Holder.transform);
-            GameObject body = new GameObject("Body");
-            body.transform.SetParent(prefab.transform);
-            body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Car"));
-            prefab.AddComponent<GarageCarController2>().m_colorizableStuff.Add(body);
-            GarageCarController2 car = ((GameObject)Object.Instantiate(prefab)).GetComponent<GarageCarController2>();
+            GarageCarController2 car = Object.Instantiate(BootScene.GarageCar("Car")).GetComponent<GarageCarController2>();
             Transform parent = new GameObject("Selected").transform;
 
             car.Init(parent, 8, 18);

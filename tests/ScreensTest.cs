@@ -4,15 +4,15 @@ using Echo;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using VelvaLia;
 
 namespace Tests
 {
     /// <summary>
     /// Base of the screen tests: a hub whose managers are made on demand (woken once their fields
-    /// are set), a UIManager under a canvas showing the dialog prefabs a test builds, and the
-    /// state triggers seen.
+    /// are set), a UIManager under a canvas showing the dialog prefabs a test builds (the start's
+    /// screen builders, BootScene.AddGarage and the like, build theirs into it), and the state
+    /// triggers seen.
     /// </summary>
     public abstract class ScreensTest : GameTest
     {
@@ -26,6 +26,9 @@ namespace Tests
         protected ScreensTest()
         {
             Holder = PrefabHolder();
+            BootScene.Holder = Holder;
+            BootScene.UIPrefabs = m_dialogs;
+            BootScene.WeaponManifests = new List<WeaponManifest>();
             GameObject hub = new GameObject("EchoServiceLocator");
             hub.SetActive(false);
             Hub = hub.AddComponent<EchoServiceLocator>();
@@ -149,16 +152,6 @@ namespace Tests
             button.ParameterType = VelvaLia.SignalButton.SignalButtonParamType.Int;
             button.IntParam = param;
             return button;
-        }
-
-        /// <summary>A scroll view with snapping, its content 0 wide.</summary>
-        protected static ScrollRect SnapScroll(Transform parent)
-        {
-            ScrollRect scroll = Add<ScrollRect>("Scroll", parent);
-            scroll.gameObject.AddComponent<HorizontalScrollSnap>();
-            scroll.content = (RectTransform)Node("Content", scroll.transform).transform;
-            scroll.content.sizeDelta = Vector2.zero;
-            return scroll;
         }
 
         protected static void AssertNoExceptions()
