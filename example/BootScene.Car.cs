@@ -149,7 +149,7 @@ static partial class BootScene
 
 	/// <summary>The car's parts of the in-game HUD, put under the HUD by the screens part: the special-charge meter, the
 	/// lock-on reticle, the enemy-kill tally (rows for 1 to 3 enemies) and the targeting-mode UI tagged "TAT UI".</summary>
-	static void AddCarHud(Transform hud)
+	public static void AddCarHud(Transform hud)
 	{
 		GameObject meter = new GameObject("SpecialMeter", typeof(RectTransform));
 		meter.transform.SetParent(hud, false);

@@ -8,14 +8,13 @@ namespace Tests
 {
     /// <summary>
     /// The car and combat jobs. Each test gets a hub (EchoServiceLocator.singleton) holding the services the car code
-    /// reads: GameInfo, InventoryManager with weapon manifests, SoundManager, the poolable manager, the global
-    /// "Weapons" map and an AI and a traffic spawner; and a player car built as the start builds it.
+    /// reads: GameInfo, InventoryManager with the test's weapon manifests, SoundManager, the poolable manager, the start's
+    /// global "Weapons" map and an AI and a traffic spawner; the player car and the car's HUD parts are the start's.
     /// </summary>
-    public class CarTests : GameTest
+    public class CarTests : StartTest
     {
         readonly GameObject m_holder;
         readonly EchoServiceLocator m_hub;
-        readonly PrefabMap m_global;
         readonly List<WeaponManifest> m_weapons = new List<WeaponManifest>();
         readonly List<string> m_signals = new List<string>();
 
@@ -48,9 +47,7 @@ namespace Tests
             Set(m_hub, "<SoundManager>k__BackingField", sound);
             Set(m_hub, "<PoolableManager>k__BackingField", pool);
 
-            m_global = new GameObject("GlobalMap").AddComponent<PrefabMap>();
-            m_global.Categories = new List<Category>();
-            Set(m_hub, "m_globalPrefabFactory", new EchoPrefabFactory(m_global));
+            Set(m_hub, "m_globalPrefabFactory", new EchoPrefabFactory(BootScene.GlobalMap));
             PrefabMap level = new GameObject("LevelMap").AddComponent<PrefabMap>();
             level.Categories = new List<Category>();
             m_hub.PrefabMap = level;
@@ -86,32 +83,14 @@ namespace Tests
             return weapon;
         }
 
-        /// <summary>The player car, after its first frame: CarScript, HealthComp, PlayerDyn, TargetCone and a front launcher "front".</summary>
+        /// <summary>The start's player car, after its first frame.</summary>
         CarScript PlayerCar(float speed = 0.0f)
         {
-            GameObject car = new GameObject("Spectre");
-            car.SetActive(false);
-            car.tag = "Player";
-            car.layer = LayerMask.NameToLayer("Player");
-            car.AddComponent<BoxCollider>();
-            CarScript carScript = car.AddComponent<CarScript>();
-            Set(car.AddComponent<HealthComp>(), "m_health", 100.0f);
-            car.AddComponent<PlayerDyn>();
-            car.AddComponent<TargetCone>();
-            car.AddComponent<PlayerWeaponManager>();
-            GameObject front = new GameObject("FrontGun");
-            front.transform.SetParent(car.transform);
-            GameObject fireLoc = new GameObject("FireLoc");
-            fireLoc.transform.SetParent(front.transform);
-            fireLoc.transform.localPosition = new Vector3(0, 1, 2);
-            WeaponLauncher launcher = front.AddComponent<WeaponLauncher>();
-            Set(launcher, "m_fireLoc", fireLoc.transform);
-            Set(launcher, "m_launcherId", "front");
-            m_hub.PlayerCar = carScript;
-            carScript.Speed = speed;
-            car.SetActive(true);
+            CarScript car = Object.Instantiate(BootScene.LevelMap.GetPrefab("Player Cars", "Spectre")).GetComponent<CarScript>();
+            m_hub.PlayerCar = car;
+            car.Speed = speed;
             EngineHost.Frame();
-            return carScript;
+            return car;
         }
 
         /// <summary>An enemy car, after its first frame, on layer and tag AiCar (or Fodder) with the given health.</summary>
@@ -133,6 +112,16 @@ namespace Tests
         void Watch(string signal) { EchoSignalManager.Instance.SubscribeToSignal(signal, () => m_signals.Add(signal)); }
 
         void NoExceptions() { Assert.Empty(EngineHost.Exceptions); }
+
+        /// <summary>The start's car parts of the HUD, live: the special meter, the reticle, the kill tally and the targeting UI.</summary>
+        static Transform Hud()
+        {
+            GameObject hud = new GameObject("Hud", typeof(RectTransform));
+            hud.SetActive(false);
+            BootScene.AddCarHud(hud.transform);
+            hud.SetActive(true);
+            return hud.transform;
+        }
 
         // ---- car and weapons -------------------------------------------------------------------------------------
 
@@ -162,9 +151,6 @@ namespace Tests
             List<GameObject> killed = new List<GameObject>();
             EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (go, p, r, t) => killed.Add(go));
             CarScript car = PlayerCar();
-            GameObject bullet = Prefab("bullet01");
-            bullet.AddComponent<Projectile>();
-            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
             GameObject enemy = Enemy(new Vector3(0, 1, 8));
 
             car.GetComponentInChildren<WeaponLauncher>().Shoot("bullet01", 0);
@@ -209,11 +195,6 @@ namespace Tests
         {
             CarScript car = PlayerCar();
             Set(car.GetComponent<PlayerDyn>(), "m_bulletTint", Color.red);
-            GameObject bullet = Prefab("bullet01");
-            bullet.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-            bullet.AddComponent<Projectile>();
-            Set(bullet.AddComponent<BulletColor>(), "m_colorize", new List<GameObject> { bullet });
-            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
 
             car.GetComponentInChildren<WeaponLauncher>().Shoot("bullet01", 0);
             EngineHost.Frame();
@@ -256,11 +237,6 @@ namespace Tests
             List<float> ammo = new List<float>();
             EchoSignalManager.Instance.SubscribeToSignal<string, float>("WeapAmmoPercentUpdated", (id, pct) => ammo.Add(pct));
             CarScript car = PlayerCar();
-            GameObject fireManagerObject = new GameObject("FireManagers");
-            fireManagerObject.transform.SetParent(car.transform);
-            LightningFireManager fireManager = fireManagerObject.AddComponent<LightningFireManager>();
-            fireManager.m_powerupCategory = "lightningWeapon";
-            fireManager.ClassHitPFXList.Add(new LightningFireManager.ClassHitPFX { AiCarType = AiChaserSpawnerScript.AiType.MaxTypes });
             GameObject generator = Prefab("Generator");
             generator.AddComponent<DigitalRuby.ThunderAndLightning.LightningBoltScript>();
             GameObject lightning = Prefab("Lightning");
@@ -325,29 +301,11 @@ namespace Tests
             EchoSignalManager.Instance.SubscribeToSignal<string, int>("kWeapAmmoUpdated", (c, n) => ammoUpdates.Add(c + " " + n));
             List<int> ammoChanges = new List<int>();
             EchoSignalManager.Instance.SubscribeToSignal<int>("kAddWeapAmmo", n => ammoChanges.Add(n));
-            GameObject bullet = Prefab("bullet01");
-            bullet.AddComponent<Projectile>();
-            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
             GameObject missile = Prefab("Missile");
             Set(missile.AddComponent<Projectile>(), "m_weaponId", "homingWeapon");
             Weapon<WeaponManifest>("homingWeapon", missile);
-            GameObject managers = Prefab("FireManagers");
-            FixedRateFireManager gun = managers.AddComponent<FixedRateFireManager>();
-            gun.OnlyOnInputDown = true;
-            gun.FireInterval = 0.25f;
-            gun.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "bullet01" });
-            BurstFireManager burst = managers.AddComponent<BurstFireManager>();
-            burst.m_powerupCategory = "homingWeapon";
-            burst.UseTapToShoot = true;
-            burst.ProjectilesPerBurst = 3;
-            burst.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "homingWeapon" });
             CarScript car = PlayerCar();
             WeaponLauncher[] launchers = car.GetComponentsInChildren<WeaponLauncher>();
-            car.gameObject.SetActive(false);
-            FireConfigManager config = car.gameObject.AddComponent<FireConfigManager>();
-            Set(config, "FireManagerPrefab", gun);
-            Set(config, "CarsWeaponLaunchers", launchers);
-            car.gameObject.SetActive(true);
             m_hub.AiSpawner.transform.position = Vector3.zero;
             GameObject flash = Prefab("Flash");
             flash.AddComponent<ParticleSystem>();
@@ -376,9 +334,6 @@ namespace Tests
         public void AiBurstFireManagerAutoFiresAndClearsDelayedShots()
         {
             PlayerCar();
-            GameObject bullet = Prefab("bullet01");
-            bullet.AddComponent<Projectile>();
-            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
             GameObject ai = Enemy(new Vector3(0, 0, 30));
             GameObject mount = new GameObject("Mount");
             mount.transform.SetParent(ai.transform);
@@ -411,6 +366,7 @@ namespace Tests
             CarScript player = PlayerCar();
             GameObject boss = Enemy(new Vector3(0, 0, 20), 100);
             GameObject cone = new GameObject("Cone");
+            cone.transform.position = boss.transform.position;
             cone.SetActive(false);
             cone.AddComponent<SphereCollider>().isTrigger = true;
             Set(cone.AddComponent<StaticProjectile>(), "m_damage", 15.0f);
@@ -440,21 +396,12 @@ namespace Tests
             mainCamera.tag = "MainCamera";
             new GameObject("CurvedWorld").AddComponent<VacuumShaders.CurvedWorld.CurvedWorld_Controller>();
 
-            GameObject ui = new GameObject("TAT UI");
-            ui.SetActive(false);
-            ui.tag = "TAT UI";
-            TATUIManager uiManager = ui.AddComponent<TATUIManager>();
-            TATButtonScript activate = TATButton<TATButtonScript>(ui);
-            TATNextButtonScript next = TATButton<TATNextButtonScript>(ui);
-            TATSelectButtonScript select = TATButton<TATSelectButtonScript>(ui);
-            Set(uiManager, "m_tatActivateButtonScript", activate);
-            Set(uiManager, "m_tatNextButtonScript", next);
-            Set(uiManager, "m_tatSelectButtonScript", select);
-            Text assigned = new GameObject("Assigned").AddComponent<Text>();
-            Text remaining = new GameObject("Remaining").AddComponent<Text>();
-            Set(uiManager, "m_tatAssignedText", assigned);
-            Set(uiManager, "m_tatRemainingText", remaining);
-            ui.SetActive(true);
+            TATUIManager uiManager = Hud().GetComponentInChildren<TATUIManager>();
+            TATButtonScript activate = Get<TATButtonScript>(uiManager, "m_tatActivateButtonScript");
+            TATNextButtonScript next = Get<TATNextButtonScript>(uiManager, "m_tatNextButtonScript");
+            TATSelectButtonScript select = Get<TATSelectButtonScript>(uiManager, "m_tatSelectButtonScript");
+            Text assigned = Get<Text>(uiManager, "m_tatAssignedText");
+            Text remaining = Get<Text>(uiManager, "m_tatRemainingText");
 
             GameObject boss = new GameObject("BossCream_AI");
             WeaponLauncher[] mounts = new WeaponLauncher[2];
@@ -468,22 +415,9 @@ namespace Tests
             }
 
             CarScript car = PlayerCar();
-            GameObject bullet = Prefab("bullet01");
-            bullet.AddComponent<Projectile>();
-            m_global.Categories.Add(new Category("Weapons") { list = { new WeightedPrefab { name = "bullet01", prefab = bullet } } });
-            GameObject tatCamera = Prefab("TATCamera");
-            tatCamera.AddComponent<Camera>();
-            GameObject managers = Prefab("FireManagers");
-            TATFireManager tat = managers.AddComponent<TATFireManager>();
-            Set(tat, "m_tatCameraPrefab", tatCamera);
-            for (int i = 0; i < 3; i++)
-                tat.m_managedShots.Add(new ManagedShot { m_launcherId = "front", m_projectileType = "bullet01", m_headingSmoother = 1 });
-            WeaponLauncher[] launchers = car.GetComponentsInChildren<WeaponLauncher>();
-            car.gameObject.SetActive(false);
-            FireConfigManager config = car.gameObject.AddComponent<FireConfigManager>();
-            Set(config, "FireManagerPrefab", tat);
-            Set(config, "CarsWeaponLaunchers", launchers);
-            car.gameObject.SetActive(true);
+            GameObject missile = Prefab("Missile");
+            missile.AddComponent<Projectile>();
+            Weapon<WeaponManifest>("homingWeapon", missile);
             TATFireManager live = car.GetComponentInChildren<TATFireManager>();
             VelvaLia.Util.Impl.TALDEVANBulletTime.SetBlendCompleteCallbacks(
                 () => EchoSignalManager.Instance.EmitSignal("BulletTimeInComplete"),
@@ -516,14 +450,6 @@ namespace Tests
             Assert.Equal(1.0f, Time.timeScale, 2);
             Assert.Contains("kDeactivateTAT", m_signals);
             NoExceptions();
-        }
-
-        static T TATButton<T>(GameObject ui) where T : Component
-        {
-            GameObject button = new GameObject(typeof(T).Name, typeof(Image), typeof(Button));
-            button.transform.SetParent(ui.transform);
-            button.GetComponent<Button>().image = button.GetComponent<Image>();
-            return button.AddComponent<T>();
         }
 
         // ---- pickups ---------------------------------------------------------------------------------------------
@@ -630,26 +556,8 @@ namespace Tests
         public void KillTallyMarksTheNextKillOnTheRowItShows()
         {
             PlayerCar();
-            GameObject tally = new GameObject("Tally");
-            tally.SetActive(false);
-            EnemyKillController controller = tally.AddComponent<EnemyKillController>();
-            for (int row = 0; row < 2; row++)
-            {
-                EnemyKillParent parent = new GameObject("Row" + row).AddComponent<EnemyKillParent>();
-                parent.transform.SetParent(tally.transform);
-                for (int i = 0; i <= row; i++)
-                {
-                    GameObject node = new GameObject("Node");
-                    node.transform.SetParent(parent.transform);
-                    EnemyKillNode killNode = node.AddComponent<EnemyKillNode>();
-                    killNode.m_glow = new GameObject("Glow").transform;
-                    killNode.m_x = new GameObject("X").transform;
-                    parent.m_nodes.Add(killNode);
-                }
-                controller.m_enemies.Add(parent);
-            }
             m_hub.GameInfo.EnemyCount = 2;
-            tally.SetActive(true);
+            EnemyKillController controller = Hud().GetComponentInChildren<EnemyKillController>();
             EngineHost.Frame();
             GameObject ai = Enemy(Vector3.zero);
             ai.AddComponent<AiNavBrain>().enabled = false;
@@ -667,13 +575,7 @@ namespace Tests
             bool charged = false;
             EchoInputSignalManager.Instance.SubscribeToSignal("SpecialCharged", () => charged = true);
             CarScript car = PlayerCar();
-            GameObject meterObject = new GameObject("Meter");
-            meterObject.SetActive(false);
-            SpecialMeter meter = meterObject.AddComponent<SpecialMeter>();
-            Slider slider = meterObject.AddComponent<Slider>();
-            Set(meter, "m_slider", slider);
-            Set(meter, "m_fill", meterObject.AddComponent<Image>());
-            meterObject.SetActive(true);
+            SpecialMeter meter = Hud().GetComponentInChildren<SpecialMeter>();
             EngineHost.Frame();
             GameObject fodder = Enemy(Vector3.zero, 10, "Fodder");
 
@@ -706,26 +608,10 @@ namespace Tests
             PlayerCar().gameObject.layer = LayerMask.NameToLayer("AiCar");
             GameObject target = Enemy(new Vector3(0, 0, 20));
             m_hub.Target = target;
-            GameObject reticleObject = new GameObject("Reticle", typeof(RectTransform), typeof(Image));
-            reticleObject.SetActive(false);
-            Reticle reticle = reticleObject.AddComponent<Reticle>();
-            System.Type stageType = typeof(Reticle).GetNestedType("Stage", System.Reflection.BindingFlags.NonPublic);
-            System.Collections.IList stages = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(stageType));
-            Sprite[] sprites = new Sprite[3];
-            for (int i = 0; i < 3; i++)
-            {
-                object stage = System.Activator.CreateInstance(stageType);
-                sprites[i] = new Sprite();
-                Set(stage, "sprite", sprites[i]);
-                Set(stage, "duration", 0.5f);
-                stages.Add(stage);
-            }
-            Set(reticle, "m_stages", stages);
-            reticleObject.SetActive(true);
-
+            Reticle reticle = Hud().GetComponentInChildren<Reticle>();
             EngineHost.RunFor(1.1f);
 
-            Assert.Equal(sprites[2], reticleObject.GetComponent<Image>().sprite);
+            Assert.Same(Get<Sprite>(Get<System.Collections.IList>(reticle, "m_stages")[2], "sprite"), reticle.GetComponent<Image>().sprite);
             NoExceptions();
         }
 
