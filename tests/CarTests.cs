@@ -445,7 +445,7 @@ namespace Tests
             List<Projectile> shots = new List<Projectile>(Object.FindObjectsOfType<Projectile>());
             Assert.Equal(3, shots.Count);
             Assert.Equal(2, shots.FindAll(p => Get<GameObject>(p, "m_target") == mounts[0].gameObject).Count);
-            Assert.Equal(1, shots.FindAll(p => Get<GameObject>(p, "m_target") == mounts[1].gameObject).Count);
+            Assert.Single(shots, p => Get<GameObject>(p, "m_target") == mounts[1].gameObject);
             Assert.Equal(TATState.DISABLED, Get<TATState>(live, "m_state"));
             Assert.Equal(1.0f, Time.timeScale, 2);
             Assert.Contains("kDeactivateTAT", m_signals);
