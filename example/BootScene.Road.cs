@@ -222,7 +222,7 @@ static partial class BootScene
 		return spline;
 	}
 
-	public static GameObject Child(GameObject parent, string name)
+	static GameObject Child(GameObject parent, string name)
 	{
 		GameObject child = new GameObject(name);
 		child.transform.SetParent(parent.transform);

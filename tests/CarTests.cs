@@ -34,7 +34,7 @@ namespace Tests
             Set(inventory, "m_weapons", m_weapons);
             SoundManager sound = services.AddComponent<SoundManager>();
             List<SoundManager.NamedClip> clips = new List<SoundManager.NamedClip>();
-            foreach (string clip in new[] { "Shoot", "Missile Impact", "LOB explosion", "Lightning weapon", "Health Charge" })
+            foreach (string clip in new[] { "Shoot", "Missile Impact", "LOB explosion", "Lightning weapon", "Health Charge", "Pickup" })
                 clips.Add(new SoundManager.NamedClip { m_name = clip, m_clips = new[] { AudioClip.Create(clip, 100, 1, 44100, false) }, m_mixerGroup = new UnityEngine.Audio.AudioMixerGroup() });
             sound.m_clips = clips.ToArray();
             sound.m_groupSettings = new SoundManager.MixerGroupSettings[0];
@@ -81,6 +81,12 @@ namespace Tests
             Set(weapon, "m_upgradeLevels", new List<WeaponUpgradeLevel> { new WeaponUpgradeLevel { VisualPrefab = visual, DamageModifier = damageModifier } });
             m_weapons.Add(weapon);
             return weapon;
+        }
+
+        /// <summary>The start's projectile prefab of a weapon.</summary>
+        static GameObject StartWeapon(string id)
+        {
+            return BootScene.WeaponManifests.Find(w => w.Id == id).GetUpgradeLevel(0).VisualPrefab;
         }
 
         /// <summary>The start's player car, after its first frame.</summary>
@@ -208,14 +214,9 @@ namespace Tests
         public void LobShellHitsDirectlyThenItsShockwaveHitsTheRest()
         {
             CarScript car = PlayerCar();
-            GameObject shockwavePrefab = Prefab("Shockwave");
-            ParticleSystem ps = shockwavePrefab.AddComponent<ParticleSystem>();
-            ps.startSize = 100.0f;
-            shockwavePrefab.AddComponent<Shockwave>();
-            GameObject lob = new GameObject("Lob");
-            lob.SetActive(false);
-            Set(lob.AddComponent<LobProjectile>(), "m_shockwavePrefab", shockwavePrefab);
-            lob.SetActive(true);
+            GameObject shell = StartWeapon("lobWeapon");
+            Get<GameObject>(shell.GetComponent<LobProjectile>(), "m_shockwavePrefab").GetComponent<ParticleSystem>().startSize = 100.0f;
+            GameObject lob = Object.Instantiate(shell);
             lob.GetComponent<LobProjectile>().Car = car;
             Weapon<WeaponManifest>("lobWeapon", lob);
             GameObject direct = Enemy(new Vector3(0, 0, 0), 1000);
@@ -237,11 +238,7 @@ namespace Tests
             List<float> ammo = new List<float>();
             EchoSignalManager.Instance.SubscribeToSignal<string, float>("WeapAmmoPercentUpdated", (id, pct) => ammo.Add(pct));
             CarScript car = PlayerCar();
-            GameObject generator = Prefab("Generator");
-            generator.AddComponent<DigitalRuby.ThunderAndLightning.LightningBoltScript>();
-            GameObject lightning = Prefab("Lightning");
-            Set(lightning.AddComponent<LightningProjectile>(), "m_lightningGeneratorPrefab", generator);
-            LightningWeaponManifest manifest = Weapon<LightningWeaponManifest>("lightningWeapon", lightning);
+            LightningWeaponManifest manifest = Weapon<LightningWeaponManifest>("lightningWeapon", StartWeapon("lightningWeapon"));
             manifest.Levels.Add(new LightningWeaponManifest.LightningLevel { ChainNumber = 1, MaxRange = 50, JumpRadius = 20, StunTime = 1, DamageModifier = 1, Duration = 1 });
             GameObject first = Enemy(new Vector3(0, 0, 10), 100);
             GameObject second = Enemy(new Vector3(3, 0, 25), 100);
@@ -270,20 +267,14 @@ namespace Tests
         public void NukeDetonatesOnEveryEnemyAndTraffic()
         {
             Watch("kScreenWipeImmediate");
-            PlayerCar();
-            GameObject blast = Prefab("Blast");
-            Weapon<SpecialWeaponManifest>("special", blast, 2.0f);
+            CarScript car = PlayerCar();
+            Weapon<SpecialWeaponManifest>("special", StartWeapon("special"), 2.0f);
             m_hub.GameInfo.SetWeaponLevel("special", 0);
             GameObject ai = Enemy(new Vector3(0, 0, 500), 200);
             GameObject traffic = Enemy(new Vector3(5, 0, -50), 200, "Fodder");
             m_hub.AiSpawner.AiCars.Add(ai);
             m_hub.FodderSpawner.FodderCars.Add(traffic.GetComponent<CarScript>());
-            GameObject nuke = new GameObject("Nuke");
-            nuke.SetActive(false);
-            nuke.AddComponent<AudioSource>();
-            AudioClip clip = AudioClip.Create("n", 10, 1, 44100, false);
-            Set(nuke.AddComponent<Nuke>(), "m_clips", new[] { clip, clip, clip });
-            nuke.SetActive(true);
+            GameObject nuke = Object.Instantiate(Get<GameObject>(car.GetComponent<PlayerWeaponManager>(), "m_specialPrefab"));
 
             Object.Destroy(nuke);
             EngineHost.Frame();
@@ -502,14 +493,9 @@ namespace Tests
             health.Health = 50.0f;
             Collider player = car.GetComponent<Collider>();
 
-            GameObject healthPickup = new GameObject("Health");
-            healthPickup.AddComponent<HealthPickupComp>();
-            GameObject ammoPickup = new GameObject("Ammo");
-            ammoPickup.SetActive(false);
-            Set(ammoPickup.AddComponent<AmmoPickupComp>(), "m_category", "homingWeapon");
-            ammoPickup.SetActive(true);
-            GameObject tatPickup = new GameObject("TAT");
-            tatPickup.AddComponent<TATPickupComp>();
+            GameObject healthPickup = Object.Instantiate(BootScene.LevelMap.GetPrefab("Weapon Pickups", "HealthPickup"));
+            GameObject ammoPickup = Object.Instantiate(BootScene.LevelMap.GetComponentInChildren<WeaponPickupSpawner>(true).DropRateItems[0].PickupPrefab);
+            GameObject tatPickup = Object.Instantiate(BootScene.LevelMap.GetPrefab("Weapon Pickups", "TATPickup"));
             EngineHost.Frame();
             foreach (GameObject pickup in new[] { healthPickup, ammoPickup, tatPickup })
                 foreach (MonoBehaviour comp in pickup.GetComponents<MonoBehaviour>())
