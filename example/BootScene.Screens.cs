@@ -42,7 +42,7 @@ static partial class BootScene
 		AddRunDialogs();
 	}
 
-	static GameObject GarageCar(string code)
+	public static GameObject GarageCar(string code)
 	{
 		GameObject car = Prefab(code + "_Garage");
 		GameObject body = UiNode("Body", car.transform);
@@ -62,7 +62,7 @@ static partial class BootScene
 		return car;
 	}
 
-	static void AddGarage()
+	public static void AddGarage()
 	{
 		Garage g = ScreenDialog<Garage>("GarageUI");
 		g.gameObject.AddComponent<PlayMakerFSM>();
@@ -94,7 +94,7 @@ static partial class BootScene
 		Ui<Button>("CoinStore", t).onClick.AddPersistentListener(g.OnCoinsButtonPressed);
 	}
 
-	static void AddWeaponsDialog()
+	public static void AddWeaponsDialog()
 	{
 		WeaponsDialogController d = ScreenDialog<WeaponsDialogController>("WeaponsDialog");
 		Transform t = d.transform;
@@ -122,7 +122,7 @@ static partial class BootScene
 		d.WeaponSelectCellPrefab = cell;
 	}
 
-	static void AddMissionsDialog()
+	public static void AddMissionsDialog()
 	{
 		MissionsDialogController d = ScreenDialog<MissionsDialogController>("MissionsDialog");
 		Set(d, "CoinLabel", Ui<Text>("Coins", d.transform));
@@ -142,7 +142,7 @@ static partial class BootScene
 		Set(d, "W2ECellPrefab", w2e);
 	}
 
-	static void AddPauseAndHud()
+	public static void AddPauseAndHud()
 	{
 		PauseDialogController pause = ScreenDialog<PauseDialogController>("PauseDialog");
 		Set(pause, "MissionsLabels", Enumerable.Range(0, 3).Select(i => Ui<Text>("Mission" + i, pause.transform)).ToArray());
@@ -161,7 +161,7 @@ static partial class BootScene
 		AddCarHud(hud.transform);
 	}
 
-	static void AddResults()
+	public static void AddResults()
 	{
 		ResultsDialog2Controller d = ScreenDialog<ResultsDialog2Controller>("ResultsDialog2");
 		PlayMakerFSM fsm = d.gameObject.AddComponent<PlayMakerFSM>();
@@ -202,7 +202,7 @@ static partial class BootScene
 		fsm.OnEvent("HandleLootBox", 0f, d, "ResultsLootButtonPressedDoIt");
 	}
 
-	static void AddMenus()
+	public static void AddMenus()
 	{
 		PopupMenuLeftController left = ScreenDialog<PopupMenuLeftController>("PopupMenuLeft");
 		Set(left, "AchievementIcon", Ui<Image>("AchievementIcon", left.transform));
@@ -230,7 +230,7 @@ static partial class BootScene
 		Ui<Button>("Button", profile.transform).onClick.AddPersistentListener(profile.OnCreditsButtonPressed);
 	}
 
-	static void AddTutorials()
+	public static void AddTutorials()
 	{
 		ScreenDialog<FTUEGameFirePowerupDialog>("FTUEGameFirePowerupDialog");
 		UiButton("Skip", ScreenDialog<FTUEGameFireSpecialDialog>("FTUEGameFireSpecialDialog").transform, "FTUE_GameFireSpecial_SkipButton");

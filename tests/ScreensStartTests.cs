@@ -131,8 +131,12 @@ namespace Tests
         public void ADueDailyGiftShowsOverTheTitleAndIsClaimed()
         {
             Boot();
+            int ready = 0;
+            EchoSignalManager.Instance.SubscribeToSignal("DailyGiftReady", () => ready++);
             Info.SetInfoItem("NextDailyGift", DateTime.UtcNow.AddSeconds(-10).ToBinary().ToString());
             EngineHost.Frames(2);
+            Assert.Equal(1, ready);
+            Assert.Equal(1, Info.GetRequiredInfoItemInt("ConsecutiveDailyGifts"));
             Assert.False(Ui.IsDialogShowing("TitleUI"));
             Assert.Equal("10", Showing("DailyGiftDialog").Find("Amount").GetComponent<Text>().text);
 
