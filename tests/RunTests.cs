@@ -53,13 +53,11 @@ namespace Tests
         [Fact]
         public void LeavingTheTargetingModeTurnsTheWorldBendBackOn()
         {
-            Boot();
+            EchoServiceLocator hub = Boot();
             Trigger("Play Game");
             UIManager.singleton.ShowDialog("GameHud");
             BenderRTController bender = Camera.main.GetComponent<BenderRTController>();
-            GameObject mount = new GameObject("Mount");
-            mount.transform.SetParent(new GameObject("BossCream_AI").transform);
-            Set(mount.AddComponent<WeaponLauncher>(), "m_tatViewLoc", mount.transform);
+            hub.PrefabFactory.GetSpecific("Bosses", "BossCream", hub.PlayerCar.transform.position + Vector3.forward * 40f);
             EchoSignalManager.Instance.EmitSignal("kActivateTAT");
             EngineHost.RunFor(1.5f);
             Assert.False(bender.enabled);
