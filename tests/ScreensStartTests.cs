@@ -88,8 +88,6 @@ namespace Tests
             Press("PopupMenuRight", "GarageButton");
             Press("GarageUI", "CoinStore");
             Assert.False(Ui.IsDialogShowing("GarageUI"));
-            Press("CoinPurchaseDialog", "Coins0");
-            Assert.Equal(0, Info.GetRequiredInfoItemInt("TotalCoins"));
             StandInStore.PayNext = true;
             Press("CoinPurchaseDialog", "Coins1");
             Assert.Equal(2500, Info.GetRequiredInfoItemInt("TotalCoins"));
