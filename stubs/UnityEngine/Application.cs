@@ -79,6 +79,7 @@ namespace UnityEngine
 
         public static float GetFloat(string key, float defaultValue) { return s_values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
         public static void SetFloat(string key, float value) { s_values[key] = value; }
+        internal static void Reset() { s_values.Clear(); }
     }
 }
 

@@ -70,7 +70,7 @@ namespace UnityEngine
             RunDestroys();
         }
 
-        // empties the scene and resets time, input and the purchase store, for a fresh run
+        // empties the scene and resets time, input, the player prefs and the purchase store, for a fresh run
         public static void Reset()
         {
             foreach (GameObject go in GameObject.s_all.ToArray())
@@ -83,6 +83,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             UnityEngine.Purchasing.StandInStore.Reset();
+            PlayerPrefs.Reset();
         }
 
         static IEnumerable<Component> LiveComponents()
