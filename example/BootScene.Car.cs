@@ -36,7 +36,11 @@ static partial class BootScene
 		Set(missileProjectile, "m_damage", 25.0f);
 
 		GameObject shockwave = Prefab("Shockwave");
-		shockwave.AddComponent<ParticleSystem>();
+		// the blast grows to its full radius of 15 m (a tenth of the start size) over 0.3 s
+		ParticleSystem blast = shockwave.AddComponent<ParticleSystem>();
+		blast.startSize = 150.0f;
+		ParticleSystem.SizeOverLifetimeModule growth = blast.sizeOverLifetime;
+		growth.size = new ParticleSystem.MinMaxCurve(1.0f, AnimationCurve.Linear(0.0f, 0.0f, 0.3f, 1.0f));
 		shockwave.AddComponent<Shockwave>();
 		GameObject lob = Prefab("LobShell");
 		Set(lob.AddComponent<LobProjectile>(), "m_shockwavePrefab", shockwave);

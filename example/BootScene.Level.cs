@@ -30,6 +30,7 @@ static partial class BootScene
 		// The title over the level, and again each time the game comes back to the title state.
 		ShowTitle();
 		EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state => { if (state == "TitleState") ShowTitle(); });
+		VelvaLia.TaldevanSignalManager.Instance.SubscribeToSignal<string, object>("UIButtonPressed", OnBackToTitle);
 	}
 
 	static partial void PlayLevel()

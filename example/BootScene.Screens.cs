@@ -113,8 +113,7 @@ static partial class BootScene
 		d.WeaponInfoBacking = UiNode("InfoBacking", t);
 		d.WeaponMoreGameObject = UiNode("More", t);
 		d.WeaponSelectScrollRect = SnapScroll(t);
-		d.BackButton = Ui<Button>("Back", t);
-		d.BackButton.onClick.AddPersistentListener(d.OnClose);
+		d.BackButton = UiButton("Back", t, "WeaponsDialog_BackButton").GetComponent<Button>();
 		Ui<Button>("CoinStore", t).onClick.AddPersistentListener(d.OnCoinsButtonPressed);
 		GameObject cell = Cell("WeaponCell", "WeaponsDialog_SelectWeaponButton");
 		cell.AddComponent<Image>();
@@ -239,6 +238,7 @@ static partial class BootScene
 			Set(card, "WeaponNameText", Ui<Text>("WeaponName", card.transform));
 			Set(card, "WeaponIconTargetTransform", UiNode("WeaponIcon", card.transform).transform);
 		}
+		UiButton("Continue", UIPrefabs.Find(d => d.name == "FTUENewWeaponDialog").transform, "FTUENewWeapon_ContinueButton");
 		FTUEForceFlowPointer pointer = ScreenDialog<FTUEForceFlowPointer>("FTUEForceFlowPointer");
 		Set(pointer, "Pointer", UiNode("Arrow", pointer.transform).transform);
 
@@ -300,11 +300,19 @@ static partial class BootScene
 		UiButton("Skip", ScreenDialog<FTUEGameDragDialog>("FTUEGameDragDialog").transform, "FTUE_GameDrag_SkipButton");
 	}
 
-	/// <summary>The title with its two menus, as the title state shows them.</summary>
+	/// <summary>The title with its two menus, as the title state shows them (TitleUI last, as it may hand over to a card).</summary>
 	static void ShowTitle()
 	{
-		foreach (string dialog in new[] { "TitleUI", "PopupMenuLeft", "PopupMenuRight" })
+		foreach (string dialog in new[] { "PopupMenuLeft", "PopupMenuRight", "TitleUI" })
 			UIManager.singleton.ShowDialog(dialog);
+	}
+
+	/// <summary>The scene's way back: the weapons screen's Back and the new-weapon card's button close it and show the title.</summary>
+	static void OnBackToTitle(string button, object parameter)
+	{
+		string dialog = button == "WeaponsDialog_BackButton" ? "WeaponsDialog" : button == "FTUENewWeapon_ContinueButton" ? "FTUENewWeaponDialog" : null;
+		if (dialog != null && UIManager.singleton.CloseDialog(dialog))
+			ShowTitle();
 	}
 
 	// ---- UI building: RectTransform objects, parented before their components are added so prefabs never wake

@@ -10,17 +10,17 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs driven from the start's run: the player's lanes, the end-of-run achievements, the targeting mode, the
-    /// HUD's fly-up score, the nuke, armour, the boss's cones and the death analytics.
+    /// Jobs driven from the start's run: the player's lanes, the first run's tutorial, a restart's ammo, the end-of-run
+    /// achievements, the targeting mode, the HUD's fly-up score, the nuke, armour, the boss's cones and the death analytics.
     /// </summary>
     public class RunTests : StartTest
     {
-        static void Tap(KeyCode key)
+        static void Tap(KeyCode key, int wait = 60)
         {
             Input.SetKey(key, true);
             EngineHost.Frames(2);
             Input.SetKey(key, false);
-            EngineHost.Frames(60);
+            EngineHost.Frames(wait);
         }
 
         [Fact]
@@ -32,6 +32,39 @@ namespace Tests
             Assert.Equal(-10f * MathHelper.FeetToMeters, hub.PlayerCar.transform.position.x, 2);
             Tap(KeyCode.RightArrow);
             Assert.Equal(0f, hub.PlayerCar.transform.position.x, 2);
+        }
+
+        [Fact]
+        public void ALeftTapUndoneByARightTapEndsInALane()
+        {
+            EchoServiceLocator hub = Boot();
+            Trigger("Play Game");
+            Tap(KeyCode.LeftArrow, 5);
+            Tap(KeyCode.RightArrow, 120);
+            Assert.Empty(EngineHost.Exceptions);
+            Assert.Equal(10f * MathHelper.FeetToMeters, hub.PlayerCar.transform.position.x, 2);
+        }
+
+        [Fact]
+        public void TheFirstRunHoldsTrafficAndEnemiesBackForTheTutorial()
+        {
+            EchoServiceLocator hub = Boot();
+            UIManager.singleton.GetChildDialog("TitleUI", true).transform.Find("Play").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineHost.RunFor(5f);
+            Assert.True(UIManager.singleton.IsDialogShowing("FTUEGameDragDialog"));
+            Assert.Empty(hub.FodderSpawner.FodderCars);
+            Assert.Empty(hub.AiSpawner.AiCars);
+        }
+
+        [Fact]
+        public void ARestartCountsNoShotsForTheNewCarsAmmo()
+        {
+            EchoServiceLocator hub = Boot();
+            Trigger("Play Game");
+            EchoSignalManager.Instance.EmitSignal<string, string, int>("kChangeWeapAmmoType", "homingWeapon", "homingWeapon", 18);
+            UIManager.singleton.ShowDialog("PauseDialog").GetComponent<PauseDialogController>().PauseMenuRestartButtonPressed();
+            EngineHost.Frames(2);
+            Assert.Equal("0/30", Object.FindObjectOfType<FireShotsCondition>().GetProgressString());
         }
 
         [Fact]

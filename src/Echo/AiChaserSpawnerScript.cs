@@ -639,9 +639,9 @@ namespace Echo
 
         public void SmartAiDied(GameObject _deadAi, float _nextWaveDelay=0.0f)
         {
-            // Empty-list guard. A car killed twice, once by the car and once by a weapon, would
-            // otherwise drive the alive count below zero.
-            if (m_aiCars.Count == 0) {
+            // A car this spawner does not hold, killed twice (once by the car and once by a weapon)
+            // or spawned before a restart, would otherwise drive the alive count below zero.
+            if (!m_aiCars.Contains(_deadAi)) {
                 return; // guard against double kill (car + weapon)s
             }
             m_numSmartAiAlive--;

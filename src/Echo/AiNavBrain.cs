@@ -363,6 +363,7 @@ namespace Echo
 			// Ignored at the edge lane, so a bump never targets a lane outside the allowed range.
 			if (m_currentLane > m_leftmostLane) {
 				m_bumpPlayerLeft = true;
+				m_bumpPlayerRight = false;
 				m_bumpPlayerTargetLane = m_currentLane - 1;
 			}
 		}
@@ -370,6 +371,7 @@ namespace Echo
 		public void BumpPlayerToRight() {
 			if (m_currentLane < m_rightmostLane) {
 				m_bumpPlayerRight = true;
+				m_bumpPlayerLeft = false;
 				m_bumpPlayerTargetLane = m_currentLane + 1;
 			}
 		}

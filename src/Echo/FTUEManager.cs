@@ -65,6 +65,8 @@ namespace Echo
         void OnStartGame()
         {
             if (ShouldShowGameFTUE()) {
+                EchoServiceLocator.singleton.FodderSpawner.SpawnFodder = false;
+                EchoServiceLocator.singleton.AiSpawner.m_SpawnAi = false;
                 VelvaLia.UIManager.singleton.ShowDialog("FTUEGameDragDialog", null);
             } else if (ShouldShowSpecialFTUE()) {
                 VelvaLia.UIManager.singleton.ShowDialog("FTUEGameFireSpecialDialog", null);

@@ -25,11 +25,19 @@ public class FireShotsCondition : MissionCompleteConditionBase
     private void Awake()
     {
         EchoSignalManager.Instance.SubscribeToSignal<string, int>("kWeapAmmoUpdated", OnWeaponAmmoUpdated );
+        EchoSignalManager.Instance.SubscribeToSignal("PrepForGameRestart", OnPrepForGameRestart );
     }
 
     private void OnDestroy()
     {
         EchoSignalManager.Instance.UnsubscribeToSignal<string, int>("kWeapAmmoUpdated", OnWeaponAmmoUpdated );
+        EchoSignalManager.Instance.UnsubscribeToSignal("PrepForGameRestart", OnPrepForGameRestart );
+    }
+
+    private void OnPrepForGameRestart()
+    {
+        // the new car starts with fresh ammo, so its first update is a new baseline and not shots fired
+        previousWeaponAmmo = 0;
     }
 
     private void OnWeaponAmmoUpdated( string category, int ammo )

@@ -36,9 +36,9 @@ namespace Echo
 			}
 			else
 			{
-				UIManager.singleton.ShowDialog("TitleUI");
 				UIManager.singleton.ShowDialog("PopupMenuLeft");
 				UIManager.singleton.ShowDialog("PopupMenuRight");
+				UIManager.singleton.ShowDialog("TitleUI");
 			}
 		}
 	}

@@ -70,6 +70,10 @@ namespace Echo
 
         void OnChangeWeapAmmoType(string category, string projectileType, int amount)
         {
+            if (EchoServiceLocator.singleton.PlayerCar != GetComponent<CarScript>())
+            {
+                return;
+            }
             if (category != m_ammoCategory)
             {
                 m_ammoCategory = category;
