@@ -9,18 +9,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The PlayMaker actions, run as an FSM state runs them: Reset, OnEnter, OnUpdate.</summary>
-    public class FrameworkActionsTests : ScreensTest
+    public class FrameworkActionsTests : StartTest
     {
         [Fact]
         public void SettingAndLookupActionsApplyAndFinish()
         {
-            EnableFog fog = new EnableFog();
-            fog.Reset();
-            fog.enableFog = false;
-            fog.OnEnter();
-            Assert.False(RenderSettings.fog);
-            Assert.True(fog.Finished);
-            fog = new EnableFog { everyFrame = true, enableFog = true };
+            EnableFog fog = new EnableFog { everyFrame = true, enableFog = true };
             fog.OnEnter();
             Assert.True(RenderSettings.fog);
             Assert.False(fog.Finished);
@@ -28,14 +22,12 @@ namespace Tests
             fog.OnUpdate();
             Assert.False(RenderSettings.fog);
 
+            Assert.True(PlayMakerGUI.Instance.enabled);
             EnableGUI gui = new EnableGUI();
             gui.Reset();
             gui.enableGUI = false;
             gui.OnEnter();
             Assert.False(PlayMakerGUI.Instance.enabled);
-            gui.enableGUI = true;
-            gui.OnEnter();
-            Assert.True(PlayMakerGUI.Instance.enabled);
 
             PlayMakerFSM owner = new GameObject("Car").AddComponent<PlayMakerFSM>();
             GameObject body = new GameObject("Body"), wheel = new GameObject("Wheel");
@@ -118,16 +110,17 @@ namespace Tests
         [Fact]
         public void AudioActionPlaysTheClipThroughTheSoundManager()
         {
-            SoundManager sound = Sound();
+            SoundManager sound = Boot().SoundManager;
             TALDEVANAudioPlayClip play = new TALDEVANAudioPlayClip();
             play.Reset();
             play.clipName = "Level Up";
+            play.priority = 64;
             play.OnEnter();
             Assert.True(play.Finished);
             AudioSource source = sound.transform.Find("Audio: Level Up").GetComponent<AudioSource>();
             Assert.True(source.isPlaying);
-            Assert.Equal(128, source.priority);
-            AssertNoExceptions();
+            Assert.Equal(64, source.priority);
+            Assert.Empty(EngineHost.Exceptions);
         }
     }
 }

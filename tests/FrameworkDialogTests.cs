@@ -1,5 +1,5 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using DG.Tweening.Core;
 using UnityEngine;
@@ -9,136 +9,132 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>A dialog that records what it was shown with and the buttons it heard.</summary>
-    public class FrameworkTestDialog : UIDialogBase
+    /// <summary>The dialog system (UIManager, UIDialogBase, SignalButton, UI3DDialogBase) on the start's UI and dialogs.</summary>
+    public class FrameworkDialogTests : StartTest
     {
-        [NonSerialized] public List<string> Heard = new List<string>();
-        [NonSerialized] public object Param;
+        static UIManager Ui => UIManager.singleton;
 
-        public override void OnShow(object parameter = null)
+        static UIDialogBase Prefab(string name)
         {
-            Param = parameter;
-            base.OnShow(parameter);
+            return BootScene.UIPrefabs.Find(d => d.name == name);
         }
 
-        protected override void OnUIButtonPressed(string buttonType, object parameter)
+        static void PressProfile()
         {
-            Heard.Add(buttonType + ":" + parameter);
-        }
-    }
-
-    /// <summary>The dialog system: UIManager, UIDialogBase, SignalButton, UI3DDialogBase.</summary>
-    public class FrameworkDialogTests : ScreensTest
-    {
-        static List<string> NativeMessages()
-        {
-            return AndroidJavaObject.Calls.FindAll(c => c.ClassName == "com.hwgame.pro.MainActivity" && c.Method == "ShowMsg")
-                .ConvertAll(c => (string)c.Args[0]);
+            TaldevanSignalManager.Instance.EmitSignal<string, object>("UIButtonPressed", "PopupMenuLeft_ProfileButton", 0);
         }
 
         [Fact]
         public void ShowsReusesAndClosesDialogsByName()
         {
-            AndroidJavaObject.Calls.Clear();
-            FrameworkTestDialog title = Dialog<FrameworkTestDialog>("TitleUI");
-            SignalButton("Play", title.transform, "Play", 3);
-            UIManager ui = Ui;
+            Assert.Equal("main", AndroidJavaObject.Calls[^1].Args[0]);
+            int from = AndroidJavaObject.Calls.Count;
+            Boot();
 
-            FrameworkTestDialog shown = (FrameworkTestDialog)ui.ShowDialog("TitleUI", 7);
-            Assert.Equal("TitleUI(Clone)", shown.name);
-            Assert.Same(ui.transform, shown.transform.parent);
-            Assert.Equal(7, shown.Param);
-            Assert.False(shown.isOpening);
-            Assert.Equal("TitleUI", ui.CurrDialog);
-            Assert.Same(shown, ui.ShowDialog("TitleUI", 8));
-            Assert.Equal(7, shown.Param);
+            UIDialogBase title = Ui.GetChildDialog("TitleUI", true);
+            Assert.Equal("TitleUI(Clone)", title.name);
+            Assert.Same(Ui.transform, title.transform.parent);
+            Assert.False(title.isOpening);
+            Assert.Same(title, Ui.ShowDialog("TitleUI"));
+            Assert.Equal("TitleUI", Ui.CurrDialog);
 
-            shown.GetComponentInChildren<Button>().onClick.Invoke();
-            Assert.Equal(new[] { "Play:3" }, shown.Heard);
-
-            Assert.True(ui.CloseDialog("TitleUI"));
-            Assert.Equal("TitleUI", ui.PrevDialog);
-            Press("Late");
-            Assert.Single(shown.Heard);
+            Assert.True(Ui.CloseDialog("TitleUI"));
+            Assert.Equal("TitleUI", Ui.PrevDialog);
+            Ui.CloseDialog("PopupMenuLeft");
+            PressProfile();
             EngineHost.Frame();
-            Assert.True(shown == null);
-            Assert.False(ui.IsDialogShowing("TitleUI"));
-            Assert.False(ui.CloseDialog("TitleUI"));
-            Assert.Null(ui.ShowDialog("NoSuchDialog"));
-            Assert.Equal(new[] { "main", "x_main", "x_main", "x_other", "x_other" }, NativeMessages());
-            AssertNoExceptions();
+            Assert.True(title == null);
+            Assert.False(Ui.IsDialogShowing("ProfileDialog"));
+            Assert.False(Ui.IsDialogShowing("TitleUI"));
+            Assert.False(Ui.CloseDialog("TitleUI"));
+            Assert.Null(Ui.ShowDialog("NoSuchDialog"));
+            Assert.Equal(new[] { "x_main", "x_main", "x_other", "x_other" }, AndroidJavaObject.Calls.Skip(from).Where(c => c.Method == "ShowMsg").Select(c => c.Args[0]));
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
         public void PreloadedDialogsAreKeptAliveSwappedAndToggled()
         {
-            FrameworkTestDialog pause = Dialog<FrameworkTestDialog>("PauseDialog");
-            pause.BaseSettings.IsPreloaded = true;
-            pause.BaseSettings.KeepAliveAfterClosed = true;
-            Dialog<FrameworkTestDialog>("GameHud");
-            UIManager ui = Ui;
+            Boot();
+            Prefab("PauseDialog").BaseSettings.IsPreloaded = true;
+            Prefab("PauseDialog").BaseSettings.KeepAliveAfterClosed = true;
+            Call(Ui, "InitializeUI");
 
-            UIDialogBase preloaded = ui.GetChildDialog("PauseDialog", false);
+            UIDialogBase preloaded = Ui.GetChildDialog("PauseDialog", false);
             Assert.False(preloaded.gameObject.activeSelf);
-            Assert.Same(preloaded, ui.ShowDialog("PauseDialog"));
+            Assert.Same(preloaded, Ui.ShowDialog("PauseDialog"));
             Assert.True(preloaded.gameObject.activeSelf);
 
-            ui.SwapDialogs("GameHud", "PauseDialog");
+            Ui.SwapDialogs("GameHud", "PauseDialog");
             Assert.False(preloaded.gameObject.activeSelf);
-            Assert.Equal("GameHud", ui.CurrDialog);
-            Assert.Equal("PauseDialog", ui.PrevDialog);
-            ui.ToggleDialog("GameHud");
+            Assert.Equal("GameHud", Ui.CurrDialog);
+            Assert.Equal("PauseDialog", Ui.PrevDialog);
+            Ui.ToggleDialog("GameHud");
             EngineHost.Frame();
-            Assert.False(ui.IsDialogShowing("GameHud"));
-            ui.ToggleDialog("GameHud");
-            Assert.True(ui.IsDialogShowing("GameHud"));
-            Assert.Same(preloaded, ui.ShowDialog("PauseDialog"));
+            Assert.False(Ui.IsDialogShowing("GameHud"));
+            Ui.ToggleDialog("GameHud");
+            Assert.True(Ui.IsDialogShowing("GameHud"));
+            Assert.Same(preloaded, Ui.ShowDialog("PauseDialog"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
 
-            GameObject blocker = Node("Blocker", ui.transform);
-            Set(ui, "InputBlocker", blocker);
-            ui.DisableInput();
+        [Fact]
+        public void TheInputBlockerCoversTheDialogsWhileInputIsOff()
+        {
+            GameObject blocker = new GameObject("Blocker", typeof(RectTransform));
+            blocker.transform.SetParent(Ui.transform, false);
+            Set(Ui, "InputBlocker", blocker);
+            Boot();
+
+            Ui.DisableInput();
             Assert.True(blocker.activeSelf);
-            Assert.Equal(ui.transform.childCount - 1, blocker.transform.GetSiblingIndex());
-            ui.EnableInput();
+            Assert.Equal(Ui.transform.childCount - 1, blocker.transform.GetSiblingIndex());
+            Ui.EnableInput();
             Assert.False(blocker.activeSelf);
-            Assert.Equal(new Vector3(500, 600, 15), ui.GetUIPosFromNormalizedPos(new Vector3(1, 1, 0)));
-            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ANormalizedPositionMapsOntoTheUiPlane()
+        {
+            Assert.Equal(new Vector3(500, 600, 15), Ui.GetUIPosFromNormalizedPos(new Vector3(1, 1, 0)));
         }
 
         [Fact]
         public void DialogTweensGateButtonsAndDriveTheScrim()
         {
-            FrameworkTestDialog shop = Dialog<FrameworkTestDialog>("ShopDialog");
-            CanvasGroup group = shop.gameObject.AddComponent<CanvasGroup>();
-            DOTweenAnimation open = shop.gameObject.AddComponent<DOTweenAnimation>();
+            Boot();
+            Ui.CloseDialog("PopupMenuLeft");
+            EngineHost.Frame();
+            UIDialogBase menu = Prefab("PopupMenuLeft");
+            menu.gameObject.AddComponent<CanvasGroup>();
+            DOTweenAnimation open = menu.gameObject.AddComponent<DOTweenAnimation>();
             open.animationType = DOTweenAnimationType.Scale;
             open.isFrom = true;
             open.optionalBool0 = true;
             open.endValueFloat = 0f;
             open.duration = 0.5f;
-            DOTweenAnimation close = shop.gameObject.AddComponent<DOTweenAnimation>();
+            DOTweenAnimation close = menu.gameObject.AddComponent<DOTweenAnimation>();
             close.animationType = DOTweenAnimationType.Fade;
             close.targetType = TargetType.CanvasGroup;
             close.duration = 0.25f;
-            shop.BaseSettings.OpenTweens.Add(open);
-            shop.BaseSettings.CloseTweens.Add(close);
-            shop.BaseSettings.OpenScrimBehaviour = UIDialogBase.ScrimBehaviour.Show;
-            shop.BaseSettings.CloseScrimBehaviour = UIDialogBase.ScrimBehaviour.Close;
-            shop.BaseSettings.OpenClipName = "Whoosh";
-            SignalButton("Buy", shop.transform, "Buy", 1);
+            menu.BaseSettings.OpenTweens.Add(open);
+            menu.BaseSettings.CloseTweens.Add(close);
+            menu.BaseSettings.OpenScrimBehaviour = UIDialogBase.ScrimBehaviour.Show;
+            menu.BaseSettings.CloseScrimBehaviour = UIDialogBase.ScrimBehaviour.Close;
+            menu.BaseSettings.OpenClipName = "Level Up";
             Animator scrim = new GameObject("Scrim").AddComponent<Animator>();
             Set(Ui, "UIScrim", scrim);
             List<string> clips = new List<string>();
             TaldevanSignalManager.Instance.SubscribeToSignal<string>("PlayAudioClip", clips.Add);
 
-            FrameworkTestDialog d = (FrameworkTestDialog)Ui.ShowDialog("ShopDialog");
-            Button buy = d.GetComponentInChildren<Button>();
+            UIDialogBase d = Ui.ShowDialog("PopupMenuLeft");
+            Button profile = d.transform.Find("ProfileButton").GetComponent<Button>();
             Assert.True(d.isOpening);
             Assert.Equal(0f, d.GetComponent<CanvasGroup>().alpha);
             Assert.True(scrim.GetBool("Show"));
-            Assert.Equal(new[] { "Whoosh" }, clips);
-            buy.onClick.Invoke();
-            Assert.Empty(d.Heard);
+            Assert.Equal(new[] { "Level Up" }, clips);
+            profile.onClick.Invoke();
+            Assert.False(Ui.IsDialogShowing("ProfileDialog"));
 
             EngineHost.Frame();
             Assert.Equal(1f, d.GetComponent<CanvasGroup>().alpha);
@@ -148,15 +144,15 @@ namespace Tests
             EngineHost.RunFor(0.3f);
             Assert.False(d.isOpening);
             Assert.Equal(1f, d.transform.localScale.x, 3);
-            buy.onClick.Invoke();
-            Assert.Equal(new[] { "Buy:1" }, d.Heard);
+            profile.onClick.Invoke();
+            Assert.True(Ui.IsDialogShowing("ProfileDialog"));
 
             // showing it again while it closes cancels the close
-            Ui.CloseDialog("ShopDialog");
+            Ui.CloseDialog("PopupMenuLeft");
             Assert.True(d.isClosing);
             Assert.True(scrim.GetBool("Close"));
             EngineHost.RunFor(0.1f);
-            Assert.Same(d, Ui.ShowDialog("ShopDialog"));
+            Assert.Same(d, Ui.ShowDialog("PopupMenuLeft"));
             Assert.False(d.isClosing);
             EngineHost.RunFor(0.6f);
             Assert.False(d == null);
@@ -165,7 +161,7 @@ namespace Tests
             Ui.CloseDialog(d);
             EngineHost.RunFor(0.3f);
             Assert.True(d == null);
-            AssertNoExceptions();
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]

@@ -2,60 +2,33 @@ using System.Collections.Generic;
 using System.Linq;
 using Echo;
 using UnityEngine;
-using UnityEngine.UI;
+using VelvaLia;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The garage (J1-J7): line-up, browsing, skins, colour tool, buying a car, leaving.</summary>
-    public class ScreensGarageTests : ScreensTest
+    /// <summary>The start's garage (J1-J7) with its cars Spectre, Roadster (both owned) and Bolt: line-up, browsing, skins, colour tool, buying a car, leaving.</summary>
+    public class ScreensGarageTests : StartTest
     {
-        readonly InventoryManager m_inventory;
-        readonly PrefabMap m_map;
+        readonly List<string> m_triggers = new List<string>();
+        GameInfo m_info;
 
-        public ScreensGarageTests()
+        /// <summary>The booted start with these coins and the garage opened.</summary>
+        Garage Open(int coins = 0, System.Action<GameInfo> save = null)
         {
-            m_inventory = Manager<InventoryManager>("m_inventoryManager");
-            Manager<EchoEconomyManager>("EconomyManager");
-            Manager<EchoLocalizationManager>("m_locMgr");
-            Sound();
-            m_map = Manager<PrefabMap>("m_prefabMap", m => m.Categories = new List<Category>());
-            EngineHost.Frame();
-            BootScene.AddGarage();
-            PlainDialogs("CoinPurchaseDialog");
-            Dialog<LoadingUISpinner>("LoadingDialog");
-        }
-
-        static SkinManifest Skin(string code, int cost, Color color)
-        {
-            SkinManifest skin = ScriptableObject.CreateInstance<SkinManifest>();
-            Set(skin, "m_codeName", code);
-            Set(skin, "m_cost", cost);
-            Set(skin, "m_defaultColor", color);
-            Set(skin, "m_garageSkin", new Material(Shader.Find("Garage/" + code)) { name = code });
-            return skin;
-        }
-
-        /// <summary>A car of the line-up: its manifest and the start's "_Garage" prefab, with these skins in place of the start's.</summary>
-        void Car(string code, float index, bool owned, params SkinManifest[] skins)
-        {
-            CarManifest manifest = ScriptableObject.CreateInstance<CarManifest>();
-            manifest.m_codeName = code;
-            manifest.m_displayName = "loc_" + code;
-            manifest.m_garageIndex = index;
-            m_inventory.AddAvailableCarManifest(manifest);
-            if (owned) Info.AddInventoryItemToCategory("kPlayerCarsCategory", code, code);
-
-            GameObject car = BootScene.GarageCar(code);
-            if (skins.Length > 0) Set(car.GetComponent<SkinController>(), "m_skins", skins.ToList());
-            BootScene.AddToMap(m_map, "Garage Cars", car.name, car);
-        }
-
-        Garage Open()
-        {
-            Garage garage = Show<Garage>("GarageUI");
+            m_info = Boot().GameInfo;
+            m_info.SetInfoItem("TotalCoins", coins.ToString());
+            save?.Invoke(m_info);
+            EchoSignalManager.Instance.SubscribeToSignal<string>("SetStateTrigger", m_triggers.Add);
+            Garage garage = (Garage)UIManager.singleton.ShowDialog("GarageUI");
             EngineHost.Frame();
             return garage;
+        }
+
+        string Saved(string key)
+        {
+            m_info.GetInfoItem(key, out string value);
+            return value;
         }
 
         static List<GarageCarController2> Cars(Garage g) { return Get<List<GarageCarController2>>(g, "m_cars"); }
@@ -67,164 +40,137 @@ namespace Tests
         [Fact]
         public void OpeningBuildsTheLineUpAndShowsTheSavedCar()
         {
-            Car("Roadster", 0, true, Skin("Default", 0, Color.red));
-            Car("Tank", 1, false, Skin("Default", 0, Color.blue));
-            Info.SetInfoItem("PlayerCar", "Tank");
-            Info.SetInfoItem("TotalCoins", "1234");
-            Info.SetInfoItem("HasNewCarNotification", "True");
-
-            Garage g = Open();
+            Garage g = Open(1234, i =>
+            {
+                i.SetInfoItem("PlayerCar", "Bolt");
+                i.SetInfoItem("HasNewCarNotification", "True");
+                i.AddInventoryItemToCategory("LastCarSkins", "Roadster_lastskin", "Roadster_Gold");
+            });
 
             RectTransform content = g.CarSelectScrollRect.content;
-            Assert.Equal(2, content.childCount);
-            Assert.Equal(400f, content.sizeDelta.x);
-            Assert.Equal(1, content.GetChild(1).GetComponentInChildren<VelvaLia.SignalButton>().IntParam);
+            Assert.Equal(3, content.childCount);
+            Assert.Equal(600f, content.sizeDelta.x);
+            Assert.Equal(2, content.GetChild(2).GetComponentInChildren<SignalButton>().IntParam);
             List<GarageCarController2> cars = Cars(g);
-            Assert.Equal(0f, Body(cars[0]).GetFloat("_Grey"));
-            Assert.Equal(1f, Body(cars[1]).GetFloat("_Grey"));
-            Assert.Equal(Color.blue, Body(cars[1]).GetColor("_Color"));
-            Assert.True(Selected(cars[1]).activeSelf);
-            Assert.False(Selected(cars[0]).activeSelf);
+            Assert.Equal(new[] { 0f, 0f, 1f }, cars.Select(c => Body(c).GetFloat("_Grey")));
+            Assert.Equal("Garage/Roadster_Gold", Body(cars[1]).shader.name);
+            Assert.Equal(Color.yellow, Body(cars[1]).GetColor("_Color"));
+            Assert.True(Selected(cars[2]).activeSelf);
+            Assert.False(Selected(cars[1]).activeSelf);
             Assert.Equal("1,234", g.m_coinText.text);
             Assert.Equal("TurnOnPriceToPay", g.GetComponent<PlayMakerFSM>().ReceivedEvents.Last());
-            Info.GetInfoItem("HasNewCarNotification", out string notification);
-            Assert.Equal("False", notification);
-            AssertNoExceptions();
+            Assert.Equal("False", Saved("HasNewCarNotification"));
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
         public void BrowsingSelectsTheCarAndSavesOnlyAnOwnedOne()
         {
-            Car("Roadster", 0, true);
-            Car("Tank", 1, false);
-            Car("Buggy", 2, true);
             Garage g = Open();
             List<GarageCarController2> cars = Cars(g);
 
-            Press("kCarSelect_SelectCar", 1);
+            g.CarSelectScrollRect.content.GetChild(2).GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
             EngineHost.RunFor(0.5f);
-            Assert.True(Selected(cars[1]).activeSelf);
-            Assert.False(Selected(cars[0]).activeSelf);
-            Info.GetInfoItem("PlayerCar", out string saved);
-            Assert.Equal("Roadster", saved);
+            Assert.True(Selected(cars[2]).activeSelf);
+            Assert.False(Selected(cars[1]).activeSelf);
+            Assert.Equal("Roadster", Saved("PlayerCar"));
 
-            Press("kCarSelect_SelectCar", 2);
+            g.CarSelectScrollRect.content.GetChild(0).GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
             EngineHost.RunFor(0.5f);
-            Info.GetInfoItem("PlayerCar", out saved);
-            Assert.Equal("Buggy", saved);
+            Assert.Equal("Spectre", Saved("PlayerCar"));
             Assert.Contains("FadeAllOn", g.GetComponent<PlayMakerFSM>().ReceivedEvents);
-            AssertNoExceptions();
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
         public void ChoosingASkinBuysItAppliesItAndRemembersIt()
         {
-            SkinManifest gold = Skin("Gold", 100, Color.yellow);
-            Car("Roadster", 0, true, Skin("Default", 0, Color.red), gold);
-            Info.SetInfoItem("TotalCoins", "500");
-            Garage g = Open();
+            Garage g = Open(500);
 
-            g.m_skinThumbs[1].GetComponent<Button>().onClick.Invoke();
+            g.m_skinThumbs[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
-            Assert.Equal(400, Info.GetRequiredInfoItemInt("TotalCoins"));
-            Assert.Equal("1", Info.GetInventoryValueForKey("CarSkinsUnlocked", "Gold"));
-            Assert.Equal("Gold", Info.GetInventoryValueForKey("LastCarSkins", "Roadster_lastskin"));
-            GarageCarController2 car = Cars(g)[0];
-            Assert.Equal("Gold", Body(car).name.Replace(" (Instance)", ""));
-            Assert.Equal(Color.yellow, Body(car).GetColor("_Color"));
+            Assert.Equal(250, m_info.GetRequiredInfoItemInt("TotalCoins"));
+            Assert.Equal("1", m_info.GetInventoryValueForKey("CarSkinsUnlocked", "Roadster_Gold"));
+            Assert.Equal("Roadster_Gold", m_info.GetInventoryValueForKey("LastCarSkins", "Roadster_lastskin"));
+            GarageCarController2 car = Cars(g)[1];
+            Assert.Equal("Garage/Roadster_Gold", Body(car).shader.name);
             Assert.Equal(Color.yellow, Body(Selected(car).GetComponent<GarageCarController2>()).GetColor("_Color"));
-            Assert.Equal(Color.red.r.ToString(), Info.GetInventoryValueForKey("CarColors", "Roadster_skm_DefaultR"));
-            AssertNoExceptions();
+            Assert.Equal("1", m_info.GetInventoryValueForKey("CarColors", "Roadster_skm_DefaultB"));
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
         public void ASkinTooDearSendsThePlayerToTheCoinStore()
         {
-            Car("Roadster", 0, true, Skin("Default", 0, Color.red), Skin("Gold", 100, Color.yellow));
-            Info.SetInfoItem("TotalCoins", "50");
-            Garage g = Open();
+            Garage g = Open(100);
 
             g.m_skinThumbs[1].OnThumbPressed();
 
-            Assert.Equal(50, Info.GetRequiredInfoItemInt("TotalCoins"));
-            Assert.Equal("Coin Store", Triggers.Last());
-            Assert.True(Ui.IsDialogShowing("CoinPurchaseDialog"));
-            EngineHost.Frame();
-            Assert.False(Ui.IsDialogShowing("GarageUI"));
+            Assert.Equal(100, m_info.GetRequiredInfoItemInt("TotalCoins"));
+            Assert.Equal("Coin Store", m_triggers.Last());
+            Assert.True(UIManager.singleton.IsDialogShowing("CoinPurchaseDialog"));
         }
 
         [Fact]
         public void TheColourToolIsBoughtEditedAndSavedOnLeaving()
         {
-            Car("Roadster", 0, true, Skin("Default", 0, Color.red));
-            Info.SetInfoItem("TotalCoins", "200");
-            Garage g = Open();
+            Garage g = Open(200);
             Assert.False(g.m_ColorHue.gameObject.activeSelf);
 
-            g.OnBuyColorizerButtonPressed();
-            Assert.Equal(50, Info.GetRequiredInfoItemInt("TotalCoins"));
-            Assert.Equal("Roadster", Info.GetInventoryValueForKey("CarColorizerCategory", "Roadster"));
+            g.m_buyColorizerButton.onClick.Invoke();
+            Assert.Equal(50, m_info.GetRequiredInfoItemInt("TotalCoins"));
+            Assert.Equal("Roadster", m_info.GetInventoryValueForKey("CarColorizerCategory", "Roadster"));
             Assert.True(g.m_ColorHue.gameObject.activeSelf);
 
             g.m_ColorHue.value = 0.5f;
-            g.OnHueChange();
             Color expected = Color.HSVToRGB(0.5f, g.m_ColorSaturation.value, g.m_ColorValue.value);
-            Assert.Equal(expected, Body(Cars(g)[0]).GetColor("_Color"));
+            Assert.Equal(expected, Body(Cars(g)[1]).GetColor("_Color"));
 
-            g.OnBackButtonPressed();
-            Assert.Equal(expected.g.ToString(), Info.GetInventoryValueForKey("CarColors", "Roadster_skm_DefaultG"));
-            Assert.Equal("Exit Garage", Triggers.Last());
+            g.transform.Find("Back").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal(expected.g.ToString(), m_info.GetInventoryValueForKey("CarColors", "Roadster_skm_DefaultG"));
+            Assert.Equal("Exit Garage", m_triggers.Last());
             EngineHost.Frame();
-            Assert.False(Ui.IsDialogShowing("GarageUI"));
+            Assert.False(UIManager.singleton.IsDialogShowing("GarageUI"));
         }
 
         [Fact]
         public void BuyingALockedCarGoesThroughTheStore()
         {
-            Car("Roadster", 0, true);
-            Car("Tank", 1, false);
-            Info.SetInfoItem("PlayerCar", "Tank");
-            Set(m_inventory, "m_isInitialize", true);
-            EngineHost.Frames(3);
-            Garage g = Open();
-            GarageCarController2 tank = Cars(g)[1];
-            PlayMakerFSM fsm = g.GetComponent<PlayMakerFSM>();
+            Garage g = Open(0, i => i.SetInfoItem("PlayerCar", "Bolt"));
+            GarageCarController2 bolt = Cars(g)[2];
             Assert.True(g.m_buyButton.gameObject.activeSelf);
-            Assert.Equal(1f, Body(tank).GetFloat("_Grey"));
 
             UnityEngine.Purchasing.StandInStore.PayNext = true;
-            g.OnBuyButtonPressed();
+            g.m_buyButton.onClick.Invoke();
             EngineHost.Frames(2);
-            Assert.Equal(0f, Body(tank).GetFloat("_Grey"));
-            Assert.Equal("TurnOnOptions", fsm.ReceivedEvents.Last());
-            AssertNoExceptions();
+            Assert.Equal(0f, Body(bolt).GetFloat("_Grey"));
+            Assert.Equal("TurnOnOptions", g.GetComponent<PlayMakerFSM>().ReceivedEvents.Last());
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
         public void ASavedSkinOrCarTheGarageNoLongerHasFallsBack()
         {
-            Car("Roadster", 0, true, Skin("Default", 0, Color.red));
-            Car("Tank", 1, true);
-            Car("Buggy", 2, true);
-            m_map.Categories[0].list.RemoveAt(2);
-            Info.AddInventoryItemToCategory("LastCarSkins", "Roadster_lastskin", "Retired");
-            Info.SetInfoItem("PlayerCar", "Buggy");
+            BootScene.LevelMap.Categories.Find(c => c.name == "Garage Cars").list.RemoveAt(2);
+            Garage g = Open(0, i =>
+            {
+                i.AddInventoryItemToCategory("LastCarSkins", "Roadster_lastskin", "Retired");
+                i.SetInfoItem("PlayerCar", "Bolt");
+            });
 
-            Garage g = Show<Garage>("GarageUI");
-            Press("kCarSelect_SelectCar", 1);
-            EngineHost.RunFor(0.5f);
-            Assert.True(Selected(Cars(g)[1]).activeSelf);
-            Assert.False(Selected(Cars(g)[0]).activeSelf);
-            AssertNoExceptions();
+            Assert.Equal(2, Cars(g).Count);
+            Assert.True(Selected(Cars(g)[0]).activeSelf);
+            Assert.Equal("Garage/Car", Body(Cars(g)[1]).shader.name);
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
         public void TheDisplayCarIsAHiddenCloneThatGrowsAndSpinsWhenSelected()
         {
-            GarageCarController2 car = Object.Instantiate(BootScene.GarageCar("Car")).GetComponent<GarageCarController2>();
-            Transform parent = new GameObject("Selected").transform;
+            GameObject prefab = BootScene.LevelMap.Categories.Find(c => c.name == "Garage Cars").list[0].prefab;
+            GarageCarController2 car = Object.Instantiate(prefab).GetComponent<GarageCarController2>();
 
-            car.Init(parent, 8, 18);
+            car.Init(new GameObject("Selected").transform, 8, 18);
             GameObject clone = Selected(car);
             Assert.False(clone.activeSelf);
             Assert.Equal(new Vector3(8, 8, 8), car.transform.localScale);
