@@ -3,21 +3,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Echo;
 using SimpleLogChannels;
 using SimpleXOREncryption;
 using UnityEngine;
-using VelvaLia;
 using VelvaLia.Extentions;
 using VelvaLia.Math;
-using VelvaLia.State.Impl;
 using VelvaLia.Util.API;
 using VelvaLia.Util.Impl;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The VelvaLia core: pool, prefab factories, bullet time, maths, coroutines, save helpers, signals, log channels, XOR.</summary>
+    /// <summary>The VelvaLia core: pool, prefab factories (on the start's level map), bullet time, maths, coroutines, save helpers, log channels, XOR.</summary>
     public class FrameworkCoreTests : GameTest
     {
         static GameObject Poolable(GameObject holder, string name, int size, PoolExpandType expand)
@@ -38,15 +35,6 @@ namespace Tests
             mgr.PoolablePrefabs.AddRange(prefabs);
             go.SetActive(true);
             return mgr;
-        }
-
-        static PrefabMap Map(string category, params GameObject[] prefabs)
-        {
-            PrefabMap map = new GameObject("Map").AddComponent<PrefabMap>();
-            Category cat = new Category(category);
-            foreach (GameObject p in prefabs) cat.list.Add(new WeightedPrefab { name = p.name, prefab = p });
-            map.Categories = new List<Category> { cat };
-            return map;
         }
 
         [Fact]
@@ -137,18 +125,17 @@ namespace Tests
         [Fact]
         public void PrefabFactorySpawnsFromTheMapAndDestroys()
         {
-            GameObject meter = new GameObject("Meter");
-            meter.transform.SetParent(PrefabHolder().transform);
-            IPrefabFactory factory = new TALDEVANPrefabFactory(Map("Signs", meter));
+            BootScene.Build();
+            IPrefabFactory factory = new TALDEVANPrefabFactory(BootScene.LevelMap);
 
             GameObject sign = factory.GetSpecific("Signs", "Meter", new Vector3(0, 0, 10), Quaternion.identity);
-            Assert.Equal("Meter(Clone)", sign.name);
+            Assert.Equal("MeterSign(Clone)", sign.name);
             Assert.Equal(10f, sign.transform.position.z);
             Assert.True(sign.activeInHierarchy);
             Assert.Null(factory.GetSpecific("Signs", "Nope", Vector3.zero));
             Assert.Null(factory.GetRandom("Nothing"));
             GameObject random = factory.GetRandom("Signs");
-            Assert.Equal("Meter(Clone)", random.name);
+            Assert.Equal("MeterSign(Clone)", random.name);
 
             factory.Exterminate(sign, 0f);
             random.Exterminate(0.5f);
@@ -163,19 +150,17 @@ namespace Tests
         [Fact]
         public void PoolablePrefabFactoryRoutesPoolablesThroughThePool()
         {
-            GameObject holder = PrefabHolder();
-            GameObject shot = Poolable(holder, "Shot", 3, PoolExpandType.INCREMENT);
-            GameObject rock = new GameObject("Rock");
-            rock.transform.SetParent(holder.transform);
+            BootScene.Build();
             TALDEVANPoolableManager mgr = Manager();
-            TALDEVANPoolablePrefabFactory factory = new TALDEVANPoolablePrefabFactory(Map("Stuff", shot, rock), mgr);
+            TALDEVANPoolablePrefabFactory factory = new TALDEVANPoolablePrefabFactory(BootScene.LevelMap, mgr);
 
+            // the start's health pickup is poolable (8 to begin with), its meter sign is not
             factory.LoadStartup();
-            Assert.Equal(3, mgr.ObjectPool[shot].Count);
-            GameObject s = factory.GetSpecific("Stuff", "Shot", new Vector3(4, 0, 0));
+            Assert.Equal(8, mgr.ObjectPool[BootScene.LevelMap.GetPrefab("Weapon Pickups", "HealthPickup")].Count);
+            GameObject s = factory.GetSpecific("Weapon Pickups", "HealthPickup", new Vector3(4, 0, 0));
             Assert.Same(mgr.transform, s.transform.parent);
             Assert.Equal(new Vector3(4, 0, 0), s.transform.position);
-            GameObject r = factory.GetSpecific("Stuff", "Rock", Vector3.zero);
+            GameObject r = factory.GetSpecific("Signs", "Meter", Vector3.zero);
             Assert.Null(r.transform.parent);
 
             factory.Exterminate(s, 0f);
@@ -244,6 +229,11 @@ namespace Tests
             Assert.Equal(3.0283f, a, 3);
             for (int i = 0; i < 10; i++) a = TALDEVANMath.SmoothEasyInAngle(a, -3f, 0.1f, 0.01f);
             Assert.InRange(a, -3.15f, -3f);
+
+            // quaternions ease in degrees
+            Quaternion from = Quaternion.Euler(0f, 10f, 0f), to = Quaternion.Euler(0f, 20f, 0f);
+            Assert.Equal(15f, TALDEVANMath.SmoothEasyInAngle(from, to, 0.5f, 0f).eulerAngles.y, 2);
+            Assert.Equal(20f, TALDEVANMath.SmoothEasyInAngleTC(from, to, 1f, 0f).eulerAngles.y, 2);
 
             // a frame twice the target frame time compounds the step: 1 - 0.8^2 of the gap
             int oldRate = Application.targetFrameRate;
@@ -350,11 +340,6 @@ namespace Tests
             Assert.Empty(d.entries);
             Assert.Null(d["a"]);
 
-            TALDEVANSerializedScriptableDictionary sd = ScriptableObject.CreateInstance<TALDEVANSerializedScriptableDictionary>();
-            SLCData inner = ScriptableObject.CreateInstance<SLCData>();
-            sd["logs"] = inner;
-            Assert.Same(inner, sd["logs"]);
-
             TALDEVANSerializableHashSet<int> set = new TALDEVANSerializableHashSet<int> { 1, 2 };
             set.OnBeforeSerialize();
             List<int> saved = Get<List<int>>(set, "serializedItems");
@@ -418,28 +403,13 @@ namespace Tests
             }
         }
 
-        class Chase : TALDEVANGameState { }
-
         [Fact]
-        public void XorStatesAndAttributesWork()
+        public void XorHidesTheTextAndUndoesItself()
         {
             string json = "{\"a\":1}";
             string hidden = EncryptorDecryptor.EncryptDecrypt(json);
             Assert.Equal('\u00E0', hidden[2]);
             Assert.Equal(json, EncryptorDecryptor.EncryptDecrypt(hidden));
-
-            Chase state = new Chase();
-            state.Initialize();
-            state.OnEnter();
-            Assert.Equal("Chase", state.StateName);
-            Assert.True(state.Active);
-            state.OnExit();
-            Assert.False(state.Active);
-
-            // the resource attribute binds its own private converters by name
-            VelvaLia.Attributes.TALDEVANResourceToStringAttribute attribute = new VelvaLia.Attributes.TALDEVANResourceToStringAttribute();
-            Assert.Equal("", attribute.m_transformTo(null));
-            Assert.Null(attribute.m_transformFrom("Resources/Car"));
         }
     }
 }

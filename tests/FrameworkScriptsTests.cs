@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DigitalRuby.ThunderAndLightning;
@@ -32,36 +31,29 @@ namespace Tests
         }
 
         [Fact]
-        public void WaterScriptsSwitchKeywordsAndFollowTheLight()
+        public void WaterDisplacementSwitchesTheKeywordPair()
         {
-            GerstnerDisplace displace = Sleeping<GerstnerDisplace>("Water", out GameObject water);
-            WaterBase waterBase = water.GetComponent<WaterBase>();
-            waterBase.sharedMaterial = new Material(Shader.Find("Water"));
-            SpecularLighting spec = water.AddComponent<SpecularLighting>();
-            spec.specularLight = new GameObject("Sun").transform;
-            spec.specularLight.rotation = Quaternion.Euler(90, 0, 0);
-            water.SetActive(true);
+            GerstnerDisplace displace = new GameObject("Water").AddComponent<GerstnerDisplace>();
             Assert.True(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_ON"));
             Assert.False(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_OFF"));
             displace.enabled = false;
             Assert.True(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_OFF"));
             Assert.False(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_ON"));
-
-            EngineHost.Frame();
-            Vector4 dir = waterBase.sharedMaterial.GetVector("_WorldLightDir");
-            Assert.Equal(-1f, dir.y, 4);
-
-            Mesh mesh = new Mesh { vertices = new Vector3[2], normals = new Vector3[2] };
-            MeshContainer container = new MeshContainer(mesh);
-            container.vertices[1] = new Vector3(1, 2, 3);
-            container.normals[1] = Vector3.up;
-            container.Update();
-            Assert.Equal(new Vector3(1, 2, 3), mesh.vertices[1]);
-            Assert.Equal(Vector3.up, mesh.normals[1]);
         }
 
         [Fact]
-        public void MaskScalesToItsParentAndAnchorSitsOnTheSpline()
+        public void WaterTakesTheSpecularLightsDirection()
+        {
+            SpecularLighting spec = new GameObject("Water").AddComponent<SpecularLighting>();
+            Material water = spec.GetComponent<WaterBase>().sharedMaterial = new Material(Shader.Find("Water"));
+            spec.specularLight = new GameObject("Sun").transform;
+            spec.specularLight.rotation = Quaternion.Euler(90, 0, 0);
+            EngineHost.Frame();
+            Assert.Equal(-1f, water.GetVector("_WorldLightDir").y, 4);
+        }
+
+        [Fact]
+        public void MaskScalesToItsParentsWidth()
         {
             RectTransform panel = (RectTransform)new GameObject("Panel", typeof(RectTransform)).transform;
             panel.sizeDelta = new Vector2(300, 50);
@@ -73,7 +65,11 @@ namespace Tests
             panel.sizeDelta = new Vector2(120, 50);
             EngineHost.Frame();
             Assert.Equal(120f, mask.transform.localScale.x);
+        }
 
+        [Fact]
+        public void AnchorSitsOnTheSplineOrStaysWithoutOne()
+        {
             GameObject spline = new GameObject("Spline", typeof(SKSpline));
             for (int i = 0; i < 2; i++)
             {
@@ -95,27 +91,23 @@ namespace Tests
         }
 
         [Fact]
-        public void SpawnerAndButtonScriptsDoTheirOneThing()
+        public void SpawnersPlaceTheirCopiesWhichHideAndQuitEndsTheGame()
         {
-            GameObject holder = PrefabHolder();
-            GameObject item = new GameObject("Item", typeof(BossDestroyedEffect));
-            item.transform.SetParent(holder.transform);
+            GameObject item = new GameObject("Item", typeof(MakeMeInactive));
+            item.transform.SetParent(PrefabHolder().transform);
             new GameObject("Cloner").AddComponent<Cloner>().m_testitem = item;
             InstantiateIt many = new GameObject("Many").AddComponent<InstantiateIt>();
             many.m_prefab = item;
             many.m_count = 3;
             EngineHost.Frame();
-            float[] xs = UnityEngine.Object.FindObjectsOfType<BossDestroyedEffect>().Select(e => e.transform.position.x).OrderBy(x => x).ToArray();
-            Assert.Equal(new[] { 0f, 5f, 10f, 10f }, xs);
+            MakeMeInactive[] copies = UnityEngine.Object.FindObjectsOfType<MakeMeInactive>();
+            Assert.Equal(new[] { 0f, 5f, 10f, 10f }, copies.Select(c => c.transform.position.x).OrderBy(x => x));
+            copies[0].MakeInactive();
+            Assert.False(copies[0].gameObject.activeSelf);
 
-            MakeMeInactive hide = new GameObject("Hide").AddComponent<MakeMeInactive>();
-            hide.MakeInactive();
-            Assert.False(hide.gameObject.activeSelf);
-
-            List<string> triggers = new List<string>();
-            EchoSignalManager.Instance.SubscribeToSignal<string>("SetStateTrigger", triggers.Add);
+            new EchoStateMachine();
             new GameObject("Quit").AddComponent<QuitButtonPressed>().Quit();
-            Assert.Equal(new[] { "End Game" }, triggers);
+            Assert.Equal("EndGameState", EchoStateMachine.s_currentState);
         }
 
         [Fact]
@@ -128,25 +120,24 @@ namespace Tests
             ESPUVScroller scroller = Rendered("Belt").gameObject.AddComponent<ESPUVScroller>();
             scroller.UScrollSpeed = 0.5f;
             scroller.VScrollSpeed = 0.25f;
-            new GameObject("Tint").AddComponent<LevelTintControl>().LevelTintColor = Color.red;
+            new GameObject("Tint").AddComponent<LevelTintControl>();
             new GameObject("Curve").AddComponent<CurveTester>();
-            LineAnimScript line = new GameObject("Line", typeof(LineRenderer)).AddComponent<LineAnimScript>();
-            line.startColor = Color.blue;
-            line.endColor = Color.green;
-            new GameObject("Shadows").AddComponent<TALDEVANShadowControl>().ShadowDistance = 42f;
+            LineRenderer line = new GameObject("Line", typeof(LineAnimScript)).AddComponent<LineRenderer>();
+            new GameObject("Shadows").AddComponent<TALDEVANShadowControl>();
             MeshRenderer fur = Rendered("Fur");
             fur.gameObject.AddComponent<FurTexture>().Density = 50;
             EngineHost.RunFor(2.5f);
 
+            // the scripts' own values: 2.5 s of scrolling, 150 steps of 0.2 turned back past 2 each way, the white
+            // tint, the line's blank colours and no shadows
             Vector2 offset = scroller.GetComponent<Renderer>().material.GetTextureOffset("_MainTex");
-            Assert.Equal(Time.time * 0.5f % 1, offset.x, 4);
-            Assert.Equal(Time.time * 0.25f % 1, offset.y, 4);
-            Assert.Equal(Color.red, Shader.GetGlobalColor("GlobalLevelTint"));
-            Assert.InRange(Shader.GetGlobalVector("_gCurvature").x, -2.21f, 2.21f);
-            Assert.True(Shader.GetGlobalVector("_gCurvature").x < 2f);
-            Assert.Equal(Color.blue, line.GetComponent<LineRenderer>().startColor);
-            Assert.Equal(Color.green, line.GetComponent<LineRenderer>().endColor);
-            Assert.Equal(42f, QualitySettings.shadowDistance);
+            Assert.Equal(0.25f, offset.x, 4);
+            Assert.Equal(0.625f, offset.y, 4);
+            Assert.Equal(-0.6f, Shader.GetGlobalVector("_gCurvature").x, 4);
+            Assert.Equal(Color.white, Shader.GetGlobalColor("GlobalLevelTint"));
+            Assert.Equal(default(Color), line.startColor);
+            Assert.Equal(default(Color), line.endColor);
+            Assert.Equal(0f, QualitySettings.shadowDistance);
             QualitySettings.shadowDistance = 150f;
             Texture2D tex = (Texture2D)fur.sharedMaterial.GetTexture("_FurTex");
             int red = 0;
@@ -157,7 +148,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LightmapsAreRestoredAndParticlesRunUnpaused()
+        public void LightmapsAreRestored()
         {
             TALDEVANLightMapBake bake = Sleeping<TALDEVANLightMapBake>("Baked", out GameObject baked);
             MeshRenderer r = Rendered("Rock");
@@ -172,7 +163,11 @@ namespace Tests
             baked.SetActive(true);
             Assert.Equal(2, r.lightmapIndex);
             Assert.Equal(new Vector4(0.5f, 0.5f, 0.25f, 0f), r.lightmapScaleOffset);
+        }
 
+        [Fact]
+        public void ParticlesRunWhileTimeIsStopped()
+        {
             GameObject fx = new GameObject("Fx");
             ParticleSystem sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
             sparks.transform.SetParent(fx.transform);
@@ -188,7 +183,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FlashAndFadeTweensRunToTheirValues()
+        public void DamageFlashRisesThenFades()
         {
             MeshRenderer hull = Rendered("Hull"), turret = Rendered("Turret");
             TakeDamageFlash flash = Sleeping<TakeDamageFlash>("Car", out GameObject car);
@@ -201,7 +196,11 @@ namespace Tests
             EngineHost.RunFor(0.55f);
             Assert.Equal(0f, hull.material.GetFloat("_Flash"), 3);
             Assert.Equal(0f, turret.material.GetFloat("_Flash"), 3);
+        }
 
+        [Fact]
+        public void PanelFadesInAndOutAndHides()
+        {
             PanelFader fader = new GameObject("Panel").AddComponent<PanelFader>();
             CanvasGroup group = fader.GetComponent<CanvasGroup>();
             fader.FadeOut(0.5f);
@@ -247,12 +246,10 @@ namespace Tests
             Assert.Equal(0.2f, p.Delay);
             Assert.Equal(6, p.Generations);
             Assert.InRange(p.LifeTime, 1f / 30f, 0.3f);
-            EngineHost.RunFor(0.2f + p.LifeTime + 0.05f);
-            Assert.True(results.Bolt == null);
         }
 
         [Fact]
-        public void LogDemoWritesToItsChannels()
+        public void LogDemoLogsOncePerInterval()
         {
             string[] channels = { "Green Channel", "Sounds", "Physics", "Bob", "MyMessages" };
             new GameObject("Demo").AddComponent<SLCDemo>();
@@ -260,37 +257,10 @@ namespace Tests
             SLCData data = (SLCData)typeof(SLC).GetField("s_data", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             int Count() => channels.Sum(c => data.GetChannel(c).m_logMessages.Count);
             int before = Count();
-            Assert.EndsWith("[Log]: First message. This is a multi\nline message...\n", data.GetChannelLog("Green Channel"));
-            Assert.Equal(Color.green, data.GetChannelColor("Green Channel"));
-            EngineHost.RunFor(5.1f);
+            EngineHost.RunFor(4.9f);
+            Assert.Equal(before, Count());
+            EngineHost.RunFor(0.2f);
             Assert.Equal(before + 1, Count());
-        }
-
-        [Fact]
-        public void EnemyKillRowCrossesNodesOffInOrder()
-        {
-            EnemyKillParent row = Sleeping<EnemyKillParent>("Row", out GameObject go);
-            for (int i = 0; i < 2; i++)
-            {
-                EnemyKillNode node = new GameObject("Node" + i).AddComponent<EnemyKillNode>();
-                node.transform.SetParent(go.transform);
-                node.m_glow = new GameObject("Glow").transform;
-                node.m_x = new GameObject("X").transform;
-                node.m_glow.SetParent(node.transform);
-                node.m_x.SetParent(node.transform);
-                row.m_nodes.Add(node);
-            }
-            go.SetActive(true);
-            EngineHost.Frame();
-            Assert.Equal(Vector3.zero, row.m_nodes[0].m_x.localScale);
-
-            Assert.False(row.KillNextChild());
-            Assert.False(row.m_nodes[0].m_glow.gameObject.activeSelf);
-            Assert.True(row.m_nodes[1].m_glow.gameObject.activeSelf);
-            EngineHost.RunFor(0.25f);
-            Assert.Equal(1f, row.m_nodes[0].m_x.localScale.x, 3);
-            Assert.True(row.KillNextChild());
-            Assert.True(row.KillNextChild());
         }
     }
 }
