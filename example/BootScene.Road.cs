@@ -77,6 +77,9 @@ static partial class BootScene
 		AddToMap(LevelMap, "Pickups", "Coin", coin);
 
 		// AI cars of every wave type: tagged AiCar, steered by lane, their guns woken by the chase behaviour
+		GameObject muzzleFlash = Prefab("MuzzleFlash");
+		muzzleFlash.AddComponent<ParticleSystem>();
+		AddToMap(LevelMap, "ParticleFX", "MuzzleFlash", muzzleFlash);
 		AddToMap(LevelMap, "AI Chasers", "Chaser", AiCar("Chaser", 40f, 0f));
 		AddToMap(LevelMap, "AI Buzzers", "Buzzer", AiCar("Buzzer", 30f, 0.3f));
 		AddToMap(LevelMap, "AI Droppers", "Dropper", AiCar("Dropper", 50f, 0f));
@@ -184,6 +187,7 @@ static partial class BootScene
 		fireLoc.transform.localPosition = new Vector3(0f, 1f, 2.5f);
 		WeaponLauncher launcher = mount.AddComponent<WeaponLauncher>();
 		Set(launcher, "m_fireLoc", fireLoc.transform);
+		Set(launcher, "m_muzzleFlash", "MuzzleFlash");
 		BurstFireManager gun = (onMount ? mount : owner).AddComponent<BurstFireManager>();
 		gun.ProjectilesPerBurst = 3;
 		gun.m_managedShots.Add(new ManagedShot { m_launcher = launcher, m_projectileType = "bullet01" });

@@ -185,9 +185,12 @@ namespace Tests
 
             burst.Shoot();
             EngineHost.RunFor(0.6f);                                      // rounds at 0 and 0.5 of the burst of 3
+            ParticleSystem flash = burst.GetComponentInChildren<WeaponLauncher>().GetComponentInChildren<ParticleSystem>();
+            Assert.True(flash.isPlaying);
             burst.ClearDelayedShots();
             EngineHost.RunFor(1.0f);
             Assert.Equal(2, Object.FindObjectsOfType<Projectile>().Length);
+            Assert.False(flash.isPlaying);
 
             burst.BurstInterval = 10.0f;
             burst.BurstTimer = 0.1f;

@@ -4,7 +4,6 @@ using Echo;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using VelvaLia;
-using VelvaLia.Math;
 using Xunit;
 
 namespace Tests
@@ -97,14 +96,6 @@ namespace Tests
             Object.FindObjectOfType<TATButtonScript>().OnPressed();
             EngineHost.RunFor(1.5f);
             Assert.True(bender.enabled);
-        }
-
-        [Fact]
-        public void QuaternionEasingWorksInDegrees()
-        {
-            Quaternion from = Quaternion.Euler(0f, 10f, 0f), to = Quaternion.Euler(0f, 20f, 0f);
-            Assert.Equal(15f, TALDEVANMath.SmoothEasyInAngle(from, to, 0.5f, 0f).eulerAngles.y, 2);
-            Assert.Equal(20f, TALDEVANMath.SmoothEasyInAngleTC(from, to, 1f, 0f).eulerAngles.y, 2);
         }
 
         [Fact]

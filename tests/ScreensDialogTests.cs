@@ -57,7 +57,9 @@ namespace Tests
 
             EchoSignalManager.Instance.EmitSignal<int>("kAddWeapAmmo", 5);
             Assert.True(Ui.IsDialogShowing("FTUEGameFirePowerupDialog"));
+            Assert.False(m_hub.AiSpawner.m_SpawnAi);
             EchoSignalManager.Instance.EmitSignal<int>("kAddWeapAmmo", -1);
+            Assert.True(m_hub.AiSpawner.m_SpawnAi);
             Assert.Equal("True", Info.GetInventoryValueForKey("FTUECategory", "HasSeenGameFTUE"));
             EngineHost.Frame();
             Assert.False(Ui.IsDialogShowing("FTUEGameFirePowerupDialog"));

@@ -23,6 +23,7 @@ namespace Echo
         protected GameObject m_target;
 
         private List<PendingShot> m_pendingShots = new List<PendingShot>();
+        private bool m_firing;
 
         public virtual void Awake()
         {
@@ -130,7 +131,6 @@ namespace Echo
         /// </summary>
         public virtual void Update()
         {
-            bool firing = m_pendingShots.Count > 0;
             for (int i = 0; i < m_pendingShots.Count; i++)
             {
                 PendingShot pending = m_pendingShots[i];
@@ -139,11 +139,14 @@ namespace Echo
                 {
                     m_pendingShots.RemoveAt(i--);
                     pending.Shot.Fire(pending.Target);
+                    m_firing = true;
                 }
             }
 
-            if (firing && m_pendingShots.Count == 0)
+            // also once the queued shots were cleared
+            if (m_firing && m_pendingShots.Count == 0)
             {
+                m_firing = false;
                 foreach (ManagedShot shot in m_managedShots)
                 {
                     if (shot != null && shot.m_launcher != null)
