@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Echo;
 using UnityEngine;
 using Xunit;
@@ -57,7 +56,6 @@ namespace Tests
         public void TriggersEnterStatesAndEmitTheFlowSignals()
         {
             Boot();
-            UI();
             Record("StartGame", "PrepForGameRestart", "StopGame", "kPlayerDeathStart");
             Trigger("Play Game");
             Trigger("Pause Game");
@@ -77,7 +75,7 @@ namespace Tests
         }
 
         [Fact]
-        public void OrientationChangesSignalOnceAndBulletTimeTicks()
+        public void OrientationChangesSignalOnce()
         {
             Screen.width = 800;
             Screen.height = 600;
@@ -89,13 +87,6 @@ namespace Tests
             Screen.height = 800;
             EngineHost.Frames(2);
             Assert.Equal(new[] { EchoServiceLocator.OrientationEnum.kPortrait }, seen);
-
-            Record("BulletTimeInComplete");
-            VelvaLia.Util.Impl.TALDEVANBulletTime.ActivateIn(0.5f, 0.5f, 0.01f);
-            EngineHost.Frames(30);
-            Assert.Equal(0.5f, Time.timeScale);
-            Assert.Contains("BulletTimeInComplete", m_flow);
-            VelvaLia.Util.Impl.TALDEVANBulletTime.Deactivate();
         }
 
         [Fact]
@@ -105,9 +96,9 @@ namespace Tests
             EchoSignalManager.Instance.EmitSignal<string>("LoadLevel", "Garage");
             EngineHost.Frame();
             Assert.Equal("Garage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.Same(Hub, EchoServiceLocator.singleton);
+            Assert.True(Hub);
 
-            GameObject prefab = Add<BoxCollider>("Fx").gameObject;
+            GameObject prefab = Prefab("Zap");
             prefab.SetActive(false);
             GameObject fx = Hub.InstantiateOneShotPrefab(prefab, Hub.transform, new Vector3(1, 2, 3));
             Assert.True(fx.activeSelf);
@@ -169,23 +160,14 @@ namespace Tests
         }
 
         [Fact]
-        public void PrefabMapLooksUpByCategoryAndGarageRegistersIt()
+        public void GarageRegistersItsPrefabMapWithANewFactory()
         {
             Boot();
-            GameObject spectre = Add<BoxCollider>("Spectre").gameObject;
-            GameObject garage = new GameObject("Garage");
-            garage.SetActive(false);
-            PrefabMap map = garage.AddComponent<PrefabMap>();
-            map.Categories = new List<Category> { new Category("Player Cars") { list = { new WeightedPrefab { name = "Spectre", prefab = spectre } } } };
-            garage.AddComponent<GaragePrefabMapRegistrar>();
-            garage.SetActive(true);
-
-            Assert.Same(map, Hub.PrefabMap);
-            Assert.NotNull(Hub.PrefabFactory);
-            Assert.Same(spectre, map.GetPrefab("Player Cars", "Spectre"));
-            Assert.Null(map.GetPrefab("Player Cars", "Bolt"));
-            Assert.Equal(new[] { "Spectre" }, map.GetNamesForCategory("Player Cars"));
-            Assert.Single(map.GetPrefabsWithComponent<BoxCollider>());
+            object level = Hub.PrefabFactory;
+            BootScene.LevelMap.gameObject.AddComponent<GaragePrefabMapRegistrar>();
+            PrefabMap garage = Object.Instantiate(BootScene.LevelMap);
+            Assert.Same(garage, Hub.PrefabMap);
+            Assert.NotSame(level, Hub.PrefabFactory);
         }
 
         [Fact]

@@ -17,8 +17,6 @@ namespace Tests
         [Fact]
         public void SlotsFillThenACompletedMissionIsRecordedAndItsSlotFreed()
         {
-            foreach (string id in new[] { "M1", "M2", "M3", "M4" })
-                Set(Mission<FireShotsCondition>(id, 2), "numShots", 1);
             int refreshes = 0;
             EchoSignalManager.Instance.SubscribeToSignal("MissionRefresh", () => refreshes++);
             MissionManifest done = null;
@@ -31,100 +29,91 @@ namespace Tests
             Assert.True(refreshes > 0);
 
             Trigger("Play Game");
-            MissionManifest first = active[0];
-            first.CompleteAllConditions();
-            Assert.Same(first, done);
-            Assert.Equal(MissionManifest.MissionState.Complete, first.CurrentState);
+            MissionManifest destroy = Active("M_Destroy");
+            destroy.CompleteAllConditions();
+            Assert.Same(destroy, done);
+            Assert.Equal(MissionManifest.MissionState.Complete, destroy.CurrentState);
             Assert.Equal(100, Hub.StatsManager.CurrentSessionStats.MissionsExperience);
 
-            Hub.MissionManager.RemoveMission(first);
-            Assert.True(Hub.MissionManager.IsMissionComplete(first.MissionId));
-            Assert.Equal("", Info.GetInventoryValueForKey("MissionsCategory", "ActiveMission_0"));
-            Assert.Equal(first.MissionId, Info.GetInventoryValueForKey("MissionsCategory", "CompletedMissions"));
+            Hub.MissionManager.RemoveMission(destroy);
+            Assert.True(Hub.MissionManager.IsMissionComplete("M_Destroy"));
+            Assert.Equal("", Info.GetInventoryValueForKey("MissionsCategory", "ActiveMission_" + active.IndexOf(destroy)));
+            Assert.Equal("M_Destroy", Info.GetInventoryValueForKey("MissionsCategory", "CompletedMissions"));
             Assert.NotEqual("", Hub.MissionManager.GetRefreshTimeString(0));
         }
 
         [Fact]
         public void UnlockConditionsFollowMissionsAndOwnedCars()
         {
-            Mission<FireShotsCondition>("M1");
-            MissionManifest after = Mission<FireShotsCondition>("M2").GetComponent<MissionManifest>();
-            Set(after.gameObject.AddComponent<CompleteMissionUnlockCondition>(), "RequiredMissionId", "M1");
-            MissionManifest car = Mission<FireShotsCondition>("M3").GetComponent<MissionManifest>();
-            Set(car.gameObject.AddComponent<CarUnlockedCondition>(), "carCodeName", "Bolt");
+            MissionManifest fire = Prefab<MissionManifest>("M_Fire"), bolt = Prefab<MissionManifest>("M_Bolt");
+            Set(fire.gameObject.AddComponent<CompleteMissionUnlockCondition>(), "RequiredMissionId", "M_Collect");
             Boot();
 
-            Assert.False(after.IsMissionUnlocked());
-            Assert.False(car.IsMissionUnlocked());
-            MissionManifest m1 = Active("M1");
-            m1.CurrentState = MissionManifest.MissionState.Trashed;
-            Hub.MissionManager.RemoveMission(m1);
-            Assert.True(after.IsMissionUnlocked());
+            Assert.False(fire.IsMissionUnlocked());
+            Assert.False(bolt.IsMissionUnlocked());
+            MissionManifest collect = Active("M_Collect");
+            collect.CurrentState = MissionManifest.MissionState.Trashed;
+            Hub.MissionManager.RemoveMission(collect);
+            Assert.True(fire.IsMissionUnlocked());
             Info.AddInventoryItemToCategory("kPlayerCarsCategory", "Bolt", "Bolt");
-            Assert.True(car.IsMissionUnlocked());
+            Assert.True(bolt.IsMissionUnlocked());
         }
 
         [Fact]
         public void PickupStreakCompletesAndResetsOnAMissedPickup()
         {
-            Set(Mission<CollectPickupsConsecutivelyCondition>("M1"), "numPickups", 3);
             Boot();
-            AmmoPickupComp ammo = Add<AmmoPickupComp>("Ammo");
+            AmmoPickupComp ammo = Prefab<AmmoPickupComp>("HomingAmmo");
             EchoStateMachine.s_currentState = "InGameState";
             EchoSignalManager.Instance.EmitSignal<AmmoPickupComp>("AmmoPickupCollected", ammo);
             EchoSignalManager.Instance.EmitSignal<AmmoPickupComp>("AmmoPickupCollected", ammo);
             EchoSignalManager.Instance.EmitSignal<GameObject>("ObjectRearCleanedUp", ammo.gameObject);
-            Assert.Equal("0/3", Active("M1").GetProgressString());
+            Assert.Equal("0/5", Active("M_Collect").GetProgressString());
             EchoStateMachine.s_currentState = "TitleState";
-            Assert.Equal("2/3", Active("M1").GetProgressString());
-            for (int i = 0; i < 3; i++)
+            Assert.Equal("2/5", Active("M_Collect").GetProgressString());
+            for (int i = 0; i < 5; i++)
                 EchoSignalManager.Instance.EmitSignal<AmmoPickupComp>("AmmoPickupCollected", ammo);
-            Assert.Equal(MissionManifest.MissionState.Complete, Active("M1").CurrentState);
-            Assert.Equal("3/3", Active("M1").GetProgressString());
+            Assert.Equal(MissionManifest.MissionState.Complete, Active("M_Collect").CurrentState);
+            Assert.Equal("5/5", Active("M_Collect").GetProgressString());
         }
 
         [Fact]
         public void VehicleKillsCountByTypeWeaponAndSession()
         {
-            DestroyVehicleCondition kills = Mission<DestroyVehicleCondition>("M1");
+            DestroyVehicleCondition kills = Prefab<DestroyVehicleCondition>("M_Destroy");
             Set(kills, "vehiclesToDestroy", (1 << (int)AiChaserSpawnerScript.AiType.Chaser) | (1 << (int)AiChaserSpawnerScript.AiType.Copter));
-            Set(kills, "numToDestroy", 5);
             Set(kills, "weaponId", "lobWeapon");
             Boot();
-            GameObject chaser = Add<AiNavBrain>("Chaser", b => b.AiCarType = AiChaserSpawnerScript.AiType.Chaser).gameObject;
-            GameObject heli = Add<EnemyHeliBrain>("Heli").gameObject;
-            GameObject buzzer = Add<AiNavBrain>("Buzzer", b => b.AiCarType = AiChaserSpawnerScript.AiType.Buzzer).gameObject;
-            void Kill(GameObject go, string hit) => EchoSignalManager.Instance.EmitSignal<GameObject, int, bool, string>("PlayerDestroyedObj", go, 0, false, hit);
+            AiNavBrain chaser = Prefab<AiNavBrain>("Chaser"), buzzer = Prefab<AiNavBrain>("Buzzer");
+            buzzer.AiCarType = AiChaserSpawnerScript.AiType.Buzzer;
+            void Kill(Component car, string hit) => EchoSignalManager.Instance.EmitSignal<GameObject, int, bool, string>("PlayerDestroyedObj", car.gameObject, 0, false, hit);
 
             Kill(chaser, "lobWeapon");
             Trigger("Play Game");
             Kill(chaser, "lobWeapon");
-            Kill(heli, "Shockwave");
+            Kill(Prefab<EnemyHeliBrain>("EnemyHeli"), "Shockwave");
             Kill(buzzer, "lobWeapon");
             Kill(chaser, "homingWeapon");
             EchoStateMachine.s_currentState = "InGameState";
-            Assert.Equal("2/5", Active("M1").GetProgressString());
+            Assert.Equal("2/10", Active("M_Destroy").GetProgressString());
         }
 
         [Fact]
         public void ShotsCountAmmoDropsAndProgressSurvivesASaveAndLoad()
         {
-            FireShotsCondition shots = Mission<FireShotsCondition>("M1");
-            Set(shots, "weaponId", "homingWeapon");
-            Set(shots, "numShots", 10);
             Boot();
             foreach (int ammo in new[] { 30, 27, 40, 36 })
                 EchoSignalManager.Instance.EmitSignal<string, int>("kWeapAmmoUpdated", "homingWeapon", ammo);
             EchoSignalManager.Instance.EmitSignal<string, int>("kWeapAmmoUpdated", "lobWeapon", 0);
             EchoStateMachine.s_currentState = "InGameState";
-            Assert.Equal("7/10", Active("M1").GetProgressString());
+            Assert.Equal("7/30", Active("M_Fire").GetProgressString());
 
             Trigger("Quit");
-            MissionManifest copy = Object.Instantiate(Missions[0]);
+            MissionManifest copy = Object.Instantiate(Prefab<MissionManifest>("M_Fire"));
             copy.Load();
             EchoStateMachine.s_currentState = "TitleState";
-            Assert.Equal("7/10", copy.GetProgressString());
-            Assert.Equal("False|7|7", Info.GetInventoryValueForKey("MissionsCategory", "ActiveMission_M1_0"));
+            Assert.Equal("7/30", copy.GetProgressString());
+            Assert.Equal("False|7|7", Info.GetInventoryValueForKey("MissionsCategory", "ActiveMission_M_Fire_0"));
         }
     }
 }

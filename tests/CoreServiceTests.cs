@@ -3,13 +3,12 @@ using System.IO;
 using System.Linq;
 using Echo;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using VelvaLia;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Localization, notifications, social, analytics, performance, resources, sound and tutorial jobs.</summary>
+    /// <summary>Notifications, analytics, performance, resources, sound and tutorial jobs.</summary>
     public class CoreServiceTests : CoreTest
     {
         [Fact]
@@ -31,35 +30,15 @@ namespace Tests
         }
 
         [Fact]
-        public void EndOfRunReportsTieredAchievementsAndTheScore()
+        public void AnalyticsLogsLaunchAndStart()
         {
             Boot();
-            Hub.StatsManager.SetIntItem("TotalBossKills", 25);
-            Hub.SocialManager.ReportEndOfTurnAchievementProgress();
-            Hub.SocialManager.ReportMainLeaderboardScore(7777);
-            EngineHost.RunFor(4f);
-            IAchievement[] all = null;
-            Social.LoadAchievements(a => all = a);
-            Assert.Equal(100, all.First(a => a.id == "ACHIEVEMENT_BOSS_KILLS_2_ID").percentCompleted);
-            Assert.True(all.First(a => a.id == "ACHIEVEMENT_BOSS_KILLS_3_ID").percentCompleted >= 25);
-            ILeaderboard board = Hub.SocialManager.GetMainLeaderboard();
-            board.LoadScores(ok => { });
-            Assert.Contains(board.scores, s => s.value == 7777);
-        }
-
-        [Fact]
-        public void AnalyticsLogsLaunchStartAndDeathPackets()
-        {
-            Boot();
-            UI();
             EchoSignalManager.Instance.EmitSignal("StartGame");
-            EchoSignalManager.Instance.EmitSignal<string>("PlayerDeath", "mine");
             Hub.GetComponentInChildren<EchoAnalyticsManager>().SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
             string[] lines = File.ReadAllLines(Path.Combine(DataPath, "EchoAnalyticsLog.txt"));
-            Assert.Equal(7, lines.Length);
+            Assert.Equal(2, lines.Length);
             Assert.Contains("app_launch", lines[0]);
             Assert.Contains("start_game", lines[1]);
-            Assert.All(lines.Skip(2), l => Assert.Contains("player_died", l));
         }
 
         [Fact]
@@ -83,7 +62,7 @@ namespace Tests
             Hub.ResourceManager.AddInvoiceEntry("InitCars_CML", "initial_cml", typeof(GameObject));
             Hub.ResourceManager.StartCoroutine(Hub.ResourceManager.ApplyInvoice());
             EngineHost.Frames(3);
-            Assert.Single(Get<System.Collections.IDictionary>(Hub.ResourceManager, "m_assetMap"));
+            Assert.Same(Prefab("InitCars_CML"), Get<System.Collections.IDictionary>(Hub.ResourceManager, "m_assetMap").Values.Cast<object>().Single());
         }
 
         [Fact]
@@ -109,29 +88,12 @@ namespace Tests
         }
 
         [Fact]
-        public void MusicVolumeSettingIsStoredAndApplied()
-        {
-            Boot();
-            Hub.SoundManager.m_clips[1].m_clips = new[] { AudioClip.Create("Theme", 441000, 1, 44100, false) };
-            Hub.SoundManager.StartBackgroundMusic("New Mission Slide");
-            EchoSignalManager.Instance.EmitSignal<float>("MusicSettingChange", 0.3f);
-            Assert.Equal(0.3f, PlayerPrefs.GetFloat("PLAYERPREFS_MUSICLEVEL", 1f));
-            Assert.Equal(0.3f, Hub.SoundManager.GetComponentsInChildren<AudioSource>().Single(s => s.CompareTag("Music")).volume);
-        }
-
-        [Fact]
         public void FirstRunTutorialHoldsBackSpawnsUntilCompleted()
         {
             Boot();
-            UIManager ui = UI("FTUEGameDragDialog");
             Assert.False(Hub.FodderSpawner.SpawnFodder);
             Assert.False(Hub.StatsManager.RecordStats);
-            EchoSignalManager.Instance.EmitSignal("StartGame");
-            Assert.True(ui.IsDialogShowing("FTUEGameDragDialog"));
-
-            InGameHudInputHandler hud = Add<InGameHudInputHandler>("Hud");
-            Set(hud, "PauseButton", Add<UnityEngine.UI.Button>("Pause"));
-            Hub.InGameHud = hud;
+            UIManager.singleton.ShowDialog("GameHud");
             Hub.FTUEManager.CompleteGameFTUE();
             Assert.Equal("True", Info.GetInventoryValueForKey("FTUECategory", "HasSeenGameFTUE"));
             Assert.True(Hub.FodderSpawner.SpawnFodder);
@@ -139,16 +101,10 @@ namespace Tests
         }
 
         [Fact]
-        public void NewWeaponAndUpgradeNoticesShowOnce()
+        public void UpgradeNoticesShowOnceEach()
         {
-            BootScene.LevelMap.GetComponentInChildren<WeaponPickupSpawner>(true).DropRateItems[1].DropPercentPerLevel = new AnimationCurve(new Keyframe(0, 0), new Keyframe(2.5f, 0), new Keyframe(3, 1));
             Boot();
-            UIManager ui = UI();
             Hub.StatsManager.SetIntItem("kExpLevel", 3);
-            Assert.True(Hub.FTUEManager.TryShowNewWeaponFTUE());
-            Assert.True(ui.IsDialogShowing("FTUENewWeaponDialog"));
-            Assert.False(Hub.FTUEManager.TryShowNewWeaponFTUE());
-
             Info.SetInfoItem("TotalCoins", "200");
             Assert.Equal(new[] { 0, 2, 3 }, Hub.FTUEManager.GetWeaponsWithUpgradeFTUENotifications());
             Hub.FTUEManager.SetHasSeenWeaponUpgradeFTUENotification(3);

@@ -11,7 +11,7 @@ namespace Tests
     /// <summary>
     /// The road, traffic, AI and boss jobs on the start's level (CoreTest). Level() boots the hub and loads the level scene
     /// with the endless mode's prefab map (tiles 100 long, traffic, barricades, AI cars, the helicopter, bosses, the player
-    /// car and the rear cleanup trigger); the AI waves are chasers only. The first-play tutorial counts as seen.
+    /// car and the rear cleanup trigger). The first-play tutorial counts as seen.
     /// </summary>
     public class RoadTests : CoreTest
     {
@@ -21,14 +21,6 @@ namespace Tests
         RoadBuilder Road { get { return Hub.LaneBuilder; } }
         EndlessFodderSpawner Traffic { get { return Hub.FodderSpawner; } }
         AiChaserSpawnerScript Ai { get { return Hub.AiSpawner; } }
-
-        public RoadTests()
-        {
-            BootScene.HubPrefab<AiChaserSpawnerScript>("m_aiSpawnerPrefab").m_waveSets = new List<AiChaserSpawnerScript.WaveSet>
-            {
-                new AiChaserSpawnerScript.WaveSet { m_time = 60f, m_waveDefs = new List<AiChaserSpawnerScript.WaveDef> { new AiChaserSpawnerScript.WaveDef { m_type = AiType.Chaser, m_min = 2, m_max = 4 } } },
-            };
-        }
 
         /// <summary>Boots the hub, then loads the level scene, whose registrar starts the player, the road and the spawners;
         /// inGame emits "StartGame".</summary>
@@ -43,12 +35,6 @@ namespace Tests
             BootScene.LoadLevel();
             if (inGame)
                 EchoSignalManager.Instance.EmitSignal("StartGame");
-        }
-
-        /// <summary>Adds a prefab to the level's live map.</summary>
-        void Map(string category, string name, GameObject prefab)
-        {
-            BootScene.AddToMap((PrefabMap)Hub.PrefabMap, category, name, prefab);
         }
 
         /// <summary>Runs frames while the player drives, stopping early once done() holds.</summary>
@@ -254,7 +240,7 @@ namespace Tests
             Assert.InRange(Ai.AiCars.Count, 2, 3);
             Assert.All(Ai.AiCars, car =>
             {
-                Assert.Equal(AiType.Chaser, car.GetComponent<AiNavBrain>().AiCarType);
+                Assert.Equal(Ai.CurrentSpawnType, car.GetComponent<AiNavBrain>().AiCarType);
                 Assert.Same(Ai.transform, car.transform.parent);
                 Assert.Same(Player.gameObject, car.GetComponent<CarScript>().Target);
             });
@@ -342,7 +328,7 @@ namespace Tests
         {
             Set(HubPrefab, "m_stunShockwavePrefab", Add<Transform>("StunShockwave").gameObject);
             Level(false);
-            GameObject zap = Add<Transform>("Zap").gameObject;
+            GameObject zap = Prefab("Zap");
             GameObject car = SpawnAi(1, 40f);
             Object.Destroy(car.GetComponent<AiChaseBehavior>());
             EngineHost.Frame();
@@ -431,6 +417,8 @@ namespace Tests
 
             brain.IsWave = true;
             // the landing clip's events start the fight; the spin clip faces the body backward: side guns on, shield off
+            Drive(2f, () => Object.FindObjectsOfType<Shockwave>().Length > 0);
+            Assert.NotEmpty(Object.FindObjectsOfType<Shockwave>());
             Drive(6f, () => left.AutoFire);
             Assert.True(left.AutoFire);
             Assert.False(boss.GetComponent<HealthComp>().GodMode);
@@ -545,11 +533,8 @@ namespace Tests
         public void BossSpawnerKeepsOneBossOnTheRoadAhead()
         {
             Level(false);
-            GameObject boss = Add<CarScript>("Cream").gameObject;
-            boss.AddComponent<BossScript>();
-            Map("Bosses", "Cream", boss);
             BossSpawner prefab = Add<BossSpawner>("BossRush");
-            Set(prefab, "m_bossName", "Cream");
+            Set(prefab, "m_bossName", "BossCream");
             BossSpawner spawner = Object.Instantiate(prefab);
             Drive(1.9f);
             Assert.Equal(0, spawner.transform.childCount);
@@ -602,7 +587,7 @@ namespace Tests
             Drive(0.1f);
             Assert.False(heli);
             Assert.Equal(2, Ai.NumAiWavesSpawned);
-            Assert.Equal(AiType.Chaser, Ai.CurrentSpawnType);
+            Assert.NotEqual(AiType.Copter, Ai.CurrentSpawnType);
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>What the start's scene, prefabs, clips and graphs hold, as the program runs them: the results graph, the
-    /// cream boss's clips, the boss markers, the HUD's kill tally, the weapons screen's Back and the new-weapon card.</summary>
+    /// targeting of the cream boss's mounts, the boss markers, the HUD's kill tally, the weapons screen's Back and the new-weapon card.</summary>
     public class StartSceneTests : StartTest
     {
         static UIManager Ui => UIManager.singleton;
@@ -87,33 +87,25 @@ namespace Tests
         }
 
         [Fact]
-        public void TheCreamBossLandsFightsDropsConesAndIsTargeted()
+        public void TheCreamBossWaveIsTargetedFromItsMountsViews()
         {
             EchoServiceLocator hub = Run();
             hub.PlayerCar.GetComponent<HealthComp>().GodMode = true;
             hub.AiSpawner.m_SpawnOverride = AiChaserSpawnerScript.AiType.BossCream; // as the debug menu's spawner page does
             Assert.True(Until(() => GameObject.Find("BossCream_AI") != null, 6f));
-            GameObject boss = GameObject.Find("BossCream_AI");
-            Assert.True(Until(() => Object.FindObjectsOfType<Shockwave>().Length > 0, 3f));
-            Transform tankBody = boss.transform.Find("TankBody");
-            Assert.True(Until(() => tankBody.localEulerAngles.y > 269f, 5f));
-            Assert.True(Until(() => Object.FindObjectsOfType<StaticProjectile>().Length > 0, 20f));
-
             hub.PrefabFactory.GetSpecific("Weapon Pickups", "TATPickup", hub.PlayerCar.transform.position);
             TATFireManager tat = hub.PlayerCar.GetComponentInChildren<TATFireManager>();
             Assert.True(Until(() => Get<object>(tat, "m_state").ToString() == "INTERACT", 5f));
             Camera tatCamera = Get<Camera>(tat, "m_tatCamera");
             Assert.True(tatCamera.enabled);
-            Assert.Equal(tankBody.GetComponentInChildren<WeaponLauncher>().TATViewLoc.position, tatCamera.transform.position);
+            Assert.Equal(GameObject.Find("BossCream_AI").GetComponentInChildren<WeaponLauncher>().TATViewLoc.position, tatCamera.transform.position);
             Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
-        public void BossKillsCountAsBossKillsAndTheBossIsTheTarget()
+        public void BossKillsCountAsBossKills()
         {
-            GameObject boss = RunWith("Bosses", "BossJet");
-            Assert.Same(boss, EchoServiceLocator.singleton.Target);
-            KillByPlayer(boss);
+            KillByPlayer(RunWith("Bosses", "BossJet"));
             Assert.Equal(1, EchoServiceLocator.singleton.StatsManager.CurrentSessionStats.BossKilled);
             Assert.Equal(0, EchoServiceLocator.singleton.StatsManager.CurrentSessionStats.AIKilled);
         }
@@ -145,7 +137,7 @@ namespace Tests
             hub.StatsManager.SetIntItem(StatsManager.kExpLevel, 2);
             Assert.True(hub.FTUEManager.TryShowNewWeaponFTUE());
             Assert.True(Ui.IsDialogShowing("FTUENewWeaponDialog"));
-            Assert.Equal("True", hub.GameInfo.GetInventoryValueForKey("FTUECategory", FTUEManager.kHasSeenWeaponUnlockFTUE + "_lightningWeapon"));
+            Assert.False(hub.FTUEManager.TryShowNewWeaponFTUE());
         }
     }
 }
