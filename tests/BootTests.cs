@@ -90,14 +90,19 @@ namespace Tests
         }
 
         [Fact]
-        public void LoadLevelSignalLoadsTheSceneAndOneShotPrefabsSpawnActive()
+        public void LoadLevelSignalLoadsTheScene()
         {
             Boot();
             EchoSignalManager.Instance.EmitSignal<string>("LoadLevel", "Garage");
             EngineHost.Frame();
             Assert.Equal("Garage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.True(Hub);
+        }
 
+        [Fact]
+        public void OneShotPrefabsSpawnActive()
+        {
+            Boot();
             GameObject prefab = Prefab("Zap");
             prefab.SetActive(false);
             GameObject fx = Hub.InstantiateOneShotPrefab(prefab, Hub.transform, new Vector3(1, 2, 3));
