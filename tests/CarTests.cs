@@ -103,7 +103,6 @@ namespace Tests
         {
             CarScript car = Player();
             GameObject shell = BootScene.WeaponManifests.Find(w => w.Id == "lobWeapon").GetUpgradeLevel(0).VisualPrefab;
-            Get<GameObject>(shell.GetComponent<LobProjectile>(), "m_shockwavePrefab").GetComponent<ParticleSystem>().startSize = 100.0f;
             GameObject direct = Spawn("AI Behemoths", "Behemoth", new Vector3(0, 0, 20));
             GameObject near = Spawn("AI Behemoths", "Behemoth", new Vector3(2, 0, 20));
             GameObject lob = Object.Instantiate(shell, direct.transform.position, Quaternion.identity);

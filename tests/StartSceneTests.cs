@@ -1,3 +1,4 @@
+using System.Linq;
 using Echo;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>What the start's scene, prefabs, clips and graphs hold, as the program runs them: the results graph, the
-    /// targeting of the cream boss's mounts, the boss markers, the HUD's kill tally, the weapons screen's Back and the new-weapon card.</summary>
+    /// targeting of the cream boss's mounts, the boss markers, the HUD's kill tally, the weapons screen's Back and the new-weapon card, both back to the title.</summary>
     public class StartSceneTests : StartTest
     {
         static UIManager Ui => UIManager.singleton;
@@ -121,23 +122,30 @@ namespace Tests
         }
 
         [Fact]
-        public void TheWeaponsScreensBackLeavesIt()
+        public void TheWeaponsScreensBackLeadsToTheTitle()
         {
             Boot();
-            UIDialogBase weapons = Ui.ShowDialog("WeaponsDialog");
+            Press(Ui.GetChildDialog("PopupMenuRight", true), "WeaponsButton");
             EngineHost.Frames(2);
-            Press(weapons, "Back");
+            Press(Ui.GetChildDialog("WeaponsDialog", true), "Back");
             Assert.False(Ui.IsDialogShowing("WeaponsDialog"));
+            Assert.True(new[] { "TitleUI", "PopupMenuLeft", "PopupMenuRight" }.All(Ui.IsDialogShowing));
         }
 
         [Fact]
-        public void LightningIsANewWeaponAtLevelTwo()
+        public void LightningIsANewWeaponAtLevelTwoAndItsCardLeadsToTheTitle()
         {
             EchoServiceLocator hub = Boot();
             hub.StatsManager.SetIntItem(StatsManager.kExpLevel, 2);
+            hub.GameInfo.AddInventoryItemToCategory("FTUECategory", FTUEManager.kHasSeenForceWeaponUpgradeFTUE, "True");
             Assert.True(hub.FTUEManager.TryShowNewWeaponFTUE());
-            Assert.True(Ui.IsDialogShowing("FTUENewWeaponDialog"));
+            UIDialogBase card = Ui.GetChildDialog("FTUENewWeaponDialog", true);
+            Assert.Equal("Lightning", card.transform.Find("WeaponName").GetComponent<Text>().text);
             Assert.False(hub.FTUEManager.TryShowNewWeaponFTUE());
+            EngineHost.Frames(2);
+            Press(card, "Continue");
+            Assert.False(Ui.IsDialogShowing("FTUENewWeaponDialog"));
+            Assert.True(new[] { "TitleUI", "PopupMenuLeft", "PopupMenuRight" }.All(Ui.IsDialogShowing));
         }
     }
 }
