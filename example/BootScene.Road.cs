@@ -76,10 +76,12 @@ static partial class BootScene
 		coin.AddComponent<SphereCollider>().isTrigger = true;
 		AddToMap(LevelMap, "Pickups", "Coin", coin);
 
-		// AI cars of every wave type: tagged AiCar, steered by lane, their guns woken by the chase behaviour
+		// the guns' muzzle flash
 		GameObject muzzleFlash = Prefab("MuzzleFlash");
 		muzzleFlash.AddComponent<ParticleSystem>();
 		AddToMap(LevelMap, "ParticleFX", "MuzzleFlash", muzzleFlash);
+
+		// AI cars of every wave type: tagged AiCar, steered by lane, their guns woken by the chase behaviour
 		AddToMap(LevelMap, "AI Chasers", "Chaser", AiCar("Chaser", 40f, 0f));
 		AddToMap(LevelMap, "AI Buzzers", "Buzzer", AiCar("Buzzer", 30f, 0.3f));
 		AddToMap(LevelMap, "AI Droppers", "Dropper", AiCar("Dropper", 50f, 0f));
