@@ -1,7 +1,8 @@
 // The level scene, which the start loads at boot (one scene object with the registrar, whose "Endless" mode's root is a
 // scene instance of the endless mode's prefab map) with the title over it, and the start's `play` option: presses the
 // title's Play, then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now and then),
-// printing the run every 5 seconds, ends the run through the missions and results screens and presses Done.
+// printing the run every 5 seconds, destroys the player's car, which the game-over graph (LoadLevel) takes on to the
+// missions and results screens, and presses Done.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,6 +31,12 @@ static partial class BootScene
 		// The title over the level, and again each time the game comes back to the title state.
 		ShowTitle();
 		EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state => { if (state == "TitleState") ShowTitle(); });
+		// The game-over graph: at the player's death the HUD makes way for the missions screen, from the game.
+		EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state =>
+		{
+			if (state == "PlayerDeathState")
+				VelvaLia.UIManager.singleton.SwapDialogs("MissionsDialog", "GameHud", true);
+		});
 		VelvaLia.TaldevanSignalManager.Instance.SubscribeToSignal<string, object>("UIButtonPressed", OnBackToTitle);
 	}
 
@@ -52,8 +59,10 @@ static partial class BootScene
 
 		foreach (KeyCode key in new[] { KeyCode.X, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Space, KeyCode.C })
 			Input.SetKey(key, false);
-		// The run's end as the game-over graph has it: the missions screen, from the game, hands on to the results.
-		VelvaLia.UIManager.singleton.ShowDialog("MissionsDialog", true);
+		// The run ends with the player's car destroyed; the game-over graph takes it on to the missions screen and the results.
+		HealthComp car = EchoServiceLocator.singleton.PlayerCar.GetComponent<HealthComp>();
+		car.TakeDamage(car.Health * 2f, car.transform.position, null, "bullet01");
+		Console.WriteLine("Player destroyed: " + EchoStateMachine.s_currentState);
 		EngineHost.RunFor(10f);
 		StatsManager stats = EchoServiceLocator.singleton.StatsManager;
 		SessionStatsEarnedData last = stats.LastSessionStats;

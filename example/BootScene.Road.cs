@@ -68,8 +68,8 @@ static partial class BootScene
 		AddToMap(LevelMap, "Signs", "Meter", sign);
 
 		// Traffic, barricades and ramps
-		AddToMap(LevelMap, "Fodder Cars", "Sedan", Body("Sedan", "Fodder", 20f, typeof(CarScript)));
-		AddToMap(LevelMap, "Fodder Cars", "Van", Body("Van", "Fodder", 30f, typeof(CarScript)));
+		AddToMap(LevelMap, "Fodder Cars", "Sedan", Colorized(Body("Sedan", "Fodder", 20f, typeof(CarScript))));
+		AddToMap(LevelMap, "Fodder Cars", "Van", Colorized(Body("Van", "Fodder", 30f, typeof(CarScript))));
 		AddToMap(LevelMap, "Static Hazards", "Barricade", Body("Barricade", "StaticHazard", 40f, typeof(Animator)));
 		AddToMap(LevelMap, "Special Fodder", "Ramp", Body("Ramp", "FodderRamp", 30f, typeof(CarScript)));
 		GameObject coin = Prefab("Coin");
@@ -175,6 +175,16 @@ static partial class BootScene
 		}
 		go.AddComponent(component);
 		return go;
+	}
+
+	/// <summary>A traffic car's paint: a renderer and the three colours ColorizeFodder picks from.</summary>
+	static GameObject Colorized(GameObject car)
+	{
+		car.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		ColorizeFodder paint = car.AddComponent<ColorizeFodder>();
+		paint.myCarScript = car.GetComponent<CarScript>();
+		paint.myColors = new[] { Color.red, Color.blue, Color.yellow };
+		return car;
 	}
 
 	/// <summary>A burst gun: a launcher child firing "bullet01", with its BurstFireManager on that child, or on the owner for

@@ -71,6 +71,10 @@ namespace Tests
             Assert.Contains(cleaned, n => n.StartsWith("Sedan") || n.StartsWith("Ramp"));
             Assert.All(Traffic.FodderCars, c => Assert.True(c != null && c.transform.position.z > z - 160f));
             Assert.Contains(Traffic.FodderCars, c => c.transform.position.z > z + 250f);
+            List<CarScript> painted = Traffic.FodderCars.FindAll(c => c.GetComponent<ColorizeFodder>() != null);
+            Assert.All(painted, c => Assert.Equal(c.m_debrisCubeColor, c.GetComponent<Renderer>().material.color));
+            Assert.Subset(new HashSet<Color> { Color.red, Color.blue, Color.yellow }, painted.Select(c => c.m_debrisCubeColor).ToHashSet());
+            Assert.True(painted.Select(c => c.m_debrisCubeColor).Distinct().Count() > 1);
             Assert.True(Ai.NumAiWavesSpawned >= 1);
             Assert.Empty(EngineHost.Exceptions);
         }

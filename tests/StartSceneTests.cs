@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>What the start's scene, prefabs, clips and graphs hold, as the program runs them: the results graph, the
+    /// <summary>What the start's scene, prefabs, clips and graphs hold, as the program runs them: the game-over part and the results graph, the
     /// targeting of the cream boss's mounts, the boss markers, the HUD's kill tally, the weapons screen's Back and the new-weapon card, both back to the title.</summary>
     public class StartSceneTests : StartTest
     {
@@ -52,14 +52,25 @@ namespace Tests
             EngineHost.Frames(2);
         }
 
+        /// <summary>Destroys the player's car, as a hit that takes more than its health does.</summary>
+        static void DestroyPlayer()
+        {
+            HealthComp car = EchoServiceLocator.singleton.PlayerCar.GetComponent<HealthComp>();
+            car.TakeDamage(car.Health * 2f, car.transform.position, null, "bullet01");
+            EngineHost.Frames(2);
+        }
+
         [Fact]
-        public void TheResultsCountUpAndTheirButtonsLeadOn()
+        public void ADestroyedCarEndsTheRunAtTheResultsAndTheirButtonsLeadOn()
         {
             KillByPlayer(RunWith("AI Chasers", "Chaser"));
             EchoServiceLocator hub = EchoServiceLocator.singleton;
             hub.StatsManager.SetIntItem(StatsManager.kExpForLevel, 99);
-            Trigger("Go To Results");
-            ResultsDialog2Controller results = (ResultsDialog2Controller)Ui.ShowDialog("ResultsDialog2");
+            DestroyPlayer();
+            Assert.Equal("PlayerDeathState", EchoStateMachine.s_currentState);
+            Assert.False(Ui.IsDialogShowing("GameHud"));
+            Assert.True(Until(() => Ui.IsDialogShowing("ResultsDialog2"), 10f));
+            ResultsDialog2Controller results = (ResultsDialog2Controller)Ui.GetChildDialog("ResultsDialog2", true);
             EngineHost.RunFor(8f);
             SessionStatsEarnedData run = hub.StatsManager.LastSessionStats;
             Assert.Equal("1", results.m_levelText.text);
@@ -73,10 +84,13 @@ namespace Tests
             Press(Ui.ShowDialog("ResultsDialog2"), "Play");
             Assert.Equal("InGameState", EchoStateMachine.s_currentState);
             Assert.NotNull(hub.PlayerCar);
-            Trigger("Go To Results");
-            Press(Ui.ShowDialog("ResultsDialog2"), "Done");
+            DestroyPlayer();
+            Assert.True(Until(() => Ui.IsDialogShowing("ResultsDialog2"), 10f));
+            Press(Ui.GetChildDialog("ResultsDialog2", true), "Done");
             Assert.Equal("TitleState", EchoStateMachine.s_currentState);
             Assert.False(Ui.IsDialogShowing("ResultsDialog2"));
+            Assert.All(new[] { "TitleUI", "PopupMenuLeft", "PopupMenuRight" }, d => Assert.True(Ui.IsDialogShowing(d)));
+            Assert.False(Ui.IsDialogShowing("GameHud"));
             Assert.Empty(EngineHost.Exceptions);
         }
 
