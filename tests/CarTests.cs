@@ -206,17 +206,20 @@ namespace Tests
             CarScript player = Player();
             GameObject boss = Spawn("Bosses", "BossCream", new Vector3(0, 0, 40));
             boss.GetComponent<BossCreamAiBrain>().OnRearDoorsOpen();
-            StaticProjectile cone = Object.FindObjectOfType<StaticProjectile>();
+            StaticProjectile[] cones = Object.FindObjectsOfType<StaticProjectile>();
 
-            Call(cone, "OnTriggerEnter", boss.GetComponent<Collider>());
+            Call(cones[0], "OnTriggerEnter", boss.GetComponent<Collider>());
             EngineHost.Frame();
-            Assert.True(cone != null);
-            Call(cone, "OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.True(cones[0] != null);
+            foreach (StaticProjectile cone in cones)
+                Call(cone, "OnTriggerEnter", player.GetComponent<Collider>());
             EngineHost.Frame();
 
             Assert.Equal(1000.0f, Health(boss).Health);
-            Assert.Equal(90.0f, Health(player.gameObject).Health);
-            Assert.True(cone == null);
+            Assert.Equal(70.0f, Health(player.gameObject).Health);
+            Assert.True(cones[0] == null);
+            // cones that hit a car before landing count as done, so the rear doors close
+            Assert.True(boss.GetComponent<Animator>().GetBool("BackDoorClose"));
             NoExceptions();
         }
 
@@ -234,12 +237,14 @@ namespace Tests
             TATSelectButtonScript select = Get<TATSelectButtonScript>(ui, "m_tatSelectButtonScript");
             WeaponLauncher[] mounts = m_hub.PrefabFactory.GetSpecific("Bosses", "BossCream", m_hub.PlayerCar.transform.position + Vector3.forward * 40f).GetComponentsInChildren<WeaponLauncher>();
             TATFireManager live = m_hub.PlayerCar.GetComponentInChildren<TATFireManager>();
+            BenderRTController bender = Camera.main.GetComponent<BenderRTController>();
 
             EchoSignalManager.Instance.EmitSignal("kActivateTAT");
             Assert.Equal(TATState.BLEND_IN, Get<TATState>(live, "m_state"));
             EngineHost.RunFor(1.5f);
             Assert.Equal(TATState.INTERACT, Get<TATState>(live, "m_state"));
             Assert.Equal(0.0f, Time.timeScale, 2);
+            Assert.False(bender.enabled);
 
             select.OnPressed();
             select.OnPressed();
@@ -257,6 +262,7 @@ namespace Tests
             EngineHost.RunFor(1.5f);
             Assert.Equal(TATState.DISABLED, Get<TATState>(live, "m_state"));
             Assert.Equal(1.0f, Time.timeScale, 2);
+            Assert.True(bender.enabled);
             Assert.Contains("kDeactivateTAT", m_signals);
             NoExceptions();
         }

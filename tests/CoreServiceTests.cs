@@ -30,15 +30,17 @@ namespace Tests
         }
 
         [Fact]
-        public void AnalyticsLogsLaunchAndStart()
+        public void AnalyticsLogsLaunchStartAndDeath()
         {
             Boot();
-            EchoSignalManager.Instance.EmitSignal("StartGame");
+            Trigger("Play Game");
+            Trigger("Player Dieing");
             Hub.GetComponentInChildren<EchoAnalyticsManager>().SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
             string[] lines = File.ReadAllLines(Path.Combine(DataPath, "EchoAnalyticsLog.txt"));
-            Assert.Equal(2, lines.Length);
+            Assert.Equal(7, lines.Length);
             Assert.Contains("app_launch", lines[0]);
             Assert.Contains("start_game", lines[1]);
+            Assert.Contains("player_died", lines[2]);
         }
 
         [Fact]

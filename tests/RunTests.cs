@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Echo;
 using UnityEngine;
@@ -10,7 +9,7 @@ namespace Tests
 {
     /// <summary>
     /// Jobs driven from the start's run: the player's lanes, the first run's tutorial, a restart's ammo, the end-of-run
-    /// achievements, the targeting mode, the HUD's fly-up score, the nuke, armour, the boss's cones and the death analytics.
+    /// achievements, the HUD's fly-up score, the nuke and armour.
     /// </summary>
     public class RunTests : StartTest
     {
@@ -83,22 +82,6 @@ namespace Tests
         }
 
         [Fact]
-        public void LeavingTheTargetingModeTurnsTheWorldBendBackOn()
-        {
-            EchoServiceLocator hub = Boot();
-            Trigger("Play Game");
-            UIManager.singleton.ShowDialog("GameHud");
-            BenderRTController bender = Camera.main.GetComponent<BenderRTController>();
-            hub.PrefabFactory.GetSpecific("Bosses", "BossCream", hub.PlayerCar.transform.position + Vector3.forward * 40f);
-            EchoSignalManager.Instance.EmitSignal("kActivateTAT");
-            EngineHost.RunFor(1.5f);
-            Assert.False(bender.enabled);
-            Object.FindObjectOfType<TATButtonScript>().OnPressed();
-            EngineHost.RunFor(1.5f);
-            Assert.True(bender.enabled);
-        }
-
-        [Fact]
         public void ScoreFliesUpFromWhereTheObjectIsOnScreen()
         {
             Boot();
@@ -132,29 +115,6 @@ namespace Tests
             chaser.GetComponent<CarScript>().SetArmorLevel(14);
             chaser.GetComponent<HealthComp>().TakeDamage(10f, chaser.transform.position, null, "Test");
             Assert.Equal(35f, chaser.GetComponent<HealthComp>().Health);
-        }
-
-        [Fact]
-        public void ConesThatHitACarBeforeLandingStillCloseTheBossDoors()
-        {
-            EchoServiceLocator hub = Boot();
-            Trigger("Play Game");
-            GameObject boss = hub.PrefabFactory.GetSpecific("Bosses", "BossCream", hub.PlayerCar.transform.position + Vector3.forward * 40f);
-            EngineHost.Frame();
-            boss.GetComponent<BossCreamAiBrain>().OnRearDoorsOpen();
-            foreach (StaticProjectile cone in Object.FindObjectsOfType<StaticProjectile>())
-                Call(cone, "OnTriggerEnter", hub.PlayerCar.GetComponent<Collider>());
-            Assert.True(boss.GetComponent<Animator>().GetBool("BackDoorClose"));
-        }
-
-        [Fact]
-        public void DyingSendsTheDeathAnalytics()
-        {
-            EchoServiceLocator hub = Boot();
-            Trigger("Play Game");
-            Trigger("Player Dieing");
-            hub.GetComponentInChildren<EchoAnalyticsManager>().SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
-            Assert.Contains(File.ReadAllLines(Path.Combine(DataPath, "EchoAnalyticsLog.txt")), l => l.Contains("player_died"));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.Linq;
+using System.Reflection;
 using Echo;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using VelvaLia;
 using Xunit;
@@ -66,15 +68,20 @@ namespace Tests
             KillByPlayer(RunWith("AI Chasers", "Chaser"));
             EchoServiceLocator hub = EchoServiceLocator.singleton;
             hub.StatsManager.SetIntItem(StatsManager.kExpForLevel, 99);
+            ((System.Collections.IDictionary)typeof(Social).GetField("s_scores", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            int score = hub.StatsManager.CurrentSessionStats.Score;
             DestroyPlayer();
             Assert.Equal("PlayerDeathState", EchoStateMachine.s_currentState);
             Assert.False(Ui.IsDialogShowing("GameHud"));
             Assert.True(Until(() => Ui.IsDialogShowing("ResultsDialog2"), 10f));
             ResultsDialog2Controller results = (ResultsDialog2Controller)Ui.GetChildDialog("ResultsDialog2", true);
             EngineHost.RunFor(8f);
-            SessionStatsEarnedData run = hub.StatsManager.LastSessionStats;
             Assert.Equal("1", results.m_levelText.text);
-            Assert.Equal((run.distanceTraveled + run.destructionScore + run.bonusScore).ToString("N0"), results.m_scoreTotalText.text);
+            Assert.Equal(score.ToString("N0"), results.m_scoreTotalText.text);
+            ILeaderboard board = Social.CreateLeaderboard();
+            board.id = "LEADERBOARD_MAIN_ID";
+            board.LoadScores(null);
+            Assert.Equal(score, board.scores.Single().value);
             Assert.True(results.m_okButton.activeSelf);
 
             Press(results, "Loot");
