@@ -4,6 +4,7 @@ using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using UnityEngine.UI;
+using VelvaLia;
 using Xunit;
 
 namespace Tests
@@ -61,10 +62,12 @@ namespace Tests
             CultureInfo.CurrentCulture = new CultureInfo("en-US");
             try
             {
-                PlayMakerFSM fsm = new GameObject("Results").AddComponent<PlayMakerFSM>();
-                Text coins = new GameObject("Coins").AddComponent<Text>();
-                Text xp = new GameObject("Xp").AddComponent<Text>();
-                Slider bar = new GameObject("Bar").AddComponent<Slider>();
+                Boot();
+                Trigger("Go To Results");
+                ResultsDialog2Controller results = (ResultsDialog2Controller)UIManager.singleton.ShowDialog("ResultsDialog2");
+                PlayMakerFSM fsm = results.m_fsm;
+                Text coins = results.m_coinsText, xp = results.m_barxpText;
+                Slider bar = results.m_bar;
 
                 TALDEVANTweenIntToText count = new TALDEVANTweenIntToText { Fsm = fsm.Fsm };
                 count.Reset();
@@ -96,12 +99,12 @@ namespace Tests
 
                 EngineHost.RunFor(0.25f);
                 Assert.InRange(int.Parse(coins.text, NumberStyles.AllowThousands), 1, 1233);
-                Assert.Empty(fsm.ReceivedEvents);
+                Assert.Single(fsm.ReceivedEvents);
                 EngineHost.RunFor(0.3f);
                 Assert.Equal("1,234", coins.text);
                 Assert.Equal("1,234 / 5000", xp.text);
                 Assert.Equal(0.8f, bar.value, 4);
-                Assert.Equal(new[] { "Counted", "Filled" }, fsm.ReceivedEvents);
+                Assert.Equal(new[] { "BeginResults", "Counted", "Filled" }, fsm.ReceivedEvents);
                 Assert.False(count.Finished);
             }
             finally { CultureInfo.CurrentCulture = culture; }

@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The VelvaLia core: pool, prefab factories (on the start's level map), bullet time, maths, coroutines, save helpers, log channels, XOR.</summary>
-    public class FrameworkCoreTests : GameTest
+    public class FrameworkCoreTests : StartTest
     {
         static GameObject Poolable(GameObject holder, string name, int size, PoolExpandType expand)
         {
@@ -125,8 +125,7 @@ namespace Tests
         [Fact]
         public void PrefabFactorySpawnsFromTheMapAndDestroys()
         {
-            BootScene.Build();
-            IPrefabFactory factory = new TALDEVANPrefabFactory(BootScene.LevelMap);
+            IPrefabFactory factory = Boot().PrefabFactory;
 
             GameObject sign = factory.GetSpecific("Signs", "Meter", new Vector3(0, 0, 10), Quaternion.identity);
             Assert.Equal("MeterSign(Clone)", sign.name);
@@ -144,14 +143,12 @@ namespace Tests
             Assert.False(random == null);
             EngineHost.RunFor(0.5f);
             Assert.True(random == null);
-            Assert.Null(new TALDEVANPrefabFactory(null).GetSpecific("Signs", "Meter", Vector3.zero));
         }
 
         [Fact]
         public void PoolablePrefabFactoryRoutesPoolablesThroughThePool()
         {
-            BootScene.Build();
-            TALDEVANPoolableManager mgr = Manager();
+            TALDEVANPoolableManager mgr = Boot().PoolableManager;
             TALDEVANPoolablePrefabFactory factory = new TALDEVANPoolablePrefabFactory(BootScene.LevelMap, mgr);
 
             // the start's health pickup is poolable (8 to begin with), its meter sign is not

@@ -167,11 +167,9 @@ namespace Tests
         [Fact]
         public void ThreeDimensionalDialogFacesTheMainCamera()
         {
-            GameObject cam = new GameObject("Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>();
+            Vector3 cam = Boot().CameraMgr.GetCurrentChaseCamera().transform.position;
             UI3DDialogBase sign = new GameObject("Sign").AddComponent<UI3DDialogBase>();
-            sign.transform.position = new Vector3(5, 0, 0);
+            sign.transform.position = cam + new Vector3(5, 0, 0);
             EngineHost.Frame();
             Vector3 forward = sign.transform.forward;
             Assert.Equal(1f, forward.x, 4);

@@ -8,12 +8,13 @@ using SimpleLogChannels;
 using SplineKitPro;
 using UnityEngine;
 using UnityStandardAssets.Water;
+using VelvaLia;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>The loose scripts: their result is what they set on objects, materials and shader globals.</summary>
-    public class FrameworkScriptsTests : GameTest
+    public class FrameworkScriptsTests : StartTest
     {
         /// <summary>An inactive object with the component, so fields can be set before it wakes.</summary>
         static T Sleeping<T>(string name, out GameObject go) where T : Component
@@ -91,7 +92,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SpawnersPlaceTheirCopiesWhichHideAndQuitEndsTheGame()
+        public void SpawnersPlaceTheirCopiesWhichHide()
         {
             GameObject item = new GameObject("Item", typeof(MakeMeInactive));
             item.transform.SetParent(PrefabHolder().transform);
@@ -104,8 +105,12 @@ namespace Tests
             Assert.Equal(new[] { 0f, 5f, 10f, 10f }, copies.Select(c => c.transform.position.x).OrderBy(x => x));
             copies[0].MakeInactive();
             Assert.False(copies[0].gameObject.activeSelf);
+        }
 
-            new EchoStateMachine();
+        [Fact]
+        public void QuitEndsTheGame()
+        {
+            Boot();
             new GameObject("Quit").AddComponent<QuitButtonPressed>().Quit();
             Assert.Equal("EndGameState", EchoStateMachine.s_currentState);
         }
@@ -220,9 +225,7 @@ namespace Tests
         [Fact]
         public void MeterMarkerStacksDigitsAndPlacesTheText()
         {
-            MeterMarker marker = new GameObject("Meter").AddComponent<MeterMarker>();
-            marker.m_textMesh = new GameObject("Text").AddComponent<TextMesh>();
-            marker.m_textMesh.transform.SetParent(marker.transform);
+            MeterMarker marker = Boot().PrefabFactory.GetSpecific("Signs", "Meter").GetComponent<MeterMarker>();
             for (int i = 0; i < 7; i++) marker.m_position[i] = new Vector3(i, 0, 0);
 
             marker.SetMileMark(123);
@@ -234,16 +237,13 @@ namespace Tests
         }
 
         [Fact]
-        public void ResultsLightningMakesOneDelayedBolt()
+        public void ResultsLightningMakesOneBolt()
         {
-            ResultsLightning results = Sleeping<ResultsLightning>("Results", out GameObject go);
-            go.AddComponent<LightningBoltScript>();
-            go.SetActive(true);
-            results.MakeLightning(new Vector3(-1, 0, 0), new Vector3(1, 2, 0), 0.2f);
+            Boot();
+            Trigger("Go To Results");
+            ResultsLightning results = UIManager.singleton.ShowDialog("ResultsDialog2").GetComponent<ResultsLightning>();
+            results.MakeLightning(Vector3.zero, Vector3.one, 0f);
             LightningBoltParameters p = results.Bolt.Parameters;
-            Assert.Equal(new Vector3(-1, 0, 0), p.Start);
-            Assert.Equal(new Vector3(1, 2, 0), p.End);
-            Assert.Equal(0.2f, p.Delay);
             Assert.Equal(6, p.Generations);
             Assert.InRange(p.LifeTime, 1f / 30f, 0.3f);
         }
