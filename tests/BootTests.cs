@@ -188,7 +188,7 @@ namespace Tests
             string shake = null;
             EchoSignalManager.Instance.SubscribeToSignal<string>("kShakeCamera", s => shake = s);
             Hub.CameraMgr.StartShake(0.35f, 0.5f, 0.025f, 0f);
-            Assert.Equal(string.Format("{0},{1},{2}", 0.35f, 0.5f, 0.025f), shake);
+            Assert.Equal("0.35,0.5,0.025", shake);
         }
 
         /// <summary>The start's level scene, its player car given a "Red" skin with a saved colour before it loads.</summary>
@@ -224,7 +224,7 @@ namespace Tests
         }
 
         [Fact]
-        public void GameModeSwitchRebuildsThePlayerAndStartGiveTheWeapon()
+        public void GameModeSwitchRebuildsThePlayer()
         {
             LevelSpecificPrefabMapRegistrar level = Level();
             System.Collections.IList modes = Get<System.Collections.IList>(level, "m_gameModes");
@@ -240,10 +240,15 @@ namespace Tests
             Assert.Equal("BossBattle_BossCream", Info.GameMode);
             Assert.NotSame(first, Hub.PlayerCar);
             Assert.False(level.transform.Find("Endless").gameObject.activeSelf);
+        }
 
+        [Fact]
+        public void StartGameGivesTheStartingWeapon()
+        {
+            Boot();
             string ammo = null;
-            EchoSignalManager.Instance.SubscribeToSignal<string, string, int>("kChangeWeapAmmoType", (a, b, n) => ammo = a + "," + b + "," + n);
-            level.StartGame();
+            EchoSignalManager.Instance.SubscribeToSignal<string, string, int>("kChangeWeapAmmoType", (a, b, n) => ammo = $"{a},{b},{n}");
+            EchoSignalManager.Instance.EmitSignal("StartGame");
             Assert.Equal("homingWeapon,homingWeapon,30", ammo);
         }
 

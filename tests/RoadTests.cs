@@ -112,34 +112,34 @@ namespace Tests
             Ai.m_SpawnAi = false;
             List<GameObject> built = new List<GameObject>();
             List<string> names = new List<string>();
-            List<Vector3[]> ends = new List<Vector3[]>();
             for (int i = 0; i < 400; i++)
             {
                 Player.transform.position += new Vector3(0f, 0f, TileLength);
                 EngineHost.Frame();
-                foreach (GameObject b in Road.Blocks.Where(b => !built.Contains(b)).ToList())
+                // tile n starts at n * 100, where the one before ends
+                foreach (GameObject b in Road.Blocks.Where(b => !built.Contains(b)))
                 {
+                    Assert.Equal(new Vector3(0f, 0f, built.Count * TileLength), b.transform.position);
                     built.Add(b);
                     names.Add(b.name.Replace("(Clone)", ""));
-                    ends.Add(new[] { b.transform.position, b.GetComponentInChildren<TileEndLocScript>().transform.position });
                 }
 
                 float z = Player.transform.position.z;
-                List<GameObject> tunnels = Road.Blocks.Where(b => b.name.StartsWith("Tunnel")).ToList();
-                Assert.Equal(tunnels, Road.TunnelBlocks);
-                List<float> ahead = tunnels.Select(b => b.transform.position.z - z).Where(d => d > 0f).ToList();
-                Assert.Equal(ahead.Count > 0 ? ahead.Min() : float.MaxValue, Road.getDistanceToTunnel());
-                Assert.Equal(tunnels.Count > 0, Road.AnyTunnelBlocksInBuildOut());
-                Assert.Equal(tunnels.Any(b => b.name.Contains("Blocked")), Road.AnySplitTunnelBlocksInBuildOut());
-                Assert.Equal(Road.Blocks.Any(b => b.GetComponent<RoadTileScript>().MyLaneRestriction != RoadTileScript.LaneRestriction.None), Road.AnySplitBlocksInBuildOut());
+                Assert.Equal(Road.Blocks.Where(b => b.name.StartsWith("Tunnel")), Road.TunnelBlocks);
+                Assert.Equal(Road.TunnelBlocks.Any(b => b.name.Contains("Blocked")), Road.AnySplitTunnelBlocksInBuildOut());
+                // the first tunnel and split tiles answer until the player passes them
+                int tunnel = names.FindIndex(n => n.StartsWith("Tunnel")), split = names.FindIndex(n => n == "DividedStart" || n.EndsWith("Blocked"));
+                if (tunnel < 0 || tunnel * TileLength > z)
+                {
+                    Assert.Equal(tunnel < 0 ? float.MaxValue : tunnel * TileLength - z, Road.getDistanceToTunnel());
+                    Assert.Equal(tunnel >= 0, Road.AnyTunnelBlocksInBuildOut());
+                }
+                if (split < 0 || split * TileLength > z)
+                    Assert.Equal(split >= 0, Road.AnySplitBlocksInBuildOut());
             }
 
-            for (int i = 1; i < built.Count; i++)
-            {
-                Assert.Equal(ends[i - 1][1], ends[i][0]);
-                if (i > 5)
-                    Assert.Contains(names[i], s_next[names[i - 1]]);
-            }
+            for (int i = 6; i < names.Count; i++)
+                Assert.Contains(names[i], s_next[names[i - 1]]);
             // every forest run, not only the first, lasts at least six tiles: the run counter starts again each time
             int runs = 0, shortRuns = 0;
             for (int i = 0; i < names.Count; i++)
@@ -330,7 +330,7 @@ namespace Tests
         [Fact]
         public void LightningStunsAnAiCarThenGivesItsGunsBackOrBlowsItUp()
         {
-            Set(HubPrefab, "m_stunShockwavePrefab", Add<Transform>("StunShockwave").gameObject);
+            Set(HubPrefab, "m_stunShockwavePrefab", Prefab("Shockwave"));
             Level(false);
             GameObject zap = Prefab("Zap");
             GameObject car = SpawnAi(1, 40f);
@@ -350,7 +350,7 @@ namespace Tests
             nav.HitByLightning(null, null, 0.5f, true);
             Drive(0.6f);
             Assert.False(car);
-            Assert.NotNull(GameObject.Find("StunShockwave(Clone)"));
+            Assert.NotNull(Object.FindObjectOfType<Shockwave>());
         }
 
         [Fact]

@@ -122,12 +122,12 @@ namespace Tests
             Assert.Equal("Roadster", m_info.GetInventoryValueForKey("CarColorizerCategory", "Roadster"));
             Assert.True(g.m_ColorHue.gameObject.activeSelf);
 
+            g.m_ColorSaturation.value = 1f;
             g.m_ColorHue.value = 0.5f;
-            Color expected = Color.HSVToRGB(0.5f, g.m_ColorSaturation.value, g.m_ColorValue.value);
-            Assert.Equal(expected, Body(Cars(g)[1]).GetColor("_Color"));
+            Assert.Equal(Color.cyan, Body(Cars(g)[1]).GetColor("_Color"));
 
             g.transform.Find("Back").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Assert.Equal(expected.g.ToString(), m_info.GetInventoryValueForKey("CarColors", "Roadster_skm_DefaultG"));
+            Assert.Equal("0", m_info.GetInventoryValueForKey("CarColors", "Roadster_skm_DefaultR"));
             Assert.Equal("Exit Garage", m_triggers.Last());
             EngineHost.Frame();
             Assert.False(UIManager.singleton.IsDialogShowing("GarageUI"));
