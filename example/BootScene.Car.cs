@@ -42,6 +42,7 @@ static partial class BootScene
 		ParticleSystem.SizeOverLifetimeModule growth = blast.sizeOverLifetime;
 		growth.size = new ParticleSystem.MinMaxCurve(1.0f, AnimationCurve.Linear(0.0f, 0.0f, 0.3f, 1.0f));
 		shockwave.AddComponent<Shockwave>();
+		Set(Hub, "m_stunShockwavePrefab", shockwave);
 		GameObject lob = Prefab("LobShell");
 		Set(lob.AddComponent<LobProjectile>(), "m_shockwavePrefab", shockwave);
 

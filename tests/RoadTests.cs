@@ -330,7 +330,6 @@ namespace Tests
         [Fact]
         public void LightningStunsAnAiCarThenGivesItsGunsBackOrBlowsItUp()
         {
-            Set(HubPrefab, "m_stunShockwavePrefab", Prefab("Shockwave"));
             Level(false);
             GameObject zap = Prefab("Zap");
             GameObject car = SpawnAi(1, 40f);
