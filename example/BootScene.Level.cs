@@ -28,14 +28,21 @@ static partial class BootScene
 		Set(registrar, "m_gameModes", modes);
 		level.SetActive(true);
 		EngineHost.Frames(5);
-		// The title over the level, and again each time the game comes back to the title state.
+		// The title over the level, and again, without the HUD, each time the game comes back to the title state.
 		ShowTitle();
-		EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state => { if (state == "TitleState") ShowTitle(); });
-		// The game-over graph: at the player's death the HUD makes way for the missions screen, from the game.
+		EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state =>
+		{
+			if (state == "TitleState")
+			{
+				VelvaLia.UIManager.singleton.CloseDialog("GameHud");
+				ShowTitle();
+			}
+		});
+		// The game-over graph: at the player's death the missions screen shows over the HUD, from the game.
 		EchoSignalManager.Instance.SubscribeToSignal<string>("EnterState", state =>
 		{
 			if (state == "PlayerDeathState")
-				VelvaLia.UIManager.singleton.SwapDialogs("MissionsDialog", "GameHud", true);
+				VelvaLia.UIManager.singleton.ShowDialog("MissionsDialog", true);
 		});
 		VelvaLia.TaldevanSignalManager.Instance.SubscribeToSignal<string, object>("UIButtonPressed", OnBackToTitle);
 	}

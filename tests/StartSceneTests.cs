@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>What the start's scene, prefabs, clips and graphs hold, as the program runs them: the game-over part and the results graph, the
+    /// <summary>What the start's scene, prefabs, clips and graphs hold, as the program runs them: the game-over part and the results graph, the pickups of a run after a death, the
     /// targeting of the cream boss's mounts, the boss markers, the HUD's kill tally, the weapons screen's Back and the new-weapon card, both back to the title.</summary>
     public class StartSceneTests : StartTest
     {
@@ -72,7 +72,6 @@ namespace Tests
             int score = hub.StatsManager.CurrentSessionStats.Score;
             DestroyPlayer();
             Assert.Equal("PlayerDeathState", EchoStateMachine.s_currentState);
-            Assert.False(Ui.IsDialogShowing("GameHud"));
             Assert.True(Until(() => Ui.IsDialogShowing("ResultsDialog2"), 10f));
             ResultsDialog2Controller results = (ResultsDialog2Controller)Ui.GetChildDialog("ResultsDialog2", true);
             EngineHost.RunFor(8f);
@@ -90,6 +89,7 @@ namespace Tests
 
             Press(Ui.ShowDialog("ResultsDialog2"), "Play");
             Assert.Equal("InGameState", EchoStateMachine.s_currentState);
+            Assert.True(Ui.IsDialogShowing("GameHud"));
             Assert.NotNull(hub.PlayerCar);
             DestroyPlayer();
             Assert.True(Until(() => Ui.IsDialogShowing("ResultsDialog2"), 10f));
@@ -99,6 +99,17 @@ namespace Tests
             Assert.All(new[] { "TitleUI", "PopupMenuLeft", "PopupMenuRight" }, d => Assert.True(Ui.IsDialogShowing(d)));
             Assert.False(Ui.IsDialogShowing("GameHud"));
             Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void ARunAfterADeathGetsPickups()
+        {
+            EchoServiceLocator hub = Run();
+            DestroyPlayer();
+            Assert.True(Until(() => Ui.IsDialogShowing("ResultsDialog2"), 10f));
+            Press(Ui.GetChildDialog("ResultsDialog2", true), "Play");
+            hub.PlayerCar.Speed = 0f;
+            Assert.True(Until(() => Object.FindObjectsOfType<AmmoPickupComp>().Length + Object.FindObjectsOfType<HealthPickupComp>().Length + Object.FindObjectsOfType<TATPickupComp>().Length > 0, 5f));
         }
 
         static bool Until(System.Func<bool> done, float seconds)

@@ -63,9 +63,10 @@ namespace Echo
         private void OnStartGame()
         {
             // No drops happen until the game tutorial has been seen. Until then the timer stays at
-            // 0 and never counts down.
-            if (m_spawnPickups && EchoServiceLocator.singleton.FTUEManager.HasSeenGameFTUE)
+            // 0 and never counts down. After it, each game turns drops back on, also after a death.
+            if (EchoServiceLocator.singleton.FTUEManager.HasSeenGameFTUE)
             {
+                m_spawnPickups = true;
                 SetNextDropTime();
             }
         }
