@@ -185,6 +185,18 @@ namespace Tests
             Drive(0.5f);
             float lastZ = Traffic.GetLastFodderCar().transform.position.z;
             Assert.True(lastZ - Player.transform.position.z >= 300f, "last car at " + lastZ);
+
+            // spawning off while the player passes the last car, then on again: the road goes on from a range ahead
+            Traffic.SpawnFodder = false;
+            Player.transform.position += new Vector3(0f, 0f, 400f);
+            EngineHost.Frame();
+            List<CarScript> old = Traffic.FodderCars.ToList();
+            Traffic.SpawnFodder = true;
+            Player.transform.position += new Vector3(0f, 0f, 20f);
+            Drive(0.2f);
+            List<CarScript> fresh = Traffic.FodderCars.Except(old).ToList();
+            Assert.NotEmpty(fresh);
+            Assert.All(fresh, c => Assert.True(c.transform.position.z > Player.transform.position.z + 250f, "new car at " + c.transform.position.z));
         }
 
         [Fact]
@@ -259,6 +271,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AiCarReportedDeadTwiceCountsOnceAndALongRunKeepsTheLastWaveSet()
+        {
+            Level();
+            Drive(8f, () => Ai.NumAiWavesSpawned == 1 && Get<int>(Ai, "m_numSmartAiSpawned") == Get<int>(Ai, "m_numSmartAiToSpawn"));
+            Assert.True(Ai.AiCars.Count >= 2);
+            GameObject first = Ai.AiCars[0];
+            Object.Destroy(first);
+            EngineHost.Frame();
+            // the weapon's report of the same death, after the collision's
+            Ai.SmartAiDied(first);
+            Assert.Equal(Ai.AiCars.Count, Get<int>(Ai, "m_numSmartAiAlive"));
+
+            // past the three sets' summed times, the next wave is drawn from the last set
+            int waves = Ai.NumAiWavesSpawned;
+            Set(Ai, "m_timeSinceStart", 300f);
+            foreach (GameObject car in Ai.AiCars.ToList())
+                Object.Destroy(car);
+            Drive(1f, () => Ai.NumAiWavesSpawned > waves);
+            Assert.Equal(waves + 1, Ai.NumAiWavesSpawned);
+            Assert.Same(Ai.m_waveSets.Last(), Get<AiChaserSpawnerScript.WaveSet>(Ai, "m_nextWaveSet"));
+        }
+
+        [Fact]
         public void PlayerTargetsTheNearestAiCarInItsCone()
         {
             Level();
@@ -320,11 +355,25 @@ namespace Tests
             GameObject ai = SpawnAi(1, 10f);
             GameObject blocker = Object.Instantiate(LevelMap.GetPrefab("Fodder Cars", "Sedan"), ai.transform.position + new Vector3(0f, 0f, 20f), Quaternion.identity);
             Traffic.FodderCars.Add(blocker.GetComponent<CarScript>());
+            // a car just passed, 5 m behind in the same lane, is no obstacle ahead
+            GameObject passed = Object.Instantiate(LevelMap.GetPrefab("Fodder Cars", "Sedan"), ai.transform.position + new Vector3(0f, 0f, -5f), Quaternion.identity);
+            Traffic.FodderCars.Add(passed.GetComponent<CarScript>());
             Drive(1.5f);
             AiNavBrain nav = ai.GetComponent<AiNavBrain>();
             Assert.NotEqual(1, nav.TargetLane);
             Assert.NotEqual(1, nav.CurrentLane);
             Assert.Equal(MathHelper.calcuateXFromLane(nav.TargetLane), ai.transform.position.x, 2);
+
+            // kept to the centre three lanes and sent to lane 1, the car plans no left path through lane 0
+            GameObject centre = SpawnAi(2, 40f);
+            AiNavBrain centreNav = centre.GetComponent<AiNavBrain>();
+            Set(centreNav, "m_center3LanesOnly", true);
+            EngineHost.Frame();
+            centreNav.ForceToLane = 1;
+            EngineHost.Frame();
+            Assert.Equal(1, centreNav.TargetLane);
+            Assert.Equal(2, centreNav.CurrentLane);
+            Assert.Null(Get<AiNavGrid>(centreNav, "m_navGridLeft").getStartNode());
         }
 
         [Fact]
@@ -366,7 +415,12 @@ namespace Tests
             GameObject car = group.transform.GetChild(0).gameObject;
             Assert.Equal(-6.096f, car.transform.position.x, 3);
             Assert.Equal(Player.transform.position.z - 6.096f, car.transform.position.z, 3);
-            Drive(2f);
+            // in the intro the nav brain keeps the car in its lane
+            Drive(0.3f);
+            Assert.True(car.GetComponent<AiNavBrain>().enabled);
+            Assert.Equal(car.GetComponent<AiNavBrain>().SteeringCurrent, car.transform.position.x, 1);
+            Assert.True(car.transform.position.x < -4f, "x " + car.transform.position.x);
+            Drive(1.7f);
             Assert.False(car.GetComponent<AiNavBrain>().enabled);
             Assert.False(car.GetComponent<AiChaseBehavior>().enabled);
             Assert.Equal(-3.048f, car.transform.position.x, 2);
@@ -374,6 +428,33 @@ namespace Tests
             Object.Destroy(car);
             EngineHost.Frames(2);
             Assert.False(group);
+        }
+
+        [Fact]
+        public void FormationCarsWakeInTurnWhenAWokenOneDiesEarly()
+        {
+            Level(false);
+            Traffic.SpawnFodder = false;
+            Player.Speed = 40f;
+            AiFormationGroup prefab = Add<AiFormationGroup>("Squad");
+            prefab.m_introTime = 10f;
+            for (int i = 0; i < 3; i++)
+                prefab.m_carFormations.Add(new AiFormationGroup.FormationCarDesc { m_carPrefab = LevelMap.GetPrefab("AI Chasers", "Chaser"),
+                    m_info = { new AiFormationGroup.FormationBlock { lane = 1, sepDistance = 20f, time = 3f } } });
+            AiFormationGroup group = Object.Instantiate(prefab);
+            group.SpawnGroup();
+            CarScript[] cars = group.GetComponentsInChildren<CarScript>();
+            EngineHost.Frame();
+            Assert.Equal(50f, cars[0].Speed, 1);
+            Assert.Equal(40f, cars[1].Speed, 1);
+
+            Object.Destroy(cars[0].gameObject);
+            Drive(1.1f);
+            Assert.Equal(50f, cars[1].Speed, 1);
+            Assert.Equal(40f, cars[2].Speed, 1);
+            Drive(1f);
+            Assert.Equal(50f, cars[2].Speed, 1);
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         // ---- J12-J18: bosses and the helicopter ------------------------------------------------------------------
@@ -441,9 +522,16 @@ namespace Tests
             EchoSignalManager.Instance.EmitSignal<float>("BossHealthChange", 0.4f);
             Assert.True(anim.GetBool("RumbleHeavy"));
             boss.GetComponent<HealthComp>().GodMode = false;
+            // dying over 2.5 s after the spin has turned more than once: the turret comes round to face forward and stops
+            Set(boss.GetComponent<HealthComp>(), "m_deathDelay", 2.5f);
+            Assert.True(anim.GetCurrentAnimatorStateInfo(anim.GetLayerIndex("TopSpin")).normalizedTime > 1f);
             boss.GetComponent<HealthComp>().AddDelta(-1000f, Vector3.zero, Player.gameObject, "x");
             Assert.Equal(1, seen["kDisplayBossDefeatedTitle"]);
-            Drive(0.1f);
+            Drive(2.2f);
+            Assert.True(boss);
+            Assert.Equal(0f, anim.GetFloat("TopSpinSpeed"));
+            Assert.Equal(0.5f, anim.GetCurrentAnimatorStateInfo(anim.GetLayerIndex("TopSpin")).normalizedTime, 2);
+            Drive(0.4f);
             Assert.False(boss);
             Assert.Equal(1, seen["kScreenWipe"]);
             Assert.False(healthBar.Last());

@@ -168,8 +168,8 @@ namespace Echo
         {
             int expIndex = GetWaveStartIndexBasedOnExperience();
             // If the run time is past the sum of every remaining set's time, no set matches and
-            // this stays 0, so selection falls back to the first wave set in the list.
-            int waveSetIndex = 0;
+            // selection stays at the last wave set in the list.
+            int waveSetIndex = m_waveSets.Count - 1;
             float timeSum = 0f;
             // Walks wave sets from the experience start index, adding their times. With times 30,
             // 60 and 90 from the start index, a run time of 70 falls in the second set because 70

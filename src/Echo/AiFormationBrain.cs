@@ -242,6 +242,10 @@ namespace Echo
 
 		void FixedUpdate()
 		{
+			// The nav brain steers during the intro; formation steering starts at the takeover.
+			if (m_firstUpdate || m_introTimer > 0)
+				return;
+
 			Rigidbody rb = GetComponent<Rigidbody>();
 			rb.velocity = new Vector3(0f, rb.velocity.y, 0f);
 

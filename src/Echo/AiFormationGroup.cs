@@ -83,9 +83,8 @@ namespace Echo
         // Update is called once per frame
         void Update()
         {
-            // Indexes m_fCars by m_carFormations count, so this assumes SpawnGroup has already
-            // run; before that the first pass would index an empty list.
-            if(m_wakeUpIndex >= m_carFormations.Count)
+            // Runs over the cars still alive; before SpawnGroup the list is empty and nothing wakes.
+            if(m_wakeUpIndex >= m_fCars.Count)
                 return;
 
             if (m_wakeUpTimer <= 0f)
@@ -106,6 +105,10 @@ namespace Echo
         /// </summary>
         public void FormationAiDied(GameObject _fai)
         {
+            // A car already woken leaves the list, so the wake index steps back with it.
+            int index = m_fCars.IndexOf(_fai);
+            if (index >= 0 && index < m_wakeUpIndex)
+                m_wakeUpIndex--;
             m_fCars.Remove(_fai);
             if (m_fCars.Count == 0)
             {

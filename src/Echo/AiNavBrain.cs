@@ -176,8 +176,8 @@ namespace Echo
 
 			if (m_forceToLane != -1) {
 				// A lane change is only started once the previous one has settled and the path
-				// reached deeper than 6 of the 10 rows ahead.
-				if ((m_currentLane == m_targetLane) && (m_navGrid.GetPathStackDepth() > 6)) {
+				// reached deeper than 6 of the 10 rows ahead, and not while stunned.
+				if ((m_currentLane == m_targetLane) && (m_navGrid.GetPathStackDepth() > 6) && (m_stunTimer <= 0)) {
 					if (m_forceToLane != -1) { // -1 means random
 
 						if (m_currentLane < m_forceToLane) {

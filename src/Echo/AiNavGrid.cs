@@ -103,9 +103,9 @@ namespace Echo
 			m_startNode = null;
 			// A side grid with no lane on that side has no start node, so findPath leaves its path
 			// empty.
-			if (_leftGrid && initialLane > 0) {
+			if (_leftGrid && initialLane > m_leftmostLane) {
 				m_startNode = m_grid [initialLane - 1, 0];
-			} else if (_rightGrid && initialLane < AiNavGridXSize - 1) {
+			} else if (_rightGrid && initialLane < m_rightmostLane) {
 				m_startNode = m_grid [initialLane + 1, 0];
 			} else if (! _leftGrid && !_rightGrid) {
 				m_startNode = m_grid [initialLane, 0];
@@ -167,7 +167,7 @@ namespace Echo
 			int x = MathHelper.calculateLane (position.x);
 			// Row is the distance ahead in 20-foot units. An object 45 feet ahead lands in row 2;
 			// objects behind the car get a negative row and are dropped.
-			int z = (int)((_interactive.transform.position.z / MathHelper.FeetToMeters - m_zStart)/20f );
+			int z = (int)Mathf.Floor((_interactive.transform.position.z / MathHelper.FeetToMeters - m_zStart)/20f );
 			z = z + _zOffset;
 			
 			if (x >= 0 && x < 5 && z >= 0 && z < AiNavGridZSize) {

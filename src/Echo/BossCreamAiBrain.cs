@@ -151,8 +151,10 @@ namespace Echo {
 					AnimatorStateInfo animInfo = m_animator.GetCurrentAnimatorStateInfo(m_animator.GetLayerIndex("TopSpin"));
 					// Holding near the halfway point of the spin parks the turret where Start left
 					// it, at normalized time 0.5; the 0.04-wide window lets a frame land inside
-					// it.
-					if(animInfo.normalizedTime > 0.48f && animInfo.normalizedTime < 0.52f) {
+					// it. The looping spin's normalized time counts whole turns, so only its
+					// fraction is compared.
+					float spinTime = animInfo.normalizedTime - Mathf.Floor(animInfo.normalizedTime);
+					if(spinTime > 0.48f && spinTime < 0.52f) {
 						m_animator.SetFloat("TopSpinSpeed", 0f);
 						m_animator.Play("TopSpin", m_animator.GetLayerIndex("TopSpin"), 0.5f);
 					}

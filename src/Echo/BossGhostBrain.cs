@@ -312,6 +312,8 @@ namespace Echo
 		}
 		void LateUpdate()
 		{
+			if (EchoServiceLocator.singleton == null || EchoServiceLocator.singleton.PlayerCar == null)
+				return;
 			// When not on a spline and closer than m_minDistFromPlayer, the boss speeds up to 35
 			// above the player to keep its distance.
 			if (!m_splineAnim.enabled && Vector3.Distance(transform.position, EchoServiceLocator.singleton.PlayerCar.transform.position) < m_minDistFromPlayer)

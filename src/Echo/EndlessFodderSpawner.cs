@@ -189,9 +189,10 @@ namespace Echo
 
             // With spawning off, the marker is kept a full range ahead of the player. Turning
             // spawning back on then resumes from there instead of filling in the road the player
-            // has already driven.
+            // has already driven, so the last car spawned no longer moves the marker.
             if (!m_SpawnFodder){
                 m_lastCreatedFodderZ = positionZ + m_chaseSpawnRange;
+                m_lastChaseFodderSpawned = null;
                 return;
             }
 

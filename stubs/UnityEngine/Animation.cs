@@ -1,9 +1,9 @@
 // Stand-in for Unity's Animator and its state types (Unity is not available here): parameters are kept and readable;
 // there is no state graph. A layer's current state is the one last given to Play, or started by its clip's trigger or
 // as its layer's entry state; other triggers stay set. A state plays only the clip the host registers for it
-// (AnimatorStateClip): its length, looping (the normalized time kept within 0 to 1), its speed scaled by a float
-// parameter, the events it calls by name on the object as the engine does (when playback passes their time, either
-// way), and a local rotation it sets on a child over its length. Without a clip a state has no length and its
+// (AnimatorStateClip): its length, looping (the normalized time counts the loops, as Unity's does), its speed scaled by
+// a float parameter, the events it calls by name on the object as the engine does (when playback passes their time,
+// either way), and a local rotation it sets on a child over its length. Without a clip a state has no length and its
 // normalized time stays where Play put it. Layer 0 is "Base Layer", the clips' other layers follow in order; a layer
 // index of -1 means the state's own layer.
 using System;
@@ -145,14 +145,15 @@ namespace UnityEngine
                 if (clip == null || clip.length <= 0f) continue;
                 float from = p.time;
                 float to = from + Time.deltaTime * (clip.speedParameter != null ? GetFloat(clip.speedParameter) : 1f) / clip.length;
-                p.time = clip.loop ? to - Mathf.Floor(to) : Mathf.Clamp01(to);
+                p.time = clip.loop ? to : Mathf.Clamp01(to);
                 if (!clip.loop) to = p.time;
+                float turns = clip.loop ? Mathf.Floor(from) : 0f;
                 Transform child = clip.rotatePath != null ? transform.Find(clip.rotatePath) : null;
-                if (child != null) child.localEulerAngles = Vector3.Lerp(clip.rotateFrom, clip.rotateTo, p.time);
+                if (child != null) child.localEulerAngles = Vector3.Lerp(clip.rotateFrom, clip.rotateTo, p.time - (clip.loop ? Mathf.Floor(p.time) : 0f));
                 foreach (AnimationEvent e in clip.events)
                     for (int loop = clip.loop ? -1 : 0; loop <= (clip.loop ? 1 : 0); loop++)
                     {
-                        float at = e.time / clip.length + loop;
+                        float at = e.time / clip.length + loop + turns;
                         if (to > from ? from < at && at <= to : to <= at && at < from) gameObject.SendMessage(e.functionName);
                     }
             }
