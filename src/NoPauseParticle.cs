@@ -18,8 +18,9 @@ public class NoPauseParticle : MonoBehaviour
 		for (int i = 0; i < m_particles.Length; i++)
 		{
 			// Simulates on unscaled time and leaves the timescale pause alone; restart is false,
-			// so each call adds onto the current state.
-			m_particles[i].Simulate( Time.unscaledDeltaTime, true, false);
+			// so each call adds onto the current state. Children are in the list themselves, so
+			// each system is simulated without its children.
+			m_particles[i].Simulate( Time.unscaledDeltaTime, false, false);
 		}
 	}
 }

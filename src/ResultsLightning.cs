@@ -64,7 +64,7 @@ public class ResultsLightning : MonoBehaviour
 				Forkedness = forkedness,
 				Random = r,
 				FadePercent = fadePercent,
-				GrowthMultiplier = boltDelayModifier
+				GrowthMultiplier = growthMultiplier
             };
 
             Bolt = m_lightningBoltScript.CreateLightningBolt(p);

@@ -167,7 +167,9 @@ namespace Tests
             Assert.Equal("M_Fire", cells.GetChild(1).GetComponent<MissionsDialogCell>().ManifestId);
 
             cells.GetChild(1).GetComponentInChildren<Button>().onClick.Invoke();
+            Assert.True(d.transform.Find("InputBlocker").gameObject.activeSelf);
             EngineHost.RunFor(3f);
+            Assert.False(d.transform.Find("InputBlocker").gameObject.activeSelf);
             Assert.True(missions.IsMissionTrashed("M_Fire"));
             Assert.Null(missions.GetActiveManifests()[1]);
             Assert.IsType<MissionsDialogW2ECell>(cells.GetChild(1).GetComponent<MissionsDialogCell>());
@@ -300,11 +302,31 @@ namespace Tests
         {
             Set(BootScene.WeaponManifests[0], "m_icon3D", null);
 
-            WeaponsDialogController d = (WeaponsDialogController)Ui.ShowDialog("WeaponsDialog", 1);
+            WeaponsDialogController d = (WeaponsDialogController)Ui.ShowDialog("WeaponsDialog", BootScene.WeaponManifests.Count - 1);
 
-            Transform preview = d.WeaponImage.transform.GetChild(0);
+            Transform preview = d.WeaponImage.transform.GetChild(d.WeaponImage.transform.childCount - 1);
             Assert.True(preview.gameObject.activeSelf);
             Assert.Equal(Color.clear, d.WeaponImage.color);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void AReopenedWeaponsScreenKeepsOnePreviewPerWeaponAndAnswersAScrollOnce()
+        {
+            BootScene.UIPrefabs.Find(p => p.name == "WeaponsDialog").BaseSettings.KeepAliveAfterClosed = true;
+            WeaponsDialogController d = (WeaponsDialogController)Ui.ShowDialog("WeaponsDialog");
+            Transform image = d.WeaponImage.transform;
+            int previews = image.childCount;
+            Ui.CloseDialog("WeaponsDialog");
+            EngineHost.RunFor(1f);
+            Assert.Same(d, Ui.ShowDialog("WeaponsDialog", 1));
+            EngineHost.Frame();
+
+            Assert.Equal(previews, image.childCount);
+            Assert.Single(Enumerable.Range(0, previews), i => image.GetChild(i).gameObject.activeSelf);
+            d.WeaponSelectScrollRect.content.GetChild(1).GetComponentInChildren<Button>().onClick.Invoke();
+            Transform sounds = m_hub.SoundManager.transform;
+            Assert.Single(Enumerable.Range(0, sounds.childCount), i => sounds.GetChild(i).name == "Audio: Garage Car cycle" && sounds.GetChild(i).gameObject.activeSelf);
             Assert.Empty(EngineHost.Exceptions);
         }
 

@@ -64,9 +64,14 @@ namespace Tests
         }
 
         [Fact]
-        public void BrowsingSelectsTheCarAndSavesOnlyAnOwnedOne()
+        public void BrowsingAReopenedGarageSelectsTheCarOnceAndSavesOnlyAnOwnedOne()
         {
+            BootScene.UIPrefabs.Find(d => d.name == "GarageUI").BaseSettings.KeepAliveAfterClosed = true;
             Garage g = Open();
+            UIManager.singleton.CloseDialog("GarageUI");
+            EngineHost.RunFor(1f);
+            Assert.Same(g, UIManager.singleton.ShowDialog("GarageUI"));
+            EngineHost.Frame();
             List<GarageCarController2> cars = Cars(g);
 
             g.CarSelectScrollRect.content.GetChild(2).GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
@@ -78,7 +83,7 @@ namespace Tests
             g.CarSelectScrollRect.content.GetChild(0).GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
             EngineHost.RunFor(0.5f);
             Assert.Equal("Spectre", Saved("PlayerCar"));
-            Assert.Contains("FadeAllOn", g.GetComponent<PlayMakerFSM>().ReceivedEvents);
+            Assert.Equal(2, g.GetComponent<PlayMakerFSM>().ReceivedEvents.Count(e => e == "FadeAllOn"));
             Assert.Empty(EngineHost.Exceptions);
         }
 
@@ -149,18 +154,27 @@ namespace Tests
         }
 
         [Fact]
-        public void ASavedSkinOrCarTheGarageNoLongerHasFallsBack()
+        public void ASavedSkinOrCarTheGarageNoLongerHasFallsBackAndTheOtherCarsKeepTheirOwn()
         {
-            BootScene.LevelMap.Categories.Find(c => c.name == "Garage Cars").list.RemoveAt(2);
+            BootScene.LevelMap.Categories.Find(c => c.name == "Garage Cars").list.RemoveAt(1);
             Garage g = Open(0, i =>
             {
-                i.AddInventoryItemToCategory("LastCarSkins", "Roadster_lastskin", "Retired");
-                i.SetInfoItem("PlayerCar", "Bolt");
+                i.AddInventoryItemToCategory("LastCarSkins", "Bolt_lastskin", "Retired");
+                i.SetInfoItem("PlayerCar", "Roadster");
             });
 
-            Assert.Equal(2, Cars(g).Count);
-            Assert.True(Selected(Cars(g)[0]).activeSelf);
-            Assert.Equal("Garage/Car", Body(Cars(g)[1]).shader.name);
+            List<GarageCarController2> cars = Cars(g);
+            Assert.Equal(2, cars.Count);
+            Assert.True(Selected(cars[0]).activeSelf);
+            Assert.Equal(new[] { 0f, 1f }, cars.Select(c => Body(c).GetFloat("_Grey")));
+            Assert.Equal("Garage/Car", Body(cars[1]).shader.name);
+
+            g.CarSelectScrollRect.content.GetChild(1).GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineHost.RunFor(0.5f);
+            Assert.True(Selected(cars[1]).activeSelf);
+            g.transform.Find("Back").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal("Exit Garage", m_triggers.Last());
+            Assert.Equal("Roadster", Saved("PlayerCar"));
             Assert.Empty(EngineHost.Exceptions);
         }
 

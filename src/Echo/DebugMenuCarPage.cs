@@ -103,6 +103,12 @@ namespace Echo
 		{
 			if(fireManager != null)
 			{
+				// The shot index is shared by every manager, so it is clamped to this one's shots.
+				if(m_managedShotIndex >= fireManager.m_managedShots.Count)
+				{
+					m_managedShotIndex = 0;
+				}
+
 				// Type-specific fields and the shot selector only appear once at least one managed
 				// shot exists.
 				if(fireManager.m_managedShots.Count > 0)
@@ -198,10 +204,13 @@ namespace Echo
 						float burstInterval;
 						if(float.TryParse(burstIntervalString, out burstInterval))
 						{
-							burstFireManager.BurstInterval = burstInterval;
-							// Resets the running timer as well, so a new burst interval takes
+							// A changed interval resets the running timer as well, so it takes
 							// effect on the next burst instead of after the old countdown.
-							burstFireManager.BurstTimer = burstInterval;
+							if(burstInterval != burstFireManager.BurstInterval)
+							{
+								burstFireManager.BurstTimer = burstInterval;
+							}
+							burstFireManager.BurstInterval = burstInterval;
 						}
 						else
 						{
@@ -209,20 +218,23 @@ namespace Echo
 						}
 						GUILayout.EndHorizontal();
 
-						GUILayout.BeginHorizontal();
-						GUILayout.Label("m_cooldown");
-						string cooldownString = doubleTapFireManager.m_cooldown != -1000.0f ? doubleTapFireManager.m_cooldown.ToString() : string.Empty;
-						cooldownString = GUILayout.TextField(cooldownString);
-						float cooldown;
-						if(float.TryParse(cooldownString, out cooldown))
+						if(doubleTapFireManager != null)
 						{
-							doubleTapFireManager.m_cooldown = cooldown;
+							GUILayout.BeginHorizontal();
+							GUILayout.Label("m_cooldown");
+							string cooldownString = doubleTapFireManager.m_cooldown != -1000.0f ? doubleTapFireManager.m_cooldown.ToString() : string.Empty;
+							cooldownString = GUILayout.TextField(cooldownString);
+							float cooldown;
+							if(float.TryParse(cooldownString, out cooldown))
+							{
+								doubleTapFireManager.m_cooldown = cooldown;
+							}
+							else
+							{
+								doubleTapFireManager.m_cooldown = -1000.0f;
+							}
+							GUILayout.EndHorizontal();
 						}
-						else
-						{
-							doubleTapFireManager.m_cooldown = -1000.0f;
-						}
-						GUILayout.EndHorizontal();
 					}
 
 					GUILayout.BeginHorizontal();
@@ -272,8 +284,6 @@ namespace Echo
 
 				if(fireManager.m_managedShots.Count > 0)
 				{
-					// m_managedShotIndex is not clamped when switching to a manager with fewer
-					// shots.
 					ManagedShotGUI(fireManager.m_managedShots[m_managedShotIndex]);
 				}
 			}
@@ -333,7 +343,8 @@ namespace Echo
 				if(managedShot.m_launcher != null && m_weapLaunchers.Count > 0)
 				{
 					GUILayout.BeginHorizontal();
-					// A launcher not among the car's launchers gives -1 here.
+					// A launcher not among the car's launchers gives -1 here; its own name is shown
+					// and it is kept until "<<" or ">>" picks one of the car's.
 					m_weapLauncherIndex = m_weapLaunchers.IndexOf(managedShot.m_launcher);
 					GUILayout.Label("Weapon Launcher", GUILayout.Width(125.0f));
 
@@ -346,7 +357,7 @@ namespace Echo
 						}
 					}
 
-					var weapLauncherName = m_weapLaunchers[m_weapLauncherIndex].name;
+					var weapLauncherName = m_weapLauncherIndex >= 0 ? m_weapLaunchers[m_weapLauncherIndex].name : managedShot.m_launcher.name;
 					GUILayout.Label(weapLauncherName, GUILayout.Width(kButtonSelectLabelWidth));
 
 					if(GUILayout.Button(">>"))
@@ -358,7 +369,10 @@ namespace Echo
 						}
 					}
 
-					managedShot.m_launcher = m_weapLaunchers[m_weapLauncherIndex];
+					if(m_weapLauncherIndex >= 0)
+					{
+						managedShot.m_launcher = m_weapLaunchers[m_weapLauncherIndex];
+					}
 					GUILayout.EndHorizontal();
 				}
 

@@ -181,7 +181,7 @@ public class DebugMenuPage
 		//-----------------------
 		m_currentXOffset = 10;
 		m_currentYOffset = 80;
-		// m_currentColumn is not reset, so items added after this keep the column last reached.
+		m_currentColumn = 0;
 		m_menuItems.Clear();
 		}
 	}

@@ -41,7 +41,7 @@ namespace Echo
 			// The copy keeps the prefab's own local offsets relative to the new parent, so each
 			// weapon icon can carry its framing.
 			go.transform.localPosition = weapon.Icon3D.transform.localPosition;
-			go.transform.eulerAngles = weapon.Icon3D.transform.localEulerAngles;
+			go.transform.localEulerAngles = weapon.Icon3D.transform.localEulerAngles;
 			go.transform.localScale = weapon.Icon3D.transform.localScale;
 
 			// The highlight child is optional; icons without "SelectedEffects" are shown without

@@ -41,7 +41,7 @@ namespace Echo
 			go.transform.SetParent(WeaponIconTargetTransform);
 			
 			go.transform.localPosition = weapon.Icon3D.transform.localPosition;
-			go.transform.eulerAngles = weapon.Icon3D.transform.localEulerAngles;
+			go.transform.localEulerAngles = weapon.Icon3D.transform.localEulerAngles;
 			go.transform.localScale = weapon.Icon3D.transform.localScale;
 
 			Transform selectedEffect = go.transform.Find("SelectedEffects");

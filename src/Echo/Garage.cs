@@ -91,8 +91,12 @@ namespace Echo
 			SetupScrollViewContent();
 			
 			HorizontalScrollSnap hscroll = CarSelectScrollRect.GetComponent<HorizontalScrollSnap>();
-			// These handlers are added on every OnShow and never removed here, so each showing
-			// adds another subscription.
+			// The dialog is reused, so the handlers of an earlier showing are removed before they
+			// are added again.
+			hscroll.OnScreenChange -= OnScrollCellChange;
+			hscroll.OnMoving -= OnMoving;
+			hscroll.OnStopped -= OnStopped;
+			hscroll.OnStarted -= OnStarted;
 			hscroll.OnScreenChange += OnScrollCellChange;
 			hscroll.OnMoving += OnMoving;
 			hscroll.OnStopped += OnStopped;
@@ -210,13 +214,13 @@ namespace Echo
 		}
 		
 		/// <summary>
-		/// A prototype is added only when a prefab named CodeName + "_Garage" exists, so a manifest
-		/// without one leaves this list shorter than m_carManifests and later indexes no longer
-		/// line up.
+		/// A prototype is added only when a prefab named CodeName + "_Garage" exists; a manifest
+		/// without one is dropped from m_carManifests, so both lists keep the same indexes.
 		/// </summary>
 		void CreatCarPrototypesPrefabsList()
 		{
 			List<GameObject> allCars = EchoServiceLocator.singleton.PrefabMap.GetAllPrefabsOfCatagory("Garage Cars");
+			m_carManifests.RemoveAll( cm => !allCars.Exists( carprefab => carprefab.name == cm.CodeName+"_Garage" ) );
 			foreach( CarManifest cm in m_carManifests )
 			{
 				foreach( GameObject carprefab in allCars )
@@ -315,8 +319,7 @@ namespace Echo
 
 			CarSelectScrollRect.content.sizeDelta = new Vector2(xPos, CarSelectScrollRect.content.sizeDelta.y);
 
-			// Clamped after the loop, because the lookup can return an index past the number of
-			// cars actually built.
+			// Clamped after the loop, so the index stays within the cars actually built.
 			if( m_selectedCarIdx < 0 || m_selectedCarIdx >= m_carPrototypes.Count )
 				m_selectedCarIdx = 0;
 			m_lastSelectedCarIdx = m_selectedCarIdx;
@@ -673,8 +676,9 @@ namespace Echo
 		}
 		public void RecordCurrentSelectedCarColor( Color _color )
 		{
-			// Ignored during setup, so colours restored from the profile are not saved back again.
-			if( !m_initializing )
+			// Ignored during setup, so colours restored from the profile are not saved back again,
+			// and for a car whose saved skin was not found, as the colour is keyed by its skin.
+			if( !m_initializing && m_cars[m_selectedCarIdx].Skin != null )
 			{
 				string cID = GetLastSkinColorKey( m_selectedCarIdx, m_cars[m_selectedCarIdx].Skin );
 				EchoServiceLocator.singleton.GameInfo.AddInventoryItemToCategory( "CarColors", cID+"R", _color.r.ToString() );

@@ -95,7 +95,7 @@ namespace Echo
 
 		/// <summary>
 		/// A trash press marks the mission Trashed, queues the cell index and runs the slide-out at
-		/// once, without the clear delay.
+		/// once, without the clear delay, with input blocked again until all sliding finishes.
 		/// </summary>
 		protected override void OnUIButtonPressed(string buttonType, object parameter)
 		{
@@ -104,6 +104,7 @@ namespace Echo
 			case "MissionsDialogCell_Trash":
 					EchoServiceLocator.singleton.MissionManager.GetActiveManifests()[(int) parameter].CurrentState = MissionManifest.MissionState.Trashed;
 					toTrash.Add((int) parameter);
+					InputBlocker.SetActive(true);
 					OnSlideInComplete(false);
 					break;
 

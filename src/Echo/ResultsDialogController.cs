@@ -339,6 +339,14 @@ namespace Echo
                     // activate ok button
                     m_okButtonGameObject.SetActive(true);
 
+                    // The truncated steps can stop the animated points short of a level-up that
+                    // the real total reaches, so the real total decides it here.
+                    if( !m_anim_overranLevel && m_lastSession.baseExpPtsLevel + m_lastSession.expPtsFromDestructionEarned > m_lastSession.expPtsNeededForThis )
+                    {
+                        m_anim_level += 1;
+                        m_anim_overranLevel = true;
+                    }
+
                     if( m_anim_overranLevel )
                     {
                         // Leftover after filling this level; e.g. base 800, earned 500, needed

@@ -67,6 +67,8 @@ namespace Echo
             
             RefreshUI();
 
+            // The dialog is reused, so the handler of an earlier showing is removed first.
+            WeaponSelectScrollRect.GetComponent<HorizontalScrollSnap>().OnScreenChange -= OnScrollCellChange;
             WeaponSelectScrollRect.GetComponent<HorizontalScrollSnap>().OnScreenChange += OnScrollCellChange;
             AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.zalnerio.pro.MainActivity");
             cls_UnityPlayer.CallStatic("ShowMsg", "weapon");
@@ -442,6 +444,11 @@ namespace Echo
             // child indexes of the new ones.
             WeaponSelectScrollRect.content.DetachChildren();
 
+            // The main-view previews live under the weapon image, not in the cells.
+            foreach (GameObject preview in weaponImage3DObjects.Values)
+            {
+                GameObject.Destroy(preview);
+            }
             weaponImage3DObjects.Clear();
         }
 
