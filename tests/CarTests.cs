@@ -68,16 +68,18 @@ namespace Tests
         public void ProjectileHitsWithTheWeaponsModifierAndStreak()
         {
             EchoSignalManager.Instance.SubscribeToSignal<Projectile, CarScript, CarScript>("ProjectileHit", (p, from, to) => m_signals.Add(to.name));
-            WeaponLauncher launcher = Player().GetComponentInChildren<WeaponLauncher>();
+            CarScript car = Player();
+            WeaponLauncher launcher = car.GetComponentInChildren<WeaponLauncher>();
             m_hub.GameInfo.SetWeaponLevel("homingWeapon", 1);
+            car.SetWeaponLevel(0, 2);                          // the car's front weapons upgraded by 20%
             GameObject enemy = Spawn("AI Behemoths", "Behemoth", new Vector3(0, 0, 12));
 
             launcher.Shoot("homingWeapon", 0);
             EngineHost.RunFor(0.5f);
-            Assert.Equal(118.75f, Health(enemy).Health, 3);  // 25 x 1.25, first hit of the streak
+            Assert.Equal(112.5f, Health(enemy).Health, 3);   // 25 x 1.2 x 1.25, first hit of the streak
             launcher.Shoot("homingWeapon", 0);
             EngineHost.RunFor(0.5f);
-            Assert.Equal(84.375f, Health(enemy).Health, 3);  // 25 x 1.25 x 1.1 on the second hit in a row
+            Assert.Equal(71.25f, Health(enemy).Health, 3);   // 25 x 1.2 x 1.25 x 1.1 on the second hit in a row
 
             Assert.Equal(new[] { "Behemoth(Clone)", "Behemoth(Clone)" }, m_signals);
             Assert.Null(Object.FindObjectOfType<Projectile>());
@@ -105,6 +107,7 @@ namespace Tests
             GameObject shell = BootScene.WeaponManifests.Find(w => w.Id == "lobWeapon").GetUpgradeLevel(0).VisualPrefab;
             GameObject direct = Spawn("AI Behemoths", "Behemoth", new Vector3(0, 0, 20));
             GameObject near = Spawn("AI Behemoths", "Behemoth", new Vector3(2, 0, 20));
+            GameObject far = Spawn("AI Behemoths", "Behemoth", new Vector3(0, 0, 29));
             GameObject lob = Object.Instantiate(shell, direct.transform.position, Quaternion.identity);
             lob.GetComponent<LobProjectile>().Car = car;
 
@@ -113,7 +116,9 @@ namespace Tests
 
             Assert.Equal(50.0f, Health(direct).Health, 3);
             Assert.True(lob == null);
-            Assert.True(Health(near).Health < 150.0f);
+            // the shockwave's 100 falls off from its centre to nothing at its full radius of 15
+            Assert.Equal(150.0f - 100.0f * 13.0f / 15.0f, Health(near).Health, 2);
+            Assert.Equal(150.0f - 100.0f * 6.0f / 15.0f, Health(far).Health, 2);
             Assert.Null(Object.FindObjectOfType<Shockwave>());
             NoExceptions();
         }
@@ -238,6 +243,8 @@ namespace Tests
             WeaponLauncher[] mounts = m_hub.PrefabFactory.GetSpecific("Bosses", "BossCream", m_hub.PlayerCar.transform.position + Vector3.forward * 40f).GetComponentsInChildren<WeaponLauncher>();
             TATFireManager live = m_hub.PlayerCar.GetComponentInChildren<TATFireManager>();
             BenderRTController bender = Camera.main.GetComponent<BenderRTController>();
+            Camera gameCamera = Camera.main;
+            live.m_managedShots.Insert(1, null);                  // an empty entry among the car's four shots
 
             EchoSignalManager.Instance.EmitSignal("kActivateTAT");
             Assert.Equal(TATState.BLEND_IN, Get<TATState>(live, "m_state"));
@@ -252,18 +259,32 @@ namespace Tests
             next.OnPressed();
             EngineHost.RunFor(1.2f);
             select.OnPressed();
+            select.OnPressed();
             Assert.Equal("0", Get<Text>(ui, "m_tatRemainingText").text);
             activate.OnPressed();
             EngineHost.Frame();
 
+            // the first mount's second shot is the empty entry; the second mount still gets both of its shots
             List<Projectile> shots = new List<Projectile>(Object.FindObjectsOfType<Projectile>());
-            Assert.Equal(2, shots.FindAll(p => Get<GameObject>(p, "m_target") == mounts[0].gameObject).Count);
-            Assert.Single(shots, p => Get<GameObject>(p, "m_target") == mounts[1].gameObject);
+            Assert.Single(shots, p => Get<GameObject>(p, "m_target") == mounts[0].gameObject);
+            Assert.Equal(2, shots.FindAll(p => Get<GameObject>(p, "m_target") == mounts[1].gameObject).Count);
             EngineHost.RunFor(1.5f);
             Assert.Equal(TATState.DISABLED, Get<TATState>(live, "m_state"));
             Assert.Equal(1.0f, Time.timeScale, 2);
             Assert.True(bender.enabled);
             Assert.Contains("kDeactivateTAT", m_signals);
+
+            // a new session, its fire manager switched off while it shows the boss: the game camera, bend and time come back
+            EchoSignalManager.Instance.EmitSignal("kActivateTAT");
+            EngineHost.RunFor(1.5f);
+            Assert.Equal(TATState.INTERACT, Get<TATState>(live, "m_state"));
+            Vector3 bend = Get<Vector3>(live, "m_worldBend");
+            live.enabled = false;
+            Assert.True(gameCamera.enabled);
+            Assert.True(bender.enabled);
+            Assert.Equal(bend, VacuumShaders.CurvedWorld.CurvedWorld_Controller.get.GetBend());
+            EngineHost.RunFor(1.5f);
+            Assert.Equal(1.0f, Time.timeScale, 2);
             NoExceptions();
         }
 
@@ -373,11 +394,28 @@ namespace Tests
         public void ReticleLocksOnStageByStageWithLineOfSight()
         {
             Player();
-            m_hub.Target = Chaser(new Vector3(0, 0, 20));
+            GameObject chaser = Chaser(new Vector3(0, 0, 20));
+            GameObject unseen = Spawn("Fodder Cars", "Sedan", new Vector3(0, 0, 30));  // not an AI car: never in sight
+            m_hub.Target = chaser;
             Reticle reticle = Hud().GetComponentInChildren<Reticle>();
+            System.Collections.IList stages = Get<System.Collections.IList>(reticle, "m_stages");
+            Set(stages[2], "duration", 1.0f);
+            Image image = reticle.GetComponent<Image>();
             EngineHost.RunFor(1.1f);
+            Assert.Same(Get<Sprite>(stages[2], "sprite"), image.sprite);
 
-            Assert.Same(Get<Sprite>(Get<System.Collections.IList>(reticle, "m_stages")[2], "sprite"), reticle.GetComponent<Image>().sprite);
+            // sight lost: the last stage's 0.1 unwinds, then the middle stage's own 0.5
+            m_hub.Target = unseen;
+            EngineHost.RunFor(0.85f);
+            Assert.Same(Get<Sprite>(stages[0], "sprite"), image.sprite);
+
+            // a target behind the camera hides the reticle until one is in front again
+            m_hub.Target = Chaser(new Vector3(0, 0, -40));
+            EngineHost.Frame();
+            Assert.False(image.enabled);
+            m_hub.Target = chaser;
+            EngineHost.Frame();
+            Assert.True(image.enabled);
             NoExceptions();
         }
 

@@ -82,13 +82,16 @@ namespace Echo
 			{
 				float.TryParse(strArgs[2], out m_shakePeriod);
 			}
+			// The resting pose is captured only when no shake is running, so a shake that starts
+			// during another keeps the first shake's rest.
+			if (m_shakeTimer <= 0f)
+			{
+				m_preShakePos = transform.position;
+				m_preShakeRot = transform.rotation;
+			}
 			m_shakeTimer = m_shakeTime;
 			m_camShakeTimer = 0f;
 			m_shakeCamOffset = Vector3.zero;
-			// The resting pose is captured here, so a shake that starts during another shake keeps
-			// the shaken pose as its rest.
-			m_preShakePos = transform.position;
-			m_preShakeRot = transform.rotation;
 		}
 	}
 }

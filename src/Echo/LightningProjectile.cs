@@ -54,7 +54,7 @@ namespace Echo
 				    LightningParameters[i].GlowIntensity = projectile.m_glowIntensity;
 				    LightningParameters[i].GlowWidthMultiplier = projectile.m_glowWidthMultiplier;
 				    LightningParameters[i].Forkedness = projectile.m_forkedness;
-				    LightningParameters[i].Random = new System.Random();
+				    LightningParameters[i].Random = new System.Random(UnityEngine.Random.Range(0, int.MaxValue));
 				    LightningParameters[i].FadePercent = projectile.m_fadePercent;
 				    LightningParameters[i].GrowthMultiplier = projectile.m_growthMultiplier;
 					

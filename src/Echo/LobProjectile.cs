@@ -54,7 +54,7 @@ namespace Echo
 
 		public void OnSplineAnimComplete(SKSplineAnimator splineAnim) 
 		{
-			if (m_splineAnim == splineAnim)
+			if (GetComponent<SKSplineAnimator>() == splineAnim)
 				gameObject.Exterminate();
 		}
 

@@ -319,9 +319,9 @@ namespace Echo
                         if (string.IsNullOrEmpty(m_weaponId) == false)
                         {
                             float       damageModifier = EchoServiceLocator.singleton.GameInfo.GetWeaponDamageModifier(m_weaponId);
-                            // With a weapon id, damage becomes base damage times the weapon
+                            // With a weapon id, the upgraded damage is also scaled by the weapon
                             // modifier.
-                            totalDamage = m_damage * damageModifier;
+                            totalDamage *= damageModifier;
 
                             if (launcherCarScript != null)
                             {

@@ -105,7 +105,7 @@ namespace Echo
                 {
                     if (m_stageTimer == 0.0f)
                     {
-                        m_stageTimer = m_stages[m_currStage].duration;
+                        m_stageTimer = m_stages[m_currStage - 1].duration;
                         m_currStage--;
                         GetComponent<Image>().sprite = m_stages[m_currStage].sprite;
                     }
@@ -123,7 +123,8 @@ namespace Echo
             Vector3 targetPos = EchoServiceLocator.singleton.Target.GetColliderPosition();
             Vector3 reticlePos = Camera.main.WorldToScreenPoint(targetPos);
             // The screen depth is dropped so the marker sits on the canvas plane. A target behind
-            // the camera still projects to a screen point.
+            // the camera projects to a mirrored point, so the marker is hidden until it is in front.
+            GetComponent<Image>().enabled = reticlePos.z > 0.0f;
             Vector3 newReticlePos = new Vector3(reticlePos.x, reticlePos.y, 0);
             GetComponent<RectTransform>().position = newReticlePos;
         }

@@ -38,9 +38,9 @@ public class Shockwave : MonoBehaviour
 			if (fodderHealth != null)
 			{
 				float dist = Vector3.Distance(transform.position, obj.transform.position);
-				// Damage is the centre damage times distance over scaler, so it grows with
-				// distance from the centre.
-				float hitStrength = dist / scaler;
+				// Damage is the centre damage scaled by one less distance over scaler, so it is full
+				// at the centre and falls to zero at the full radius.
+				float hitStrength = 1.0f - Mathf.Clamp01(dist / scaler);
 				RaycastHit hit = new RaycastHit();
 				hit.point = obj.transform.position;
 				fodderHealth.TakeDamage(m_damageAtCenter * hitStrength, hit, EchoServiceLocator.singleton.PlayerCar.gameObject, "Shockwave");

@@ -58,10 +58,22 @@ namespace Echo
 
         /// <summary>
         /// Dropping to DISABLED here lets a later kActivateTAT start over. Clear also removes the
-        /// per-session signal subscriptions.
+        /// per-session signal subscriptions. A session still on the targeting camera first gives
+        /// the view, the world bend and normal time back to the game.
         /// </summary>
         void OnDisable()
         {
+            if (m_tatCamera != null && m_tatCamera.enabled && m_gameCamera != null)
+            {
+                m_gameCamera.enabled = true;
+                BenderRTController benderCtrl = m_gameCamera.GetComponent<BenderRTController>();
+                if (benderCtrl != null)
+                {
+                    benderCtrl.enabled = true;
+                }
+                VacuumShaders.CurvedWorld.CurvedWorld_Controller.get.SetBend(m_worldBend);
+                VelvaLia.Util.Impl.TALDEVANBulletTime.ActivateOut(0.01f, 0.05f);
+            }
             m_state = TATState.DISABLED;
             Clear();
         }
@@ -173,8 +185,8 @@ namespace Echo
                     if (m_managedShots[managedShotIdx] != null)
                     {
                         m_managedShots[managedShotIdx].Fire(m_targetLaunchers[launcherIdx].gameObject);
-                        managedShotIdx++;
                     }
+                    managedShotIdx++;
                     timeOffset += 0.2f;
                 }
             }
@@ -277,7 +289,7 @@ namespace Echo
             {    
                 m_startBlendPos = m_tatCamera.transform.position;
                 m_startBlendRot = m_tatCamera.transform.rotation;
-                m_blendToFov = m_gameCamera.fieldOfView;
+                m_blendToFov = m_tatCamera.fieldOfView;
 
                 m_blendTimer = 0.0f;
                 m_btBlendComplete = false;
