@@ -224,6 +224,16 @@ namespace Tests
         }
 
         [Fact]
+        public void LevelCreatesASavedCarThatHasNoSkinController()
+        {
+            Object.DestroyImmediate(BootScene.LevelMap.GetPrefab("Player Cars", "Roadster").GetComponent<PlayerSkinController>());
+            Boot();
+            Assert.Equal("Roadster", Info.ConcatRequiredInfoItem("PlayerCar", ""));
+            Assert.Empty(EngineHost.Exceptions);
+            Assert.Equal(75f, Hub.PlayerCar.Speed);
+        }
+
+        [Fact]
         public void GameModeSwitchRebuildsThePlayer()
         {
             LevelSpecificPrefabMapRegistrar level = Level();

@@ -61,10 +61,17 @@ namespace Tests
         public void InvoiceLoadsTheListedAssets()
         {
             Boot();
-            Hub.ResourceManager.AddInvoiceEntry("InitCars_CML", "initial_cml", typeof(GameObject));
-            Hub.ResourceManager.StartCoroutine(Hub.ResourceManager.ApplyInvoice());
+            ResourceManager resources = Hub.ResourceManager;
+            resources.StartCoroutine(resources.ApplyInvoice());
+            AssetBundles.AssetBundleManager.RegisterAsset("sound_sources", "SoundSource", Prefab("SoundSource"));
+            resources.AddInvoiceEntry("InitCars_CML", "initial_cml", typeof(GameObject));
+            resources.AddInvoiceEntry("SoundSource", "sound_sources", typeof(GameObject));
+            resources.StartCoroutine(resources.ApplyInvoice());
             EngineHost.Frames(3);
-            Assert.Same(Prefab("InitCars_CML"), Get<System.Collections.IDictionary>(Hub.ResourceManager, "m_assetMap").Values.Cast<object>().Single());
+            resources.StartCoroutine(resources.ApplyInvoice());
+            EngineHost.Frames(3);
+            Assert.Empty(EngineHost.Exceptions);
+            Assert.Equal(new object[] { Prefab("InitCars_CML"), Prefab("SoundSource") }, Get<System.Collections.IDictionary>(resources, "m_assetMap").Values.Cast<object>());
         }
 
         [Fact]
@@ -87,6 +94,30 @@ namespace Tests
 
             TaldevanSignalManager.Instance.EmitSignal<string>("PlayAudioClip", "Pickup");
             Assert.Contains(Hub.SoundManager.GetComponentsInChildren<AudioSource>(), s => s.name == "Audio: Pickup");
+
+            Hub.SoundManager.PlayClip("Shoot");
+            Hub.SoundManager.StopClip("Shoot");
+            AudioSource slide = Hub.SoundManager.PlayClip("New Mission Slide", 128, 1f, true);
+            EngineHost.Frame();
+            Assert.NotNull(Hub.SoundManager.PlayClip("Shoot"));
+            EngineHost.RunFor(2.5f);
+            Assert.Same(Hub.SoundManager.transform, slide.transform.parent);
+        }
+
+        [Fact]
+        public void BackgroundMusicReplacesTheTrackAtPlainPitch()
+        {
+            Boot();
+            var free = Hub.PoolableManager.ObjectPool[Hub.SoundManager.m_soundSourcePrefab.gameObject];
+            while (free.Count > 0)
+                Assert.NotEqual(1f, Hub.SoundManager.PlayClip("New Mission Slide").pitch);
+            EngineHost.RunFor(0.6f);
+            Hub.SoundManager.StartBackgroundMusic("UI Music");
+            Hub.SoundManager.StartBackgroundMusic("Looping Coin");
+            AudioSource music = Assert.Single(Hub.SoundManager.GetComponentsInChildren<AudioSource>());
+            Assert.Equal("Audio: Looping Coin", music.name);
+            Assert.True(music.isPlaying);
+            Assert.Equal(1f, music.pitch);
         }
 
         [Fact]

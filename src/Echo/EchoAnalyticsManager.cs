@@ -123,9 +123,8 @@ namespace Echo
         private string GetUtcTimeString()
         {
             System.DateTime theTime = System.DateTime.UtcNow;
-            // UtcNow is read twice, so the date and the time of day can come from different
-            // instants across midnight; for example 2000-01-01 with 00:00:00.0010000.
-            return theTime.ToString("yyyy-MM-dd") + " " + System.DateTime.UtcNow.TimeOfDay;
+            // The date and the time of day come from the same clock read.
+            return theTime.ToString("yyyy-MM-dd") + " " + theTime.TimeOfDay;
         } //getUtcTimeString()
     }
 }

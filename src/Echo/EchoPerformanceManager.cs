@@ -56,6 +56,11 @@ namespace Echo
             //-----------------
         }
 
+        private void OnDestroy()
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+        }
+
         // InitDPL_Android
         //
         private void InitDPL_Android()

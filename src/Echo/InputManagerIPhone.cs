@@ -95,8 +95,10 @@ namespace Echo
 						m_totalTouch0AbsDelta.x += Mathf.Abs(delta.x);
 						EchoInputSignalManager.Instance.EmitSignal("GarageMove", delta.x);
 						break;
-					// Stationary, Ended and Canceled all fall here, so "InputEnded" fires on every
-					// frame the finger rests, not only when it is released.
+					// A resting finger is still held.
+					case TouchPhase.Stationary:
+						break;
+					// Ended and Canceled fall here, so "InputEnded" fires when the finger is released.
 					default:
 						EchoInputSignalManager.Instance.EmitSignal("InputEnded", 0);
 						break;

@@ -165,8 +165,8 @@ namespace Echo
                     psc.SetSkin( playerSkin );
                 }
 
-                // This call runs even when psc was null.
-                SkinManifest manifest = psc.GetSkinManifest( playerSkin );
+                // A car without a skin controller has no skin manifest.
+                SkinManifest manifest = psc != null ? psc.GetSkinManifest( playerSkin ) : null;
                 if ( manifest != null)
                 {
                     // The colour key combines car and skin code name; R, G and B are stored under

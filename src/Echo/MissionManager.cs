@@ -143,10 +143,9 @@ namespace Echo
 
 			// Determine number of selections to refresh
 			TimeSpan timeSinceRefreshTime = DateTime.Now - refreshTime;
-			// Only the Minutes component of the elapsed span is used, not TotalMinutes, so a gap
-			// of an hour or more wraps. With a 5-minute interval, 12 minutes elapsed gives 12/5 =
-			// 2 slots due.
-			int missionsToRefresh = timeSinceRefreshTime.Minutes / (int)RefreshTimeInMinutes;
+			// The whole elapsed span counts. With a 5-minute interval, 12 minutes elapsed gives
+			// 12/5 = 2 slots due.
+			int missionsToRefresh = (int)timeSinceRefreshTime.TotalMinutes / (int)RefreshTimeInMinutes;
 			// One more slot than the elapsed intervals cover may be filled, so at least one empty
 			// slot is always refilled once the refresh time has passed.
 			int maxMissionsNoMatterTime = missionsToRefresh + 1;

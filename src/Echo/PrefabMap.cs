@@ -157,10 +157,9 @@ public class PrefabMap : MonoBehaviour, IPrefabMap
 				}
 				else
 				{
-					// An empty list gives Range(0,0) = 0, and ElementAt(0) then throws instead of
-					// returning null.
+					// An empty list gives Range(0,0) = 0, and no element there: null, as on other misses.
 					int randIndex = UnityEngine.Random.Range(0, prefabList.Count);
-					WeightedPrefab prefabMatch = prefabList.ElementAt(randIndex);
+					WeightedPrefab prefabMatch = prefabList.ElementAtOrDefault(randIndex);
 					
 					if (prefabMatch != null)
 					{

@@ -118,9 +118,12 @@ namespace Echo
 			{
 				loadBundleNames[i++] = entry;
 			}
-			// Only the first bundle name is passed; with no invoice entries, index 0 throws.
-			AssetBundleLoadLevelOperation loadBundleOperation = AssetBundleManager.LoadLevelAsync ( loadBundleNames[0], "", false );
-			yield return StartCoroutine( loadBundleOperation );
+			// Every bundle the invoice names is loaded; with no invoice entries, none is.
+			for ( int b = 0; b < loadBundleNames.Length; ++b )
+			{
+				AssetBundleLoadLevelOperation loadBundleOperation = AssetBundleManager.LoadLevelAsync ( loadBundleNames[b], "", false );
+				yield return StartCoroutine( loadBundleOperation );
+			}
 			Dictionary<AssetMapEntry, UnityEngine.Object> tempAssetMap = new Dictionary<AssetMapEntry, UnityEngine.Object>();
 			foreach( var item in m_playSessionInvoice)
 			{
@@ -130,11 +133,10 @@ namespace Echo
 					// the loop early, as we've already detected that the asset is being used somewhere
 					// and therefore we no longer need to add to the loaded asset list
 					bool foundAsset = true;
-					// m_loadedBundles holds bundle names but is compared to an asset name, so an
-					// asset is skipped only when its name equals a loaded bundle's name.
-					foreach( var asset in m_loadedBundles )
+					// An asset already in the map, by name and type, is skipped.
+					foreach( var asset in m_assetMap.Keys )
 					{
-						if ( asset.ToString() == item.AssetName )
+						if ( asset.AssetName == item.AssetName && asset.AssetType == item.AssetType )
 						{
 							foundAsset = false;
 							break;
@@ -156,7 +158,7 @@ namespace Echo
 						tempAssetMap.Add( new AssetMapEntry ( item.AssetName, item.AssetType ), theAsset );
 					}
 					
-					// Adding the bundle after we add the asset allows us to determine if the asset is already loaded before we add it
+					// Records the bundle as loaded once its asset has been handled
 					m_loadedBundles.Add( item.BundleName );
 				}
 			}

@@ -194,6 +194,13 @@ namespace Echo
             // it is, then make sure we only start one copy of the audio
             if (m_currentBackgroundMusicClip != _clipName)
             {
+                // The track already playing stops before the new one starts.
+                if (m_currentBackgroundMusicClip != string.Empty)
+                {
+                    StopClip(m_currentBackgroundMusicClip);
+                    m_currentBackgroundMusicClip = string.Empty;
+                }
+
                 // Music loops, has no pitch or volume noise and ignores the effects volume, so
                 // only MusicVolume scales it.
                 AudioSource musicSource = PlayClip(_clipName, 128, MusicVolume, true, false, false, false);
@@ -263,6 +270,10 @@ namespace Echo
                 // sounding identical.
                 source.pitch = Random.Range(0.96f, 1.04f);
             }
+            else
+            {
+                source.pitch = 1.0f;
+            }
 
             source.volume = _volume;
             if (_randomizeVolume)
@@ -295,7 +306,8 @@ namespace Echo
             }
             else
             {
-                source.PlayOneShot(source.clip, source.volume);
+                // The one-shot plays at the source's volume set above, so its scale stays 1.
+                source.PlayOneShot(source.clip, 1.0f);
                 // The source goes back to the pool after the clip's length in seconds.
                 manager.Repool(source.gameObject, m_soundSourcePrefab.gameObject, source.clip.length);
             }
@@ -340,6 +352,13 @@ namespace Echo
             // Counts down in scaled time, so a paused time scale holds the loop open.
             while (m_loopDurations[clipName] > 0.0f)
             {
+                // Stopped early (StopClip or its group's limit): the source is no longer this
+                // loop's, so only the timer entry goes.
+                if (source.transform.parent != transform || source.gameObject.name != "Audio: " + clipName)
+                {
+                    m_loopDurations.Remove(clipName);
+                    yield break;
+                }
                 m_loopDurations[clipName] -= Time.deltaTime;
                 yield return null;
             }
