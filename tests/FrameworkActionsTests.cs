@@ -106,6 +106,17 @@ namespace Tests
                 Assert.Equal(0.8f, bar.value, 4);
                 Assert.Equal(new[] { "BeginResults", "Counted", "Filled" }, fsm.ReceivedEvents);
                 Assert.False(count.Finished);
+
+                // a state left before its tween ends takes the tween with it: no more text, no finish event
+                ratio.finishEvent = new FsmEvent("Ratio");
+                ratio.OnEnter();
+                EngineHost.RunFor(0.25f);
+                ratio.OnExit();
+                string left = xp.text;
+                EngineHost.RunFor(0.3f);
+                Assert.Equal(left, xp.text);
+                Assert.NotEqual("1,234 / 5000", left);
+                Assert.DoesNotContain("Ratio", fsm.ReceivedEvents);
             }
             finally { CultureInfo.CurrentCulture = culture; }
         }

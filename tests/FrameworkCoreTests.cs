@@ -67,6 +67,15 @@ namespace Tests
             EngineHost.RunFor(0.6f);
             Assert.False(b.activeSelf);
             Assert.Same(a, mgr.Get(prefab));
+
+            // a delayed repool leaves its object alone once it was repooled and handed out again
+            mgr.Repool(c, 1f);
+            mgr.Repool(c);
+            Assert.Same(b, mgr.Get(prefab));
+            Assert.Same(c, mgr.Get(prefab));
+            EngineHost.RunFor(1.1f);
+            Assert.True(c.activeSelf);
+            Assert.False(mgr.IsObjectPooledAndInactive(c));
             Assert.Empty(EngineHost.Exceptions);
         }
 
@@ -322,6 +331,10 @@ namespace Tests
             back.Fix();
             Assert.Equal(0, back.Props["coins"]);
             Assert.True(back.Valid());
+
+            // a save replaced by another file is refused before the type it names is built
+            File.Copy(Path.Combine(DataPath, "profile.dat"), Path.Combine(DataPath, "save.dat"), true);
+            Assert.Throws<SerializationException>(() => writer.ReadData("save.dat", out Save swapped));
         }
 
         [Fact]
@@ -346,6 +359,11 @@ namespace Tests
             loaded.OnAfterDeserialize();
             Assert.Equal(2, loaded.Count);
             Assert.Contains(3, loaded);
+
+            // deserialized in place after an item left the saved list, it holds just the saved items
+            Set(loaded, "serializedItems", new List<int> { 3 });
+            loaded.OnAfterDeserialize();
+            Assert.Equal(new[] { 3 }, loaded);
         }
 
         class Capture : ILogHandler

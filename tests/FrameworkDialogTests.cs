@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DG.Tweening;
 using DG.Tweening.Core;
 using UnityEngine;
@@ -97,6 +98,18 @@ namespace Tests
         public void ANormalizedPositionMapsOntoTheUiPlane()
         {
             Assert.Equal(new Vector3(500, 600, 15), Ui.GetUIPosFromNormalizedPos(new Vector3(1, 1, 0)));
+
+            // and back: a point straight ahead of the UI camera is in the middle of the screen
+            FieldInfo uiCamera = typeof(UIManager).GetField("s_uiCamera", BindingFlags.NonPublic | BindingFlags.Static);
+            Camera previous = UIManager.UICamera;
+            uiCamera.SetValue(null, new GameObject("UICamera").AddComponent<Camera>());
+            try
+            {
+                Vector3 middle = UIManager.GetObjectNormalizedPosition(new Vector3(0, 0, 10));
+                Assert.Equal(0.5f, middle.x, 4);
+                Assert.Equal(0.5f, middle.y, 4);
+            }
+            finally { uiCamera.SetValue(null, previous); }
         }
 
         [Fact]
@@ -161,6 +174,21 @@ namespace Tests
             Ui.CloseDialog(d);
             EngineHost.RunFor(0.3f);
             Assert.True(d == null);
+
+            // kept alive, it plays its tweens again on its later shows and closes
+            menu.BaseSettings.KeepAliveAfterClosed = true;
+            d = Ui.ShowDialog("PopupMenuLeft");
+            EngineHost.RunFor(0.6f);
+            Ui.CloseDialog(d);
+            EngineHost.RunFor(0.3f);
+            Assert.False(d.gameObject.activeSelf);
+            Assert.Same(d, Ui.ShowDialog("PopupMenuLeft"));
+            EngineHost.RunFor(0.25f);
+            Assert.InRange(d.transform.localScale.x, 0.01f, 0.99f);
+            EngineHost.RunFor(0.3f);
+            Ui.CloseDialog(d);
+            EngineHost.RunFor(0.1f);
+            Assert.InRange(d.GetComponent<CanvasGroup>().alpha, 0.01f, 0.99f);
             Assert.Empty(EngineHost.Exceptions);
         }
 
@@ -174,6 +202,15 @@ namespace Tests
             Vector3 forward = sign.transform.forward;
             Assert.Equal(1f, forward.x, 4);
             Assert.Equal(0f, forward.z, 4);
+
+            // shown by name without a parent, it sits at the UI
+            GameObject prefab = new GameObject("Sign3D");
+            prefab.transform.SetParent(PrefabHolder().transform);
+            BootScene.UIPrefabs.Add(prefab.AddComponent<UI3DDialogBase>());
+            UIDialogBase shown = Ui.ShowDialog("Sign3D");
+            Assert.Same(Ui.transform, shown.transform.parent);
+            Assert.Equal(Ui.transform.position, shown.transform.position);
+            Assert.Empty(EngineHost.Exceptions);
         }
     }
 }

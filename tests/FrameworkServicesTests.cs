@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Echo;
 using UnityEngine;
+using VelvaLia.Analytics;
+using VelvaLia.Authentication;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The platform service bases as the start's hub starts them: device dump, crash report, device language.</summary>
+    /// <summary>The platform service bases as the start's hub starts them: device dump, crash report, device language,
+    /// reminders; and their Instance accessors.</summary>
     public class FrameworkServicesTests : StartTest
     {
         class Capture : ILogHandler
@@ -34,6 +40,35 @@ namespace Tests
                 Debug.logger.logHandler = previous;
                 Application.systemLanguage = SystemLanguage.English;
             }
+        }
+
+        [Fact]
+        public void RemindersScheduledWhenTheGameIsSentAwayStayUntilItComesBack()
+        {
+            EchoNotificationManager notes = Boot().NotificationManager;
+            int from = AndroidJavaObject.Calls.Count;
+            notes.SendMessage("OnApplicationPause", true);
+            notes.SendMessage("OnApplicationFocus", false);
+            List<AndroidJavaCall> away = AndroidJavaObject.Calls.Skip(from).ToList();
+            Assert.Contains(away, c => c.Method == "SetNotification");
+            Assert.DoesNotContain(away, c => c.Method == "CancelNotification");
+
+            notes.SendMessage("OnApplicationPause", false);
+            notes.SendMessage("OnApplicationFocus", true);
+            List<AndroidJavaCall> back = AndroidJavaObject.Calls.Skip(from + away.Count).ToList();
+            Assert.Equal(away.Select(c => c.Args[0]), back.Where(c => c.Method == "CancelNotification").Select(c => c.Args[0]));
+        }
+
+        [Fact]
+        public void InstanceIsOneLiveManagerThatKeepsWhatIsSetOnIt()
+        {
+            TaldevanAuthenticationManager auth = TaldevanAuthenticationManager.Instance;
+            Assert.True(auth != null);
+            Assert.Same(auth, TaldevanAuthenticationManager.Instance);
+
+            TaldevanAnalyticsManager.Instance.EnableTaldevanAnalyticsLogFile();
+            TaldevanAnalyticsManager.Instance.XmitCustomPacket("flow", "test", "instance", "1");
+            Assert.Contains(", flow, test, instance, 1, ", File.ReadAllText(Path.Combine(DataPath, "EchoAnalyticsLog.txt")));
         }
     }
 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 // The settings for this component should be added after regular custom settings, as there are other notification managers out there that have the same settings, and will overwrite them
 
 // How it works:
-// Each application notification is given a random ID that is not already in use. Notifications that it has made are cancelled when the app loses focus or resumes.
+// Each application notification is given a random ID that is not already in use. Notifications that it has made are cancelled when the app regains focus or resumes.
 
 namespace VelvaLia
 {
@@ -46,12 +46,12 @@ public class TaldevanNotificationManager : MonoBehaviour
 	// Where Unity 4.x suspended the entire player process when paused, and Unity 5.x suspends GameObjects, but still runs co-routines, Android will kill the process when paused.
 
 	// http://docs.unity3d.com/ScriptReference/MonoBehaviour.OnApplicationFocus.html
-	// Cancel local notifications when focus is lost.
+	// Cancel local notifications when focus is regained. Focus is lost alongside the pause that schedules them.
 	private void OnApplicationFocus(bool isFocus)
 	{
 		if (UnityEngine.Debug.isDebugBuild)
 			UnityEngine.Debug.Log("TaldevanNotificationManager OnApplicationFocus: isFocus = " + isFocus);
-		if (!isFocus)
+		if (isFocus)
 			CancelLocalNotifications();
 	}
 
@@ -108,7 +108,7 @@ public class TaldevanNotificationManager : MonoBehaviour
 	{
 		// The delay goes over in milliseconds, so 3600 seconds becomes 3600000. The colour is
 		// packed as 0xRRGGBB, so white becomes 16777215.
-		AndroidJavaClass jc = new AndroidJavaClass( fullClassName );
+		using AndroidJavaClass jc = new AndroidJavaClass( fullClassName );
 		if (jc != null)
 		{
 			// SetNotification(int notifyId, long msec, string title, string subTitle, string message, int sound, int vibrate, int lights, string bigIcon, string smallIcon, int bgcolor, int executeMode, string notifyActivity)
@@ -125,7 +125,7 @@ public class TaldevanNotificationManager : MonoBehaviour
 		if (UnityEngine.Debug.isDebugBuild)
 			UnityEngine.Debug.Log("TaldevanNotificationManager CancelLocalNotifications");
 
-		AndroidJavaClass jc = new AndroidJavaClass(fullClassName);
+		using AndroidJavaClass jc = new AndroidJavaClass(fullClassName);
 		if (jc != null)
 		{
 			// Cancel all notifications we are aware of.

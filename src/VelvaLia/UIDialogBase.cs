@@ -397,9 +397,11 @@ public abstract class UIDialogBase : MonoBehaviour
         if (!string.IsNullOrEmpty(animationTrigger) && myAnimator != null)
         {
             myAnimator.SetTrigger(animationTrigger);
+            // The trigger takes effect at the animator's next update, so that update is run now.
+            myAnimator.Update(0f);
 
-            // we need to eventually return the animation time
-            duration = myAnimator.GetCurrentAnimatorStateInfo(0).length;
+            // we need to eventually return the animation time, of the state the trigger leads to
+            duration = (myAnimator.IsInTransition(0) ? myAnimator.GetNextAnimatorStateInfo(0) : myAnimator.GetCurrentAnimatorStateInfo(0)).length;
         }
 
         return duration;
@@ -422,8 +424,9 @@ public abstract class UIDialogBase : MonoBehaviour
             // tweenAnimation.duration doesn't seem to incorporate the delay into the total duration, so we hack it in here
             duration = Mathf.Max(duration, tweenAnimation.duration + tweenAnimation.delay);
 
-            if (tweenAnimation.tween == null) {
-                // Tweens are created lazily, and an existing tween is reused on later calls.
+            if (tweenAnimation.tween == null || !tweenAnimation.tween.IsActive()) {
+                // Tweens are created lazily. A tween killed with an earlier sequence is created
+                // anew, as a sequence takes no killed tween.
                 tweenAnimation.CreateTween();
             }
 

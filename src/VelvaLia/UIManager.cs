@@ -189,7 +189,8 @@ namespace VelvaLia
             if (dialog is UI3DDialogBase)
             {
                 dialog.transform.SetParent(transform);
-                dialog.transform.position = parent.position;
+                // Without a parent it sits where a 2D dialog does, at this manager.
+                dialog.transform.position = (parent != null ? parent : transform).position;
                 return;
             }
 

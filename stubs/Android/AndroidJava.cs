@@ -11,7 +11,7 @@ namespace UnityEngine
         public object[] Args;
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
         public static readonly List<AndroidJavaCall> Calls = new List<AndroidJavaCall>();
 
@@ -23,6 +23,8 @@ namespace UnityEngine
         {
             Calls.Add(new AndroidJavaCall { ClassName = m_className, Method = methodName ?? "", Args = args ?? new object[0] });
         }
+
+        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -1,5 +1,6 @@
 // Stand-in for DOTween's static side (DOTween is not available here): creates tweens and sequences, advances the
-// playing ones once per frame (scaled time, or unscaled time after SetUpdate(true)) and kills them by id.
+// playing ones once per frame (scaled time, or unscaled time after SetUpdate(true)) and kills them by id; as in DOTween, a
+// sequence takes no killed tween.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -146,7 +147,7 @@ namespace DG.Tweening
 
         public static Sequence Insert(this Sequence s, float atPosition, Tween t)
         {
-            if (t == null || t == s || (t.parent != null && t.parent.active)) return s;
+            if (t == null || t == s || !t.active || (t.parent != null && t.parent.active)) return s;
             s.Add(atPosition, t);
             return s;
         }
@@ -158,6 +159,18 @@ namespace DG.Tweening
         {
             t.playing = true;
             return t;
+        }
+
+        public static bool IsActive(this Tween t)
+        {
+            return t != null && t.active;
+        }
+
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || !t.active || t.parent != null) return;
+            if (complete) DOTween.Finish(t, true);
+            DOTween.Kill(t);
         }
 
         public static void Complete(this Tween t, bool withCallbacks)

@@ -130,6 +130,11 @@ namespace UnityEngine
                 p.clip != null ? p.clip.length : 0f);
         }
 
+        // triggers take effect at once here and no transitions are modelled, so a zero-time update has nothing to do
+        public void Update(float deltaTime) { }
+        public bool IsInTransition(int layerIndex) { return false; }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(0, 0, 0f, 0f); }
+
         void OnEnable()
         {
             foreach (AnimatorStateClip clip in clips)

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Object (Unity is not available here): identity, destroy-compares-null, Instantiate with
-// the serialized fields copied and references inside the copied hierarchy pointed at the copies.
+// Stand-in for UnityEngine.Object (Unity is not available here): identity, destroy-compares-null (so does a component
+// made with new, on no object), Instantiate with the serialized fields copied and references inside the copied
+// hierarchy pointed at the copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +23,7 @@ namespace UnityEngine
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_destroyed); }
         public override int GetHashCode() { return m_instanceId; }
 
-        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
+        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed || (o is Component c && c.m_gameObject == null); }
         public static bool operator ==(Object a, Object b)
         {
             if (IsNull(a) || IsNull(b)) return IsNull(a) && IsNull(b);

@@ -22,7 +22,8 @@ namespace VelvaLia.Analytics
             {
                 if (s_instance == null)
                 {
-                    s_instance = new TaldevanAnalyticsManager();
+                    // A component exists only on a game object; one made with new compares equal to null.
+                    s_instance = new GameObject("TaldevanAnalyticsManager").AddComponent<TaldevanAnalyticsManager>();
                 }
 
                 return s_instance;
@@ -31,8 +32,8 @@ namespace VelvaLia.Analytics
 
         protected virtual void Start()
         {
-            // Start clears the flag, so enabling the file log before Start has run is undone.
-            m_analyticsLogFileEnabled = false;
+            // A file log enabled before Start has run stays on.
+            m_analyticsLogFileEnabled = m_streamWriter != null;
         }
 
         public void EnableTaldevanAnalyticsLogFile()

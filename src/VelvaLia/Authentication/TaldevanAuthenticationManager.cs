@@ -12,7 +12,8 @@ namespace VelvaLia.Authentication
             {
                 if (s_instance == null)
                 {
-                    s_instance = new TaldevanAuthenticationManager();
+                    // A component exists only on a game object; one made with new compares equal to null.
+                    s_instance = new GameObject("TaldevanAuthenticationManager").AddComponent<TaldevanAuthenticationManager>();
                 }
 
                 return s_instance;

@@ -151,12 +151,14 @@ namespace VelvaLia.Extentions
 		}
 
 		/// <summary>
-		/// Items go through Add, so duplicate entries in the saved list collapse to one element in
-		/// the set.
+		/// The set is cleared first, as the object may be deserialized in place, and then holds just
+		/// the saved list's items. Items go through Add, so duplicate entries in the saved list
+		/// collapse to one element in the set.
 		/// </summary>
 		public void OnAfterDeserialize()
 		{
 			if (serializedItems != null) {
+				m_setInternal.Clear ();
 				foreach(T item in serializedItems)
 					Add (item);
 			}

@@ -74,5 +74,10 @@ namespace HutongGames.PlayMaker.Actions {
             tweener.Play();
         }
 
+        public override void OnExit() {
+            // The tween ends with the state, so it neither writes on nor sends finishEvent after it.
+            tweener.Kill();
+        }
+
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -14,6 +17,8 @@ namespace VelvaLia.Util.Impl
             if (File.Exists(Application.persistentDataPath + "/" + filename))
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                // The file may name only the types a save of T holds.
+                bf.Binder = new SaveBinder(typeof(T));
 
                 using (FileStream file = File.Open(Application.persistentDataPath + "/" + filename, FileMode.Open))
                 {
@@ -46,6 +51,80 @@ namespace VelvaLia.Util.Impl
             catch (Exception e)
             {
                 Debug.LogException(e);
+            }
+        }
+
+        /// <summary>
+        /// Admits only the types a save holds: the saved type and its fields' types, walked down
+        /// through the save's own classes; primitives and strings; and arrays, lists, dictionaries
+        /// and sets of those, with their pairs and the library's comparers. Any other type named in the
+        /// file is refused before it is built.
+        /// </summary>
+        private sealed class SaveBinder : SerializationBinder
+        {
+            private static readonly Type[] s_collections = { typeof(List<>), typeof(Dictionary<,>), typeof(HashSet<>), typeof(KeyValuePair<,>) };
+            private readonly HashSet<Type> m_held = new HashSet<Type>();
+
+            public SaveBinder(Type saved)
+            {
+                Hold(saved);
+            }
+
+            private void Hold(Type type)
+            {
+                if (type.IsArray)
+                {
+                    Hold(type.GetElementType());
+                    return;
+                }
+
+                // The core library's types are admitted by Admits alone.
+                if (type.Assembly == typeof(object).Assembly || !m_held.Add(type))
+                {
+                    return;
+                }
+
+                for (Type t = type; t != null && t.Assembly != typeof(object).Assembly; t = t.BaseType)
+                {
+                    m_held.Add(t);
+                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!field.IsNotSerialized)
+                        {
+                            Hold(field.FieldType);
+                        }
+                    }
+                }
+            }
+
+            private bool Admits(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return Admits(type.GetElementType());
+                }
+
+                if (type.IsGenericType && !m_held.Contains(type))
+                {
+                    Type[] args = type.GetGenericArguments();
+                    bool collection = Array.IndexOf(s_collections, type.GetGenericTypeDefinition()) >= 0
+                        || (args.Length == 1 && type.Assembly == typeof(object).Assembly && typeof(EqualityComparer<>).MakeGenericType(args).IsAssignableFrom(type));
+                    return collection && Array.TrueForAll(args, Admits);
+                }
+
+                return type.IsPrimitive || type == typeof(string) || type == typeof(object) || type == typeof(decimal)
+                    || type == typeof(DateTime) || m_held.Contains(type);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !Admits(type))
+                {
+                    throw new SerializationException("A save may not hold the type " + typeName);
+                }
+
+                return type;
             }
         }
     }

@@ -39,6 +39,12 @@ namespace VelvaLia.Util.Impl
         private Dictionary<GameObject, GameObject> m_inactiveObjects = new Dictionary<GameObject, GameObject>();
 
         /// <summary>
+        /// How many times each object has been handed out, so a delayed repool can tell that its
+        /// object was repooled and handed out again during the wait.
+        /// </summary>
+        private Dictionary<GameObject, int> m_getCounts = new Dictionary<GameObject, int>();
+
+        /// <summary>
         /// Exposes the live dictionary itself, not a copy, so callers that modify it change the
         /// pool's state directly.
         /// </summary>
@@ -242,6 +248,9 @@ namespace VelvaLia.Util.Impl
             // Dictionary.Add throws if this instance is already live. That happens if the same
             // object ends up in the list twice without a Repool in between.
             m_liveObjects.Add( popped, prefab );
+            int gets;
+            m_getCounts.TryGetValue( popped, out gets );
+            m_getCounts[popped] = gets + 1;
             
             //Remove if in inactive, as we've taken it out of the pool
             m_inactiveObjects.Remove( popped );
@@ -432,9 +441,16 @@ namespace VelvaLia.Util.Impl
         private IEnumerator RepoolDelayed ( GameObject poolObject, GameObject prefab, float delay )
         {
             // The prefab is resolved when the delay starts, so an object repooled by other means
-            // during the wait is caught by the already-pooled check.
+            // during the wait is caught by the already-pooled check. One handed out again in the
+            // meantime belongs to its new user and is left alone.
+            int gets, getsNow;
+            m_getCounts.TryGetValue( poolObject, out gets );
             yield return new WaitForSeconds( delay );
-            Repool( poolObject, prefab );
+            m_getCounts.TryGetValue( poolObject, out getsNow );
+            if ( getsNow == gets )
+            {
+                Repool( poolObject, prefab );
+            }
         }
 
 

@@ -20,9 +20,13 @@ namespace VelvaLia.Util.Impl
         {
             // Prefabs filled here are pooled under their own prefab key. A later AddPoolablePrefab
             // for the same prefab is then skipped, because the key already exists.
-            foreach (var prefab in m_prefabMap.GetPrefabsWithComponent<IPoolable>())
+            // Without a prefab map there is nothing to pool, as the base factory's lookups find nothing.
+            if (m_prefabMap != null)
             {
-                CreateAndPoolObjects(GetInitalPoolSizeFromPrefab(prefab), prefab);
+                foreach (var prefab in m_prefabMap.GetPrefabsWithComponent<IPoolable>())
+                {
+                    CreateAndPoolObjects(GetInitalPoolSizeFromPrefab(prefab), prefab);
+                }
             }
 
             base.LoadStartup();
