@@ -1,11 +1,12 @@
 // The level scene, which the start loads at boot (one scene object with the registrar, whose "Endless" mode's root is a
-// scene instance of the endless mode's prefab map) with the title over it, and the start's `play` option: presses the
-// title's Play, then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now and then),
+// scene instance of the endless mode's prefab map) with the title over it, and the start's `play` option: passes what
+// the title hands over to (the daily gift, a new weapon, the upgrade tutorial), presses the title's Play, then plays 30 seconds as a player would (fire held in stretches, lane taps, missile taps, the special now and then),
 // printing the run every 5 seconds, destroys the player's car, which the game-over graph (LoadLevel) takes on to the
 // missions and results screens, and presses Done.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Echo;
 
@@ -49,9 +50,35 @@ static partial class BootScene
 
 	static partial void PlayLevel()
 	{
+		// What the title hands over to is passed first, as a player would: the daily gift's and a new weapon's button, and
+		// the upgrade tutorial's way (the right menu, Weapons, the weapon it names, Upgrade or else the store's Back, Back).
+		VelvaLia.UIManager ui = VelvaLia.UIManager.singleton;
+		while (!ui.IsDialogShowing("TitleUI"))
+		{
+			VelvaLia.UIDialogBase card = new[] { "DailyGiftDialog", "FTUENewWeaponDialog", "FTUEWeaponUpgradeDialog" }.Select(name => ui.GetChildDialog(name, true)).First(d => d != null);
+			Console.WriteLine("Pass " + card.name);
+			if (card is FTUEWeaponUpgradeDialog)
+			{
+				int weapon = EchoServiceLocator.singleton.FTUEManager.GetWeaponsWithUpgradeFTUENotifications()[0];
+				UnityEngine.UI.Button[] menu = ((PopupMenuRightController)ui.GetChildDialog("PopupMenuRight", true)).Buttons;
+				menu[0].onClick.Invoke();
+				menu[2].onClick.Invoke();
+				EngineHost.Frames(2);
+				Transform weapons = ui.GetChildDialog("WeaponsDialog", true).transform;
+				weapons.GetComponent<WeaponsDialogController>().WeaponSelectScrollRect.content.GetChild(weapon).GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+				weapons.Find("Upgrade").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				EngineHost.Frames(2);
+				ui.GetChildDialog("CoinPurchaseDialog", true)?.transform.Find("Back").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				EngineHost.Frames(2);
+				ui.GetChildDialog("WeaponsDialog", true).transform.Find("Back").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			}
+			else
+				card.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+			EngineHost.Frames(2);
+		}
 		// The title's Play button, pressed.
 		Console.WriteLine("Play");
-		VelvaLia.UIManager.singleton.GetChildDialog("TitleUI", true).transform.Find("Play").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		ui.GetChildDialog("TitleUI", true).transform.Find("Play").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		for (int f = 1; f <= 30 * 60; f++)
 		{
 			Input.SetKey(KeyCode.X, f % 360 < 240);
