@@ -39,7 +39,7 @@ namespace Echo
 				}
 			}
 
-			AndroidJavaClass jc = new AndroidJavaClass ("com.zalnerio.pro.MainActivity");
+			using AndroidJavaClass jc = new AndroidJavaClass ("com.zalnerio.pro.MainActivity");
 			jc.CallStatic ("ShowMsg", "pause");
 		}
 
