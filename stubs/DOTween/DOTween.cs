@@ -166,10 +166,9 @@ namespace DG.Tweening
             return t != null && t.active;
         }
 
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t)
         {
             if (t == null || !t.active || t.parent != null) return;
-            if (complete) DOTween.Finish(t, true);
             DOTween.Kill(t);
         }
 
