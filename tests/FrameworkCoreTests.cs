@@ -289,6 +289,20 @@ namespace Tests
         {
             public int Coins;
             public List<string> Cars = new List<string>();
+            public List<Part> Parts = new List<Part>();
+            public Guid Id;
+        }
+
+        [Serializable]
+        public class Part
+        {
+            public string Name;
+        }
+
+        [Serializable]
+        public class Ram : Part
+        {
+            public int Force;
         }
 
         [Serializable]
@@ -306,11 +320,14 @@ namespace Tests
         public void DataWriterSavesAndLoadsBinaryData()
         {
             TALDEVANDataWriter writer = new GameObject("Writer").AddComponent<TALDEVANDataWriter>();
-            writer.WriteData(new Save { Coins = 42, Cars = { "Rover" } }, "save.dat");
+            Guid id = Guid.NewGuid();
+            writer.WriteData(new Save { Coins = 42, Cars = { "Rover" }, Parts = { new Ram { Name = "Ram", Force = 3 } }, Id = id }, "save.dat");
             Assert.True(File.Exists(Path.Combine(DataPath, "save.dat")));
             writer.ReadData("save.dat", out Save loaded);
             Assert.Equal(42, loaded.Coins);
             Assert.Equal("Rover", loaded.Cars[0]);
+            Assert.Equal(3, ((Ram)loaded.Parts[0]).Force);
+            Assert.Equal(id, loaded.Id);
 
             writer.ReadData("missing.dat", out Save fresh);
             Assert.Equal(0, fresh.Coins);

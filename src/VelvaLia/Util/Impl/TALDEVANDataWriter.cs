@@ -56,9 +56,9 @@ namespace VelvaLia.Util.Impl
 
         /// <summary>
         /// Admits only the types a save holds: the saved type and its fields' types, walked down
-        /// through the save's own classes; primitives and strings; and arrays, lists, dictionaries
-        /// and sets of those, with their pairs and the library's comparers. Any other type named in the
-        /// file is refused before it is built.
+        /// through the save's own classes, their kinds and the items of their collections; the core
+        /// library's values and strings; and arrays, lists, dictionaries and sets of those, with their
+        /// pairs and the library's comparers. Any other type named in the file is refused before it is built.
         /// </summary>
         private sealed class SaveBinder : SerializationBinder
         {
@@ -76,6 +76,12 @@ namespace VelvaLia.Util.Impl
                 {
                     Hold(type.GetElementType());
                     return;
+                }
+
+                // A collection's items are held with it.
+                if (type.IsGenericType)
+                {
+                    Array.ForEach(type.GetGenericArguments(), Hold);
                 }
 
                 // The core library's types are admitted by Admits alone.
@@ -112,13 +118,20 @@ namespace VelvaLia.Util.Impl
                     return collection && Array.TrueForAll(args, Admits);
                 }
 
-                return type.IsPrimitive || type == typeof(string) || type == typeof(object) || type == typeof(decimal)
-                    || type == typeof(DateTime) || m_held.Contains(type);
+                // The core library's plain values (decimal, DateTime, Guid, its enums) hold no other object.
+                return (type.IsValueType && type.Assembly == typeof(object).Assembly) || type == typeof(string) || type == typeof(object)
+                    || m_held.Contains(type);
             }
 
             public override Type BindToType(string assemblyName, string typeName)
             {
                 Type type = Type.GetType(typeName + ", " + assemblyName);
+                // A kind of a held class, stored in its place, is held with it.
+                if (type != null && type.Assembly != typeof(object).Assembly && new List<Type>(m_held).Exists(held => held.IsAssignableFrom(type)))
+                {
+                    Hold(type);
+                }
+
                 if (type == null || !Admits(type))
                 {
                     throw new SerializationException("A save may not hold the type " + typeName);
