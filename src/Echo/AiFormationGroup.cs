@@ -62,7 +62,7 @@ namespace Echo
                 FormationCarDesc fcdesc = m_carFormations[i];
                 Vector3 spawnPos = pos;
 
-                GameObject car = Instantiate(fcdesc.m_carPrefab, spawnPos, playCar.transform.rotation) as GameObject;
+                GameObject car = Instantiate(fcdesc.m_carPrefab, spawnPos, playCar.transform.rotation);
                 car.AddComponent<AiFormationBrain>();
                 AiFormationBrain fai = car.GetComponent<AiFormationBrain>();
                 fai.enabled = true;
