@@ -375,7 +375,7 @@ namespace Echo {
 		public void BossLand() {
 			//Spawn Shockwave Damage
 			if(m_isWave == true && m_shockwavePrefab != null) {
-				GameObject shockwave = Instantiate(m_shockwavePrefab, transform.position, m_shockwavePrefab.transform.rotation) as GameObject;
+				GameObject shockwave = Instantiate(m_shockwavePrefab, transform.position, m_shockwavePrefab.transform.rotation);
 				shockwave.GetComponent<Shockwave>().AddToSkipList(gameObject);
 			}
 
@@ -440,7 +440,7 @@ namespace Echo {
 				// spawn the destroy fx prefab
 				if (m_destroyFxPrefab != null) {
 					
-					m_destroyFx = Instantiate(m_destroyFxPrefab, transform.position + m_destroyFxPrefab.transform.position, m_destroyFxPrefab.transform.rotation) as GameObject;
+					m_destroyFx = Instantiate(m_destroyFxPrefab, transform.position + m_destroyFxPrefab.transform.position, m_destroyFxPrefab.transform.rotation);
 					// set the speed of the fx to match the boss car
 					m_destroyFx.SendMessage("SetSpeed", m_carScript.Speed, SendMessageOptions.DontRequireReceiver);
 					
