@@ -49,7 +49,7 @@ namespace Echo
 
 						if (m_destroyPfxPrefab != null)
 						{
-							var destroyPfx = Instantiate(m_destroyPfxPrefab, transform.position, transform.rotation) as GameObject;
+							var destroyPfx = Instantiate(m_destroyPfxPrefab, transform.position, transform.rotation);
 							VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(destroyPfx, 5f);
 						}
 					}
