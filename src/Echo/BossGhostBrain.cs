@@ -102,7 +102,7 @@ namespace Echo
 
 		void CreateDust(SplineKitPro.SKCmd cmd)
 		{
-			GameObject dust = Instantiate(cmd.GameObj, m_dustLoc) as GameObject;
+			GameObject dust = Instantiate(cmd.GameObj, m_dustLoc);
 			if (dust)
 			{
 				dust.transform.localPosition = Vector3.zero;
@@ -253,7 +253,7 @@ namespace Echo
 			{
 				if (m_damagePfxPrefab != null)
 				{
-					GameObject pfx = Instantiate(m_damagePfxPrefab, transform) as GameObject;
+					GameObject pfx = Instantiate(m_damagePfxPrefab, transform);
 					pfx.transform.localPosition = m_damagePfxPrefab.transform.localPosition;
 				}
 				m_damaged = true;
@@ -356,7 +356,7 @@ namespace Echo
 
                     Vector3 pfxpos = m_destroyFxPrefab.transform.position + transform.position;
                     pfxpos.y += 1;
-                    GameObject obj = Instantiate(m_destroyFxPrefab, pfxpos, m_destroyFxPrefab.transform.rotation) as GameObject;
+                    GameObject obj = Instantiate(m_destroyFxPrefab, pfxpos, m_destroyFxPrefab.transform.rotation);
                     obj.SendMessage("SetSpeed", m_carScript.Speed, SendMessageOptions.DontRequireReceiver);
                     float destroyDelay = 0;
                     SelfDestruct sld = obj.GetComponent<SelfDestruct>();
