@@ -164,7 +164,7 @@ namespace Echo
 				Vector3 fxPosition = m_destroyFxPrefab.transform.position + transform.position;
 				fxPosition.y += 1f; // CLBST-1603
 				
-				GameObject go = Instantiate(m_destroyFxPrefab, fxPosition, m_destroyFxPrefab.transform.rotation) as GameObject;
+				GameObject go = Instantiate(m_destroyFxPrefab, fxPosition, m_destroyFxPrefab.transform.rotation);
 				
 				float lifeTime = 0f;
 				
