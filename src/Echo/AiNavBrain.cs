@@ -248,7 +248,7 @@ namespace Echo
 				m_stunTimer -= Time.deltaTime;
 				if (m_stunTimer <= 0) {
 					if (m_stunShouldExplode) {
-						GameObject go = (GameObject)Instantiate(EchoServiceLocator.singleton.StunShockwavePrefab, transform.position, EchoServiceLocator.singleton.StunShockwavePrefab.transform.rotation);
+						Instantiate(EchoServiceLocator.singleton.StunShockwavePrefab, transform.position, EchoServiceLocator.singleton.StunShockwavePrefab.transform.rotation);
 						m_car.BlowUpCar();
 						} else {
 						for (int i = 0; i < m_enabledFireManagers.Count; i++) {
@@ -663,7 +663,7 @@ namespace Echo
 			// The explode flag is overwritten by every hit, even one with zero stunTime.
 			m_stunShouldExplode = explode;
 			if (m_zapPFX == null && zapPFXPrefab != null) {
-				m_zapPFX = (GameObject)Instantiate(zapPFXPrefab);
+				m_zapPFX = Instantiate(zapPFXPrefab);
 				m_zapPFX.transform.SetParent(transform);
 				m_zapPFX.transform.localPosition = zapPFXPrefab.transform.localPosition;
 				m_zapPFX.transform.localRotation = Quaternion.identity;
@@ -673,7 +673,7 @@ namespace Echo
 				// exists.
 				m_stunTimer = stunTime;
 				if (m_stunPFX == null && stunPFXPrefab != null) {
-					m_stunPFX = (GameObject)Instantiate(stunPFXPrefab);
+					m_stunPFX = Instantiate(stunPFXPrefab);
 					m_stunPFX.transform.SetParent(transform);
 					m_stunPFX.transform.localPosition = stunPFXPrefab.transform.localPosition;
 					m_stunPFX.transform.localRotation = Quaternion.identity;
