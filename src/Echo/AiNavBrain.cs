@@ -140,11 +140,11 @@ namespace Echo
 			}
 			
 			// Only the two boss brains pass a death delay; every other car reports zero.
-			float m_myDeathDelay = 0f;
+			float deathDelay = 0f;
 			if ((GetComponent<BossGhostBrain>() != null) || (GetComponent<BossCreamAiBrain>() != null)) {
-				m_myDeathDelay = GetComponent<HealthComp>().DeathDelay;
+				deathDelay = GetComponent<HealthComp>().DeathDelay;
 			}
-			EchoServiceLocator.singleton.AiSpawner.SmartAiDied (gameObject, m_myDeathDelay);
+			EchoServiceLocator.singleton.AiSpawner.SmartAiDied (gameObject, deathDelay);
 		}
 		
 		// Update is called once per frame
