@@ -170,7 +170,7 @@ namespace Echo
 			int z = (int)Mathf.Floor((_interactive.transform.position.z / MathHelper.FeetToMeters - m_zStart)/20f );
 			z = z + _zOffset;
 			
-			if (x >= 0 && x < 5 && z >= 0 && z < AiNavGridZSize) {
+			if (x >= 0 && x < AiNavGridXSize && z >= 0 && z < AiNavGridZSize) {
 				m_grid[x, z].setBlocked(true, _interactive);
 			}
 		}
