@@ -111,8 +111,8 @@ namespace Echo
             m_CurrentExpLevel = EchoServiceLocator.singleton.StatsManager.GetIntItem("kExpLevel");
             m_spawnNextWave = true;
 
-            EchoSignalManager.Instance.SubscribeToSignal("StartGame", new System.Action(StartGame));
-            EchoSignalManager.Instance.SubscribeToSignal("StopGame", new System.Action(StopGame));
+            EchoSignalManager.Instance.SubscribeToSignal("StartGame", StartGame);
+            EchoSignalManager.Instance.SubscribeToSignal("StopGame", StopGame);
 
             m_prevSpawnFodder = EchoServiceLocator.singleton.FodderSpawner.SpawnFodder;
         }
@@ -120,8 +120,8 @@ namespace Echo
         void OnDestroy()
         {
             m_aiCars.Clear();
-            EchoSignalManager.Instance.UnsubscribeToSignal("StartGame", new System.Action(StartGame));
-            EchoSignalManager.Instance.UnsubscribeToSignal("StopGame", new System.Action(StopGame));
+            EchoSignalManager.Instance.UnsubscribeToSignal("StartGame", StartGame);
+            EchoSignalManager.Instance.UnsubscribeToSignal("StopGame", StopGame);
         }
         #endregion Public functions
 
