@@ -350,20 +350,20 @@ namespace Echo
             laneX = laneX * MathHelper.FeetToMeters;
 
             Vector3 pos = new Vector3(laneX, 0.0f, _distanceAheadOfPlayer);
-            bool isBossMusicToValidate = true;
+            bool rampsAllowed = true;
             if (EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType == AiChaserSpawnerScript.AiType.Behemoth ||
                 EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType == AiChaserSpawnerScript.AiType.Copter ||
                 EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType == AiChaserSpawnerScript.AiType.BossCream ||
                 EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType == AiChaserSpawnerScript.AiType.BossJet ||
                 EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType == AiChaserSpawnerScript.AiType.BossGhost)
             {
-                isBossMusicToValidate = false; // no ramps during boss fights
+                rampsAllowed = false; // no ramps during boss fights
             }
 
             GameObject randomFodder = null;
             // At most one ramp per 1000 units of z, and only in game outside boss waves. The ramp
             // stands in for the car in this slot.
-            if (pos.z > (m_lastRampZ + 1000) && m_inGame && isBossMusicToValidate != false)
+            if (pos.z > (m_lastRampZ + 1000) && m_inGame && rampsAllowed != false)
             {
                 m_lastRampZ = pos.z;
                 randomFodder = EchoServiceLocator.singleton.PrefabFactory.GetSpecific("Special Fodder", "Ramp", pos, transform.rotation);
