@@ -357,35 +357,30 @@ public class RoadBuilder : MonoBehaviour {
     private GameObject CreateCityBlock(Vector3 _pos, Quaternion _rot)
     {
         ++m_numCityBlocksInRow;
-		GameObject pTileObj = EchoServiceLocator.singleton.PrefabFactory.GetRandom ("RoadTiles", _pos, _rot);
-        return pTileObj;
+		return EchoServiceLocator.singleton.PrefabFactory.GetRandom ("RoadTiles", _pos, _rot);
     }
 
     private GameObject CreateHillsBlock(string _stage, Vector3 _pos, Quaternion _rot)
     {
         ++m_numHillBlocksInRow;
-		GameObject pTileObj = EchoServiceLocator.singleton.PrefabFactory.GetSpecific("HillTiles", _stage, _pos, _rot);
-        return pTileObj;
+		return EchoServiceLocator.singleton.PrefabFactory.GetSpecific("HillTiles", _stage, _pos, _rot);
     }
 	
     private GameObject CreateBridgeBlock(string _stage, Vector3 _pos, Quaternion _rot)
     {
-		GameObject pTileObj = EchoServiceLocator.singleton.PrefabFactory.GetSpecific("BridgeTiles", _stage, _pos, _rot);
-        return pTileObj;
+		return EchoServiceLocator.singleton.PrefabFactory.GetSpecific("BridgeTiles", _stage, _pos, _rot);
     }
 
     private GameObject CreateForestBlock(string _stage, Vector3 _pos, Quaternion _rot)
     {
         ++m_numForestBlocksInRow;
-		GameObject pTileObj = EchoServiceLocator.singleton.PrefabFactory.GetSpecific("ForestTiles", _stage, _pos, _rot);
-        return pTileObj;
+		return EchoServiceLocator.singleton.PrefabFactory.GetSpecific("ForestTiles", _stage, _pos, _rot);
     }
 	
     private GameObject CreateDividedRoad(string _stage, Vector3 _pos, Quaternion _rot)
     {
         ++m_numDividedRoadBlocksInRow;
-		GameObject pTileObj = EchoServiceLocator.singleton.PrefabFactory.GetSpecific("DividedRoad", _stage, _pos, _rot);
-        return pTileObj;
+		return EchoServiceLocator.singleton.PrefabFactory.GetSpecific("DividedRoad", _stage, _pos, _rot);
     }
 
 
