@@ -44,7 +44,7 @@ namespace Echo
                 {
                     // The effect is parented to the player so it follows the car, and it is
                     // removed after 2 seconds.
-                    GameObject pickupFx = Instantiate(m_pickupFx, other.transform.position + m_pickupFx.transform.localPosition, other.transform.rotation) as GameObject;
+                    GameObject pickupFx = Instantiate(m_pickupFx, other.transform.position + m_pickupFx.transform.localPosition, other.transform.rotation);
                     if (pickupFx != null)
                     {
                         pickupFx.transform.SetParent(other.transform);
