@@ -26,7 +26,7 @@ namespace Echo
 		{
 			if (m_chaseCamera == null)
 			{
-				m_chaseCamera = Instantiate(m_chaseCameraPrefab, transform) as GameObject;
+				m_chaseCamera = Instantiate(m_chaseCameraPrefab, transform);
 			}
 			SetTarget(EchoServiceLocator.singleton.PlayerCar.gameObject);
 		}
