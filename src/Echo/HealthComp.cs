@@ -213,7 +213,7 @@ namespace Echo
                 }
             }
 
-            var _health = m_health;
+            var healthBefore = m_health;
             // God mode blocks only losses; healing still applies.
             if ( m_godMode == false || delta > 0 )
             {
@@ -228,7 +228,7 @@ namespace Echo
             // Compares the health from before this change, so an object already at or below zero
             // never runs the death logic again. The value is still clamped above, but the slider
             // and signal are not updated.
-            if ( _health <= 0f)
+            if ( healthBefore <= 0f)
             {
                 return;
             }
@@ -288,7 +288,7 @@ namespace Echo
                         fxPos.y += 1f;
                     }
 
-                    GameObject fx = Instantiate( m_destroyFxPrefab, fxPos, rot ) as GameObject;
+                    GameObject fx = Instantiate( m_destroyFxPrefab, fxPos, rot );
 
                     fx.SendMessage( "SetSpeed", cr != null ? cr.Speed : 0f, SendMessageOptions.DontRequireReceiver );
 
@@ -347,7 +347,7 @@ namespace Echo
                 {
                     Vector3 fxPos = _impactPos;
                     Quaternion rot = transform.rotation;
-                    GameObject fx = Instantiate( m_hitFxPrefab, fxPos, rot ) as GameObject;
+                    GameObject fx = Instantiate( m_hitFxPrefab, fxPos, rot );
                     fx.transform.SetParent( transform );
 
                     var particleFX = fx.GetComponent<ParticleSystem>();
