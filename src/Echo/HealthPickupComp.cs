@@ -79,7 +79,7 @@ namespace Echo
                     EchoServiceLocator.singleton.SoundManager.PlayClip( "Health Charge", 128, 0.5f, false, true, true, true );
                     if ( m_pickupFx != null )
                     {
-                        GameObject gPickupFx = Instantiate( m_pickupFx, ( hc.gameObject.transform.position + m_pickupFx.transform.localPosition ), hc.gameObject.transform.rotation ) as GameObject;
+                        GameObject gPickupFx = Instantiate( m_pickupFx, ( hc.gameObject.transform.position + m_pickupFx.transform.localPosition ), hc.gameObject.transform.rotation );
                         if ( gPickupFx != null )
                         {
                             gPickupFx.transform.SetParent( hc.gameObject.transform );
