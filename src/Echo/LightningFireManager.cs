@@ -59,7 +59,7 @@ namespace Echo
             if (manifest != null)
             {
                 int level = EchoServiceLocator.singleton.GameInfo.GetWeaponLevel(m_projectileType);
-                projectile = Instantiate(manifest.GetUpgradeLevel(level).VisualPrefab, car.position, car.rotation) as GameObject;
+                projectile = Instantiate(manifest.GetUpgradeLevel(level).VisualPrefab, car.position, car.rotation);
             }
             else
             {
