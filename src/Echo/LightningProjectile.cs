@@ -26,7 +26,7 @@ namespace Echo
 				m_lightningBoltScript = source.gameObject.GetComponentInChildren<LightningBoltScript>();
 				if (m_lightningBoltScript == null)
 				{
-					GameObject go = GameObject.Instantiate(projectile.LightningGeneratorPrefab, source.transform) as GameObject;
+					GameObject go = GameObject.Instantiate(projectile.LightningGeneratorPrefab, source.transform);
 					m_lightningBoltScript = go.GetComponent<LightningBoltScript>();
 					m_lightningBoltScript.transform.localPosition = Vector3.zero;
 					m_lightningBoltScript.transform.localRotation = Quaternion.identity;
@@ -162,14 +162,14 @@ namespace Echo
 				// Asks for one more than the chain number; the chain is then cut at the first hop
 				// longer than the jump radius, so every kept target is within range of the one
 				// before it.
-				List<GameObject> bob = m_targetCone.GetClosestXAiInCone((lwm.Levels[level].ChainNumber + 1), lwm.Levels[level].MaxRange);
+				List<GameObject> chain = m_targetCone.GetClosestXAiInCone((lwm.Levels[level].ChainNumber + 1), lwm.Levels[level].MaxRange);
 
-				for (int i = 1; i < bob.Count; i++)
+				for (int i = 1; i < chain.Count; i++)
 				{
-					float dist = Vector3.Distance(bob[i-1].transform.position, bob[i].transform.position);
+					float dist = Vector3.Distance(chain[i-1].transform.position, chain[i].transform.position);
 					if(dist > lwm.Levels[level].JumpRadius)
 					{
-						bob.RemoveRange(i, bob.Count - i );
+						chain.RemoveRange(i, chain.Count - i );
 						break;	
 					}
 				}
@@ -192,7 +192,7 @@ namespace Echo
 						m_boltEntries.RemoveAt(i);
 						continue;
 					}
-					if(m_boltEntries[i].Source == null || m_boltEntries[i].Target == null || !bob.Contains(m_boltEntries[i].Target))
+					if(m_boltEntries[i].Source == null || m_boltEntries[i].Target == null || !chain.Contains(m_boltEntries[i].Target))
 					{
 						if(m_boltEntries[i].Target != null)
 						{
@@ -229,23 +229,23 @@ namespace Echo
 				m_boltTimer -= Time.deltaTime;
 				if (m_boltTimer <= 0.0f)
 				{
-					for (int i = 0; i < bob.Count; i++)
+					for (int i = 0; i < chain.Count; i++)
 					{
 						// The first link starts at the player's car and each later link at the
 						// previous target, which forms the chain.
-						GenerateBolt(i == 0 ? m_fireManager.Car.gameObject : bob[i-1], bob[i]);
+						GenerateBolt(i == 0 ? m_fireManager.Car.gameObject : chain[i-1], chain[i]);
 					}
 
 					m_boltTimer = m_boltInterval;
 				}
 
-				for (int i = 0; i < bob.Count; i++)
+				for (int i = 0; i < chain.Count; i++)
 				{
 					// Damage scales with frame time so the damage per second is the same at any
 					// frame rate.
 					float damage = (m_damagePerSecond * lwm.Levels[level].DamageModifier) * Time.deltaTime;
-					HealthComp healthComp = bob[i].GetComponent<HealthComp>();
-					healthComp.TakeDamage(damage, bob[i].transform.position, m_fireManager.Car.gameObject, m_weaponId);
+					HealthComp healthComp = chain[i].GetComponent<HealthComp>();
+					healthComp.TakeDamage(damage, chain[i].transform.position, m_fireManager.Car.gameObject, m_weaponId);
 				
 				}
 			}
