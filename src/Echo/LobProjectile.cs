@@ -82,7 +82,7 @@ namespace Echo
 				// shell is at.
 				Vector3 pos = new Vector3(transform.position.x, 0f, transform.position.z);
 
-				m_shockwaveObj = Instantiate( m_shockwavePrefab, pos, m_shockwavePrefab.transform.rotation ) as GameObject;
+				m_shockwaveObj = Instantiate( m_shockwavePrefab, pos, m_shockwavePrefab.transform.rotation );
 				
 				Shockwave shockwave = m_shockwaveObj.GetComponent<Shockwave>();
 				shockwave.DamageAtCenter = m_damageAtCenter;
