@@ -120,7 +120,7 @@ namespace Echo
             }
 
             meter.ChargePercent = 0.0f;
-            GameObject special = Instantiate(m_specialPrefab, transform.position, transform.rotation) as GameObject;
+            GameObject special = Instantiate(m_specialPrefab, transform.position, transform.rotation);
             Nuke nuke = special.GetComponent<Nuke>();
             if (nuke != null)
             {
