@@ -246,12 +246,12 @@ namespace Echo
             m_prevTrans = transform.position;
             transform.position = transform.position + (m_movement * Time.deltaTime);
 
-            var dist = (transform.position - m_prevTrans);
-            dist.Normalize();
+            var moveDir = (transform.position - m_prevTrans);
+            moveDir.Normalize();
 
             // Ray length scales with the square of the forward share of travel: straight along +z
             // or -z gives 5, fully sideways gives 0.
-            float reach = 5.0f * (dist.z * dist.z);
+            float reach = 5.0f * (moveDir.z * moveDir.z);
 
             if (moveSpeed == 0.0f)
             {
@@ -261,11 +261,11 @@ namespace Echo
 
                 // A shot with zero speed instead probes 10 units straight back along -z from its
                 // position.
-                dist = new Vector3(0.0f, 0.0f, -1.0f);
+                moveDir = new Vector3(0.0f, 0.0f, -1.0f);
                 reach = 10.0f;
             }
 
-            var checkVec = dist * reach;
+            var checkVec = moveDir * reach;
             var checkPos = transform.position;
             // The ray starts behind the current position and ends at it, so it sweeps the span
             // just travelled and catches thin colliders skipped in one frame.
@@ -277,7 +277,7 @@ namespace Echo
             layerMask |= LayerMask.GetMask("StaticHazard");
             layerMask |= LayerMask.GetMask("FodderRamp");
 
-            if (Physics.Raycast(origin, dist, out hit, reach, layerMask))
+            if (Physics.Raycast(origin, moveDir, out hit, reach, layerMask))
             {
                 HealthComp         target = hit.collider.gameObject.GetComponent<HealthComp>();
                 CarScript          launcherCarScript = m_launcher != null ? m_launcher.GetComponentInParent<CarScript>() : null;
@@ -355,7 +355,7 @@ namespace Echo
                             }
 
                             var         rotVals = transform.rotation;
-                            GameObject  go = Instantiate(m_hitFxPrefab, hitFxPos, rotVals) as GameObject;
+                            GameObject  go = Instantiate(m_hitFxPrefab, hitFxPos, rotVals);
 
                             if (hitCarScript != null)
                             {
