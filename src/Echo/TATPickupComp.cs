@@ -35,7 +35,7 @@ namespace Echo
 
                 if (m_pickupFx != null)
                 {
-                    var go = Instantiate(m_pickupFx, other.transform.position, other.transform.rotation) as GameObject;
+                    var go = Instantiate(m_pickupFx, other.transform.position, other.transform.rotation);
                     if (go != null)
                     {
                         // The effect follows the player car and is removed after two seconds.
