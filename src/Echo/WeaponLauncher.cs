@@ -36,7 +36,7 @@ namespace Echo
             get {
                 // Looks up the parent car on every read. Throws if the mount has no CarScript
                 // parent.
-                CarScript carScript = this.GetComponentInParent<CarScript>();
+                CarScript carScript = GetComponentInParent<CarScript>();
                 return carScript.Speed;
             }
         }
@@ -98,7 +98,7 @@ namespace Echo
                 m_muzzleFlashPfx = EchoServiceLocator.singleton.PrefabFactory.GetSpecific("ParticleFX", m_muzzleFlash, launchPos, m_fireLoc.rotation);
                 if (m_muzzleFlashPfx != null)
                 {
-                    m_muzzleFlashPfx.transform.SetParent(this.transform);
+                    m_muzzleFlashPfx.transform.SetParent(transform);
                 }
             }
         }
@@ -133,18 +133,18 @@ namespace Echo
         {
             if (projectileType != null)
             {
-                Quaternion rot = this.launchRot;
+                Quaternion rot = launchRot;
                 // Spread is a full cone width: an hSpread of 10 gives a random yaw offset between
                 // -5 and +5 degrees. The vertical spread is applied as pitch.
                 if ((hSpread > 0.0f) || (vSpread > 0.0f))
                 {
-                    float spreadAngle1 = vSpread / 2.0f;
-                    float spreadAngle2 = hSpread / 2.0f;
+                    float halfVSpread = vSpread / 2.0f;
+                    float halfHSpread = hSpread / 2.0f;
 
-                    float spread1 = Random.Range(-spreadAngle1, spreadAngle1);
-                    float spread2 = Random.Range(-spreadAngle2, spreadAngle2);
+                    float pitchOffset = Random.Range(-halfVSpread, halfVSpread);
+                    float yawOffset = Random.Range(-halfHSpread, halfHSpread);
 
-                    rot.eulerAngles += new Vector3(spread1, spread2, 0.0f);
+                    rot.eulerAngles += new Vector3(pitchOffset, yawOffset, 0.0f);
                 }
 
                 WeaponManifest weaponManifest = EchoServiceLocator.singleton.InventoryManager.GetWeaponManifest(projectileType);
@@ -154,7 +154,7 @@ namespace Echo
                     // A weapon with a manifest uses the visual prefab for the player's upgrade
                     // level; otherwise the prefab is looked up by name.
                     int weaponLevel = EchoServiceLocator.singleton.GameInfo.GetWeaponLevel(projectileType);
-                    newProjectile = Instantiate(weaponManifest.GetUpgradeLevel(weaponLevel).VisualPrefab, launchPos, rot) as GameObject;                  
+                    newProjectile = Instantiate(weaponManifest.GetUpgradeLevel(weaponLevel).VisualPrefab, launchPos, rot);                  
                 }
                 else
                 {
@@ -164,7 +164,7 @@ namespace Echo
                 if (newProjectile != null)
                 {
                     IProjectile projectile = newProjectile.GetComponent<IProjectile>();
-                    projectile.SetLauncher(this.gameObject);
+                    projectile.SetLauncher(gameObject);
                     projectile.SetTypeId(projectileType);
                     projectile.SetWeaponUpgradeCategory(weaponUpgradeCategory);
                     if (target != null)
