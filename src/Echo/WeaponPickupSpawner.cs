@@ -109,10 +109,10 @@ namespace Echo
             }
 
             Vector3 vPlayerLoc = EchoServiceLocator.singleton.PlayerCar.transform.position;
-            float myFloat = vPlayerLoc.z;
+            float playerZ = vPlayerLoc.z;
             // The trigger and this body travel ahead of the car, so OnTriggerEnter sees the road
             // tile where the pickup will land.
-            m_SpawnPointTrigger.transform.position = new Vector3(0, 2, myFloat + m_spawnAheadFeet * MathHelper.FeetToMeters);
+            m_SpawnPointTrigger.transform.position = new Vector3(0, 2, playerZ + m_spawnAheadFeet * MathHelper.FeetToMeters);
             Rigidbody rigidBodyComponent = gameObject.GetComponent<Rigidbody>();
             rigidBodyComponent.position = m_SpawnPointTrigger.transform.position;
 
@@ -215,7 +215,7 @@ namespace Echo
                 if (trueDropPercent <= dropRateInterval)
                 {
                     // Only return these drop items. We still have to calculate the full array so we don't skew the drop "randomness."
-                    return (GameObject)GameObject.Instantiate(DropRateItems[i].PickupPrefab);
+                    return GameObject.Instantiate(DropRateItems[i].PickupPrefab);
                 }
             }
 
