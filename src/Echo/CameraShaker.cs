@@ -52,8 +52,8 @@ namespace Echo
 			float ShakeOffsetScaler = m_shakeMag*ShakeScaler*m_shakeTimer/m_shakeTime;
 			m_camShakeTimer += Time.deltaTime;
 			// Two sine waves at slightly different periods make x and y drift out of step.
-			Vector3 vvv = new Vector3(Mathf.Sin(m_camShakeTimer/(m_shakePeriod*0.8f)),Mathf.Sin(m_camShakeTimer/(m_shakePeriod)),0);
-			m_shakeCamOffset += vvv;
+			Vector3 wave = new Vector3(Mathf.Sin(m_camShakeTimer/(m_shakePeriod*0.8f)),Mathf.Sin(m_camShakeTimer/(m_shakePeriod)),0);
+			m_shakeCamOffset += wave;
 			m_shakeCamOffset *= ShakeOffsetScaler;
 			transform.position += m_shakeCamOffset;
 			transform.rotation.SetLookRotation(m_shakeCamOffset);
