@@ -75,9 +75,9 @@ namespace Echo
 			// Wipes the screen before any damage, so the flash covers the removal of the cars.
 			EchoSignalManager.Instance.EmitSignal( "kScreenWipeImmediate" );
 			
-			SpecialWeaponManifest mine = EchoServiceLocator.singleton.InventoryManager.GetWeaponManifest<SpecialWeaponManifest>();
-			int level = EchoServiceLocator.singleton.GameInfo.GetWeaponLevel( mine.Id );
-			GameObject go = mine.GetUpgradeLevel(level).VisualPrefab;
+			SpecialWeaponManifest manifest = EchoServiceLocator.singleton.InventoryManager.GetWeaponManifest<SpecialWeaponManifest>();
+			int level = EchoServiceLocator.singleton.GameInfo.GetWeaponLevel( manifest.Id );
+			GameObject go = manifest.GetUpgradeLevel(level).VisualPrefab;
 			if( go != null )
 			{
 				Instantiate( go, transform.position + go.transform.localPosition, go.transform.rotation );
