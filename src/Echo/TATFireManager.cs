@@ -311,7 +311,7 @@ namespace Echo
         /// </summary>
         public void SelectNextRight(float val)
         {
-            if (!this.isActiveAndEnabled || m_target == null)
+            if (!isActiveAndEnabled || m_target == null)
             {
                 return;
             }
@@ -347,7 +347,7 @@ namespace Echo
 
         public void SelectNextLeft(float val)
         {
-            if (!this.isActiveAndEnabled || m_target == null)
+            if (!isActiveAndEnabled || m_target == null)
             {
                 return;
             }
