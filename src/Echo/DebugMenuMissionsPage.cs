@@ -45,29 +45,29 @@ public class DebugMenuMissionsPage : DebugMenuPage
 		// pass, so it starts working once they exist.
 		if (m_gameInfo == null)
 			{
-			GUILayout.Label( "Game Info not found.", new GUILayoutOption[0] );
+			GUILayout.Label( "Game Info not found." );
 			Initialize();
 			return;
 			}
 				
-		m_scrollPosition = GUILayout.BeginScrollView( m_scrollPosition, new GUILayoutOption[0] );
+		m_scrollPosition = GUILayout.BeginScrollView( m_scrollPosition );
 
 		// The list is fetched again on every pass, so slots filled by a button click show up on
 		// the next pass.
 		List<MissionManifest> activeMissions = EchoServiceLocator.singleton.MissionManager.GetActiveManifests();
-		GUILayout.Label( "Missions", new GUILayoutOption[0] );
+		GUILayout.Label( "Missions" );
 		// Index of the lowest empty slot; -1 means there is none and hides the activation buttons.
 		int firstNullMission = -1;
 		for ( int l_iMission = 0; l_iMission < activeMissions.Count; ++l_iMission )
 			{
-			GUILayout.BeginHorizontal( new GUILayoutOption[0] );
+			GUILayout.BeginHorizontal( );
 
 			MissionManifest mission = activeMissions[l_iMission];
 			// Null entries are empty slots, and only the first one is kept as the target for
 			// AddMission.
 			if(mission == null)
 				{
-				GUILayout.Label( ""+l_iMission + ": W2E", new GUILayoutOption[0]);
+				GUILayout.Label( ""+l_iMission + ": W2E");
 				if(firstNullMission<0)
 					{
 					firstNullMission = l_iMission;
@@ -75,18 +75,18 @@ public class DebugMenuMissionsPage : DebugMenuPage
 				}
 			else
 				{
-				GUILayout.Label( ""+l_iMission + ": " + activeMissions[l_iMission].MissionId, new GUILayoutOption[0]);
+				GUILayout.Label( ""+l_iMission + ": " + activeMissions[l_iMission].MissionId);
 				// Missions in any other state get neither a button nor a marker.
 				if(activeMissions[l_iMission].CurrentState == MissionManifest.MissionState.Incomplete)
 					{
-					if(GUILayout.Button( "Complete", new GUILayoutOption[0]))
+					if(GUILayout.Button( "Complete"))
 						{
 						activeMissions[l_iMission].CompleteAllConditions();
 						}
 					}
 				else if(activeMissions[l_iMission].CurrentState == MissionManifest.MissionState.Complete)
 					{
-					GUILayout.Label( " - Complete", new GUILayoutOption[0]);
+					GUILayout.Label( " - Complete");
 					}
 				}
 
@@ -101,7 +101,7 @@ public class DebugMenuMissionsPage : DebugMenuPage
 			MissionManifest[] missionPrefabs = m_missionManager.GetManifestPrefabs();
 			for(int i = 0; i < missionPrefabs.Length; i++)
 				{
-				if(GUILayout.Button( missionPrefabs[i].MissionId, new GUILayoutOption[0]))
+				if(GUILayout.Button( missionPrefabs[i].MissionId))
 					{
 					// Every prefab button fills that same first empty slot.
 					m_missionManager.AddMission(missionPrefabs[i], firstNullMission);	

@@ -49,12 +49,12 @@ public class DebugMenuStatsPage : DebugMenuPage
 		//----------------------
 		if (m_statsManager == null)
 			{
-			GUILayout.Label( "Stats Manager not found.", new GUILayoutOption[0] );
+			GUILayout.Label( "Stats Manager not found." );
 			Initialize();
 			return;
 			}
 
-		m_scrollPosition = GUILayout.BeginScrollView( m_scrollPosition, new GUILayoutOption[0] );
+		m_scrollPosition = GUILayout.BeginScrollView( m_scrollPosition );
 
 		bool areStatsDirty = false;
 
@@ -64,7 +64,7 @@ public class DebugMenuStatsPage : DebugMenuPage
 		foreach(string key in keys)
 			{
 			string value = m_savedStats[key];
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			GUILayout.Label(key, GUILayout.Width(100f));
 			string newValue = GUILayout.TextField(value, GUILayout.Width(100f));
 			GUILayout.EndHorizontal(); 

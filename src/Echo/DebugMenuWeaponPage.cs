@@ -45,23 +45,23 @@ public class DebugMenuWeaponPage : DebugMenuPage
 		// found.
 		if (m_inventoryManager == null)
 			{
-			GUILayout.Label( "Inventory Manager not found.", new GUILayoutOption[0] );
+			GUILayout.Label( "Inventory Manager not found." );
 			Initialize();
 			return;
 			}
 
-		m_scrollPosition = GUILayout.BeginScrollView( m_scrollPosition, new GUILayoutOption[0] );
+		m_scrollPosition = GUILayout.BeginScrollView( m_scrollPosition );
 
 		for(int i = 0; i < m_inventoryManager.GetWeaponCount(); i++)
 			{
 			WeaponManifest weapon = m_inventoryManager.GetWeaponManifest(i);
 			
-			GUILayout.Label( "Weapon: " + weapon.Name, new GUILayoutOption[0] );
+			GUILayout.Label( "Weapon: " + weapon.Name );
 
 			// The field is refilled from the stored level on every pass, so rejected text reverts
 			// on the next pass.
 			string currentWeaponLevel = m_gameInfo.GetWeaponLevel(weapon.Id).ToString();
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			GUILayout.Label("Current Level ", GUILayout.Width(100f));
 			string newWeaponLevel = GUILayout.TextField(currentWeaponLevel, GUILayout.Width(100f));
 			GUILayout.EndHorizontal();
