@@ -44,7 +44,7 @@ namespace Echo
 			GUILayout.Label("Spawn Override", GUILayout.Width(125));
 			// Captured before the buttons, so the label shows the old type on the frame a button
 			// is pressed.
-			AiChaserSpawnerScript.AiType value = (AiChaserSpawnerScript.AiType)m_aiType;
+			AiChaserSpawnerScript.AiType value = m_aiType;
 
 			if(GUILayout.Button("<<", GUILayout.Width(30)))
 			{
