@@ -163,13 +163,13 @@ public class DebugMenuPage
 
 	// AddItem
 	//
-	public void AddItem(DebugMenuItem menuItem, int height = 50)
+	public void AddItem(DebugMenuItem menuItem, int height = DebugMenu.kMenuItemHeight)
 		{
 		//------------------------------------------------------------
 		menuItem.SetupRect( m_currentXOffset, m_currentYOffset, m_debugMenu.m_menuItemWidth, height, m_currentColumn );
 
 		// Items stack downward with a 10-unit gap.
-		m_currentYOffset += height+10;
+		m_currentYOffset += height+DebugMenu.kItemVerticalSpacing;
 		m_menuItems.Add(menuItem);
 		}
 
