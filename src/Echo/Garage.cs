@@ -192,16 +192,16 @@ namespace Echo
 		/// </summary>
 		int GetInGameSelectedCarIndex( string _name )
 		{
-			int w = 0;
+			int carIndex = 0;
 			for( int i=0; i<m_carManifests.Count; ++i )
 			{
 				if( m_carManifests[i].CodeName == _name )
 				{
-					w = i;
+					carIndex = i;
 					break;
 				}
 			}
-			return w;
+			return carIndex;
 		}
 
 		// Other Functions
@@ -308,7 +308,7 @@ namespace Echo
 				m_cars.Add( gcc );
 				// Must come after m_cars.Add, because SetLastSkin reads the car by index from
 				// m_cars.
-				SetLastSkin( (int)i );
+				SetLastSkin( i );
 
 				VelvaLia.SignalButton signal = o.GetComponentInChildren<VelvaLia.SignalButton>();
 				// The cell button sends this index back through OnUIButtonPressed as
@@ -352,7 +352,7 @@ namespace Echo
 			else
 			{
 				if( Debug.isDebugBuild )
-					Debug.LogWarning(m_carManifests[(int)_carIndex] + " is missing a SkinController. This needs to be fixed!");
+					Debug.LogWarning(m_carManifests[_carIndex] + " is missing a SkinController. This needs to be fixed!");
 				car.ChangeColor( Color.white );
 				SetColorizor(Color.white);
 			}
@@ -596,21 +596,18 @@ namespace Echo
 		
 		public void OnHueChange()
 		{
-			float val = m_ColorHue.value;
 			Color c = HSVSlidersToColor();
 			PushColorChange(c);
 		}
 		
 		public void OnSaturationChange()
 		{
-			float val = m_ColorSaturation.value;
 			Color c = HSVSlidersToColor();
 			PushColorChange(c);
 		}
 		
 		public void OnValueChange()
 		{
-			float val = m_ColorValue.value;
 			Color c = HSVSlidersToColor();
 			PushColorChange(c);
 		}
