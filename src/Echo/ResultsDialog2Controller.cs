@@ -133,9 +133,7 @@ namespace Echo
 		{
 			// A zero goal gives a division result of infinity or NaN rather than an exception,
 			// since these are float operands.
-			float percent = (float)m_experience / (float)m_experienceGoal;	
-			
-			return percent;
+			return (float)m_experience / (float)m_experienceGoal;
 		}
 
         int ExpNeededForNextLevel( int _level )
@@ -145,14 +143,14 @@ namespace Echo
 		
 		public void SpawnLootParticle()
 		{
-			GameObject gameObject = ((GameObject)Instantiate(m_lootPrizeFx));
+			GameObject lootFx = Instantiate(m_lootPrizeFx);
 			
-			gameObject.transform.parent = m_lookPrizeFxParent;
+			lootFx.transform.parent = m_lookPrizeFxParent;
 			
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.zero;
+			lootFx.transform.localPosition = Vector3.zero;
+			lootFx.transform.localScale = Vector3.zero;
 			
-			gameObject.transform.DOScale( 6, 1.0f );
+			lootFx.transform.DOScale( 6, 1.0f );
 		}
 		
 		public void ResultsPlayButtonPressed()
