@@ -85,7 +85,7 @@ namespace Echo
             m_nextLevelXP.text = string.Format("{0}/{1}", m_lastSession.baseExpPtsLevel, m_lastSession.expPtsNeededForThis);
             m_highScore.text = m_lastSession.prevHighScore.ToString();
 
-            // Font sizes are stored but are never read back in the code shown.
+            // Font sizes are stored but are never read back.
             m_totalScoreFontSize = m_totalScore.fontSize;
             m_distanceFontSize = m_distance.fontSize;
             m_killScoreFontSize = m_killScore.fontSize;
