@@ -169,12 +169,12 @@ namespace Echo
 
 
             GameInfo gameInfo = EchoServiceLocator.singleton.GameInfo;
-            WeaponManifest weaponManifest2 = inventoryManager.GetWeaponManifest(selectedWeaponIndex);
+            WeaponManifest selectedWeaponManifest = inventoryManager.GetWeaponManifest(selectedWeaponIndex);
 
             
 
-            WeaponNameLabel.text = EchoServiceLocator.singleton.LocMgr.GetLocalizedString(weaponManifest2.Name);
-            if (weaponManifest2.Icon3D != null)
+            WeaponNameLabel.text = EchoServiceLocator.singleton.LocMgr.GetLocalizedString(selectedWeaponManifest.Name);
+            if (selectedWeaponManifest.Icon3D != null)
             {
                 // The Image is made clear instead of being disabled, because the 3D previews are
                 // parented under it.
@@ -183,7 +183,7 @@ namespace Echo
             else
             {
                 WeaponImage.color = Color.white;
-                WeaponImage.sprite = weaponManifest2.Icon;
+                WeaponImage.sprite = selectedWeaponManifest.Icon;
             }
             
             // only display selected weapon 3d image
@@ -198,7 +198,7 @@ namespace Echo
             }
             
 
-            int weaponLevel = gameInfo.GetWeaponLevel(weaponManifest2.Id);
+            int weaponLevel = gameInfo.GetWeaponLevel(selectedWeaponManifest.Id);
             // Level 0 shows the stock title. Higher levels show "stage N".
             if (weaponLevel == 0)
             {
@@ -228,12 +228,12 @@ namespace Echo
             int weaponUpgradeCost = 0;
             // The same range as the purchase check. A locked weapon shows its unlock level instead
             // of a cost.
-            if (weaponLevel >= 0 && weaponLevel < weaponManifest2.GetNumberUpgradeLevels() - 1)
+            if (weaponLevel >= 0 && weaponLevel < selectedWeaponManifest.GetNumberUpgradeLevels() - 1)
             {
-                if (gameInfo.GetWeaponUnlocked(weaponManifest2.Id))
+                if (gameInfo.GetWeaponUnlocked(selectedWeaponManifest.Id))
                 {
-                    description = weaponManifest2.GetUpgradeLevel(weaponLevel + 1).UpgradeDescription;
-                    weaponUpgradeCost = weaponManifest2.GetUpgradeLevel(weaponLevel + 1).UpgradeCost;
+                    description = selectedWeaponManifest.GetUpgradeLevel(weaponLevel + 1).UpgradeDescription;
+                    weaponUpgradeCost = selectedWeaponManifest.GetUpgradeLevel(weaponLevel + 1).UpgradeCost;
 
                     WeaponUpgradeButtonGameObject.SetActive(true);
                     WeaponUnlockAtLevelButtonGameObject.SetActive(false);
@@ -241,7 +241,7 @@ namespace Echo
                 }
                 else
                 {
-                    WeaponUnlockAtLevelLabel.text = EchoServiceLocator.singleton.LocMgr.GetLocalizedString("loc_UNLOCKS_AT_LEVEL") + " " + gameInfo.GetWeaponUnlockLevel(weaponManifest2.Id);
+                    WeaponUnlockAtLevelLabel.text = EchoServiceLocator.singleton.LocMgr.GetLocalizedString("loc_UNLOCKS_AT_LEVEL") + " " + gameInfo.GetWeaponUnlockLevel(selectedWeaponManifest.Id);
 
                     WeaponUpgradeButtonGameObject.SetActive(false);
                     WeaponUnlockAtLevelButtonGameObject.SetActive(true);
