@@ -298,12 +298,12 @@ public class EchoServiceLocator : MonoBehaviour
 		GameObject prefabObj;
 
 		// Load the GameInfo prefab first
-		prefabObj = GameObject.Instantiate(m_gameInfoPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_gameInfoPrefab);
 		m_gameInfo = prefabObj.GetComponent<GameInfo>();
 		prefabObj.transform.parent = transform;
 
 		// Load Localization Manager
-		prefabObj = GameObject.Instantiate(m_echoLocalizationManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_echoLocalizationManagerPrefab);
 		m_locMgr = prefabObj.GetComponent<EchoLocalizationManager>();
 		prefabObj.transform.parent = transform;
 
@@ -311,112 +311,112 @@ public class EchoServiceLocator : MonoBehaviour
 		if (Application.platform == RuntimePlatform.IPhonePlayer || //iOS
             Application.platform == RuntimePlatform.Android)//Android
 		{
-			prefabObj = GameObject.Instantiate(m_inputManagerIPhonePrefab) as GameObject;
+			prefabObj = GameObject.Instantiate(m_inputManagerIPhonePrefab);
 			m_input = prefabObj.GetComponent<InputManagerIPhone>();
 			prefabObj.transform.parent = transform;
 		}
 		else
 		{
-			prefabObj = GameObject.Instantiate(m_inputManagerKeyboardPrefab) as GameObject;
+			prefabObj = GameObject.Instantiate(m_inputManagerKeyboardPrefab);
 			m_input = prefabObj.GetComponent<InputManagerKeyboard>();
 			prefabObj.transform.parent = transform;
 		}
 
 		// Pool, sound, social, economy, notification, mission and FTUE prefabs are typed
 		// components, so Instantiate returns the component and no GetComponent call is needed.
-		PoolableManager = Instantiate(m_PoolableManager) as TALDEVANPoolableManager;
+		PoolableManager = Instantiate(m_PoolableManager);
 		PoolableManager.transform.parent = transform;
 
 		// Load the debug menu
-		prefabObj = GameObject.Instantiate(m_debugMenuPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_debugMenuPrefab);
 
 		prefabObj.transform.parent = transform;
 
-		prefabObj = GameObject.Instantiate(m_adManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_adManagerPrefab);
 		
 		m_adManager = prefabObj.GetComponent<AdManager>();
 		
 		prefabObj.transform.parent = transform;
 
-		prefabObj = GameObject.Instantiate(m_statsManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_statsManagerPrefab);
 
 		m_statsManager = prefabObj.GetComponent<StatsManager>();
 
 		prefabObj.transform.parent = transform;
 
 		// Load the AnalyticManager
-		prefabObj = GameObject.Instantiate(m_echoAnalyticsManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_echoAnalyticsManagerPrefab);
 		prefabObj.transform.parent = transform;
 
 		// Load the CrashReportManager
-		prefabObj = GameObject.Instantiate(m_echoCrashReportManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_echoCrashReportManagerPrefab);
 		prefabObj.transform.parent = transform;
 
-		prefabObj = GameObject.Instantiate(m_inventoryManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_inventoryManagerPrefab);
 
 		m_inventoryManager = prefabObj.GetComponent<InventoryManager>();
 
 		prefabObj.transform.parent = transform;
 
-		SoundManager = Instantiate(m_soundManagerPrefab) as SoundManager;
+		SoundManager = Instantiate(m_soundManagerPrefab);
 		SoundManager.transform.parent = transform;
 		
-		prefabObj = GameObject.Instantiate(m_authenticationManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_authenticationManagerPrefab);
 
 		m_taldevanAuthenticationMgr = prefabObj.GetComponent<TaldevanAuthenticationManager>();
 
 		prefabObj.transform.parent = transform;
 
-		SocialManager = Instantiate(m_socialManagerPrefab) as EchoSocialManager;
+		SocialManager = Instantiate(m_socialManagerPrefab);
 		SocialManager.transform.parent = transform;
 
-		prefabObj = GameObject.Instantiate(m_performanceManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_performanceManagerPrefab);
 
 		m_performanceManager = prefabObj.GetComponent<EchoPerformanceManager>();
 
 		prefabObj.transform.parent = transform;
 
-		prefabObj = GameObject.Instantiate(m_assetBundleManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_assetBundleManagerPrefab);
 
 		m_assetBundleManager = prefabObj.GetComponent<AssetBundles.AssetBundleManager>();
 
 		prefabObj.transform.parent = transform;
 
-		prefabObj = GameObject.Instantiate(m_resourceManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_resourceManagerPrefab);
 
 		m_resourceManager = prefabObj.GetComponent<ResourceManager>();
 
 		prefabObj.transform.parent = transform;
-		EconomyManager = Instantiate(m_economyManagerPrefab) as EchoEconomyManager;
+		EconomyManager = Instantiate(m_economyManagerPrefab);
 		EconomyManager.transform.parent = transform;
 
 		// Instantiate the Notification Manager
-		NotificationManager = Instantiate(m_notificationManagerPrefab) as EchoNotificationManager;
+		NotificationManager = Instantiate(m_notificationManagerPrefab);
 		NotificationManager.transform.parent = transform;
 
 		// Instantiate the Mission Manager
-		MissionManager = Instantiate(m_missionManagerPrefab) as MissionManager;
+		MissionManager = Instantiate(m_missionManagerPrefab);
 		MissionManager.transform.parent = transform;
 
-		prefabObj = Instantiate(m_aiSpawnerPrefab) as GameObject;
+		prefabObj = Instantiate(m_aiSpawnerPrefab);
 		m_aiSpawner = prefabObj.GetComponent<AiChaserSpawnerScript>();
-		prefabObj.transform.parent = this.transform;
+		prefabObj.transform.parent = transform;
 
-		prefabObj = Instantiate(m_fodderSpawnerPrefab) as GameObject;
+		prefabObj = Instantiate(m_fodderSpawnerPrefab);
 		m_fodderSpawner = prefabObj.GetComponent<EndlessFodderSpawner>();
-		prefabObj.transform.parent = this.transform;
+		prefabObj.transform.parent = transform;
 
-		prefabObj = Instantiate(m_laneBuilderPrefab) as GameObject;
+		prefabObj = Instantiate(m_laneBuilderPrefab);
 		m_laneBuilder = prefabObj.GetComponent<RoadBuilder>();
-		prefabObj.transform.parent = this.transform;
+		prefabObj.transform.parent = transform;
 
 		// Instantiate the camera
-		prefabObj = Instantiate(m_cameraManagerPrefab) as GameObject;
+		prefabObj = Instantiate(m_cameraManagerPrefab);
 		m_cameraMgr = prefabObj.GetComponent<CarCameraMgr>();
 		prefabObj.transform.parent = transform;
 
 		// Load the PrefabMap that has global prefabs
-		prefabObj = GameObject.Instantiate(m_globalPrefabMapPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_globalPrefabMapPrefab);
 		m_globalPrefabMap = prefabObj.GetComponent<PrefabMap>();
 		prefabObj.transform.parent = transform;
 
@@ -425,7 +425,7 @@ public class EchoServiceLocator : MonoBehaviour
 		m_globalPrefabFactory = new EchoPrefabFactory(m_globalPrefabMap);
 
 		// Create FTUEManager
-		FTUEManager = Instantiate(m_ftueManagerPrefab) as FTUEManager;
+		FTUEManager = Instantiate(m_ftueManagerPrefab);
 		FTUEManager.transform.parent = transform;
 
 		// Equal width and height counts as portrait, the same rule Update uses, so the first
@@ -512,22 +512,22 @@ public class EchoServiceLocator : MonoBehaviour
 		// of its prefab under this object. References to the old instances held elsewhere go
 		// stale, so callers should read them again through the properties.
 		VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(m_aiSpawner.gameObject, 0.0f);
-		GameObject prefabObj = GameObject.Instantiate(m_aiSpawnerPrefab) as GameObject;
+		GameObject prefabObj = GameObject.Instantiate(m_aiSpawnerPrefab);
 		m_aiSpawner = prefabObj.GetComponent<AiChaserSpawnerScript>();
 		prefabObj.transform.parent = transform;
 
 		VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(m_laneBuilder.gameObject, 0.0f);
-		prefabObj = GameObject.Instantiate(m_laneBuilderPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_laneBuilderPrefab);
 		m_laneBuilder = prefabObj.GetComponent<RoadBuilder>();
 		prefabObj.transform.parent = transform;
 
 		VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(m_fodderSpawner.gameObject, 0.0f);
-		prefabObj = GameObject.Instantiate(m_fodderSpawnerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_fodderSpawnerPrefab);
 		m_fodderSpawner = prefabObj.GetComponent<EndlessFodderSpawner>();
 		prefabObj.transform.parent = transform;
 
 		VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(m_cameraMgr.gameObject, 0.0f);
-		prefabObj = GameObject.Instantiate(m_cameraManagerPrefab) as GameObject;
+		prefabObj = GameObject.Instantiate(m_cameraManagerPrefab);
 		m_cameraMgr = prefabObj.GetComponent<CarCameraMgr>();
 		prefabObj.transform.parent = transform;
 	}
@@ -541,7 +541,7 @@ public class EchoServiceLocator : MonoBehaviour
 	/// </summary>
 	public GameObject InstantiateOneShotPrefab(GameObject _prefab, Transform _parent, Vector3 _position)
 	{
-		var prefab = GameObject.Instantiate(_prefab) as GameObject;
+		var prefab = GameObject.Instantiate(_prefab);
 		prefab.SetActive(true);
 		// SetParent is called before localPosition, so the position is read in the parent's space;
 		// a null parent puts it at the root, where the position is in world space.
