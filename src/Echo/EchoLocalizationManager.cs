@@ -32,7 +32,7 @@ namespace Echo
         {
             bool retVal = false;
 
-            TextAsset locConfig = (TextAsset)Resources.Load("Localization/cvb_localization") as TextAsset;
+            TextAsset locConfig = (TextAsset)Resources.Load("Localization/cvb_localization");
             if(locConfig)
             {
                 string allText = locConfig.text;
@@ -71,7 +71,7 @@ namespace Echo
         {
             bool retVal = false;
 
-            TextAsset locStrings = (TextAsset)Resources.Load("Localization/"+m_locFileName) as TextAsset;
+            TextAsset locStrings = (TextAsset)Resources.Load("Localization/"+m_locFileName);
             if( locStrings )
             {
                 string allText = locStrings.text;
