@@ -46,12 +46,12 @@ public class EchoNotificationManager : VelvaLia.TaldevanNotificationManager
     public void ScheduleLocalNotificationForRefueled()
     {
         int energyLevel = EchoServiceLocator.singleton.GameInfo.GetNumLives();
-        if (energyLevel < 7)
+        if (energyLevel < GameInfo.MAX_LIVES)
         {
             TimeSpan timeToNextLife = EchoServiceLocator.singleton.GameInfo.GetTimeToNextLife();
 
             // Calculate the number of seconds until Energy Level reaches max (7)
-            long timeUntilLifeMax = ((7 - energyLevel - 1) * 600) + (long)timeToNextLife.TotalSeconds;
+            long timeUntilLifeMax = ((GameInfo.MAX_LIVES - energyLevel - 1) * GameInfo.LIVES_EARNED_TIME) + (long)timeToNextLife.TotalSeconds;
             string message = EchoServiceLocator.singleton.LocMgr.GetLocalizedString("loc_Refueled_Notification_1");
             ScheduleLocalNotification(timeUntilLifeMax, message);
         }
