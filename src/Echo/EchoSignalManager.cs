@@ -168,34 +168,34 @@ namespace Echo
 			//this is where things get pretty cool.
 			//when constructing, add new signals here inside the class rather than some setup or main class
 			//we can have multiple signals per Signal Manager. This is the default one.
-			this.AddSignal<EchoServiceLocator.OrientationEnum>(kOrientationChanged, new SKSignals.SKSignal<EchoServiceLocator.OrientationEnum>());
+			AddSignal<EchoServiceLocator.OrientationEnum>(kOrientationChanged, new SKSignals.SKSignal<EchoServiceLocator.OrientationEnum>());
 
 			// Signals added without type arguments carry no payload.
 			AddSignal(kStartGame, new SKSignals.SKSignal());
 			AddSignal(kStopGame, new SKSignals.SKSignal());
 
-			this.AddSignal<string>(kSetGameMode, new SKSignals.SKSignal<string>());
-			this.AddSignal<string>(kGameModeChanged, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kSetGameMode, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kGameModeChanged, new SKSignals.SKSignal<string>());
 
 			AddSignal(kPrepForGameRestart, new SKSignals.SKSignal());
 
-			this.AddSignal<string>(kPlayerDeath, new SKSignals.SKSignal<string>()); 
+			AddSignal<string>(kPlayerDeath, new SKSignals.SKSignal<string>()); 
 
-			this.AddSignal<string>(kChangeState, new SKSignals.SKSignal<string>());
-			this.AddSignal<string>(kEnterState, new SKSignals.SKSignal<string>()); 
-			this.AddSignal<string>(kExitState, new SKSignals.SKSignal<string>());
-			this.AddSignal<string>(kSetLevel, new SKSignals.SKSignal<string>());
-			this.AddSignal<string>(kSetStateTrigger, new SKSignals.SKSignal<string>());
-			this.AddSignal<string>(kSetSceneRoot, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kChangeState, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kEnterState, new SKSignals.SKSignal<string>()); 
+			AddSignal<string>(kExitState, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kSetLevel, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kSetStateTrigger, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kSetSceneRoot, new SKSignals.SKSignal<string>());
 
 			AddSignal(kSaveGame, new SKSignals.SKSignal());
 
-			this.AddSignal<string>(kLoadLevel, new SKSignals.SKSignal<string>());
-			this.AddSignal<string>(kUnloadLevel, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kLoadLevel, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kUnloadLevel, new SKSignals.SKSignal<string>());
 
 			// The payload is read by EnemyKillController as the destroyed object, points, a
 			// fromRam flag and a hit type string, in that order.
-			this.AddSignal<GameObject, int, bool, string>(kPlayerDestroyedObj, new SKSignals.SKSignal<GameObject, int, bool, string>());
+			AddSignal<GameObject, int, bool, string>(kPlayerDestroyedObj, new SKSignals.SKSignal<GameObject, int, bool, string>());
 
 			AddSignal(kBulletTimeInComplete, new SKSignals.SKSignal());
 			AddSignal(kBulletTimeOutComplete, new SKSignals.SKSignal());
@@ -205,36 +205,36 @@ namespace Echo
 			AddSignal(kDebugMenuClose, new SKSignals.SKSignal());
 			AddSignal(kShowFTUEDialog, new SKSignals.SKSignal());
 
-			this.AddSignal<int>(kAddWeapAmmo, new SKSignals.SKSignal<int>());
-			this.AddSignal<string, string, int>(kChangeWeapAmmoType, new SKSignals.SKSignal<string, string, int>());
-			this.AddSignal<string, int>(kWeapAmmoUpdated, new SKSignals.SKSignal<string, int>());
-            this.AddSignal<string, float>(kWeapAmmoPercentUpdated, new SKSignals.SKSignal<string, float>());
-			this.AddSignal<string>(kWeapLevelUpgrade, new SKSignals.SKSignal<string>());
-			this.AddSignal<float>(kPlayerMovedForward, new SKSignals.SKSignal<float>());
-			this.AddSignal<int>(kPlayerCollectedCoin, new SKSignals.SKSignal<int>());
+			AddSignal<int>(kAddWeapAmmo, new SKSignals.SKSignal<int>());
+			AddSignal<string, string, int>(kChangeWeapAmmoType, new SKSignals.SKSignal<string, string, int>());
+			AddSignal<string, int>(kWeapAmmoUpdated, new SKSignals.SKSignal<string, int>());
+            AddSignal<string, float>(kWeapAmmoPercentUpdated, new SKSignals.SKSignal<string, float>());
+			AddSignal<string>(kWeapLevelUpgrade, new SKSignals.SKSignal<string>());
+			AddSignal<float>(kPlayerMovedForward, new SKSignals.SKSignal<float>());
+			AddSignal<int>(kPlayerCollectedCoin, new SKSignals.SKSignal<int>());
 
 
-			this.AddSignal<float>(kSpecialRechargeChange, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kSpecialRechargeChange, new SKSignals.SKSignal<float>());
 			AddSignal(kSpecialFired, new SKSignals.SKSignal());
 			AddSignal(kActivateTAT, new SKSignals.SKSignal());
 			AddSignal(kDeactivateTAT, new SKSignals.SKSignal());
 
 			// Payload order is the projectile followed by two CarScript references. Subscribers
 			// must take them in this same order.
-			this.AddSignal<Projectile, CarScript, CarScript>(kProjectileHit, new SKSignals.SKSignal<Projectile, CarScript, CarScript>());
-			this.AddSignal<Projectile>(kProjectileNearMiss, new SKSignals.SKSignal<Projectile>());
+			AddSignal<Projectile, CarScript, CarScript>(kProjectileHit, new SKSignals.SKSignal<Projectile, CarScript, CarScript>());
+			AddSignal<Projectile>(kProjectileNearMiss, new SKSignals.SKSignal<Projectile>());
 
 			AddSignal(kStaticNearMiss, new SKSignals.SKSignal());
             AddSignal(kShootAi, new SKSignals.SKSignal());
 
-			this.AddSignal<GameObject>(kDropConeComplete, new SKSignals.SKSignal<GameObject>());
+			AddSignal<GameObject>(kDropConeComplete, new SKSignals.SKSignal<GameObject>());
 
-			this.AddSignal<float>(kPlayerHealthChange, new SKSignals.SKSignal<float>());
-			this.AddSignal<float>(kBossHealthChange, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kPlayerHealthChange, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kBossHealthChange, new SKSignals.SKSignal<float>());
 
-			this.AddSignal<string>(kShakeCamera, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kShakeCamera, new SKSignals.SKSignal<string>());
 
-			this.AddSignal<bool>(kEnableBossHealthBar, new SKSignals.SKSignal<bool>());
+			AddSignal<bool>(kEnableBossHealthBar, new SKSignals.SKSignal<bool>());
 			AddSignal(kDisplayBossBeginTitle, new SKSignals.SKSignal());
 			AddSignal(kBossTitleComplete, new SKSignals.SKSignal());
 			AddSignal(kDisplayBossDefeatedTitle, new SKSignals.SKSignal());
@@ -242,51 +242,51 @@ namespace Echo
 			// with the heartbeat signals.
 			AddSignal(kDisplayYouLoseTitle, new SKSignals.SKSignal());
 
-			this.AddSignal<string>(kSwitchToCarCamera, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kSwitchToCarCamera, new SKSignals.SKSignal<string>());
 
-			this.AddSignal<GameObject>(kSmartAiDied, new SKSignals.SKSignal<GameObject>());
+			AddSignal<GameObject>(kSmartAiDied, new SKSignals.SKSignal<GameObject>());
 
 			AddSignal(kLowerHazards, new SKSignals.SKSignal());
 
 			AddSignal(kPlayerDeathStart, new SKSignals.SKSignal());
 
-			this.AddSignal<MissionManifest>(kMissionComplete, new SKSignals.SKSignal<MissionManifest>());
+			AddSignal<MissionManifest>(kMissionComplete, new SKSignals.SKSignal<MissionManifest>());
 			AddSignal(kMissionRefresh, new SKSignals.SKSignal());
 
-			this.AddSignal<HealthPickupComp>(kHealthPickupCollected, new SKSignals.SKSignal<HealthPickupComp>());
-			this.AddSignal<AmmoPickupComp>(kAmmoPickupCollected, new SKSignals.SKSignal<AmmoPickupComp>());
+			AddSignal<HealthPickupComp>(kHealthPickupCollected, new SKSignals.SKSignal<HealthPickupComp>());
+			AddSignal<AmmoPickupComp>(kAmmoPickupCollected, new SKSignals.SKSignal<AmmoPickupComp>());
 
-			this.AddSignal<GameObject>(kObjectRearCleanedUp, new SKSignals.SKSignal<GameObject>());
+			AddSignal<GameObject>(kObjectRearCleanedUp, new SKSignals.SKSignal<GameObject>());
 
-			this.AddSignal<string>(kPlayClip, new SKSignals.SKSignal<string>());
+			AddSignal<string>(kPlayClip, new SKSignals.SKSignal<string>());
 
 			// kResetScore carries an int, unlike the other parameterless reset and wipe signals.
-			this.AddSignal<int>(kResetScore, new SKSignals.SKSignal<int>());
-			this.AddSignal<int>(kScoreChanged, new SKSignals.SKSignal<int>());
-			this.AddSignal<int, GameObject>(kDestructionScoreChanged, new SKSignals.SKSignal<int, GameObject>());
-			this.AddSignal<int>(kUpdateScoreNow, new SKSignals.SKSignal<int>());
-			this.AddSignal<int>(kExpChanged, new SKSignals.SKSignal<int>());
+			AddSignal<int>(kResetScore, new SKSignals.SKSignal<int>());
+			AddSignal<int>(kScoreChanged, new SKSignals.SKSignal<int>());
+			AddSignal<int, GameObject>(kDestructionScoreChanged, new SKSignals.SKSignal<int, GameObject>());
+			AddSignal<int>(kUpdateScoreNow, new SKSignals.SKSignal<int>());
+			AddSignal<int>(kExpChanged, new SKSignals.SKSignal<int>());
 
-			this.AddSignal<float>(kElapsedTimeHeartBeat, new SKSignals.SKSignal<float>());
-			this.AddSignal<float>(kDistanceHeartBeat, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kElapsedTimeHeartBeat, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kDistanceHeartBeat, new SKSignals.SKSignal<float>());
 
 			AddSignal(kScreenWipe, new SKSignals.SKSignal());
 			AddSignal(kScreenWipeImmediate, new SKSignals.SKSignal());
 
-			this.AddSignal<SessionStatsEarnedData>(kSessionStatsEarnedData, new SKSignals.SKSignal<SessionStatsEarnedData>());
+			AddSignal<SessionStatsEarnedData>(kSessionStatsEarnedData, new SKSignals.SKSignal<SessionStatsEarnedData>());
 
 
-			this.AddSignal<float>(kMusicSettingChange, new SKSignals.SKSignal<float>());
-			this.AddSignal<float>(kSFXSettingChange, new SKSignals.SKSignal<float>());
-			this.AddSignal<float>(kSensitivitySettingChange, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kMusicSettingChange, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kSFXSettingChange, new SKSignals.SKSignal<float>());
+			AddSignal<float>(kSensitivitySettingChange, new SKSignals.SKSignal<float>());
 
-			this.AddSignal<SkinManifest>(kChangeCarSkinInGarage, new SKSignals.SKSignal<SkinManifest>());
+			AddSignal<SkinManifest>(kChangeCarSkinInGarage, new SKSignals.SKSignal<SkinManifest>());
 
-			this.AddSignal<bool>(kPurchasedEnergyRefill, new SKSignals.SKSignal<bool>());
-			this.AddSignal<bool>(kPurchasedCoinDoubler, new SKSignals.SKSignal<bool>());
-			this.AddSignal<bool, int>(kPurchasedCoins, new SKSignals.SKSignal<bool, int>());
-			this.AddSignal<bool, int>(kPurchasedLootBox, new SKSignals.SKSignal<bool, int>());
-			this.AddSignal<bool, string>(kPurchasedVehicleUnlock, new SKSignals.SKSignal<bool, string>());
+			AddSignal<bool>(kPurchasedEnergyRefill, new SKSignals.SKSignal<bool>());
+			AddSignal<bool>(kPurchasedCoinDoubler, new SKSignals.SKSignal<bool>());
+			AddSignal<bool, int>(kPurchasedCoins, new SKSignals.SKSignal<bool, int>());
+			AddSignal<bool, int>(kPurchasedLootBox, new SKSignals.SKSignal<bool, int>());
+			AddSignal<bool, string>(kPurchasedVehicleUnlock, new SKSignals.SKSignal<bool, string>());
 
 			// The daily gift signal carries no payload.
 			AddSignal(kDailyGiftReady, new SKSignals.SKSignal());
