@@ -132,17 +132,17 @@ namespace Echo
 					// if we find our asset already loaded, and the bundle associated with it then we exit 
 					// the loop early, as we've already detected that the asset is being used somewhere
 					// and therefore we no longer need to add to the loaded asset list
-					bool foundAsset = true;
+					bool assetNeedsLoading = true;
 					// An asset already in the map, by name and type, is skipped.
 					foreach( var asset in m_assetMap.Keys )
 					{
 						if ( asset.AssetName == item.AssetName && asset.AssetType == item.AssetType )
 						{
-							foundAsset = false;
+							assetNeedsLoading = false;
 							break;
 						}
 					}
-					if ( foundAsset == true )
+					if ( assetNeedsLoading == true )
 					{	
 						AssetBundleLoadAssetOperation assetRequest = AssetBundleManager.LoadAssetAsync( item.BundleName, item.AssetName, item.AssetType );
 						if ( assetRequest == null )
