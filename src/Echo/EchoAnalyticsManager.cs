@@ -105,17 +105,13 @@ namespace Echo
         private string GetAppName()
         {
             // Fixed name and version strings returned as written, not read from build settings.
-            string appName = "CarsVsBosses";
-
-            return appName;
+            return "CarsVsBosses";
         }
 
         //--------------------------------------------------------------------------
         private string GetAppVersion()
         {
-            string version = "v0.00.01";
-
-            return version;
+            return "v0.00.01";
         }
 
         //--------------------------------------------------------------------------
