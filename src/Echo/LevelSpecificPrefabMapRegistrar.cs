@@ -151,8 +151,7 @@ namespace Echo
             }
             else
             {
-                string playerSkin = string.Empty;
-                playerSkin = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey( "LastCarSkins", playerCar + "_lastskin" );
+                string playerSkin = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey( "LastCarSkins", playerCar + "_lastskin" );
                 // A missing or empty saved skin means "Default".
                 if ( playerSkin == null || playerSkin == string.Empty )
                 {
