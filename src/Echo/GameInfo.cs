@@ -739,7 +739,7 @@ namespace Echo
                     // Keeps the partial interval already elapsed so the next life comes earlier;
                     // e.g. 1500 s overdue leaves 300 s elapsed, so the next life is due in 600 -
                     // 300 = 300 s.
-                    float remainingTime = (((float)td.TotalSeconds)) % (LIVES_EARNED_TIME);
+                    float remainingTime = (float)td.TotalSeconds % LIVES_EARNED_TIME;
                     float displayTime = (LIVES_EARNED_TIME - remainingTime);
 
                     earnedLifeDateTime = getDateTime.AddSeconds(displayTime);
@@ -820,12 +820,12 @@ namespace Echo
         {
             if (!NeedToShowDailyGiftDialog)
             {
-                long nextLifeTime = GetRequiredInfoItemLong(kNextDailyGift);
+                long nextDailyGiftTime = GetRequiredInfoItemLong(kNextDailyGift);
 
                 // A zero stored value means no gift timer yet, reported as 0 seconds.
-                if (nextLifeTime > 0)
+                if (nextDailyGiftTime > 0)
                 {
-                    DateTime futureTime = DateTime.FromBinary(nextLifeTime);
+                    DateTime futureTime = DateTime.FromBinary(nextDailyGiftTime);
                     DateTime currentTime = DateTime.UtcNow;
 
                     if (futureTime > currentTime)
