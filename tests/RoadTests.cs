@@ -51,7 +51,7 @@ namespace Tests
             return seen;
         }
 
-        // ---- J1-J6: the level as its scene sets it up --------------------------------------------------------------
+        // ---- the level as its scene sets it up -------------------------------------------------------------------
 
         [Fact]
         public void LevelKeepsBuildingRoadAndSpawningTrafficAndAiAsThePlayerDrives()
@@ -158,7 +158,7 @@ namespace Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        // ---- J4, J5: traffic and barricades; the rear trigger ------------------------------------------------------
+        // ---- traffic and barricades; the rear trigger ------------------------------------------------------------
 
         [Fact]
         public void TrafficFillsTheRoadAheadInLanesAndKeepsUpOneSpawnAFrame()
@@ -245,7 +245,7 @@ namespace Tests
             Assert.True(Road.Blocks[0].transform.position.z > 0f);
         }
 
-        // ---- J6-J11: AI cars -----------------------------------------------------------------------------------------
+        // ---- AI cars ---------------------------------------------------------------------------------------------
 
         [Fact]
         public void AiWavesSpawnFromBehindAndTheNextComesWhenTheyDie()
@@ -457,7 +457,7 @@ namespace Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        // ---- J12-J18: bosses and the helicopter ------------------------------------------------------------------
+        // ---- bosses and the helicopter ---------------------------------------------------------------------------
 
         Dictionary<string, int> Emits(params string[] signals)
         {
