@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The start's menus and dialogs (J18-J27, J29) and the width bar (J34), in the booted start, opened by the buttons
+    /// The start's menus and dialogs and the width bar, in the booted start, opened by the buttons
     /// and signals that name them.
     /// </summary>
     public class ScreensDialogTests : StartTest
@@ -46,7 +46,7 @@ namespace Tests
             EngineHost.Frame();
         }
 
-        // ---- J18-J21 tutorial dialogs
+        // ---- tutorial dialogs
 
         [Fact]
         public void FiringAPowerupEndsTheGameTutorial()
@@ -134,7 +134,7 @@ namespace Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        // ---- J22, J23 missions screen and pause menu
+        // ---- missions screen and pause menu
 
         [Fact]
         public void TheMissionsScreenClearsACompleteMissionThenGoesToTheResults()
@@ -213,7 +213,7 @@ namespace Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        // ---- J24-J26 menus and profile
+        // ---- menus and profile
 
         [Fact]
         public void TheLeftMenuTogglesItsDialogsAgainstTheTitle()
@@ -265,7 +265,7 @@ namespace Tests
             Assert.False(card.Find("Button").gameObject.activeSelf);
         }
 
-        // ---- J29 weapons screen
+        // ---- weapons screen
 
         [Fact]
         public void TheWeaponsScreenUpgradesAWeaponTheCoinsAllow()
@@ -330,7 +330,7 @@ namespace Tests
             Assert.Empty(EngineHost.Exceptions);
         }
 
-        // ---- J34 HUD bit
+        // ---- HUD bit
 
         [Fact]
         public void AWidthBarSpansItsRangeByValue()
