@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The hub's debug menu (J8-J17) and its FPS overlay (J33) in the booted start, drawn through the IMGUI stand-in.</summary>
+    /// <summary>The hub's debug menu and its FPS overlay in the booted start, drawn through the IMGUI stand-in.</summary>
     public class ScreensDebugMenuTests : StartTest
     {
         readonly EchoServiceLocator m_hub;
