@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The start's garage (J1-J7) with its cars Spectre, Roadster (both owned) and Bolt: line-up, browsing, skins, colour tool, buying a car, leaving.</summary>
+    /// <summary>The start's garage with its cars Spectre, Roadster (both owned) and Bolt: line-up, browsing, skins, colour tool, buying a car, leaving.</summary>
     public class ScreensGarageTests : StartTest
     {
         readonly List<string> m_triggers = new List<string>();
