@@ -57,7 +57,7 @@ namespace Tests
         [Fact]
         public void ARestartCountsNoShotsForTheNewCarsAmmo()
         {
-            EchoServiceLocator hub = Boot();
+            Boot();
             Trigger("Play Game");
             EchoSignalManager.Instance.EmitSignal<string, string, int>("kChangeWeapAmmoType", "homingWeapon", "homingWeapon", 18);
             UIManager.singleton.ShowDialog("PauseDialog").GetComponent<PauseDialogController>().PauseMenuRestartButtonPressed();
