@@ -316,9 +316,9 @@ namespace Tests
             Assert.Null(Player.Target);
         }
 
-        GameObject SpawnAi(float lane, float aheadOfPlayer)
+        GameObject SpawnAi(int lane, float aheadOfPlayer)
         {
-            Vector3 at = new Vector3(MathHelper.calcuateXFromLane((int)lane), 0f, Player.transform.position.z + aheadOfPlayer);
+            Vector3 at = new Vector3(MathHelper.calcuateXFromLane(lane), 0f, Player.transform.position.z + aheadOfPlayer);
             return Object.Instantiate(LevelMap.GetPrefab("AI Chasers", "Chaser"), at, Quaternion.identity);
         }
 
