@@ -163,17 +163,17 @@ namespace Tests
             // the start's health pickup is poolable (8 to begin with), its meter sign is not
             factory.LoadStartup();
             Assert.Equal(8, mgr.ObjectPool[BootScene.LevelMap.GetPrefab("Weapon Pickups", "HealthPickup")].Count);
-            GameObject s = factory.GetSpecific("Weapon Pickups", "HealthPickup", new Vector3(4, 0, 0));
-            Assert.Same(mgr.transform, s.transform.parent);
-            Assert.Equal(new Vector3(4, 0, 0), s.transform.position);
-            GameObject r = factory.GetSpecific("Signs", "Meter", Vector3.zero);
-            Assert.Null(r.transform.parent);
+            GameObject pickup = factory.GetSpecific("Weapon Pickups", "HealthPickup", new Vector3(4, 0, 0));
+            Assert.Same(mgr.transform, pickup.transform.parent);
+            Assert.Equal(new Vector3(4, 0, 0), pickup.transform.position);
+            GameObject sign = factory.GetSpecific("Signs", "Meter", Vector3.zero);
+            Assert.Null(sign.transform.parent);
 
-            factory.Exterminate(s, 0f);
-            factory.Exterminate(r, 0f);
+            factory.Exterminate(pickup, 0f);
+            factory.Exterminate(sign, 0f);
             EngineHost.Frame();
-            Assert.True(mgr.IsObjectPooledAndInactive(s));
-            Assert.True(r == null);
+            Assert.True(mgr.IsObjectPooledAndInactive(pickup));
+            Assert.True(sign == null);
         }
 
         [Fact]
