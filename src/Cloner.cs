@@ -10,7 +10,7 @@ public class Cloner : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		GameObject clonetest = (GameObject)Object.Instantiate(m_testitem);
+		GameObject clonetest = Object.Instantiate(m_testitem);
 		clonetest.transform.position= new Vector3(10,0,10);
 	}
 	
