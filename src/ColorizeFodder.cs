@@ -13,7 +13,7 @@ public Color[] myColors = new Color[3];
 
 	void Awake()
 	{
-		Renderer r = GetComponent<Renderer>() as Renderer;	
+		Renderer r = GetComponent<Renderer>();	
 		int randomColor = Random.Range(0,3);
 		r.material.color = myColors[randomColor] ;
 		myCarScript.m_debrisCubeColor = myColors[randomColor] ;

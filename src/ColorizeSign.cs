@@ -8,7 +8,7 @@ public class ColorizeSign : MonoBehaviour
 	private static Color[] s_colors = { Color.magenta, Color.green, Color.yellow, Color.magenta };
 	void Awake()
 	{
-		Renderer r = GetComponent<Renderer>() as Renderer;	
+		Renderer r = GetComponent<Renderer>();	
 		int randomColor = Random.Range(0, s_colors.Length);
 		// Renderer.material makes a per-instance material, so each sign keeps its own colour.
 		r.material.SetColor("_WindowColor", s_colors[randomColor]);
