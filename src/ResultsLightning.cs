@@ -45,7 +45,7 @@ public class ResultsLightning : MonoBehaviour
 		float fadePercent = 0.15F;
 		
         // Lifetime is at least one frame at 30 frames a second.
-        float boltLifeTime = Mathf.Max(0.033333335f, growthMultiplier / (float)boltCount);
+        float boltLifeTime = Mathf.Max(1.0f / 30.0f, growthMultiplier / boltCount);
 		
 		float boltDelayModifier = 0.0f;
 		while (boltCount-- > 0)
