@@ -31,7 +31,7 @@ public class TakeDamageFlash : MonoBehaviour {
 
     public void Flash()
     {
-        float dur = 0.4f;
+        float flashValue = 0.4f;
 
         if(m_renderers.Count > 0)
         {
@@ -40,10 +40,10 @@ public class TakeDamageFlash : MonoBehaviour {
             DOTween.Kill(GetInstanceID());
             // Only the first renderer's tween triggers the fade back; the others are assumed to
             // end at the same time, since they use the same duration.
-            m_renderers[0].material.DOFloat(dur, "_Flash", 0.1f).OnComplete(Unflash).SetId(GetInstanceID());
+            m_renderers[0].material.DOFloat(flashValue, "_Flash", 0.1f).OnComplete(Unflash).SetId(GetInstanceID());
             for (int i = 1; i < m_renderers.Count; ++i)
             {
-                m_renderers[i].material.DOFloat(dur, "_Flash", 0.1f).SetId(GetInstanceID());
+                m_renderers[i].material.DOFloat(flashValue, "_Flash", 0.1f).SetId(GetInstanceID());
             }
         }
     }
