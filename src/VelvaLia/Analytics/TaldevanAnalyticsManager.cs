@@ -116,17 +116,13 @@ namespace VelvaLia.Analytics
         // *******************************************************************
         private string GetAppName()
         {
-            string appName = "CarsVsBosses";
-
-            return appName;
+            return "CarsVsBosses";
         }
 
         // *******************************************************************
         private string GetAppVersion()
         {
-            string appVersion = "v0.00.01";
-
-            return appVersion;
+            return "v0.00.01";
         }
 
         // *******************************************************************
@@ -134,9 +130,7 @@ namespace VelvaLia.Analytics
         {
             System.DateTime myTime = System.DateTime.UtcNow;
 
-            string myDate = myTime.ToString("yyyy-MM-dd") + " " + System.DateTime.UtcNow.TimeOfDay;
-
-            return myDate;
+            return myTime.ToString("yyyy-MM-dd") + " " + System.DateTime.UtcNow.TimeOfDay;
         }
 
         void OnDestroy()
