@@ -41,8 +41,7 @@ namespace VelvaLia.Util.Impl
 
             // The instance is parented under the manager, not under the caller's hierarchy. The
             // result is null when a NONE-expand pool is exhausted.
-            GameObject poolGO = (GameObject)m_poolableManager.Get(prefab, position, prefab.transform.rotation, m_poolableManager.transform);
-            return poolGO;
+            return m_poolableManager.Get(prefab, position, prefab.transform.rotation, m_poolableManager.transform);
         }
 
         public override GameObject Get(GameObject prefab, Vector3 position, Quaternion rotation) {
@@ -52,8 +51,7 @@ namespace VelvaLia.Util.Impl
                 return base.Get(prefab, position, rotation);
             }
 
-            GameObject poolGO = (GameObject)m_poolableManager.Get(prefab, position, rotation, m_poolableManager.transform);
-            return poolGO;
+            return m_poolableManager.Get(prefab, position, rotation, m_poolableManager.transform);
         }
 
         public override GameObject GetSpecific(
@@ -74,8 +72,7 @@ namespace VelvaLia.Util.Impl
                         return base.Get(prefab, position, prefab.transform.rotation);
                     }
 
-                    GameObject poolGO = (GameObject)m_poolableManager.Get(prefab, position, prefab.transform.rotation, m_poolableManager.transform);
-                    return poolGO;
+                    return m_poolableManager.Get(prefab, position, prefab.transform.rotation, m_poolableManager.transform);
                 }
             }
 
@@ -100,8 +97,7 @@ namespace VelvaLia.Util.Impl
                         return base.Get(prefab, position, rotation);
                     }
 
-                    GameObject poolGO = (GameObject)m_poolableManager.Get(prefab, position, rotation, m_poolableManager.transform);
-                    return poolGO;
+                    return m_poolableManager.Get(prefab, position, rotation, m_poolableManager.transform);
                 }
             }
 
@@ -124,8 +120,7 @@ namespace VelvaLia.Util.Impl
                         return base.Get(prefab, position, prefab.transform.rotation);
                     }
 
-                    GameObject poolGO = (GameObject)m_poolableManager.Get(prefab, position, prefab.transform.rotation, m_poolableManager.transform);
-                    return poolGO;
+                    return m_poolableManager.Get(prefab, position, prefab.transform.rotation, m_poolableManager.transform);
                 }
             }
 
@@ -149,8 +144,7 @@ namespace VelvaLia.Util.Impl
                         return base.Get(prefab, position, rotation);
                     }
 
-                    GameObject poolGO = (GameObject)m_poolableManager.Get(prefab, position, rotation, m_poolableManager.transform);
-                    return poolGO;
+                    return m_poolableManager.Get(prefab, position, rotation, m_poolableManager.transform);
                 }
             }
 
