@@ -179,7 +179,7 @@ namespace VelvaLia.Util.Impl
             {
                 Debug.LogWarning("Calling get on TALDEVANPoolableManager with prefab that isn't implementing IPoolable.");
                 //If we don't have a poolable, create one outside of pool
-                return Instantiate(prefab, position, rotation) as GameObject;
+                return Instantiate(prefab, position, rotation);
             }
 
             //If we don't have enough, add some if we're flexible
@@ -512,7 +512,7 @@ namespace VelvaLia.Util.Impl
             {
                 // A freshly created instance stays active until Pool deactivates it, so its Awake
                 // and OnEnable run once at creation.
-                Pool( Instantiate( prefab, position, rotation ) as GameObject, prefab, false );
+                Pool( Instantiate( prefab, position, rotation ), prefab, false );
             }
         }
 
