@@ -25,7 +25,7 @@ namespace VelvaLia.Util.Impl
         }
 
         protected GameObject Create(GameObject prefab, Vector3 position, Quaternion rotation) {
-            return Object.Instantiate(prefab, position, rotation) as GameObject;
+            return Object.Instantiate(prefab, position, rotation);
         }
 
         /// <summary>
@@ -140,9 +140,7 @@ namespace VelvaLia.Util.Impl
         /// </summary>
         public IESPBlueprint GetBlueprint(GameObject prefab)
         {
-            IESPBlueprint bp = prefab.GetInterface<IESPBlueprint>();
-            
-            return bp;
+            return prefab.GetInterface<IESPBlueprint>();
         }
 
         public IESPBlueprint GetSpecificBlueprint(string category, string name)
