@@ -49,24 +49,24 @@ namespace VelvaLia.Util.Impl
 			info.AddValue ("properties", properties);
 		}
 
-		protected void AddValidator (string m_property, Func<bool> func)
+		protected void AddValidator (string property, Func<bool> func)
 		{
-			this.validators [m_property] = func;
+			this.validators [property] = func;
 		}
 
-		protected void RemoveValidator (string m_property)
+		protected void RemoveValidator (string property)
 		{
-			this.validators.Remove (m_property);
+			this.validators.Remove (property);
 		}
 
-		protected void AddFixer (string m_property, Action func)
+		protected void AddFixer (string property, Action func)
 		{
-			this.fixers [m_property] = func;
+			this.fixers [property] = func;
 		}
 
-		protected void RemoveFixer (string m_property)
+		protected void RemoveFixer (string property)
 		{
-			this.fixers.Remove (m_property);
+			this.fixers.Remove (property);
 		}
 
 		public void Trim (List<string> expectedKeys)
