@@ -89,7 +89,7 @@ namespace DG.Tweening
 
         public static Tweener DOFloat(this Material target, float endValue, string property, float duration)
         {
-            return Make((object)target as Object, () => target.GetFloat(property), v => target.SetFloat(property, v),
+            return Make(target, () => target.GetFloat(property), v => target.SetFloat(property, v),
                 endValue, duration, LerpF);
         }
     }
